@@ -1,0 +1,6 @@
+namespace ExMixedFoldersConfig.Excel
+{
+    internal partial class EditinExcel
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using Microsoft.Exchange.WebServices.Data;
+using ExMixedFolders.LogInfo;
+
+namespace ExMixedFolders.Data
+{
+    public class SearchKeyExMixedFoldersID
+    {
+        public string SearchKey { get; set; }
+        public string ExMixedFoldersID { get; set; }
+
+        public SearchKeyExMixedFoldersID()
+        {
+        }
+    }
+}

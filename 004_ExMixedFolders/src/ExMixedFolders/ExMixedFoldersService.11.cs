@@ -1,0 +1,289 @@
+using System;
+using System.Linq;
+using System.ServiceProcess;
+using ExMixedFolders.Logging;
+using ExMixedFolders.Helper;
+using System.Net;
+using Microsoft.Exchange.WebServices.Data;
+using System.Threading;
+using System.Threading.Tasks;
+using System.ComponentModel;
+
+namespace ExMixedFolders
+{
+	public partial class ExMixedFoldersService : ServiceBase
+	{
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool CheckCreateFolders(MixJob j)
+		{
+			bool checkCreateFolders = false;
+			try
+			{
+                Folder sourceFolder = FolderBind(j.GetExchangeServiceSource(), new FolderId(j.GetSourceFolderId()), new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
+
+                Folder targetFolder = FolderBind(j.GetExchangeServiceTarget(), new FolderId(j.GetTargetFolderId()), new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
+
+                if (sourceFolder.DisplayName != targetFolder.DisplayName)
+                {
+                    if (sourceFolder.DisplayName != j.GetSourceName() && (j.GetCopyMode() == CopyMode.Move || j.GetCopyMode() == CopyMode.CopyAndMoveDeleted))
+                    {
+                        // source folder was renamed: rename the target folder
+                        j.SetSourceName(targetFolder.DisplayName = sourceFolder.DisplayName);
+
+                        checkCreateFolders = true;
+
+                        Logger.log(j.GetName(), string.Format(m8eZvvPakfevwR0hZwP(13308), targetFolder.DisplayName, sourceFolder.DisplayName), Logger.loglevel.info);
+
+                        targetFolder.DisplayName = sourceFolder.DisplayName;
+                        targetFolder.Update();
+                    }
+                    else if (targetFolder.DisplayName != j.GetTargetName() && (j.GetCopyMode() == CopyMode.Copy || j.GetCopyMode() == CopyMode.CopyAndMoveDeleted))
+                    {
+                        // target folder was renamed: rename the source folder
+                        j.SetTargetName(sourceFolder.DisplayName = targetFolder.DisplayName);
+
+                        checkCreateFolders = true;
+
+                        Logger.log(j.GetName(), string.Format(m8eZvvPakfevwR0hZwP(13362), sourceFolder.DisplayName, targetFolder.DisplayName), Logger.loglevel.info);
+
+                        sourceFolder.DisplayName = targetFolder.DisplayName;
+                        sourceFolder.Update();
+                    }
+                }
+            }
+			catch (Exception ex)
+			{
+				Logger.log("", m8eZvvPakfevwR0hZwP(13416) + ex.Message, Logger.loglevel.error);
+            }
+			return checkCreateFolders;
+		}
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool CheckFolderDeleting(MixJob j)
+		{
+			bool checkFolderDeleting = false;
+			try
+			{
+                if ((j.GetCopyMode() == CopyMode.Move || j.GetCopyMode() == CopyMode.CopyAndMoveDeleted) && j.GetSyncSourceDeletion())
+                {
+                    try
+                    {
+                        Folder srcFolder = FolderBind(j.GetExchangeServiceSource(), new FolderId(j.GetSourceFolderId()), PropertySet.IdOnly, "");
+                    }
+                    catch (ServiceResponseException se)
+                    {
+                        if (Convert.ToInt32(se.ErrorCode) == 249)
+                        {
+                            Folder delfo = FolderBind(j.GetExchangeServiceTarget(), new FolderId(j.GetTargetFolderId()), PropertySet.IdOnly, "");
+
+                            MixJob.DeleteFolder(delfo, DeleteMode.SoftDelete);
+                            SubfolderEventArgs eve = new SubfolderEventArgs(j.GetSourceFolderId(), j.GetTargetFolderId(), "", j.GetSourceFolderId());
+                            v67X35NQUK(j, eve);
+
+                            checkFolderDeleting = true;
+                        }
+                    }
+                }
+
+                if ((j.GetCopyMode() == CopyMode.Copy || j.GetCopyMode() == CopyMode.CopyAndMoveDeleted) && j.GetSyncTargetDeletion())
+                {
+                    try
+                    {
+                        Folder sourceFolder = FolderBind(j.GetExchangeServiceTarget(), new FolderId(j.GetTargetFolderId()), PropertySet.IdOnly, "");
+                    }
+                    catch (ServiceResponseException se)
+                    {
+                        if (Convert.ToInt32(se.ErrorCode) == 249)
+                        {
+                            Folder srcFolder = FolderBind(j.GetExchangeServiceSource(), new FolderId(j.GetSourceFolderId()), PropertySet.IdOnly, "");
+
+                            MixJob.DeleteFolder(srcFolder, DeleteMode.SoftDelete);
+                            SubfolderEventArgs eve = new SubfolderEventArgs(j.GetSourceFolderId(), j.GetTargetFolderId(), "", "");
+                            v67X35NQUK(j, eve);
+
+                            checkFolderDeleting = true;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+			{
+                Logger.log("", m8eZvvPakfevwR0hZwP(13480) + ex.Message, Logger.loglevel.error);
+            }
+			return checkFolderDeleting;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private bool CheckMixedFolders()
+		{
+			bool checkMixedFolders = false;
+			try
+			{
+				lock (KbUXzA01QC)
+				{
+                    for (int i = 0; i < MVuDPsCD5G.Count(); i++)
+                    {
+                        if (!service_is_running)
+                        {
+                            break;
+                        }
+
+                        MixJob j = MVuDPsCD5G[i];
+
+                        if (CheckFolderDeleting(j))
+                        {
+                            checkMixedFolders = true;
+                            break;
+                        }
+                    }
+                }
+			}
+			catch (Exception e)
+			{
+                Logger.log(m8eZvvPakfevwR0hZwP(13544), e.Message, Logger.loglevel.error);
+            }
+			return checkMixedFolders;
+		}
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void ErrorHandler(object e, int retrycount)
+        {
+            int count = retrycount;
+
+            switch (e)
+            {
+                case System.AggregateException ag:
+
+                    foreach (Exception exc in ag.InnerExceptions)
+                    {
+                        Logger.log(m8eZvvPakfevwR0hZwP(13592), string.Format(m8eZvvPakfevwR0hZwP(13604)), Logger.loglevel.debug);
+
+                        ErrorHandler(exc, count);
+                    }
+                    throw (Exception)e;
+
+                case ServiceRequestException sre:
+                    if (sre.InnerException is System.Net.WebException wex)
+                    {
+                        if (wex.Status == WebExceptionStatus.ConnectFailure || wex.Status == WebExceptionStatus.KeepAliveFailure)
+                        {
+                            System.Threading.Thread.Sleep(count * 60000);
+                        }
+                    }
+
+                    Logger.log(m8eZvvPakfevwR0hZwP(13592), m8eZvvPakfevwR0hZwP(13632) + sre.Message, Logger.loglevel.debug);
+
+                    if (count >= 5)
+                    {
+                        throw (Exception)e;
+                    }
+                    break;
+
+                case System.ArgumentException aex:
+                    if (aex.Message.Contains(m8eZvvPakfevwR0hZwP(13668))
+                        || aex.Message.Contains(m8eZvvPakfevwR0hZwP(13698))
+                        || aex.Message.Contains(m8eZvvPakfevwR0hZwP(13716))
+                        || aex.Message.Contains(m8eZvvPakfevwR0hZwP(13740)))
+                    {
+                        throw (Exception)e;
+                    }
+
+                    Logger.log(m8eZvvPakfevwR0hZwP(13592), m8eZvvPakfevwR0hZwP(13808) + aex.Message, Logger.loglevel.debug);
+
+                    if (count >= 5)
+                    {
+                        throw (Exception)e;
+                    }
+                    break;
+
+                default:
+                    throw (Exception)e;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static Folder FolderBind(ExchangeService s, FolderId id, PropertySet pset, string info = "")
+        {
+            Folder result = null;
+
+            if (string.IsNullOrEmpty(info))
+            {
+                info = s.Url.ToString();
+            }
+
+            // define retry strategy
+            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = RetryFactory.GetPolicy<ServiceLocalException>(m8eZvvPakfevwR0hZwP(13874) + info);
+            policy.Retrying += RetryFactory.policy_Retrying;
+
+            result = policy.ExecuteAction(() => { return Folder.Bind(s, id, pset); });
+
+            policy.Retrying -= RetryFactory.policy_Retrying;
+
+            return result;
+        }
+
+        // Unique Task FolderBind: FolderBindAsync
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static async Task<Folder> FolderBindAsync(ExchangeService s, FolderId id, PropertySet pset, string info = "")
+        {
+            // define retry strategy
+            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = RetryFactory.GetPolicy<ServiceLocalException>(info);
+            policy.Retrying += RetryFactory.policy_Retrying;
+
+            try
+            {
+                Folder result = policy.ExecuteAction(() => { return Folder.Bind(s, id, pset); });
+                return await System.Threading.Tasks.Task.FromResult(result);
+            }
+            catch (Exception e)
+            {
+                ErrorHandler(e, 0);
+
+                return null;
+            }
+            finally
+            {
+                policy.Retrying -= RetryFactory.policy_Retrying;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static Item ItemBind(ExchangeService s, ItemId id, PropertySet pset, string info = "")
+		{
+            if (string.IsNullOrEmpty(info))
+            {
+                info = s.Url.ToString();
+            }
+
+            return System.Threading.Tasks.Task.Run(() => ItemBindAsync(s, id, pset, info)).Result;
+        }
+
+        // Unique Task: ItemBindAsync
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static async Task<Item> ItemBindAsync(ExchangeService s, ItemId id, PropertySet pset, string info = "")
+        {
+            // define retry strategy
+            info = RetryFactory.SetCalledInfo(info, s);
+
+            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = RetryFactory.GetPolicy<ServiceLocalException>(info);
+            policy.Retrying += RetryFactory.policy_Retrying;
+
+            try
+            {
+                Item item = policy.ExecuteAction(() => { return EmailMessage.BindAsync(s, id, pset); }).Result;
+
+                return await System.Threading.Tasks.Task.FromResult<Item>(item);
+            }
+            catch (Exception e)
+            {
+                ErrorHandler(e, 0);
+
+                return null;
+            }
+            finally
+            {
+                policy.Retrying -= RetryFactory.policy_Retrying;
+            }
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using ExMixedFolders.Properties;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.ServiceProcess;
+using System.Threading.Tasks;
+using System.Runtime.CompilerServices;
+using Humanizer;
+
+namespace ExMixedFolders
+{
+    public partial class ExMixedFoldersService : ServiceBase
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static async Task<bool> CheckDatabaseAsync(List<MixJob> jobs)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(Settings.Default.DBDataPath))
+                {
+                    bool _bFlag = true;
+                    return _bFlag;
+                }
+                bool _flag = false;
+                return _flag;
+            }
+            catch
+            {
+            }
+
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void ProcessJobs(List<MixJob> tempsubjobs, List<MixJob> jobs, object Mandant, bool prerevision)
+        {
+            string mandant = (string)Mandant;
+            try
+            {
+
+                if (!string.IsNullOrEmpty(Settings.Default.DBDataPath))
+                {
+                    int _flag = 2;
+                    if (prerevision) _flag = 1;
+                    var query = from j in jobs 
+                                where 
+                                // Determine job state for prerevision scenarios
+                                ((_flag == 1 && (j.State.Equals("Synced", StringComparison.OrdinalIgnoreCase) || j.State.Equals("Queued", StringComparison.OrdinalIgnoreCase))) || 
+                                 (_flag != 1 && !j.State.Equals("Synced", StringComparison.OrdinalIgnoreCase) && !j.State.Equals("Queued", StringComparison.OrdinalIgnoreCase)))                              
+                                select j;
+                    Parallel.ForEach(query.Cast<object>(), new ParallelOptions
+                    {
+                        MaxDegreeOfParallelism = MaxDegreeOfParallelism
+                    }, delegate (object job2)
+                    {
+                        MixJob job3 = (MixJob)job2;
+                    });
+                }
+
+            }
+            catch
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System.ServiceProcess;
+
+namespace ExMixedFolders
+{
+    public partial class ExMixedFoldersService : ServiceBase
+    {
+    }
+}

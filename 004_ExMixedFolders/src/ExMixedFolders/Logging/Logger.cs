@@ -1,0 +1,377 @@
+using System;
+using System.Threading;
+using ExMixedFolders.Logging;
+using System.Diagnostics;
+using ExMixedFolders.Properties;
+using ExMixedFolders;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Security;
+
+namespace ExMixedFolders.Logging
+{
+    public static class Logger
+    {
+        public enum loglevel { error=0, info=1, debug=2, debug3=3 };
+        private static EventLog eventLogger;
+        private static string[] cmdArgs;
+        public static object logfilelock;
+        private static int lastcleanlog = 0;
+
+        //This constructor is being called if any of the static functions are used to initalize the static member variables corresponding to cmdArgs
+
+        static Logger() {
+            if (cmdArgs == null) cmdArgs = Environment.GetCommandLineArgs();
+            logfilelock = new object();
+            lastcleanlog = Environment.TickCount + 10 * 60 * 1000;
+            eventLogger = new EventLog();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)] public static void Log(string mix_service_id, string message)
+        {
+            Logger.Log(mix_service_id, message, loglevel.debug);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)] public static void Log(string mix_service_id, string message, string detail)
+        {
+            Logger.Log(mix_service_id, message + "\r\n" + detail, loglevel.debug);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void LogError(string mix_service_id, string message)
+        {
+            Logger.Log(mix_service_id, message, loglevel.error);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void LogInfo(string mix_service_id, string message)
+        {
+            Logger.Log(mix_service_id, message, loglevel.info);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Log(string mix_service_id, string message, loglevel level)
+        {
+            string batchFile = null;
+            if (cmdArgs.Length > 1) batchFile = cmdArgs[1];
+
+            if ((level != Logger.loglevel.debug) && (level != Logger.loglevel.debug3))
+            {
+                if (!string.IsNullOrEmpty(mix_service_id) && (ExMixedFoldersService.ServiceExMixedFolders != null) && (ExMixedFoldersService.ServiceExMixedFolders.ServiceName != null))
+                {
+                    string m = ExMixedFoldersService.ServiceExMixedFolders.ServiceName;
+                    ExMixedFoldersService.sendLogInformationToConfigurator(m, mix_service_id, message, level == Logger.loglevel.error, null);
+                }
+            }
+
+            if ((Settings.Default != null) && ((Settings.Default.Logging == 0) || (Settings.Default.Logging == 2)))
+            {
+                try
+                {
+                    if (EventLog.SourceExists("APPLICATION_NAME")) eventLogger.Source = "APPLICATION_NAME";
+                    else eventLogger.Source = "EVENT_SOURCE_FALLBACK";
+                }
+                catch (SecurityException)
+                {
+                    eventLogger.Source = "EVENT_SOURCE_FALLBACK";
+                }
+                try
+                {
+                    switch (level)
+                    {
+                        case loglevel.error:
+                            eventLogger.WriteEntry(message, EventLogEntryType.Error);
+                            break;
+
+                        case loglevel.info:
+                            if (Settings.Default.LogLevel >= 1)
+                            {
+                                eventLogger.WriteEntry(message, EventLogEntryType.Information);
+                            }
+                            break;
+
+                        case loglevel.debug:
+                            if (Settings.Default.LogLevel >= 2)
+                            {
+                                eventLogger.WriteEntry(message, EventLogEntryType.Information);
+                            }
+                            break;
+
+                        case loglevel.debug3:
+                            if (Settings.Default.LogLevel >= 3)
+                            {
+                                eventLogger.WriteEntry(message, EventLogEntryType.Information);
+                            }
+                            break;
+                    }
+                }
+                catch
+                {
+                }
+            }
+
+            if ((Settings.Default == null) || ((Settings.Default.Logging != 1) && (Settings.Default.Logging != 2)))
+            {
+                return;
+            }
+
+            string logFile = string.Format("LOG_FILE_FORMAT", ExMixedFoldersService.GetDataPath(batchFile));
+            try
+            {
+                if (lastcleanlog < Environment.TickCount)
+                {
+                    lock (Logger.logfilelock)
+                    {
+                        FileInfo logFileInfo = new FileInfo(logFile);
+                        if (logFileInfo.Length > 10L * 1024 * 1024)
+                        {
+                            string rotatedLogFile = logFile.Replace("REPLACE_TOKEN", "ROTATED_TOKEN");
+                            File.Delete(rotatedLogFile);
+                            File.Move(logFile, rotatedLogFile);
+                        }
+                    }
+                    lastcleanlog = Environment.TickCount + 10 * 60 * 1000;
+                }
+            }
+            catch
+            {
+            }
+
+            try
+            {
+                string prefix = "";
+                string id = Thread.CurrentThread.ManagedThreadId.ToString();
+                if (!string.IsNullOrEmpty(Thread.CurrentThread.Name)) id = Thread.CurrentThread.Name;
+                bool write = true;
+                switch (level)
+                {
+                    case loglevel.error:
+                        prefix = "PREFIX_ERROR";
+                        break;
+                    case loglevel.info:
+                        prefix = "PREFIX_INFO";
+                        break;
+                    case loglevel.debug3:
+                        prefix = "PREFIX_DEBUG3";
+                        write = Settings.Default.LogLevel >= 3;
+                        break;
+                    default:
+                        prefix = "PREFIX_DEBUG";
+                        write = Settings.Default.LogLevel >= 2;
+                        break;
+                }
+                if (write)
+                {
+                    string line = string.Format("LOG_LINE_FORMAT", new object[] { prefix, message, DateTime.Now.ToString("DATE_FORMAT"), mix_service_id, AppDomain.CurrentDomain.FriendlyName.Replace("APPLICATION_NAME", "").Replace("FRIENDLY_NAME_SUFFIX", ""), id });
+                    if (level == loglevel.error)
+                    {
+                        if (!string.IsNullOrEmpty(mix_service_id))
+                        {
+                            string jobLogFile = GetLogFilePath(batchFile) + "\\" + mix_service_id + ".log";
+                            WriteToBatchFileLog(batchFile, line, jobLogFile);
+                        }
+                        WriteToTheBatchFile(batchFile, line, logFile);
+                        WriteToErrorLogFile(batchFile, line, logFile.Replace("REPLACE_TOKEN", "ERROR_TOKEN"));
+                    }
+                    else
+                    {
+                        WriteToTheBatchFile(batchFile, line, logFile);
+                    }
+                }
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void WriteToBatchFileLog(object mandant, object message, object logFile)
+        {
+            lock (Logger.logfilelock)
+            {
+                try
+                {
+                    TextWriter textWriter = TextWriter.Synchronized(File.AppendText((string)logFile));
+                    try
+                    {
+                        textWriter.WriteLine((string)message);
+                        textWriter.Flush();
+                    }
+                    finally
+                    {
+                        if (textWriter != null)
+                            ((IDisposable)textWriter).Dispose();
+                    }
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void WriteToTheBatchFile(object mandant, object message, object logFile)
+        {
+            lock (Logger.logfilelock)
+            {
+                try
+                {
+
+                    TextWriter textWriter = TextWriter.Synchronized(File.AppendText((string)logFile));
+                    try
+                    {
+                        textWriter.WriteLine((string)message);
+                        textWriter.Flush();
+                    }
+                    finally
+                    {
+                        if (textWriter != null)
+                            ((IDisposable)textWriter).Dispose();
+                    }
+
+                    if (!string.IsNullOrEmpty((string)Settings.Default.LoggingPath))
+                    {
+                        if (Directory.Exists((string)Settings.Default.LoggingPath))
+                        {
+                            string path4 = string.Format("LOG_PATH_FORMAT", GetLogFilePath((string)mandant), DateTime.Now);
+                            if (!string.IsNullOrEmpty(path4))
+                            {
+                                TextWriter textWriter2 = TextWriter.Synchronized(File.AppendText(path4));
+                                try
+                                {
+                                    textWriter2.WriteLine((string)message);
+                                    textWriter2.Flush();
+                                }
+                                finally
+                                {
+                                    if (textWriter2 != null)
+                                        ((IDisposable)textWriter2).Dispose();
+                                }
+                            }
+                        }
+                    }
+                }
+                catch { /* do nothing in case of log read lock */ }
+            }
+
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void WriteToErrorLogFile(object mandant, object message, object logFile)
+        {
+            lock (Logger.logfilelock)
+            {
+                try
+                {
+                    TextWriter textWriter = TextWriter.Synchronized(File.AppendText((string)logFile));
+                    try
+                    {
+                        textWriter.WriteLine((string)message);
+                        textWriter.Flush();
+                    }
+                    finally
+                    {
+                        if (textWriter != null)
+                            ((IDisposable)textWriter).Dispose();
+                    }
+
+                    if (!string.IsNullOrEmpty(Settings.Default.LoggingPath) && Directory.Exists(Settings.Default.LoggingPath))
+                    {
+                        string errorPath = string.Format("ERROR_LOG_PATH_FORMAT", GetLogFilePath((string)mandant), DateTime.Now);
+                        if (!string.IsNullOrEmpty(errorPath))
+                        {
+                            TextWriter errorWriter = TextWriter.Synchronized(File.AppendText(errorPath));
+                            try
+                            {
+                                errorWriter.WriteLine((string)message);
+                                errorWriter.Flush();
+                            }
+                            finally
+                            {
+                                if (errorWriter != null)
+                                    ((IDisposable)errorWriter).Dispose();
+                            }
+                        }
+                    }
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)] public static string GetLogFilePath(string mandant)
+        {
+            string path = null;
+            if (string.IsNullOrEmpty(Settings.Default.LoggingPath))
+            {
+                path = ExMixedFoldersService.GetDataPath(mandant);
+                return path;
+            }
+            if (!Directory.Exists(Settings.Default.LoggingPath))
+            {
+                try
+                {
+                    Directory.CreateDirectory(Settings.Default.LoggingPath);
+                }
+                catch { // value not accessible or forbidden path
+                }
+            }
+            if (!Directory.Exists(Settings.Default.LoggingPath))
+            {
+                Log("GetLogFilePath()", Settings.Default.LoggingPath + "exmixedfolders.exe parameterplatzhalter: ", loglevel.error);
+                return path;
+            }
+            path = Settings.Default.LoggingPath;
+            if (!path.EndsWith(@"\")) path += @"\";
+            if (!string.IsNullOrEmpty(mandant) && (mandant != "APPLICATION_NAME"))
+            {
+                //merge the default logging path with one folder per mandant
+                path = path + mandant + @"\";
+            }
+
+            if (!Directory.Exists(path))
+            {
+                Directory.CreateDirectory(path);
+            }
+            return path;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void DeleteErrorLogs(string jobname, string mandant)
+        {
+            string fi = GetLogFilePath(mandant) + "\\" + jobname + ".log";
+            try
+            {
+                File.Delete(fi);
+            }
+            catch
+            {
+
+            }
+        }
+
+        //clean all old (30 days old) logfiles
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Clean(string mandant)
+        {
+            try
+            {
+                String[] allogfiles = System.IO.Directory.GetFiles(GetLogFilePath(mandant), "*.txt");
+                for (int i = 0; i < allogfiles.Length; i++)
+                {
+                    String thefile = allogfiles[i];
+                    if (System.IO.File.GetLastWriteTime(thefile) < DateTime.Now.AddDays(-30)) System.IO.File.Delete(thefile);
+                }
+
+                //clean batch logfiles
+                allogfiles = System.IO.Directory.GetFiles(ExMixedFoldersService.GetDataPath(mandant), "*.txt");
+                for (int i = 0; i < allogfiles.Length; i++)
+                {
+                    string thefile = allogfiles[i];
+                    if (System.IO.File.GetLastWriteTime(thefile) < DateTime.Now.AddDays(-30)) System.IO.File.Delete(thefile);
+                }
+            }
+            catch (Exception e)
+            {
+                Log("CLEANUPLOG", e.Message, loglevel.error);
+            }
+        }
+    }
+}
