@@ -61,7 +61,7 @@ namespace BuildTasksByAdGroupMembers
                             bool exists = false;
                             foreach (string u in AdUsers)
                             {
-                                if (GetMixJobName(u, domain, args[0]) == s)
+                                if (System.IO.Path.GetFileName(GetMixJobName(u, domain, args[0])) == System.IO.Path.GetFileName(s))
                                 {
                                     exists = true;
                                     break;

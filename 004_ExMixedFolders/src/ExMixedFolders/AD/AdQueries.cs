@@ -13,7 +13,7 @@ namespace ExMixedFolders.AD
         {
             var userList = new List<string>();
             var rootEntry = new DirectoryEntry("LDAP://" + domain);
-            var ouSearcher = new DirectorySearcher("LDAP://" + group + ""); // Search essentially must find single group
+            var ouSearcher = new DirectorySearcher("(&(objectClass=group)(cn=" + group + "))"); // Search essentially must find single group
 
             ouSearcher.SearchRoot = rootEntry;
             ouSearcher.SearchScope = SearchScope.Subtree;
@@ -22,7 +22,7 @@ namespace ExMixedFolders.AD
 
             foreach (var memberPropertyName in result.Properties.PropertyNames)
             {
-                if (memberPropertyName.ToString().StartsWith("member;range="))
+                if (memberPropertyName.ToString() == "member" || memberPropertyName.ToString().StartsWith("member;range="))
                 {
                     foreach (string memberDistinguishedName in result.Properties[memberPropertyName.ToString()])
                     {
