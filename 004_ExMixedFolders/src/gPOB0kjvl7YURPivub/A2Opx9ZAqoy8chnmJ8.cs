@@ -104,6 +104,13 @@ namespace gPOB0kjvl7YURPivub
             [407260] = "has_Folder {0}: {1} SQL: {2}", [407344] = "has_Folder {0} failed: {1}",
             [407420] = "UPDATE config SET at=at WHERE pathname='{0}'", [407534] = "has_set {0}: {1} SQL: {2}",
             [407600] = "has_set {0} failed: {1}",
+            // licence code (DxQCKpcS1ajFYiLv0n, LicenseCore.cs): only the plain ones (WMI names, formats), no keys or IVs
+            [426518] = "[", [29338] = "]", [424444] = "SELECT * FROM Win32_DiskDrive", [424506] = "DeviceID",
+            [424392] = "InterfaceType", [424422] = "USB", [424432] = "1394", [424348] = "MediaType",
+            [424526] = "Removable Media", [424560] = "SerialNumber", [424588] = "SELECT * FROM Win32_PhysicalMedia",
+            [424658] = "Tag", [424166] = "Win32_Processor", [424222] = "ProcessorId", [424702] = "Win32_BaseBoard",
+            [424744] = "Win32_NetworkAdapterConfiguration", [424814] = "IPEnabled", [424836] = "MacAddress",
+            [424878] = "D3", [424886] = "D4", [424894] = "D2",
         };
 
         internal static string vjR6Pk3o18(int id)

@@ -80,7 +80,6 @@ namespace ExMixedFolders.Monitoring
         public SyncPerformanceCounters(string instanceName)
         {
             InitializeRuntime();
-            CGKMnmPMXmtoVdhOdJJ(this);
             bool created = RunSetupCategory();
             if (created)
             {
