@@ -38,8 +38,8 @@ namespace ExMixedFolders
                 else
                 {
                     LogMessage("Check syncronisation exchange services for mixjob......", Logger.loglevel.debug);
-                    if (!isExchangeServiceValid(IADSbVqyFp)) IADSbVqyFp.InitService(null);
-                    if (!isExchangeServiceValid(C6YS4uWecS)) C6YS4uWecS.InitService(null);
+                    if (!isExchangeServiceValid(IADSbVqyFp)) IADSbVqyFp.Init(null);
+                    if (!isExchangeServiceValid(C6YS4uWecS)) C6YS4uWecS.Init(null);
                     if (isExchangeServiceValid(C6YS4uWecS) && isExchangeServiceValid(IADSbVqyFp))
                     {
                         UserConfiguration configurationsource = (UserConfiguration)getCName(Esource(IADSbVqyFp), SMixJobID, WellKnownFolderName.Calendar, UserConfigurationProperties.XmlData);
@@ -47,7 +47,7 @@ namespace ExMixedFolders
                         if (!String.IsNullOrEmpty(connectionIDfromfirtstsettings)) setConnectionID(connectionIDfromfirtstsettings, getUserConfigurationData(configurationsource));
                         StreamReader sr = new StreamReader(new MemoryStream(getUserConfigurationData(configurationsource)), Encoding.UTF8, true);
                         UserConfiguration configurationtarget = (UserConfiguration)getCName(Etarget(C6YS4uWecS), SMixJobID, WellKnownFolderName.Calendar, UserConfigurationProperties.XmlData);
-                        if (Direction == (int)MixDirection.BIDIRECTIONAL) setUserConfigurationData(configurationtarget, getUserConfigurationData(configurationsource));
+                        if (Direction == (int)SyncDirection.TwoWays) setUserConfigurationData(configurationtarget, getUserConfigurationData(configurationsource));
                         else
                         {
                             StreamReader sr2 = new StreamReader(new MemoryStream(getUserConfigurationData(configurationtarget)), Encoding.UTF8, true);
@@ -152,7 +152,7 @@ namespace ExMixedFolders
                 //cancel when file is not changed since last sync
                 if (File.GetLastWriteTimeUtc(ImportFile) == LastSyncTime)
                     return;
-                if (!isExchangeServiceValid(C6YS4uWecS)) C6YS4uWecS.InitService(null);
+                if (!isExchangeServiceValid(C6YS4uWecS)) C6YS4uWecS.Init(null);
                 if (isExchangeServiceValid(C6YS4uWecS))
                 {
                     List<string> header = new List<string>();

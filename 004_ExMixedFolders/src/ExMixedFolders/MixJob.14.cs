@@ -12,7 +12,7 @@ namespace ExMixedFolders
     {
         private Item FindByIDProperty2(string idstring)
         {
-            Folder folderf2 = ExMixedFoldersService.FolderBind(C6YS4uWecS._ExchangeService, new FolderId(FolderUniqueId2), PropertySet.IdOnly, "");
+            Folder folderf2 = ExMixedFoldersService.FolderBind(C6YS4uWecS.Service, new FolderId(FolderUniqueId2), PropertySet.IdOnly, "");
             ItemView view = new ItemView(10, 0);
             view.PropertySet = new PropertySet(BasePropertySet.IdOnly, ItemSchema.Subject, CSVLinkID);
             view.Traversal = ItemTraversal.Shallow;

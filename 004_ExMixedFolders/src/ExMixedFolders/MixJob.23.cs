@@ -19,7 +19,6 @@ using ExMixedFolders.Helpers.MsExchange;
 
 namespace ExMixedFolders
 {
-    [Serializable]
     public partial class MixJob
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -10,7 +10,6 @@ using ExMixedFolders.Helper;
 
 namespace ExMixedFolders
 {
-    [Serializable]
     public partial class MixJob
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

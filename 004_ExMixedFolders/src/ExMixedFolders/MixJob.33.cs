@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using Microsoft.Exchange.WebServices.Data;
-using ExchangeSupportTools;
 using System.Dynamic;
 
 namespace ExMixedFolders
@@ -21,7 +20,9 @@ namespace ExMixedFolders
 			BACKUP,
 			RECOVER,
 			CATEGORY,
-			CSV
+			CSV,
+			SUBMIX,
+			InOut
 		}
 	}
 }

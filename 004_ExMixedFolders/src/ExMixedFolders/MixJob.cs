@@ -57,11 +57,11 @@ namespace ExMixedFolders
                 acts.RedirectionUrlValidationCallback = new AutodiscoverRedirectionUrlValidationCallback(ExchangeServiceAcc.RedirectionUrlValidationCallback);
                 GetUserSettingsResponse getuService = null;
                 Uri autoDiscUrl = new Uri("https://" + discoverDomain + "/autodiscover/autodiscover.svc");
-                if (discoverDomain.ToLower().Contains("onmicrosoft.com") || es.Server.ToLower().Contains("office365.com"))
+                if (discoverDomain.ToLower().Contains("onmicrosoft.com") || es.Serviceurl.ToLower().Contains("office365.com"))
                     autoDiscUrl = new Uri("https://autodiscover-s.outlook.com/autodiscover/autodiscover.svc");
                 acts.Credentials = service.Credentials;
 
-                string useremail = es.UserName;
+                string useremail = es.Username;
                 if (service.ImpersonatedUserId != null && service.ImpersonatedUserId.Id.Contains("@"))
                     useremail = service.ImpersonatedUserId.Id;
 

@@ -273,15 +273,15 @@ namespace ExMixedFolders
                 this.iM9SdI5uyO = true;
                 return;
             }
-            if (!IADSbVqyFp.IsConnected)
-                IADSbVqyFp.Connect(null);
-            if (!C6YS4uWecS.IsConnected)
-                C6YS4uWecS.Connect(null);
-            if (!C6YS4uWecS.IsConnected || !IADSbVqyFp.IsConnected)
+            if (!IADSbVqyFp.Service_is_connected)
+                IADSbVqyFp.Init(null);
+            if (!C6YS4uWecS.Service_is_connected)
+                C6YS4uWecS.Init(null);
+            if (!C6YS4uWecS.Service_is_connected || !IADSbVqyFp.Service_is_connected)
                 return;
             try
             {
-                this.GetSubFolders((ExchangeService)IADSbVqyFp.BindExchangeService(), (ExchangeService)C6YS4uWecS.BindExchangeService(), this.A4ISWVvBi5, this.kAcSE64vPC, false, Direction == 0);
+                this.MixSubfolders((ExchangeService)IADSbVqyFp.Service, (ExchangeService)C6YS4uWecS.Service, this.A4ISWVvBi5, this.kAcSE64vPC, false, Direction == 0);
                 this.iM9SdI5uyO = true;
             }
             catch (AggregateException ex)

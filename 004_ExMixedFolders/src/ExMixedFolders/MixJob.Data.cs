@@ -1,0 +1,184 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Microsoft.Exchange.WebServices.Data;
+
+namespace ExMixedFolders
+{
+    // The data of a job. The public read/write members are the job file format: the configuration
+    // window (002) writes them with XmlSerializer into <job>.job.settings.conf and the service reads
+    // them back the same way. The runtime state is internal, so the serializer leaves it out.
+    public partial class MixJob
+    {
+        public enum SyncDirection
+        {
+            LeftToRight = 0,
+            RightToLeft = 1,
+            TwoWays = 2,
+            Settings2Folders = 3,
+            Backup = 0
+        }
+
+        // ---- job file: identity, kind and the two sides ----
+        public string SMixJobID { get; set; }
+        public SyncType JobType { get; set; }
+        public bool IsGAL { get; set; }
+        public bool IsCategorySync { get; set; }
+        public bool IsBackup { get; set; }
+        public bool IsRecover { get; set; }
+        public bool IsSubfolder { get; set; }
+        public string MainJobID { get; set; }
+        public string SVererbtMixJobID { get; set; }
+        public string UniquemixID { get; set; }
+        public int Direction { get; set; }
+        public string Servicename1 { get; set; }
+        public string Servicename2 { get; set; }
+        public string Mailbox1 { get; set; }
+        public string Mailbox2 { get; set; }
+        public string ImpersonationUser1 { get; set; }
+        public string ImpersonationUser2 { get; set; }
+        public string FolderPath1 { get; set; }
+        public string FolderPath2 { get; set; }
+        public string FolderUniqueId1 { get; set; }
+        public string FolderUniqueId2 { get; set; }
+        public string LastFolderName1 { get; set; }
+        public string LastFolderName2 { get; set; }
+        public bool Folder1_valid { get; set; }
+        public bool Folder2_valid { get; set; }
+        public bool Is1PublicFolder { get { return stAtVOgirs; } set { stAtVOgirs = value; } }
+        public bool Is2PublicFolder { get { return NMrtvLguxL; } set { NMrtvLguxL = value; } }
+        public string DefaultItemType { get; set; } = "IPF.Note";
+
+        // ---- job file: options ----
+        public bool Paused { get; set; }
+        public bool Reset { get; set; }
+        public bool SyncSubfolders { get; set; }
+        public string Category { get; set; } = "";
+        public string SubjectFilter { get; set; } = "";
+        public bool CreateBirthday1 { get; set; }
+        public bool CreateBirthday2 { get; set; }
+        public bool FilterContactLinks { get; set; }
+        public bool FilterMeetingRequest { get; set; }
+        public bool FilterPrivate { get; set; }
+        public bool CleanPrivate { get; set; }
+        public bool RemoveReminders { get; set; }
+        public bool SetMeetingAsAppointment { get; set; }
+        public bool SetMeetingAccepted { get; set; }
+        public bool SyncOnlyRespondedRequests { get; set; }
+        public bool SyncOnlyFutureChanges { get; set; }
+        public int? LastModificationLimit { get; set; }
+        public int Migrationflags { get; set; }
+        public int ErrorRetry { get; set; }
+        public int RemoveDuplicates { get; set; }
+        public string AddCategory1 { get; set; }
+        public string AddCategory2 { get; set; }
+        public string Add2Subject1 { get; set; }
+        public string Add2Subject2 { get; set; }
+        public bool AddOrganizer2Appointments { get; set; }
+        public bool AddOrganizer2CleanedPrivate { get; set; }
+        public bool CategorizeByOrganisator { get; set; }
+        public bool AllowFTS { get; set; }
+        public bool Forwarding { get; set; }
+        public bool Incremental { get; set; }
+        public bool MixAllAsReceived { get; set; }
+        public bool SkipMeetingItems { get; set; }
+        public bool SkipOwnMeetingItems { get; set; }
+        public bool DontAllowDelete1 { get; set; }
+        public bool DontAllowDelete2 { get; set; }
+        public bool ProcessContactsForward { get; set; }
+        public bool ProcessContactsBackward { get; set; }
+        public bool CopyEmailAddress { get; set; }
+        public bool BlockCopyHomeAddress { get; set; }
+        public bool BlockCopyBusinessAddress { get; set; }
+        public bool BlockCopyOtherAddress { get; set; }
+        public bool GroupMixCompatible { get; set; }
+
+        // ---- job file: backup / recover ----
+        public string Backup_directory { get; set; }
+        public bool BackupFolder_valid { get; set; }
+        public int BackupInterval { get; set; } = 1;
+        public DateTime BackupStartDate { get; set; } = DateTime.Today;
+        public string AfterBackupCMD { get; set; }
+        public string AfterBackupArgs { get; set; }
+
+        // ---- job file: GAL, category and CSV ----
+        public int GalSyncInterval { get; set; }
+        public string SelectedGALList { get; set; }
+        public int CategorySyncInterval { get; set; }
+        public string ImportFile { get; set; }
+
+        // ---- job file: sync state, written back by the service ----
+        public string Syncdata1 { get { return EyVSH3Mo5i; } set { EyVSH3Mo5i = value; } }
+        public string Syncdata2 { get { return pkSSYXxLau; } set { pkSSYXxLau = value; } }
+        public string Subfoldersyncdata1 { get; set; }
+        public string Subfoldersyncdata2 { get; set; }
+        public string S_myOwnChangeKey1 { get; set; }
+        public string S_myOwnChangeKey2 { get; set; }
+        public DateTime LastSyncTime { get; set; }
+
+        // ---- runtime: accounts and connections ----
+        internal ExchangeServiceAcc IADSbVqyFp;
+        internal ExchangeServiceAcc C6YS4uWecS;
+        internal ExchangeServiceAcc ServiceAccount1 { get { return IADSbVqyFp; } }
+        internal ExchangeServiceAcc ServiceAccount2 { get { return C6YS4uWecS; } }
+        internal FolderId A4ISWVvBi5;      // folder 1
+        internal FolderId kAcSE64vPC;      // folder 2
+        internal bool stAtVOgirs;          // folder 1 is public
+        internal bool NMrtvLguxL;          // folder 2 is public
+        internal string EyVSH3Mo5i;        // sync state of folder 1
+        internal string pkSSYXxLau;        // sync state of folder 2
+        internal Hashtable WRWStj5oRP = new Hashtable();   // change keys written into folder 1
+        internal Hashtable dH1SRIDtUB = new Hashtable();   // change keys written into folder 2
+        internal bool sBaSZKwyjC;          // more changes pending in folder 1
+        internal bool lQOSfZFE8F;          // more changes pending in folder 2
+        internal string fF2lV1MvOk;
+        internal string RenlvAa7sI;
+        internal string WGel83tOSv;
+        internal string J3elAMoOmS;
+
+        // ---- runtime: state and counters ----
+        internal bool InErrorState;
+        internal bool IsErrordisabled;
+        internal bool InSync;
+        internal bool IsDirty;
+        internal bool IsReverseProcessing;
+        internal string State = "";
+        internal int ItemCount1;
+        internal int ItemCount2;
+        internal int ItemCountIncludingSubfolders1;
+        internal int ItemCountIncludingSubfolders2;
+        internal int Changes1;
+        internal int Changes2;
+        internal int Serverchanges1;
+        internal int Serverchanges2;
+        internal double ChangesPerHour;
+        internal double SentMbytes;
+        internal double ExportedMegabytes;
+        internal int ForwardItemsCount;
+        internal int BackwardItemsCount;
+        internal readonly object forwardCountLock = new object();
+        internal readonly object backwardCountLock = new object();
+        internal readonly object exportedSizeLock = new object();
+        internal int GciSr3vqtH;
+        internal int IW8S3iaXIb;
+        internal int Xv6SCcQAdL;
+        internal bool iM9SdI5uyO;
+        internal bool p7gShfrevp;
+        internal bool POvSXVOrqK;
+        internal bool fkXSacwBmu;
+        internal bool Gc2tfAfAYG;
+        internal bool NeedMoveFoldersToOffline;
+        internal string FolderInfoId;
+        internal Dictionary<string, WellKnownFolderName> PAPSngk4VX = new Dictionary<string, WellKnownFolderName>();
+
+        // ---- events raised to the service ----
+        internal SubFolderEventHandler pFqSKTdZMa;
+        internal SubFolderDeletedEventHandler uSRSGlQQOc;
+        internal MeetingRequestHandlingHandler MeetingRequestHandling;
+        public event SubFolderEventHandler OnSyncSubfolder { add { pFqSKTdZMa += value; } remove { pFqSKTdZMa -= value; } }
+        public event SubFolderDeletedEventHandler OnDeleteSubfolder { add { uSRSGlQQOc += value; } remove { uSRSGlQQOc -= value; } }
+        public event MeetingRequestHandlingHandler OnMeetingRequestHandling { add { MeetingRequestHandling += value; } remove { MeetingRequestHandling -= value; } }
+        public event BeforeSubfolderCreate OnBeforeSubfolderCreate;
+        public event FolderUpdateEventHandler OnFolderUpdate;
+    }
+}
