@@ -1,5 +1,4 @@
 using ExMixedFolders;
-using ExMixedFolders.UserSettings;
 using Microsoft.Exchange.WebServices.Data;
 using System;
 using System.Collections.Generic;
@@ -67,7 +66,7 @@ namespace ExMixedFoldersConfig
 
                         // Request alternate mailbox.
                         Microsoft.Exchange.WebServices.Autodiscover.UserSettingName[] log = new Microsoft.Exchange.WebServices.Autodiscover.UserSettingName[1] { Microsoft.Exchange.WebServices.Autodiscover.UserSettingName.AlternateMailboxes };
-                        Microsoft.Exchange.WebServices.Autodiscover.UserSettingsCollection userSettings = autodiscoverService.GetUserSettings(_smtpUserAddress, log);
+                        Microsoft.Exchange.WebServices.Autodiscover.GetUserSettingsResponse userSettings = autodiscoverService.GetUserSettings(_smtpUserAddress, log);
                         Microsoft.Exchange.WebServices.Autodiscover.AlternateMailboxCollection alternateMailboxSettings;
 
                         if (userSettings.TryGetSettingValue<Microsoft.Exchange.WebServices.Autodiscover.AlternateMailboxCollection>(Microsoft.Exchange.WebServices.Autodiscover.UserSettingName.AlternateMailboxes, out alternateMailboxSettings))
@@ -98,7 +97,7 @@ namespace ExMixedFoldersConfig
                 try
                 {
 	                // GetUserUnifiedGroups
-	                Microsoft.Exchange.WebServices.Data.Groups.RequestedUnifiedGroupsSet requestedSet = new Microsoft.Exchange.WebServices.Data.Groups.RequestedUnifiedGroupsSet(Microsoft.Exchange.WebServices.Data.Groups.UnifiedGroupsFilterType.Sources, Microsoft.Exchange.WebServices.Data.Groups.UnifiedGroupsSortType.ByFavoritesOrder, SortDirection.Ascending);
+	                Microsoft.Exchange.WebServices.Data.Groups.RequestedUnifiedGroupsSet requestedSet = new Microsoft.Exchange.WebServices.Data.Groups.RequestedUnifiedGroupsSet(Microsoft.Exchange.WebServices.Data.Groups.UnifiedGroupsFilterType.All, Microsoft.Exchange.WebServices.Data.Groups.UnifiedGroupsSortType.FavoriteDate, SortDirection.Ascending);
 	                List<Microsoft.Exchange.WebServices.Data.Groups.RequestedUnifiedGroupsSet> l = new List<Microsoft.Exchange.WebServices.Data.Groups.RequestedUnifiedGroupsSet>();
 	                l.Add(requestedSet);
 	                IEnumerable<Microsoft.Exchange.WebServices.Data.Groups.UnifiedGroupsSet> grps = _service.GetUserUnifiedGroups(l, _smtpUserAddress);
@@ -393,7 +392,7 @@ namespace ExMixedFoldersConfig
 			if (e.ChangedButton == System.Windows.Input.MouseButton.Middle)
 			{
 				string Tag = (sender as TextBlock).Tag.ToString();
-				Microsoft.Exchange.WebServices.Data.Folder foldersettings = Microsoft.Exchange.WebServices.Data.Folder.Bind(_service, new FolderId(Tag), new PropertySet(BasePropertySet.IdOnly, new PropertyDefinitionBase[] { FolderSchema.DisplayName, ExMixedFolders.PropertyInformation.KnownExtendedProperties.Instance().PidTagResolveMethod }));
+				Microsoft.Exchange.WebServices.Data.Folder foldersettings = Microsoft.Exchange.WebServices.Data.Folder.Bind(_service, new FolderId(Tag), new PropertySet(BasePropertySet.IdOnly, new PropertyDefinitionBase[] { FolderSchema.DisplayName, ExMixedFolders.PropertyInformation.KnownExtendedProperties.Instance.PidTagResolveMethod }));
 				FolderSettings folderSettings = new FolderSettings(_service, foldersettings, "Settings:" + foldersettings.DisplayName);
 				this.WindowState = WindowState.Minimized;
 				folderSettings.ShowDialog();

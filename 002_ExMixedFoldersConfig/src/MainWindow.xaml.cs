@@ -114,7 +114,7 @@ namespace ExMixedFoldersConfig
         /// <param name="text">What to say to the user</param>
         private void InfoText(string text)
         {
-            Logger.Log("Config", text, Logger.loglevel.INFORMATION);
+            Logger.Log("Config", text, Logger.loglevel.info);
             MainWindow.mainView.StatusText = text;
         }
 
@@ -206,7 +206,7 @@ namespace ExMixedFoldersConfig
                 }
                 catch (Exception ex)
                 {
-                    Logger.Log("Connect2Service", ex.Message, Logger.loglevel.ERROR);
+                    Logger.Log("Connect2Service", ex.Message, Logger.loglevel.error);
                 }
             }
             string lpath = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\ExMixedFolders\\";
@@ -253,9 +253,9 @@ namespace ExMixedFoldersConfig
             }
             buttonInsertService.IsEnabled = ContextMenuItemService.IsEnabled =  mailboxes != 0;
 
-            Logger.Log("Config", "StartLoading", Logger.loglevel.DEBUG);
+            Logger.Log("Config", "StartLoading", Logger.loglevel.debug);
             LoadConfiguration();
-            Logger.Log("Config", "Loading ready", Logger.loglevel.DEBUG);
+            Logger.Log("Config", "Loading ready", Logger.loglevel.debug);
 
             if (timer == null)
             {
@@ -657,7 +657,7 @@ namespace ExMixedFoldersConfig
 
         private void SetStatusFromAsyncLoadKonfig(string text)
         {
-            Logger.Log("Config", text, Logger.loglevel.INFORMATION);
+            Logger.Log("Config", text, Logger.loglevel.info);
             MainWindow.mainView.StatusText = text;
         }
 
@@ -1281,7 +1281,7 @@ namespace ExMixedFoldersConfig
                 else
                 {
                     newjob.Direction = (int)MixJob.SyncDirection.LeftToRight;
-                    newjob.JobType = MixJob.SyncType.OUTLOOK;
+                    newjob.JobType = MixJob.SyncType.MIX;
                     newjob.SMixJobID = "SyncJob";
                     newjob.Reset = true;
                 }
@@ -1744,14 +1744,14 @@ namespace ExMixedFoldersConfig
             }
             catch
             {
-                Logger.Log("", String.Format("Zertifikat validierung: konnte Konfiguration nicht lesen"), Logger.loglevel.ERROR);
+                Logger.Log("", String.Format("Zertifikat validierung: konnte Konfiguration nicht lesen"), Logger.loglevel.error);
             }
 
             if ((sslPolicyErrors & SslPolicyErrors.RemoteCertificateChainErrors) != 0)
             {
                 if (!returner)
                 {
-                    Logger.Log("", String.Format("Kann Zertifikat nicht vertrauen:1"), Logger.loglevel.ERROR);
+                    Logger.Log("", String.Format("Kann Zertifikat nicht vertrauen:1"), Logger.loglevel.error);
                 }
                 return returner;
             }
@@ -1759,7 +1759,7 @@ namespace ExMixedFoldersConfig
             {
                 if (!returner)
                 {
-                    Logger.Log("", String.Format("Kann Zertifikat nicht vertrauen:2" + hostname), Logger.loglevel.ERROR);
+                    Logger.Log("", String.Format("Kann Zertifikat nicht vertrauen:2" + hostname), Logger.loglevel.error);
                 }
                 return returner;
             }

@@ -8,6 +8,32 @@ namespace ExMixedFoldersConfig.Excel
         {
             try
             {
+                byte[] byteArray = GenerateExcel(mixjobs, services);
+
+                var dialog = new Microsoft.Win32.SaveFileDialog();
+                dialog.FileName = "ExMixedFoldersConfiguration.xlsx"; // Default file name
+                dialog.DefaultExt = ".xlsx"; // Default file extension
+                dialog.Filter = "ExMixedFolders Export Table (.xlsx)|*.xlsx"; // Filter files by extension
+
+                // Show save file dialog box
+                bool? result = dialog.ShowDialog();
+
+                // Process save file dialog box results
+                if (result == true)
+                    System.IO.File.WriteAllBytes(dialog.FileName, byteArray);
+            }
+
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// The configuration as an .xlsx table
+        /// </summary>
+        public byte[] GenerateExcel(List<ExMixedFolders.MixJob> mixjobs, List<ExMixedFolders.ExchangeServiceAcc> services)
+        {
+            {
 
                 OpenXMLExcel.SLExcelUtility.SLExcelData exceldata = new OpenXMLExcel.SLExcelUtility.SLExcelData();
 
@@ -57,7 +83,7 @@ namespace ExMixedFoldersConfig.Excel
                         list.Add("BackupJob");
                     else if (mixjob.IsRecover)
                         list.Add("RecoverJob");
-                    else if (mixjob.JobType == ExMixedFolders.MixJob.SyncType.ImportCsv)
+                    else if (mixjob.JobType == ExMixedFolders.MixJob.SyncType.CSV)
                         list.Add("CSVImportJob");
                     else
                         list.Add("MixJob");
@@ -106,23 +132,7 @@ namespace ExMixedFoldersConfig.Excel
 
                 //This is the main part for generate Excel
                 OpenXMLExcel.SLExcelUtility.SLExcelWriter excelWriter = new OpenXMLExcel.SLExcelUtility.SLExcelWriter();
-                byte[] byteArray = excelWriter.GenerateExcel(exceldata);
-
-                var dialog = new Microsoft.Win32.SaveFileDialog();
-                dialog.FileName = "ExMixedFoldersConfiguration.xlsx"; // Default file name
-                dialog.DefaultExt = ".xlsx"; // Default file extension
-                dialog.Filter = "ExMixedFolders Export Table (.xlsx)|*.xlsx"; // Filter files by extension
-
-                // Show save file dialog box
-                bool? result = dialog.ShowDialog();
-
-                // Process save file dialog box results
-                if (result == true)
-                    System.IO.File.WriteAllBytes(dialog.FileName, byteArray);
-            }
-
-            catch (Exception)
-            {
+                return excelWriter.GenerateExcel(exceldata);
             }
         }
 
@@ -142,11 +152,29 @@ namespace ExMixedFoldersConfig.Excel
                 pm.SetIntermediateMode(true);
                 try
                 {
-                    string filepath = dialog.FileName;
-                    OpenXMLExcel.SLExcelUtility.SLExcelData exceldata = new OpenXMLExcel.SLExcelUtility.SLExcelReader().ReadExcel(filepath);
-
                     pm.BeginWaiting();
                     pm.SetTitle("Reading from Excel");
+                    ReadFromExcel(dialog.FileName, pm);
+                }
+
+                catch (Exception e)
+                {
+                    System.Windows.MessageBox.Show("Error: " + e.Message + " Line: " + e.Source, "Error");
+                    throw;
+                }
+            }
+            pm.SetIntermediateMode(false);
+        }
+
+        /// <summary>
+        /// Reads the services and jobs of an .xlsx table into edited_services and edited_mixjobs
+        /// </summary>
+        public void ReadFromExcel(string filepath, ProgressManager pm)
+        {
+            {
+                {
+                    OpenXMLExcel.SLExcelUtility.SLExcelData exceldata = new OpenXMLExcel.SLExcelUtility.SLExcelReader().ReadExcel(filepath);
+
                     for (int i = 0; i < exceldata.DataRows.Count; i++)
                     {
                         int k = 0;
@@ -216,7 +244,7 @@ namespace ExMixedFoldersConfig.Excel
                             else
                                 newJob.IsRecover = false;
                             if (jobtype == "CSVImportJob")
-                                newJob.JobType = ExMixedFolders.MixJob.SyncType.ImportCsv;
+                                newJob.JobType = ExMixedFolders.MixJob.SyncType.CSV;
 
 
                             newJob.SMixJobID = exceldata.DataRows[i][++k];
@@ -306,14 +334,7 @@ namespace ExMixedFoldersConfig.Excel
                             break;
                     }
                 }
-
-                catch (Exception e)
-                {
-                    System.Windows.MessageBox.Show("Error: " + e.Message + " Line: " + e.Source, "Error");
-                    throw;
-                }
             }
-            pm.SetIntermediateMode(false);
         }
     }
 }

@@ -514,7 +514,7 @@ namespace ExMixedFoldersConfig.ViewModel
 
         public bool IsCleanPrivateEnabled
         {
-            get { return (DefaultItemType.StartsWith("IPF.Appointment") && Direction != (int)SyncDirection.Backup); }
+            get { return (DefaultItemType.StartsWith("IPF.Appointment") && Direction != (int)MixJob.SyncDirection.Backup); }
         }
 
 
@@ -640,7 +640,7 @@ namespace ExMixedFoldersConfig.ViewModel
         {
             get
             {
-                return _job.Direction!=(int)SyncDirection.Backup && FilterMeetingRequest==false;
+                return _job.Direction!=(int)MixJob.SyncDirection.Backup && FilterMeetingRequest==false;
             }
             set
             {
@@ -685,7 +685,7 @@ namespace ExMixedFoldersConfig.ViewModel
             {
                 if (value == _job.SetMeetingAccepted)
                     return;
-                if (_job.Direction == (int)SyncDirection.Backup)
+                if (_job.Direction == (int)MixJob.SyncDirection.Backup)
                     value = false;
 
 
@@ -705,7 +705,7 @@ namespace ExMixedFoldersConfig.ViewModel
             {
                 if (value == _job.CleanPrivate)
                     return;
-                if (_job.Direction == (int)SyncDirection.Backup)
+                if (_job.Direction == (int)MixJob.SyncDirection.Backup)
                     value = false;
                 _job.CleanPrivate = value;
                 _mainview.IsDirty = true;
@@ -780,7 +780,7 @@ namespace ExMixedFoldersConfig.ViewModel
 
         public bool RemoveRemindersEnabled
         {
-            get { return !(_job.Direction == (int)SyncDirection.Backup); }
+            get { return !(_job.Direction == (int)MixJob.SyncDirection.Backup); }
             set
             {
                 _mainview.IsDirty = true;
@@ -948,7 +948,7 @@ namespace ExMixedFoldersConfig.ViewModel
                 if (value == _job.Direction)
                     return;
                 //Changed to a backup, so filtering is no use
-                if (value==(int)SyncDirection.Backup)
+                if (value==(int)MixJob.SyncDirection.Backup)
                     CleanPrivate = false;
 
                 _job.Direction = value;

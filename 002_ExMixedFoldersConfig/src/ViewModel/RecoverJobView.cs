@@ -511,7 +511,7 @@ namespace ExMixedFoldersConfig.ViewModel
         {
             get
             {
-                return (this.DefaultItemType.StartsWith("IPF.Appointment")) && (this.Direction != (int)eExMixSyncDirection.Sync1to2);
+                return (this.DefaultItemType.StartsWith("IPF.Appointment")) && (this.Direction != (int)MixJob.SyncDirection.LeftToRight);
             }
         }
 
@@ -637,7 +637,7 @@ namespace ExMixedFoldersConfig.ViewModel
         {
             get 
             { 
-                return ((_job.Direction != (int)eExMixSyncDirection.Sync1to2)&&(!this.FilterMeetingRequest)); 
+                return ((_job.Direction != (int)MixJob.SyncDirection.LeftToRight)&&(!this.FilterMeetingRequest)); 
             }
             set 
             {
@@ -679,7 +679,7 @@ namespace ExMixedFoldersConfig.ViewModel
             {
                 if (value == _job.SetMeetingAccepted)
                     return;
-                if(_job.Direction == (int)eExMixSyncDirection.Sync1to2)
+                if(_job.Direction == (int)MixJob.SyncDirection.LeftToRight)
                     value = false;
                 _job.SetMeetingAccepted = value;
                 _mainview.IsDirty = true;
@@ -694,7 +694,7 @@ namespace ExMixedFoldersConfig.ViewModel
             {
                 if (value == _job.CleanPrivate)
                     return;
-                if (_job.Direction == (int)eExMixSyncDirection.Sync1to2)
+                if (_job.Direction == (int)MixJob.SyncDirection.LeftToRight)
                     value = false;
 
                 _job.CleanPrivate = value;
@@ -763,7 +763,7 @@ namespace ExMixedFoldersConfig.ViewModel
         {
             get
             {
-                return ((_job.Direction != (int)eExMixSyncDirection.Sync1to2));
+                return ((_job.Direction != (int)MixJob.SyncDirection.LeftToRight));
             }
             set
             {
@@ -919,7 +919,7 @@ namespace ExMixedFoldersConfig.ViewModel
             {
                 if (value == _job.Direction)
                     return;
-                if (value == (int)eExMixSyncDirection.Sync1to2)
+                if (value == (int)MixJob.SyncDirection.LeftToRight)
                 {
                     this.CleanPrivate = false;
                 }
@@ -973,7 +973,7 @@ namespace ExMixedFoldersConfig.ViewModel
             if (IsImpersonationEnabled1 && !string.IsNullOrEmpty(ImpersonationUser1))
             {
                 _serviceview1.Service.ImpersonatedUserId = new ImpersonatedUserId((ConnectingIdType)_serviceview1.ImpersonationIdType, ImpersonationUser1);
-                if (_serviceview1.ImpersonationIdType == eImpersonationIdType.SmtpAddress)
+                if (_serviceview1.ImpersonationIdType == (int)ConnectingIdType.SmtpAddress)
                     SmtpEmailAddress = ImpersonationUser1;
                 else
                     SmtpEmailAddress = null;
@@ -1055,7 +1055,7 @@ namespace ExMixedFoldersConfig.ViewModel
                             {
                                 fb.InitialDirectory = lastselectedExportfolder;
                             }
-                            fb.Filter = "s3sb|*.s3db";
+                            fb.Filter = "sqlite|*.sqlite";
                             DialogResult result = fb.ShowDialog();
 
                             if (result == System.Windows.Forms.DialogResult.OK && File.Exists(fb.FileName))
