@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// the configuration window (002) backs up and restores a folder with the service's FolderBackup and FolderRecover
+[assembly: InternalsVisibleTo("ExMixedFoldersConfig")]
