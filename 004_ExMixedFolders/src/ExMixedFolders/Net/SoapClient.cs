@@ -25,7 +25,6 @@ namespace ExMixedFolders.Net
             noProxy = false;
             responseHeaders = null;
             responseCookies = null;
-            TMXgAJPUuMBM3nfbVc7B(this);
             this.url = url;
             this.credentials = credentials;
         }
@@ -38,7 +37,6 @@ namespace ExMixedFolders.Net
             noProxy = false;
             responseHeaders = null;
             responseCookies = null;
-            TMXgAJPUuMBM3nfbVc7B(this);
             string pair = userName + Text(38694) + password;
             authToken = Convert.ToBase64String(Encoding.Default.GetBytes(pair));
             this.url = url;
