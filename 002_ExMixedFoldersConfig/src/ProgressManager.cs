@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -10,19 +11,66 @@ namespace ExMixedFoldersConfig
     /// </summary>
     public class ProgressManager
     {
-        private Window window;
-        private readonly TextBlock title = new TextBlock { Margin = new Thickness(8) };
-        private readonly ProgressBar bar = new ProgressBar { Height = 16, Margin = new Thickness(8), Maximum = 1 };
+        // held as object and touched only in the NoInlining methods below, so that the class loads where WPF is
+        // missing (the Excel import code, which takes a ProgressManager, is run under Mono by the tests)
+        private object window;
+        private string title = "";
+        private int max = 1, value;
+        private bool intermediate;
 
         public void BeginWaiting()
         {
-            Mouse.OverrideCursor = Cursors.Wait;
+            if (window == null)
+                window = ShowWindow();
+            Update();
+        }
+
+        public void EndWaiting()
+        {
             if (window != null)
-                return;
+                CloseWindow(window);
+            window = null;
+        }
+
+        public void SetTitle(string text)
+        {
+            title = text;
+            Update();
+        }
+
+        public void SetProgressMaxValue(int maxvalue)
+        {
+            max = maxvalue > 0 ? maxvalue : 1;
+            value = 0;
+            Update();
+        }
+
+        public void ChangeProgress(int progress)
+        {
+            value = progress;
+            Update();
+        }
+
+        public void SetIntermediateMode(bool isIntermediate)
+        {
+            intermediate = isIntermediate;
+            Update();
+        }
+
+        private void Update()
+        {
+            if (window != null)
+                UpdateWindow(window, title, max, value, intermediate);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static object ShowWindow()
+        {
+            Mouse.OverrideCursor = Cursors.Wait;
             StackPanel panel = new StackPanel();
-            panel.Children.Add(title);
-            panel.Children.Add(bar);
-            window = new Window
+            panel.Children.Add(new TextBlock { Margin = new Thickness(8) });
+            panel.Children.Add(new ProgressBar { Height = 16, Margin = new Thickness(8) });
+            Window progresswindow = new Window
             {
                 Title = "ExMixedFolders",
                 Width = 360,
@@ -31,46 +79,28 @@ namespace ExMixedFoldersConfig
                 ResizeMode = ResizeMode.NoResize,
                 Content = panel
             };
-            window.Show();
-            Refresh();
+            progresswindow.Show();
+            return progresswindow;
         }
 
-        public void EndWaiting()
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void UpdateWindow(object progresswindow, string title, int max, int value, bool intermediate)
+        {
+            StackPanel panel = (StackPanel)((Window)progresswindow).Content;
+            ((TextBlock)panel.Children[0]).Text = title;
+            ProgressBar bar = (ProgressBar)panel.Children[1];
+            bar.Maximum = max;
+            bar.Value = value;
+            bar.IsIndeterminate = intermediate;
+            // let the window paint while the work runs on the UI thread
+            ((Window)progresswindow).Dispatcher.Invoke(DispatcherPriority.Background, new DispatcherOperationCallback(delegate { return null; }), null);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void CloseWindow(object progresswindow)
         {
             Mouse.OverrideCursor = null;
-            if (window != null)
-                window.Close();
-            window = null;
-        }
-
-        public void SetTitle(string text)
-        {
-            title.Text = text;
-            Refresh();
-        }
-
-        public void SetProgressMaxValue(int max)
-        {
-            bar.Maximum = max > 0 ? max : 1;
-            bar.Value = 0;
-        }
-
-        public void ChangeProgress(int value)
-        {
-            bar.Value = value;
-            Refresh();
-        }
-
-        public void SetIntermediateMode(bool intermediate)
-        {
-            bar.IsIndeterminate = intermediate;
-        }
-
-        // let the window paint while the work runs on the UI thread
-        private void Refresh()
-        {
-            if (window != null)
-                window.Dispatcher.Invoke(DispatcherPriority.Background, new DispatcherOperationCallback(delegate { return null; }), null);
+            ((Window)progresswindow).Close();
         }
     }
 }
