@@ -35,30 +35,30 @@ namespace ExMixedFolders
             }
 
             var work = (MixJob)b;
-            ExchangeServiceAcc sourceAccount = FKeXGcvVEw((string)ybkQ3lsqI4dfdZ6OeQC(work));
-            ExchangeServiceAcc targetAccount = FKeXGcvVEw((string)rZEhaXsdelIdODs3eiT(work));
+            ExchangeServiceAcc sourceAccount = FKeXGcvVEw(GetServicename1(work));
+            ExchangeServiceAcc targetAccount = FKeXGcvVEw(GetServicename2(work));
 
-            if (CP20HF98r7ZeF2bwl2v(work) == MixJob.SyncType.CSV)
+            if (GetJobType(work) == MixJob.SyncType.CSV)
             {
-                sourceAccount = FKeXGcvVEw((string)rZEhaXsdelIdODs3eiT(work));
+                sourceAccount = FKeXGcvVEw(GetServicename2(work));
             }
 
             if (sourceAccount == null)
             {
-                WriteLog(CqgRJlJFHOQpOA0tjcL(work), FormatText(GetString(14292), ybkQ3lsqI4dfdZ6OeQC(work)), Logger.loglevel.error);
+                WriteLog(GetMixJobId(work), FormatText(GetString(14292), GetServicename1(work)), Logger.loglevel.error);
                 return;
             }
 
             if (targetAccount == null)
             {
-                WriteLog(CqgRJlJFHOQpOA0tjcL(work), FormatText(GetString(14208), rZEhaXsdelIdODs3eiT(work)), Logger.loglevel.error);
+                WriteLog(GetMixJobId(work), FormatText(GetString(14208), GetServicename2(work)), Logger.loglevel.error);
                 return;
             }
 
-            if (GwBub0JXvCkjIA9fsFC(work, sourceAccount, targetAccount, false))
+            if (MixJobProxy.InitMixJob(work, sourceAccount, targetAccount, false))
             {
-                HF1wSFJxqVIWkhsUR98(GetServiceNameOf(ServiceExMixedFolders), GetMixJobId(work), 0, null);
-                WriteLog(CqgRJlJFHOQpOA0tjcL(work), WJwHvbsZbdsrxWDrBC1(GetString(14100), new object[0]), Logger.loglevel.info);
+                sendProgressInformationToConfigurator((string)GetServiceNameOf(ServiceExMixedFolders), (string)GetMixJobId(work), 0, null);
+                WriteLog(GetMixJobId(work), FormatText((string)GetString(14100), new object[0]), Logger.loglevel.info);
             }
             else
             {
@@ -66,17 +66,17 @@ namespace ExMixedFolders
                 {
                     LRdXi9NCV7.Remove(work);
                 }
-                WriteLog(CqgRJlJFHOQpOA0tjcL(work), GetString(14142), Logger.loglevel.error);
+                WriteLog(GetMixJobId(work), GetString(14142), Logger.loglevel.error);
             }
 
-            if (fWOmrusnoGW7vEjiSWu(sourceAccount) != null)
+            if (GetAccountService(sourceAccount) != null)
             {
-                CWSMK3GiSE5db5CyKNe(fWOmrusnoGW7vEjiSWu(sourceAccount), null);
+                ((Microsoft.Exchange.WebServices.Data.ExchangeService)GetAccountService(sourceAccount)).ImpersonatedUserId = null;
             }
 
-            if (fWOmrusnoGW7vEjiSWu(targetAccount) != null)
+            if (GetAccountService(targetAccount) != null)
             {
-                CWSMK3GiSE5db5CyKNe(fWOmrusnoGW7vEjiSWu(targetAccount), null);
+                ((Microsoft.Exchange.WebServices.Data.ExchangeService)GetAccountService(targetAccount)).ImpersonatedUserId = null;
             }
         }
 
@@ -84,15 +84,15 @@ namespace ExMixedFolders
         private void HandleMixJob(object b)
         {
             var work = (MixJob)b;
-            if (C0ujAXsRkL4IaJhoDd7(work))
+            if (IsRecoverJob(work))
             {
-                M1kkPZJeNpmy7Pl78h8(work, GetServiceName(this));
+                work.RecoverMixFolder((string)GetServiceName(this));
                 return;
             }
 
-            if (HtAawnsBqL9ZEtsJjKQ(work) && !IsPaused(work))
+            if (IsBackupJob(work) && !IsPaused(work))
             {
-                qYo5xrJ5i2je2VTT2oI(work, GetServiceName(this));
+                work.SyncMixFolder((string)GetServiceName(this));
             }
         }
 
@@ -243,7 +243,6 @@ namespace ExMixedFolders
             return (string)a == (string)b;
         }
 
-        internal static void RefreshJob(object b) => ((MixJob)b).wBolUfeuWB();
 
         internal static void SerializeToStream(object serializer, object stream, object data) =>
                 ((XmlSerializer)serializer).Serialize((Stream)stream, data);
@@ -258,8 +257,6 @@ namespace ExMixedFolders
 
         internal static object GetStreamBytes(object b) => ((MemoryStream)b).ToArray();
 
-        internal static void SendData(object target, object a, object b, object c, int d, object data) =>
-                ((gvO4GtGkmvmOAoksNX.NFwtueLbA0sxD8QaSR)target).pJ4FCBjv9J((string)a, (string)b, (string)c, d, (byte[])data);
 
         internal static void DisposeObject(object b) => ((IDisposable)b).Dispose();
 
@@ -291,7 +288,6 @@ namespace ExMixedFolders
         internal static int GetMaxDegreeOfParallelismAutoMin(object b) =>
                 ((Properties.Settings)b).MaxDegreeOfParallelismAutoMin;
 
-        internal static bool IsJustUpdated(object b) => ((LinkData)b).JustUpdated;
 
         internal static object GetAssemblyOf(Type type)
         {

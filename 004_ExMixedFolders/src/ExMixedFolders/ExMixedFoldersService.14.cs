@@ -353,11 +353,6 @@ namespace ExMixedFolders
             Properties.Resources.Culture = culture;
         }
 
-        internal static void InvokeItemCache(object value)
-        {
-            FTItemCache.On8Fi8JP98(value);
-        }
-
         internal static bool ChangeTimer(Timer timer, int dueTime, int period)
         {
             return timer.Change(dueTime, period);
@@ -415,12 +410,7 @@ namespace ExMixedFolders
 
         internal static void ResetJob(MixJob job)
         {
-            job.Qmu7Hl2ksO();
-        }
-
-        internal static void PrepareJob(MixJob job)
-        {
-            job.bY07jQjKuq();
+            job.ClearSyncData();
         }
 
         internal static MixJob.SyncType GetJobType(MixJob job)
@@ -465,7 +455,7 @@ namespace ExMixedFolders
 
         internal static int GetJobResultCount(MixJob job, bool value)
         {
-            return job.mfa7t9rDdT(value);
+            return job.CountMsgs(value);
         }
 
         internal static bool GetForceUpdatedElement(MixJob job)
@@ -480,7 +470,7 @@ namespace ExMixedFolders
 
         internal static int GetJobTally(MixJob job)
         {
-            return job.obJ7lVPlng();
+            return job.CountMessages();
         }
 
         internal static void CleanLog(string name)
@@ -525,7 +515,7 @@ namespace ExMixedFolders
 
         internal static object GetKnownExtendedProperties()
         {
-            return KnownExtendedProperties.Instance();
+            return KnownExtendedProperties.Instance;
         }
 
         internal static int GetRemoveDuplicates(MixJob job)

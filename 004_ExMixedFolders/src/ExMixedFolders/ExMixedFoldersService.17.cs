@@ -1,4 +1,3 @@
-using ExOscar;
 using Humanizer;
 using System;
 using System.Collections.Concurrent;

@@ -34,7 +34,7 @@ namespace ExMixedFolders
                         job.SMixJobID = jobId;
                         job.UniquemixID = null;
                         IEnumerable<ExchangeServiceAcc> accounts = from i in serviceAccounts
-                                                                   where i.Serviceid == job.Servicename1 && i.Mailbox == job.Mailbox1 || i.Serviceid == job.Servicename2 && i.Mailbox == job.Mailbox2
+                                                                   where i.Serviceid == job.Servicename1 && i.MailAddress == job.Mailbox1 || i.Serviceid == job.Servicename2 && i.MailAddress == job.Mailbox2
                                                                    select i;
                         if (accounts.Count<ExchangeServiceAcc>() > 0)
                         {
@@ -50,9 +50,9 @@ namespace ExMixedFolders
                         bool isMix = job.JobType == MixJob.SyncType.MIX;
                         if (isMix)
                         {
-                            job.FolderUniqueId1 = ExMixedFoldersService.GetUniqueId(job.FolderPath1, job.ServiceAccount1, job.Mailbox1, true, job.DefaultItemType);
+                            job.FolderUniqueId1 = ExMixedFoldersService.GetFolderIdFromPath(job.FolderPath1, job.ServiceAccount1, job.Mailbox1, true, job.DefaultItemType);
                         }
-                        job.FolderUniqueId2 = ExMixedFoldersService.GetUniqueId(job.FolderPath2, job.ServiceAccount2, job.Mailbox2, true, job.DefaultItemType);
+                        job.FolderUniqueId2 = ExMixedFoldersService.GetFolderIdFromPath(job.FolderPath2, job.ServiceAccount2, job.Mailbox2, true, job.DefaultItemType);
                         if ((!string.IsNullOrEmpty(job.FolderUniqueId1) || !isMix) &&
                             !string.IsNullOrEmpty(job.FolderUniqueId2))
                         {

@@ -3,8 +3,6 @@ using System;
 using System.ServiceProcess;
 using Microsoft.Exchange.WebServices.Data;
 using ExMixedFolders.Logging;
-using EWSAccountService;
-using ExMixedFolders.HelperClasses;
 using System.Security.Principal;
 using System.Linq;
 using System.Threading.Tasks;
@@ -141,7 +139,7 @@ namespace ExMixedFolders
                     i++;
                 }
 
-                var retryPolicy = ExMixedFolders.Helper.RetryFactory.CreateRetryPolicy();
+                var retryPolicy = ExMixedFolders.Helper.RetryFactory.MakeEWSRetryPolicyL1("GetFolderFromPath");
                 retryPolicy.Retrying += ExMixedFolders.Helper.RetryFactory.policy_Retrying;
 
                 FindFoldersResults findResults = retryPolicy.ExecuteAction<FindFoldersResults>(() =>

@@ -24,7 +24,6 @@ using System.Data.SqlClient;
 
 namespace ExMixedFolders
 {
-    [LicenseProvider(typeof(ExMixedFolders.LicensingHelper.Helpers.LicenseProviderExMixedFolders))]
     public partial class ExMixedFoldersService : ServiceBase
     {
         [MethodImpl(MethodImplOptions.NoInlining)]

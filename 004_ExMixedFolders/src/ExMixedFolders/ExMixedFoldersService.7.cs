@@ -22,14 +22,14 @@ namespace ExMixedFolders
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void MarkFolderHierarchieChange(MixJob job, bool is_left_to_right)
         {
-            lock (KbUXzA01QC) // only process one change per time
+            lock (mixJobsLock) // only process one change per time
             {
                 List<MixJob> subjobs = null;
-                var jobs_with_subfolders = MVuDPsCD5G.Where(j => j.SyncSubfolders && j.JobType == MixJob.SyncType.MIX);
+                var jobs_with_subfolders = mixJobs.Where(j => j.SyncSubfolders && j.JobType == MixJob.SyncType.MIX);
 
                 if (!job.IsSubfolder) // we update only our subfolders
                 { // this job could be a folder sync or subfolder sync job because both get notifications, but we need to process only the subfolder syncs
-                    subjobs = MVuDPsCD5G.Where(j => j.JobType == MixJob.SyncType.SUBMIX).Where(j => IsSubfolderOf(job, j)).ToList();
+                    subjobs = mixJobs.Where(j => j.JobType == MixJob.SyncType.SUBMIX).Where(j => IsSubfolderOf(job, j)).ToList();
                     StartAllAllowedJobs(subjobs);
                     return;
                 }

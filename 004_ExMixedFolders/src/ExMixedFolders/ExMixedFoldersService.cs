@@ -9,16 +9,16 @@ namespace ExMixedFolders
         {
             if (Busyexception)
             {
-                QR8DN0juSL = xvbYtCPEo00Aw9ha22V();
+                QR8DN0juSL = GetNow();
                 return;
             }
 
-            if (!VrbMAy1r9xYsPEFX4Yj(QR8DN0juSL.AddMinutes(30), xvbYtCPEo00Aw9ha22V()) || !IncreaseAllowed)
+            if (!IsEarlier(QR8DN0juSL.AddMinutes(30), GetNow()) || !IncreaseAllowed)
             {
                 return;
             }
 
-            if (MaxDegreeOfParallelism < PR9pdvPiEPOd0hLTEGV(yPJNAZPyVboiRMIYRgw()))
+            if (MaxDegreeOfParallelism < GetMaxDegreeOfParallelismAutoMax(GetSettings()))
             {
                 MaxDegreeOfParallelism++;
                 ThreadPool.GetAvailableThreads(out int availableWorkerThreads, out int completionPortThreads);
@@ -33,17 +33,17 @@ namespace ExMixedFolders
                         minWorkerThreads = MaxDegreeOfParallelism;
 
                     if (minWorkerThreads > EsqDHuj78f)
-                        hGEwAX1738DZWZsJfDB(minWorkerThreads, completionPortThreads);
+                        SetMinThreads(minWorkerThreads, completionPortThreads);
                 }
 
-                SNVDoA112mb8DCSctXg(m8eZvvPakfevwR0hZwP(1164), pf81j41n03puplDwfR0(m8eZvvPakfevwR0hZwP(1190), MaxDegreeOfParallelism, minWorkerThreads), Logging.Logger.loglevel.debug);
+                WriteLog(GetResourceString(1164), FormatText(GetResourceString(1190), MaxDegreeOfParallelism, minWorkerThreads), Logging.Logger.loglevel.debug);
             }
             else
             {
-                MaxDegreeOfParallelism = PR9pdvPiEPOd0hLTEGV(yPJNAZPyVboiRMIYRgw());
+                MaxDegreeOfParallelism = GetMaxDegreeOfParallelismAutoMax(GetSettings());
             }
 
-            QR8DN0juSL = xvbYtCPEo00Aw9ha22V();
+            QR8DN0juSL = GetNow();
             IncreaseAllowed = false;
         }
 
@@ -54,16 +54,16 @@ namespace ExMixedFolders
             else
                 MaxDegreeOfParallelism--;
 
-            if (MaxDegreeOfParallelism < WqN9As1S2FPrYmH9ci0(yPJNAZPyVboiRMIYRgw()))
-                MaxDegreeOfParallelism = WqN9As1S2FPrYmH9ci0(yPJNAZPyVboiRMIYRgw());
+            if (MaxDegreeOfParallelism < GetMaxDegreeOfParallelismAutoMin(GetSettings()))
+                MaxDegreeOfParallelism = GetMaxDegreeOfParallelismAutoMin(GetSettings());
 
             ThreadPool.GetMinThreads(out int minWorkerThreads, out int minCompletionPortThreads);
 
             if (MaxDegreeOfParallelism > minWorkerThreads / 2)
                 minWorkerThreads = MaxDegreeOfParallelism;
 
-            hGEwAX1738DZWZsJfDB(minWorkerThreads, minCompletionPortThreads);
-            SNVDoA112mb8DCSctXg(m8eZvvPakfevwR0hZwP(1164), pf81j41n03puplDwfR0(m8eZvvPakfevwR0hZwP(1284), MaxDegreeOfParallelism, minWorkerThreads), Logging.Logger.loglevel.debug);
+            SetMinThreads(minWorkerThreads, minCompletionPortThreads);
+            WriteLog(GetResourceString(1164), FormatText(GetResourceString(1284), MaxDegreeOfParallelism, minWorkerThreads), Logging.Logger.loglevel.debug);
         }
     }
 }

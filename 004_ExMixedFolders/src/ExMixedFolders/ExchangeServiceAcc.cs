@@ -56,14 +56,7 @@ namespace ExMixedFolders
 
                 ExchangeService service = new ExchangeService((ExchangeVersion)Requested_server_version);
                 if (!string.IsNullOrEmpty(Username))
-                {
-                    string user = Username;
-                    if (!string.IsNullOrEmpty(Domain) && !user.Contains("@") && !user.Contains("\\"))
-                        user = Domain + "\\" + user;
-                    service.Credentials = new WebCredentials(user, password ?? "");
-                }
-                if (string.Equals(TrustEachCert, "true", StringComparison.OrdinalIgnoreCase))
-                    ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, e) => true;
+                    service.Credentials = new WebCredentials(Username, password ?? "", Domain);
 
                 if (string.Equals(Autodiscover, "true", StringComparison.OrdinalIgnoreCase) || string.IsNullOrEmpty(Serviceurl))
                     service.AutodiscoverUrl(MailAddress, RedirectionUrlValidationCallback);

@@ -112,8 +112,8 @@ namespace ExMixedFolders
         public string Syncdata2 { get { return pkSSYXxLau; } set { pkSSYXxLau = value; } }
         public string Subfoldersyncdata1 { get; set; }
         public string Subfoldersyncdata2 { get; set; }
-        public string S_myOwnChangeKey1 { get; set; }
-        public string S_myOwnChangeKey2 { get; set; }
+        public string S_myOwnChangeKey1 { get { return w3SSSHx8wY; } set { w3SSSHx8wY = value; } }
+        public string S_myOwnChangeKey2 { get { return wTUSNOthTF; } set { wTUSNOthTF = value; } }
         public DateTime LastSyncTime { get; set; }
 
         // ---- runtime: accounts and connections ----
@@ -131,6 +131,8 @@ namespace ExMixedFolders
         internal Hashtable dH1SRIDtUB = new Hashtable();   // change keys written into folder 2
         internal bool sBaSZKwyjC;          // more changes pending in folder 1
         internal bool lQOSfZFE8F;          // more changes pending in folder 2
+        internal string w3SSSHx8wY;        // own change keys written into folder 1
+        internal string wTUSNOthTF;        // own change keys written into folder 2
         internal string fF2lV1MvOk;
         internal string RenlvAa7sI;
         internal string WGel83tOSv;
@@ -169,7 +171,78 @@ namespace ExMixedFolders
         internal bool Gc2tfAfAYG;
         internal bool NeedMoveFoldersToOffline;
         internal string FolderInfoId;
+        internal string filename;          // the job file it was loaded from
         internal Dictionary<string, WellKnownFolderName> PAPSngk4VX = new Dictionary<string, WellKnownFolderName>();
+
+        /// <summary>
+        /// Joins the job to its two connections: connects them if needed, sets the impersonation of each side and
+        /// the ids of the two folders. A connection that is not connected (or all with testserver) is tried first.
+        /// </summary>
+        public bool Init(ExchangeServiceAcc service1, ExchangeServiceAcc service2, bool testserver = false)
+        {
+            IADSbVqyFp = service1;
+            C6YS4uWecS = service2;
+            if (service1 == null || service2 == null)
+                return false;
+            if ((!service1.Service_is_connected || testserver) && !service1.Init(null, true))
+                return false;
+            if ((!service2.Service_is_connected || testserver) && !service2.Init(null, true))
+                return false;
+            SetImpersonation(service1, ImpersonationUser1);
+            SetImpersonation(service2, ImpersonationUser2);
+            A4ISWVvBi5 = ToFolderId(FolderUniqueId1, Mailbox1);
+            kAcSE64vPC = ToFolderId(FolderUniqueId2, Mailbox2);
+            return true;
+        }
+
+        private static void SetImpersonation(ExchangeServiceAcc account, string user)
+        {
+            if (account.Service == null)
+                return;
+            if (string.Equals(account.UseImpersonation, "true", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(user))
+                account.Service.ImpersonatedUserId = new ImpersonatedUserId((ConnectingIdType)account.ImpersonationIdType, user);
+            else
+                account.Service.ImpersonatedUserId = null;
+        }
+
+        // a folder id of the job file: the number of a well known folder (see 002 BackupJobView) or a unique id
+        private static FolderId ToFolderId(string id, string mailbox)
+        {
+            if (string.IsNullOrEmpty(id))
+                return null;
+            int wellKnown;
+            if (int.TryParse(id, out wellKnown))
+                return string.IsNullOrEmpty(mailbox) ? new FolderId((WellKnownFolderName)wellKnown) : new FolderId((WellKnownFolderName)wellKnown, new Mailbox(mailbox));
+            return new FolderId(id);
+        }
+
+        // the folder paths of side 1 (2) of the two jobs lie one in the other
+        public bool PathsContainEachOther(MixJob other)
+        {
+            return PathsContain(FolderPath1, other.FolderPath1);
+        }
+
+        public bool PathsContainEachOther2(MixJob other)
+        {
+            return PathsContain(FolderPath2, other.FolderPath2);
+        }
+
+        private static bool PathsContain(string a, string b)
+        {
+            if (a == null || b == null)
+                return false;
+            return a == b || a.StartsWith(b + "/") || b.StartsWith(a + "/");
+        }
+
+        /// <summary>Forgets the sync states, so the job starts from the beginning (an imported job).</summary>
+        public void ClearSyncData()
+        {
+            Syncdata1 = Syncdata2 = null;
+            Subfoldersyncdata1 = Subfoldersyncdata2 = null;
+            S_myOwnChangeKey1 = S_myOwnChangeKey2 = null;
+            WRWStj5oRP = new Hashtable();
+            dH1SRIDtUB = new Hashtable();
+        }
 
         // ---- events raised to the service ----
         internal SubFolderEventHandler pFqSKTdZMa;

@@ -49,7 +49,8 @@ namespace ExMixedFolders.Logging
         public static void Log(string mix_service_id, string message, loglevel level)
         {
             string batchFile = null;
-            if (cmdArgs.Length > 1) batchFile = cmdArgs[1];
+            if (ExMixedFoldersService.ServiceExMixedFolders != null) batchFile = ExMixedFoldersService.ServiceExMixedFolders.ServiceName;
+            else if (cmdArgs.Length > 1 && !cmdArgs[1].StartsWith("-") && cmdArgs[1].IndexOfAny(new char[] { '/', '\\', ':' }) < 0) batchFile = cmdArgs[1];
 
             if ((level != Logger.loglevel.debug) && (level != Logger.loglevel.debug3))
             {
@@ -64,12 +65,12 @@ namespace ExMixedFolders.Logging
             {
                 try
                 {
-                    if (EventLog.SourceExists("APPLICATION_NAME")) eventLogger.Source = "APPLICATION_NAME";
-                    else eventLogger.Source = "EVENT_SOURCE_FALLBACK";
+                    if (EventLog.SourceExists("ExMixedFolders")) eventLogger.Source = "ExMixedFolders";
+                    else eventLogger.Source = "Application";
                 }
                 catch (SecurityException)
                 {
-                    eventLogger.Source = "EVENT_SOURCE_FALLBACK";
+                    eventLogger.Source = "Application";
                 }
                 try
                 {
@@ -111,7 +112,7 @@ namespace ExMixedFolders.Logging
                 return;
             }
 
-            string logFile = string.Format("LOG_FILE_FORMAT", ExMixedFoldersService.GetDataPath(batchFile));
+            string logFile = string.Format("{0}service.log", ExMixedFoldersService.GetDataPath(batchFile));
             try
             {
                 if (lastcleanlog < Environment.TickCount)
@@ -121,7 +122,7 @@ namespace ExMixedFolders.Logging
                         FileInfo logFileInfo = new FileInfo(logFile);
                         if (logFileInfo.Length > 10L * 1024 * 1024)
                         {
-                            string rotatedLogFile = logFile.Replace("REPLACE_TOKEN", "ROTATED_TOKEN");
+                            string rotatedLogFile = logFile.Replace("service.log", "service.old.log");
                             File.Delete(rotatedLogFile);
                             File.Move(logFile, rotatedLogFile);
                         }
@@ -142,23 +143,23 @@ namespace ExMixedFolders.Logging
                 switch (level)
                 {
                     case loglevel.error:
-                        prefix = "PREFIX_ERROR";
+                        prefix = "ERROR";
                         break;
                     case loglevel.info:
-                        prefix = "PREFIX_INFO";
+                        prefix = "INFO";
                         break;
                     case loglevel.debug3:
-                        prefix = "PREFIX_DEBUG3";
+                        prefix = "DEBUG3";
                         write = Settings.Default.LogLevel >= 3;
                         break;
                     default:
-                        prefix = "PREFIX_DEBUG";
+                        prefix = "DEBUG";
                         write = Settings.Default.LogLevel >= 2;
                         break;
                 }
                 if (write)
                 {
-                    string line = string.Format("LOG_LINE_FORMAT", new object[] { prefix, message, DateTime.Now.ToString("DATE_FORMAT"), mix_service_id, AppDomain.CurrentDomain.FriendlyName.Replace("APPLICATION_NAME", "").Replace("FRIENDLY_NAME_SUFFIX", ""), id });
+                    string line = string.Format("{2} {0} [{4}{5}] {3}: {1}", new object[] { prefix, message, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"), mix_service_id, AppDomain.CurrentDomain.FriendlyName.Replace("ExMixedFolders", "").Replace(".exe", ""), id });
                     if (level == loglevel.error)
                     {
                         if (!string.IsNullOrEmpty(mix_service_id))
@@ -167,7 +168,7 @@ namespace ExMixedFolders.Logging
                             WriteToBatchFileLog(batchFile, line, jobLogFile);
                         }
                         WriteToTheBatchFile(batchFile, line, logFile);
-                        WriteToErrorLogFile(batchFile, line, logFile.Replace("REPLACE_TOKEN", "ERROR_TOKEN"));
+                        WriteToErrorLogFile(batchFile, line, logFile.Replace("service.log", "errors.log"));
                     }
                     else
                     {
@@ -178,6 +179,31 @@ namespace ExMixedFolders.Logging
             catch (IOException)
             {
             }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)] public static void log(string mix_service_id, string message, loglevel level)
+        {
+            Logger.Log(mix_service_id, message, level);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)] public static void WriteLine(string mix_service_id, string message, loglevel level)
+        {
+            Logger.Log(mix_service_id, message, level);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)] public static void msg(string mix_service_id, string message, loglevel level)
+        {
+            Logger.Log(mix_service_id, message, level);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)] public static void write(object mix_service_id, string message, loglevel level)
+        {
+            Logger.Log(Convert.ToString(mix_service_id), message, level);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)] public static void LogMessage(string message, loglevel level)
+        {
+            Logger.Log("", message, level);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)] public static void WriteToLogFile(string mix_service_id, string message)
+        {
+            Logger.Log(mix_service_id, message);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -229,7 +255,7 @@ namespace ExMixedFolders.Logging
                     {
                         if (Directory.Exists((string)Settings.Default.LoggingPath))
                         {
-                            string path4 = string.Format("LOG_PATH_FORMAT", GetLogFilePath((string)mandant), DateTime.Now);
+                            string path4 = string.Format("{0}service_{1:yyyyMMdd}.txt", GetLogFilePath((string)mandant), DateTime.Now);
                             if (!string.IsNullOrEmpty(path4))
                             {
                                 TextWriter textWriter2 = TextWriter.Synchronized(File.AppendText(path4));
@@ -273,7 +299,7 @@ namespace ExMixedFolders.Logging
 
                     if (!string.IsNullOrEmpty(Settings.Default.LoggingPath) && Directory.Exists(Settings.Default.LoggingPath))
                     {
-                        string errorPath = string.Format("ERROR_LOG_PATH_FORMAT", GetLogFilePath((string)mandant), DateTime.Now);
+                        string errorPath = string.Format("{0}errors_{1:yyyyMMdd}.txt", GetLogFilePath((string)mandant), DateTime.Now);
                         if (!string.IsNullOrEmpty(errorPath))
                         {
                             TextWriter errorWriter = TextWriter.Synchronized(File.AppendText(errorPath));
@@ -320,7 +346,7 @@ namespace ExMixedFolders.Logging
             }
             path = Settings.Default.LoggingPath;
             if (!path.EndsWith(@"\")) path += @"\";
-            if (!string.IsNullOrEmpty(mandant) && (mandant != "APPLICATION_NAME"))
+            if (!string.IsNullOrEmpty(mandant) && (mandant != "ExMixedFolders"))
             {
                 //merge the default logging path with one folder per mandant
                 path = path + mandant + @"\";

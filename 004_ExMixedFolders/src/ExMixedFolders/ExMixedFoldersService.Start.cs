@@ -1,0 +1,472 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
+using System.ServiceProcess;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Serialization;
+using ExMixedFolders.Logging;
+using Microsoft.Win32;
+
+namespace ExMixedFolders
+{
+    // The start and stop of the service, its data, loading the accounts and jobs, and the loop that hands the
+    // jobs to the code of their kind (the pieces the decompiled files call and nothing defines).
+    public partial class ExMixedFoldersService : ServiceBase
+    {
+        public static volatile bool service_is_running;
+        public static ExMixedFoldersService ServiceExMixedFolders;
+        internal static readonly XmlSerializer HCdDSmEsq5 = new XmlSerializer(typeof(MixJob));
+        internal static readonly XmlSerializer serviceserializer = new XmlSerializer(typeof(ExchangeServiceAcc));
+        internal static readonly object vIZDtv1PVk = new object();
+        internal static int MaxDegreeOfParallelism = 2;
+        internal static bool IncreaseAllowed;
+        internal static bool Busyexception;
+        private static bool configuratorStarted;
+        private static bool configuratorConnected;
+        private static string lastLogMessage;
+
+        internal readonly List<ExchangeServiceAcc> exchangeServices = new List<ExchangeServiceAcc>();
+        internal readonly List<MixJob> mixJobs = new List<MixJob>();
+        internal readonly object mixJobsLock = new object();
+        internal readonly List<MixJob> subfolderJobs = new List<MixJob>();
+        internal readonly object subfolderJobsLock = new object();
+        private readonly Dictionary<string, DateTime> jobFileTimes = new Dictionary<string, DateTime>();
+        private readonly List<MixJob> LRdXi9NCV7 = new List<MixJob>();   // the jobs running now
+        private readonly object CjEXMMkYHX = new object();
+        private DateTime QR8DN0juSL = DateTime.Now;                      // last change of the parallelism
+        private int EsqDHuj78f = -1;                                      // the thread pool's own minimum
+        private int monitorTicks;
+        private int timerBusy;
+        private Timer timer;
+        private CancellationTokenSource ServiceCancellation = new CancellationTokenSource();
+
+        public ExMixedFoldersService()
+        {
+            ServiceName = "ExMixedFolders";
+            CanStop = true;
+            CanShutdown = true;
+            AutoLog = false;
+        }
+
+        protected override void OnStart(string[] args)
+        {
+            StartProcessing();
+        }
+
+        protected override void OnStop()
+        {
+            service_is_running = false;
+            CancelToken(ServiceCancellation);
+            if (timer != null)
+                DisposeTimer(timer);
+            int waited = 0;
+            while (waited < 30000)
+            {
+                lock (CjEXMMkYHX)
+                {
+                    if (LRdXi9NCV7.Count == 0)
+                        break;
+                }
+                Thread.Sleep(100);
+                waited += 100;
+            }
+            Logger.LogInfo(ServiceName, "Service stopped");
+        }
+
+        protected override void OnShutdown()
+        {
+            OnStop();
+        }
+
+        /// <summary>What OnStart runs: settings of the process, the accounts and jobs, the loops.</summary>
+        private void FJ1X4QbKNr()
+        {
+            ServiceExMixedFolders = this;
+            service_is_running = true;
+            ServiceCancellation = new CancellationTokenSource();
+            Thread current = GetCurrentThread();
+            if (string.IsNullOrEmpty(GetThreadName(current)))
+                SetThreadName(current, ServiceName);
+            Logger.LogInfo(ServiceName, "Service starting, version " + GetAssemblyVersion(GetAssemblyName(GetExecutingAssembly())));
+
+            try
+            {
+                RegistryKey key = CreateRegistrySubKey(Registry.LocalMachine, "SOFTWARE\\ExMixedFolders");
+                object culture = key == null ? null : GetRegistryValue(key, "Culture");
+                if (culture != null)
+                    SetResourceCulture(new System.Globalization.CultureInfo((string)culture));
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(ServiceName, "Culture not read: " + ex.Message, Logger.loglevel.debug);
+            }
+
+            SetDefaultConnectionLimit(100);
+            SetMaxServicePointIdleTime(10000);
+            SetCertificateValidationCallback(new RemoteCertificateValidationCallback(ValidateServerCertificate));
+            MaxDegreeOfParallelism = GetMaxDegreeOfParallelismAutoMin(GetSettings());
+
+            string datapath = GetDataPath(ServiceName);
+            LoadServiceAccounts(datapath);
+            initblock(datapath, exchangeServices);
+            ReloadJobs();
+            StartAllJobs();
+
+            timer = new Timer(TimerTick, null, Timeout.Infinite, Timeout.Infinite);
+            ChangeTimer(timer, 1000, Math.Max(1, GetMaxPollingInterval(Properties.Settings.Default)) * 1000);
+            Task.Run(() => MonitorJobsAsync());
+            Task.Run(() => ErrorMailTask());
+            Logger.LogInfo(ServiceName, string.Format("Service started: {0} connection(s), {1} job(s) from {2}", exchangeServices.Count, mixJobs.Count, datapath));
+        }
+
+        public static string GetDataPath(string mandant)
+        {
+            string Path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\ExMixedFolders\\";
+            if (!String.IsNullOrEmpty(mandant) && mandant != "ExMixedFolders")
+                Path = Path + mandant + "\\";
+            if (!Directory.Exists(Path))
+                Directory.CreateDirectory(Path);
+            return Path;
+        }
+
+        public static string GetDBDataPath(string mandant)
+        {
+            string path = Properties.Settings.Default.DBDataPath;
+            if (string.IsNullOrEmpty(path))
+                return GetDataPath(mandant);
+            if (!path.EndsWith("\\"))
+                path += "\\";
+            if (!String.IsNullOrEmpty(mandant) && mandant != "ExMixedFolders")
+                path = path + mandant + "\\";
+            if (!Directory.Exists(path))
+                Directory.CreateDirectory(path);
+            return path;
+        }
+
+        /// <summary>Reads the service connections (*.service.settings.conf) and connects them.</summary>
+        private void LoadServiceAccounts(string datapath)
+        {
+            List<ExchangeServiceAcc> accounts = new List<ExchangeServiceAcc>();
+            foreach (string file in (string[])GetFiles(datapath, "*.service.settings.conf"))
+            {
+                try
+                {
+                    ExchangeServiceAcc account;
+                    using (TextReader reader = new StreamReader(file))
+                    {
+                        account = (ExchangeServiceAcc)serviceserializer.Deserialize(reader);
+                    }
+                    if (string.IsNullOrEmpty(account.Serviceid))
+                        account.Serviceid = Path.GetFileName(file).Replace(".service.settings.conf", "");
+                    string password = ExchangeServiceAcc.DecryptMessage(account.Password, ExchangeServiceAcc.PasswordKey);
+                    if (!account.Init(password, true))
+                        Logger.LogError(account.Serviceid, "Connection " + account.Serviceid + " can't connect to " + account.Serviceurl);
+                    accounts.Add(account);
+                }
+                catch (Exception ex)
+                {
+                    Logger.LogError("Err1168", string.Format("Bad file format in {0}. Data or file is corrupted :{1}", file, ex.Message));
+                }
+            }
+            lock (exchangeServices)
+            {
+                ClearAccounts(exchangeServices);
+                exchangeServices.AddRange(accounts);
+            }
+        }
+
+        /// <summary>Reads the jobs (*.job.settings.conf): new and changed files are (re)loaded, removed ones dropped.</summary>
+        internal void ReloadJobs()
+        {
+            string datapath = GetDataPath(ServiceName);
+            List<MixJob> loaded = new List<MixJob>();
+            HashSet<string> seen = new HashSet<string>();
+            List<MixJob> current;
+            lock (mixJobsLock)
+            {
+                current = new List<MixJob>(mixJobs);
+            }
+            foreach (string file in (string[])GetFiles(datapath, "*.job.settings.conf"))
+            {
+                seen.Add(file);
+                DateTime written = File.GetLastWriteTimeUtc(file);
+                MixJob known = current.FirstOrDefault(j => j.filename == file);
+                DateTime knownTime;
+                if (known != null && jobFileTimes.TryGetValue(file, out knownTime) && knownTime == written)
+                {
+                    loaded.Add(known);
+                    continue;
+                }
+                try
+                {
+                    MixJob job;
+                    using (TextReader reader = new StreamReader(file))
+                    {
+                        lock (vIZDtv1PVk)
+                        {
+                            job = (MixJob)HCdDSmEsq5.Deserialize(reader);
+                        }
+                    }
+                    if (string.IsNullOrEmpty(job.SMixJobID))
+                        job.SMixJobID = Path.GetFileName(file).Replace(".job.settings.conf", "");
+                    job.filename = file;
+                    jobFileTimes[file] = written;
+                    loaded.Add(job);
+                    Logger.LogInfo(job.SMixJobID, "Job loaded from " + Path.GetFileName(file));
+                }
+                catch (Exception ex)
+                {
+                    jobFileTimes.Remove(file);
+                    Logger.LogError("Err1168", string.Format("Bad file format in {0}. Data or file is corrupted :{1}", file, ex.Message));
+                }
+            }
+            foreach (string gone in jobFileTimes.Keys.Where(f => !seen.Contains(f)).ToList())
+                jobFileTimes.Remove(gone);
+            lock (mixJobsLock)
+            {
+                mixJobs.Clear();
+                mixJobs.AddRange(loaded);
+            }
+        }
+
+        /// <summary>Connects every job that is not connected yet (RunMixJob initialises a job with its two accounts).</summary>
+        internal void StartAllJobs()
+        {
+            List<MixJob> jobs;
+            lock (mixJobsLock)
+            {
+                jobs = new List<MixJob>(mixJobs);
+            }
+            foreach (MixJob job in jobs)
+            {
+                if (!service_is_running)
+                    return;
+                if (job.ServiceAccount1 == null || job.ServiceAccount2 == null)
+                    RunMixJob(job);
+            }
+        }
+
+        /// <summary>The timer tick: every job that is due is handed to the code of its kind.</summary>
+        private void TimerTick(object state)
+        {
+            if (Interlocked.Exchange(ref timerBusy, 1) == 1)
+                return;
+            try
+            {
+                List<MixJob> jobs;
+                lock (mixJobsLock)
+                {
+                    jobs = new List<MixJob>(mixJobs);
+                }
+                lock (subfolderJobsLock)
+                {
+                    jobs.AddRange(subfolderJobs);
+                }
+                foreach (MixJob job in jobs)
+                {
+                    if (!service_is_running)
+                        break;
+                    StartAllAllowedJobs(job);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ServiceName, "Job loop: " + ex.Message);
+            }
+            finally
+            {
+                Interlocked.Exchange(ref timerBusy, 0);
+            }
+        }
+
+        private void StartAllAllowedJobs(MixJob job)
+        {
+            if (IsPaused(job) || IsErrorDisabled(job))
+                return;
+            StartJob(GetJobKind(job), job);
+        }
+
+        private void StartAllAllowedJobs(List<MixJob> jobs)
+        {
+            foreach (MixJob job in jobs)
+                StartAllAllowedJobs(job);
+        }
+
+        private static string GetJobKind(MixJob job)
+        {
+            if (IsBackupJob(job))
+                return "backup";
+            if (IsRecoverJob(job))
+                return "recover";
+            if (job.IsGAL)
+                return "gal";
+            if (IsCategorySyncJob(job))
+                return "category";
+            if (GetJobType(job) == MixJob.SyncType.CSV)
+                return "csv";
+            return "mix";
+        }
+
+        /// <summary>Runs the job on the thread pool unless it runs already or the parallel jobs are all busy.</summary>
+        internal void StartJob(string kind, MixJob job)
+        {
+            lock (CjEXMMkYHX)
+            {
+                if (LRdXi9NCV7.Contains(job) || LRdXi9NCV7.Count >= Math.Max(1, MaxDegreeOfParallelism))
+                    return;
+                LRdXi9NCV7.Add(job);
+            }
+            Logger.Log(job.SMixJobID, string.Format("Starting {0} job", kind), Logger.loglevel.debug);
+            Task.Factory.StartNew(() =>
+            {
+                try
+                {
+                    RunJob(job);
+                }
+                catch (Exception ex)
+                {
+                    Logger.LogError(job.SMixJobID, "Job failed: " + ex.Message);
+                }
+                finally
+                {
+                    lock (CjEXMMkYHX)
+                    {
+                        LRdXi9NCV7.Remove(job);
+                    }
+                }
+            }, TaskCreationOptions.LongRunning);
+        }
+
+        /// <summary>Hands a job to the code of its kind; a job whose accounts don't connect is logged and skipped.</summary>
+        internal void RunJob(MixJob job)
+        {
+            if (!service_is_running)
+                return;
+            if (job.ServiceAccount1 == null || job.ServiceAccount2 == null
+                || !job.ServiceAccount1.Service_is_connected || !job.ServiceAccount2.Service_is_connected)
+            {
+                RunMixJob(job);
+                if (job.ServiceAccount1 == null || job.ServiceAccount2 == null
+                    || !job.ServiceAccount1.Service_is_connected || !job.ServiceAccount2.Service_is_connected)
+                    return;
+            }
+            string kind = GetJobKind(job);
+            Logger.LogInfo(job.SMixJobID, string.Format("Job handed to {0}", kind));
+            if (kind == "backup" || kind == "recover")
+                HandleMixJob(job);
+            else
+                ProcessJob(job);
+        }
+
+        /// <summary>Sub-jobs of subfolders: a subfolder job follows the pause of its main job and is connected like it.</summary>
+        private void SecondPass(MixJob job, List<MixJob> subfolders)
+        {
+            foreach (MixJob sub in subfolders.Where(s => s.MainJobID == job.SMixJobID))
+            {
+                sub.Paused = job.Paused;
+                if (sub.ServiceAccount1 == null && job.ServiceAccount1 != null && job.ServiceAccount2 != null)
+                    sub.Init(job.ServiceAccount1, job.ServiceAccount2, false);
+            }
+        }
+
+        internal static bool IsSubfolderOf(MixJob job, MixJob candidate)
+        {
+            return candidate != job && candidate.FolderPath1 != null && job.FolderPath1 != null
+                && candidate.FolderPath1.StartsWith(job.FolderPath1 + "/")
+                && (candidate.FolderPath2 == null || job.FolderPath2 == null || candidate.FolderPath2.StartsWith(job.FolderPath2 + "/"));
+        }
+
+        // the id of the job whose subfolder job this is (a subfolder job's id is its main job's id + "_" + part)
+        private static string SubFolderSyncJobID(string id)
+        {
+            int i = id == null ? -1 : id.LastIndexOf('_');
+            return i > 0 ? id.Substring(0, i) : id;
+        }
+
+        // the jobs the service knows, by id
+        private Dictionary<string, MixJob> SubfoldersXjobs
+        {
+            get
+            {
+                Dictionary<string, MixJob> jobs = new Dictionary<string, MixJob>();
+                List<MixJob> all = new List<MixJob>(mixJobs);
+                lock (subfolderJobsLock)
+                {
+                    all.AddRange(subfolderJobs);
+                }
+                foreach (MixJob job in all.Where(j => j.SMixJobID != null))
+                    jobs[job.SMixJobID] = job;
+                return jobs;
+            }
+        }
+
+        // the ExchangeService an object stands for (ExFolder and the forwarders pass the service on through it)
+        internal static Microsoft.Exchange.WebServices.Data.ExchangeService gFYXBix5ji(object service)
+        {
+            return (Microsoft.Exchange.WebServices.Data.ExchangeService)service;
+        }
+
+        private ExchangeServiceAcc FKeXGcvVEw(string serviceid)
+        {
+            lock (exchangeServices)
+            {
+                return exchangeServices.FirstOrDefault(a => (string)GetServiceId(a) == serviceid);
+            }
+        }
+
+        private void ModifyParallelism()
+        {
+            if (Busyexception)
+            {
+                Busyexception = false;
+                DecreaseParallelism();
+            }
+            else
+            {
+                IncreaseParallelism();
+            }
+        }
+
+        private bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
+        {
+            if (errors == SslPolicyErrors.None)
+                return true;
+            HttpWebRequest request = sender as HttpWebRequest;
+            string host = request == null ? null : GetUriHost(GetRequestAddress(request));
+            lock (exchangeServices)
+            {
+                foreach (ExchangeServiceAcc account in exchangeServices)
+                {
+                    string url = (string)GetServiceUrl(account) ?? "";
+                    if (string.Equals((string)GetTrustEachCert(account), "true", StringComparison.OrdinalIgnoreCase) && (host == null || url.Contains(host)))
+                        return true;
+                }
+            }
+            string status = chain == null ? "" : string.Join(", ", GetChainStatus(chain).Select(s => s.StatusInformation));
+            WriteLog("Certificate", FormatText("Certificate {0} (issuer {1}) refused: {2} {3}",
+                new object[] { GetCertificateSubject(certificate), GetCertificateIssuer(certificate), errors, status }));
+            return false;
+        }
+
+        private static bool IsConfiguratorProcess(Process process)
+        {
+            return process.ProcessName.StartsWith("ExMixedFoldersConfig", StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static int ConfiguratorProcessId(Process process)
+        {
+            return process.Id;
+        }
+
+        private static void UnhandledExceptionTrapper(object sender, UnhandledExceptionEventArgs e)
+        {
+            Logger.Log("Unhandled", e.ExceptionObject.ToString(), Logger.loglevel.error);
+        }
+    }
+}
