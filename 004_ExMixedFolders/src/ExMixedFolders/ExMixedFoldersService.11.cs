@@ -19,32 +19,32 @@ namespace ExMixedFolders
 			bool checkCreateFolders = false;
 			try
 			{
-                Folder sourceFolder = FolderBind(j.GetExchangeServiceSource(), new FolderId(j.GetSourceFolderId()), new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
+                Folder sourceFolder = FolderBind(j.IADSbVqyFp.Service, new FolderId(j.FolderUniqueId1), new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
 
-                Folder targetFolder = FolderBind(j.GetExchangeServiceTarget(), new FolderId(j.GetTargetFolderId()), new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
+                Folder targetFolder = FolderBind(j.C6YS4uWecS.Service, new FolderId(j.FolderUniqueId2), new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
 
                 if (sourceFolder.DisplayName != targetFolder.DisplayName)
                 {
-                    if (sourceFolder.DisplayName != j.GetSourceName() && (j.GetCopyMode() == CopyMode.Move || j.GetCopyMode() == CopyMode.CopyAndMoveDeleted))
+                    if (sourceFolder.DisplayName != j.LastFolderName1 && (j.Direction != 1))
                     {
                         // source folder was renamed: rename the target folder
-                        j.SetSourceName(targetFolder.DisplayName = sourceFolder.DisplayName);
+                        j.LastFolderName1 = targetFolder.DisplayName = sourceFolder.DisplayName;
 
                         checkCreateFolders = true;
 
-                        Logger.log(j.GetName(), string.Format(m8eZvvPakfevwR0hZwP(13308), targetFolder.DisplayName, sourceFolder.DisplayName), Logger.loglevel.info);
+                        Logger.log(j.SMixJobID, string.Format(m8eZvvPakfevwR0hZwP(13308), targetFolder.DisplayName, sourceFolder.DisplayName), Logger.loglevel.info);
 
                         targetFolder.DisplayName = sourceFolder.DisplayName;
                         targetFolder.Update();
                     }
-                    else if (targetFolder.DisplayName != j.GetTargetName() && (j.GetCopyMode() == CopyMode.Copy || j.GetCopyMode() == CopyMode.CopyAndMoveDeleted))
+                    else if (targetFolder.DisplayName != j.LastFolderName2 && (j.Direction != 0))
                     {
                         // target folder was renamed: rename the source folder
-                        j.SetTargetName(sourceFolder.DisplayName = targetFolder.DisplayName);
+                        j.LastFolderName2 = sourceFolder.DisplayName = targetFolder.DisplayName;
 
                         checkCreateFolders = true;
 
-                        Logger.log(j.GetName(), string.Format(m8eZvvPakfevwR0hZwP(13362), sourceFolder.DisplayName, targetFolder.DisplayName), Logger.loglevel.info);
+                        Logger.log(j.SMixJobID, string.Format(m8eZvvPakfevwR0hZwP(13362), sourceFolder.DisplayName, targetFolder.DisplayName), Logger.loglevel.info);
 
                         sourceFolder.DisplayName = targetFolder.DisplayName;
                         sourceFolder.Update();
@@ -64,42 +64,42 @@ namespace ExMixedFolders
 			bool checkFolderDeleting = false;
 			try
 			{
-                if ((j.GetCopyMode() == CopyMode.Move || j.GetCopyMode() == CopyMode.CopyAndMoveDeleted) && j.GetSyncSourceDeletion())
+                if ((j.Direction != 1) && !j.DontAllowDelete2)
                 {
                     try
                     {
-                        Folder srcFolder = FolderBind(j.GetExchangeServiceSource(), new FolderId(j.GetSourceFolderId()), PropertySet.IdOnly, "");
+                        Folder srcFolder = FolderBind(j.IADSbVqyFp.Service, new FolderId(j.FolderUniqueId1), PropertySet.IdOnly, "");
                     }
                     catch (ServiceResponseException se)
                     {
                         if (Convert.ToInt32(se.ErrorCode) == 249)
                         {
-                            Folder delfo = FolderBind(j.GetExchangeServiceTarget(), new FolderId(j.GetTargetFolderId()), PropertySet.IdOnly, "");
+                            Folder delfo = FolderBind(j.C6YS4uWecS.Service, new FolderId(j.FolderUniqueId2), PropertySet.IdOnly, "");
 
                             MixJob.DeleteFolder(delfo, DeleteMode.SoftDelete);
-                            SubfolderEventArgs eve = new SubfolderEventArgs(j.GetSourceFolderId(), j.GetTargetFolderId(), "", j.GetSourceFolderId());
-                            v67X35NQUK(j, eve);
+                            SubfolderEventArgs eve = new SubfolderEventArgs(j.FolderUniqueId1, j.FolderUniqueId2, "", j.FolderUniqueId1);
+                            subFolderDeleted(j, eve);
 
                             checkFolderDeleting = true;
                         }
                     }
                 }
 
-                if ((j.GetCopyMode() == CopyMode.Copy || j.GetCopyMode() == CopyMode.CopyAndMoveDeleted) && j.GetSyncTargetDeletion())
+                if ((j.Direction != 0) && !j.DontAllowDelete1)
                 {
                     try
                     {
-                        Folder sourceFolder = FolderBind(j.GetExchangeServiceTarget(), new FolderId(j.GetTargetFolderId()), PropertySet.IdOnly, "");
+                        Folder sourceFolder = FolderBind(j.C6YS4uWecS.Service, new FolderId(j.FolderUniqueId2), PropertySet.IdOnly, "");
                     }
                     catch (ServiceResponseException se)
                     {
                         if (Convert.ToInt32(se.ErrorCode) == 249)
                         {
-                            Folder srcFolder = FolderBind(j.GetExchangeServiceSource(), new FolderId(j.GetSourceFolderId()), PropertySet.IdOnly, "");
+                            Folder srcFolder = FolderBind(j.IADSbVqyFp.Service, new FolderId(j.FolderUniqueId1), PropertySet.IdOnly, "");
 
                             MixJob.DeleteFolder(srcFolder, DeleteMode.SoftDelete);
-                            SubfolderEventArgs eve = new SubfolderEventArgs(j.GetSourceFolderId(), j.GetTargetFolderId(), "", "");
-                            v67X35NQUK(j, eve);
+                            SubfolderEventArgs eve = new SubfolderEventArgs(j.FolderUniqueId1, j.FolderUniqueId2, "", "");
+                            subFolderDeleted(j, eve);
 
                             checkFolderDeleting = true;
                         }
@@ -119,16 +119,16 @@ namespace ExMixedFolders
 			bool checkMixedFolders = false;
 			try
 			{
-				lock (KbUXzA01QC)
+				lock (mixJobsLock)
 				{
-                    for (int i = 0; i < MVuDPsCD5G.Count(); i++)
+                    for (int i = 0; i < mixJobs.Count(); i++)
                     {
                         if (!service_is_running)
                         {
                             break;
                         }
 
-                        MixJob j = MVuDPsCD5G[i];
+                        MixJob j = mixJobs[i];
 
                         if (CheckFolderDeleting(j))
                         {
@@ -212,7 +212,7 @@ namespace ExMixedFolders
             }
 
             // define retry strategy
-            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = RetryFactory.GetPolicy<ServiceLocalException>(m8eZvvPakfevwR0hZwP(13874) + info);
+            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = RetryFactory.MakeEWSRetryPolicyL3(m8eZvvPakfevwR0hZwP(13874) + info);
             policy.Retrying += RetryFactory.policy_Retrying;
 
             result = policy.ExecuteAction(() => { return Folder.Bind(s, id, pset); });
@@ -227,7 +227,7 @@ namespace ExMixedFolders
         public static async Task<Folder> FolderBindAsync(ExchangeService s, FolderId id, PropertySet pset, string info = "")
         {
             // define retry strategy
-            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = RetryFactory.GetPolicy<ServiceLocalException>(info);
+            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = RetryFactory.MakeEWSRetryPolicyL3(info);
             policy.Retrying += RetryFactory.policy_Retrying;
 
             try
@@ -263,14 +263,14 @@ namespace ExMixedFolders
         public static async Task<Item> ItemBindAsync(ExchangeService s, ItemId id, PropertySet pset, string info = "")
         {
             // define retry strategy
-            info = RetryFactory.SetCalledInfo(info, s);
+            if (string.IsNullOrEmpty(info)) info = s.Url.ToString();
 
-            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = RetryFactory.GetPolicy<ServiceLocalException>(info);
+            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = RetryFactory.MakeEWSRetryPolicyL3(info);
             policy.Retrying += RetryFactory.policy_Retrying;
 
             try
             {
-                Item item = policy.ExecuteAction(() => { return EmailMessage.BindAsync(s, id, pset); }).Result;
+                Item item = policy.ExecuteAction(() => { return Item.Bind(s, id, pset); });
 
                 return await System.Threading.Tasks.Task.FromResult<Item>(item);
             }

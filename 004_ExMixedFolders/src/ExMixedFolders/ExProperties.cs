@@ -89,7 +89,7 @@ namespace ExMixedFolders
 			propPidTagLastModificationTime = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "ExMixedFoldersPidTagLastModificationTime", MapiPropertyType.SystemTime);
 			propVersion = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "ExMixedFoldersVersion", MapiPropertyType.Integer);
 			propCleanedPrivate = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.PublicStrings, "ExMixedFoldersCleanedPrivate", MapiPropertyType.Boolean);
-			extended_properties = ExMixedFolders.PropertyInformation.KnownExtendedProperties.Instance().GetAllPropertyDefinitions();
+			extended_properties = ExMixedFolders.PropertyInformation.KnownExtendedProperties.Instance.GetAllPropertyDefinitions();
 		}
 
     } // class : ExProperties

@@ -181,7 +181,7 @@ namespace ExMixedFolders
 
             foreach (ExtendedPropertyDefinition property in ExProperties.extended_properties)
             {
-                KnownExtendedPropertyInfo? info = KnownExtendedProperties.Instance().GetKnownExtendedPropertyInfo(property);
+                KnownExtendedPropertyInfo? info = KnownExtendedProperties.Instance.GetKnownExtendedPropertyInfo(property);
                 string areas = "";
                 string canonicalNames = "";
                 string references = "";

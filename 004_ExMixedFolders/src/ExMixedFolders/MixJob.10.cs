@@ -30,7 +30,7 @@ namespace ExMixedFolders
 
             try
             {
-                SyncFolderHierarchy((ExchangeService)PrepareService(GetService(C6YS4uWecS)), (ExchangeService)PrepareService(GetService(IADSbVqyFp)), kAcSE64vPC, A4ISWVvBi5, true, Direction == 1);
+                MixSubfolders((ExchangeService)PrepareService(GetService(C6YS4uWecS)), (ExchangeService)PrepareService(GetService(IADSbVqyFp)), kAcSE64vPC, A4ISWVvBi5, true, Direction == 1);
                 p7gShfrevp = true;
             }
             catch (AggregateException ex)

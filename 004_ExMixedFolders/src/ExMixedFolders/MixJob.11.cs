@@ -20,9 +20,9 @@ namespace ExMixedFolders
                 try
                 {
                     sourceFolder = new ExFolder(sourceService, sourceFolderId);
-                    if (sourceFolder.ParentFolder != null)
+                    if (sourceFolder.Folder() != null)
                     {
-                        Log(String.Format("Mixfolder: Syncparentfolderpermissions: {0}", sourceFolder.ParentFolder.DisplayName), Logger.loglevel.info);
+                        Log(String.Format("Mixfolder: Syncparentfolderpermissions: {0}", sourceFolder.Folder().DisplayName), Logger.loglevel.info);
                     }
                 }
                 catch (ServiceResponseException ex)
@@ -78,15 +78,15 @@ namespace ExMixedFolders
 
                 try
                 {
-                    Log(String.Format("Mixfolder: Folder2Folder (Sub): {0}", ibntE6ZB06), Logger.loglevel.debug3);
+                    Log(String.Format("Mixfolder: Folder2Folder (Sub): {0}", FolderPath1), Logger.loglevel.debug3);
 
-                    foreach (ExFolder sourceItem in sourceFolder.GetFoldersUnderThis(GVPSoSAEBb))
+                    foreach (ExFolder sourceItem in sourceFolder.GetChildren(GVPSoSAEBb))
                     {
                         if (!ExMixedFoldersService.service_is_running)
                         {
                             break;
                         }
-                        if (CanSyncSubfolder(sourceService, sourceItem.ParentFolder, SMixJobID, Direction == 3, GetFolderName(sourceItem.ParentFolder)) == false)
+                        if (CanSyncSubfolder(sourceService, sourceItem.Folder(), SMixJobID, Direction == 3, getWellKnownFolderName(sourceItem.Folder())) == false)
                         {
                             continue;
                         }
@@ -95,13 +95,13 @@ namespace ExMixedFolders
                         SearchFilter isequal = new SearchFilter.SearchFilterCollection(LogicalOperator.And, new SearchFilter[]
                         {
                         GVPSoSAEBb
-                        , new SearchFilter.IsEqualTo(FolderSchema.DisplayName, sourceItem.ParentFolder.DisplayName)});
-                        foreach (ExFolder targetItem in targetFolder.GetFoldersUnderThis(isequal))
+                        , new SearchFilter.IsEqualTo(FolderSchema.DisplayName, sourceItem.Folder().DisplayName)});
+                        foreach (ExFolder targetItem in targetFolder.GetChildren(isequal))
                         {
-                            if (sourceItem.ParentFolder.DisplayName == targetItem.ParentFolder.DisplayName)
+                            if (sourceItem.Folder().DisplayName == targetItem.Folder().DisplayName)
                             {
                                 exists2Target = true;
-                                existing2Target = targetItem.ParentFolder;
+                                existing2Target = targetItem.Folder();
                                 break;
                             }
                         }
@@ -110,12 +110,12 @@ namespace ExMixedFolders
                         {
                             if (exists2Target == false)
                             {
-                                Log(String.Format("Mixfolder: Subfolder not found in target (Sub): {0}", ExMixedFoldersService.GetFolderPath(sourceItem.ParentFolder)), Logger.loglevel.debug);
+                                Log(String.Format("Mixfolder: Subfolder not found in target (Sub): {0}", ExFolder.FolderPath(sourceItem.Folder())), Logger.loglevel.debug);
                                 int myretval = 1;
-                                if (drfS0Urhxc != null)
+                                if (OnBeforeSubfolderCreate != null)
                                 {
-                                    SubfolderEventArgs e = new SubfolderEventArgs(sourceItem.Id.UniqueId, "", "", sourceItem.Id.UniqueId);
-                                    drfS0Urhxc(this, e);
+                                    SubfolderEventArgs e = new SubfolderEventArgs(sourceItem.Folderid.UniqueId, "", "", sourceItem.Folderid.UniqueId);
+                                    OnBeforeSubfolderCreate(this, e);
                                     myretval = e.retval;
                                 }
 
@@ -128,54 +128,54 @@ namespace ExMixedFolders
                                         if (uSRSGlQQOc != null)
                                         {
                                             uSRSGlQQOc(this, new SubfolderEventArgs(
-                                              sourceItem.Id.UniqueId
+                                              sourceItem.Folderid.UniqueId
                                               , "Folder does not exist anymore"
                                               , "Folder does not exist anymore"
-                                              , sourceItem.Id.UniqueId));
+                                              , sourceItem.Folderid.UniqueId));
                                         }
 
                                         if (!keepFolder)
                                         {
-                                            Folder deletedFolder = ExMixedFoldersService.FolderBind(targetService, new FolderId(sourceItem.Id.UniqueId), new PropertySet(BasePropertySet.IdOnly, new PropertyDefinitionBase[] { FolderSchema.DisplayName }), "");
+                                            Folder deletedFolder = ExMixedFoldersService.FolderBind(targetService, new FolderId(sourceItem.Folderid.UniqueId), new PropertySet(BasePropertySet.IdOnly, new PropertyDefinitionBase[] { FolderSchema.DisplayName }), "");
                                             DeleteFolder(deletedFolder, DeleteMode.SoftDelete);
                                         }
                                         else
                                         {
-                                            Log(String.Format("Mixfolder: Subfolder kept (Sub): {0}", ExMixedFoldersService.GetFolderPath(sourceItem.ParentFolder)), Logger.loglevel.debug);
+                                            Log(String.Format("Mixfolder: Subfolder kept (Sub): {0}", ExFolder.FolderPath(sourceItem.Folder())), Logger.loglevel.debug);
                                         }
                                     }
                                 }
                                 else if (myretval != 1)
                                 {
-                                    Log(String.Format("Mixfolder: Subfolder skipped (Sub): {0}", ExMixedFoldersService.GetFolderPath(sourceItem.ParentFolder)), Logger.loglevel.debug);
+                                    Log(String.Format("Mixfolder: Subfolder skipped (Sub): {0}", ExFolder.FolderPath(sourceItem.Folder())), Logger.loglevel.debug);
                                 }
 
                                 if (myretval == 1)
                                 {
-                                    Log(String.Format("Mixfolder: Create Subfolder (Sub): {0}", ExMixedFoldersService.GetFolderPath(sourceItem.ParentFolder)), Logger.loglevel.info);
-                                    string folderClass = sourceItem.ParentFolder.FolderClass;
+                                    Log(String.Format("Mixfolder: Create Subfolder (Sub): {0}", ExFolder.FolderPath(sourceItem.Folder())), Logger.loglevel.info);
+                                    string folderClass = sourceItem.Folder().FolderClass;
                                     if (folderClass != null && folderClass.StartsWith("IPF.Contact"))
                                     {
                                         ContactsFolder contactsFolder = new ContactsFolder(targetService);
-                                        CreateContactsFolder(targetFolderId, sourceItem.ParentFolder, contactsFolder);
+                                        CreateContactsFolder(targetFolderId, sourceItem.Folder(), contactsFolder);
                                         existing2Target = contactsFolder;
                                     }
                                     else if (folderClass != null && folderClass.StartsWith("IPF.Appointment"))
                                     {
                                         CalendarFolder calendarFolder = new CalendarFolder(targetService);
-                                        CreateCalendarFolder(targetFolderId, sourceItem.ParentFolder, calendarFolder);
+                                        CreateCalendarFolder(targetFolderId, sourceItem.Folder(), calendarFolder);
                                         existing2Target = calendarFolder;
                                     }
                                     else if (folderClass != null && folderClass.StartsWith("IPF.Task"))
                                     {
                                         TasksFolder taskFolder = new TasksFolder(targetService);
-                                        CreateTasksFolder(targetFolderId, sourceItem.ParentFolder, taskFolder);
+                                        CreateTasksFolder(targetFolderId, sourceItem.Folder(), taskFolder);
                                         existing2Target = taskFolder;
                                     }
                                     else
                                     {
                                         existing2Target = new Folder(targetService);
-                                        CleaneOutlookFolderAndCreate(targetFolderId, sourceItem.ParentFolder, existing2Target);
+                                        CleaneOutlookFolderAndCreate(targetFolderId, sourceItem.Folder(), existing2Target);
                                     }
                                     exists2Target = true;
                                 }
@@ -190,23 +190,23 @@ namespace ExMixedFolders
                                     {
                                         srcPath = existing2Target.DisplayName.Substring(0, 1);
                                     }
-                                    SyncFolderSettings(sourceItem.ParentFolder, existing2Target);
+                                    SyncFolderSettings(sourceItem.Folder(), existing2Target);
 
                                     if (sourcesecondtime)
                                     {
                                         pFqSKTdZMa(this, new SubfolderEventArgs(
                                           existing2Target.Id.UniqueId
-                                          , sourceItem.Id.UniqueId
+                                          , sourceItem.Folderid.UniqueId
                                           , srcPath
                                           , existing2Target.Id.UniqueId));
                                     }
                                     else
                                     {
                                         pFqSKTdZMa(this, new SubfolderEventArgs(
-                                          sourceItem.Id.UniqueId
+                                          sourceItem.Folderid.UniqueId
                                           , existing2Target.Id.UniqueId
                                           , srcPath
-                                          , sourceItem.Id.UniqueId));
+                                          , sourceItem.Folderid.UniqueId));
                                     }
                                 }
                                 else
@@ -217,7 +217,7 @@ namespace ExMixedFolders
                         }
                         catch (Exception ex)
                         {
-                            Log(String.Format("Error in Mixfolders, Subfolder (E3): {0} {1}", ex.Message, ExMixedFoldersService.GetFolderPath(sourceItem.ParentFolder)), Logger.loglevel.info);
+                            Log(String.Format("Error in Mixfolders, Subfolder (E3): {0} {1}", ex.Message, ExFolder.FolderPath(sourceItem.Folder())), Logger.loglevel.info);
                             throw;
                         }
                     }
@@ -237,18 +237,18 @@ namespace ExMixedFolders
                     }
                     else
                     {
-                        HandleKnownErrors(se, "Error in Mixfolders, ContinueWithSync (E4): ");
+                        HandleMixException(se, "Error in Mixfolders, ContinueWithSync (E4): ");
                     }
                 }
                 catch (Exception ex)
                 {
-                    HandleKnownErrors(ex, "Error in Mixfolders, ContinueWithSync (E4): ");
+                    HandleMixException(ex, "Error in Mixfolders, ContinueWithSync (E4): ");
                 }
             }
             catch (Exception ex)
             {
                 Log(String.Format("Error in Mixfolders, Folder2Folder (E3P-1): {0}", ex.Message), Logger.loglevel.info);
-                HandleKnownErrors(ex, "Error in Mixfolders, ContinueWithSync (E4): ");
+                HandleMixException(ex, "Error in Mixfolders, ContinueWithSync (E4): ");
             }
         }
         #endregion

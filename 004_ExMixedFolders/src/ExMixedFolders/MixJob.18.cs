@@ -23,7 +23,7 @@ namespace ExMixedFolders {
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void MixMeetingMessage(MeetingMessage source, EmailMessage target, bool option) {
-			YIO7vneru8(source, target, option);
+			CopyExtendedProperties(source, target, option);
 			try {
 				taF4IRqpa9jjPas1kgg(target, oB3YCMqTLmpTIZ1eNp0(source));
 			} catch {
@@ -89,12 +89,12 @@ namespace ExMixedFolders {
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void MixContactGroup(ContactGroup source, ContactGroup target, bool option) {
-			YIO7vneru8(source, target, option);
+			CopyExtendedProperties(source, target, option);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void MixContactGroupToEmail(ContactGroup source, EmailMessage target, bool option) {
-			YIO7vneru8(source, target, option);
+			CopyExtendedProperties(source, target, option);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -185,7 +185,7 @@ namespace ExMixedFolders {
 				Iv1ZRLqNheQ300BgpLV(target, go1AiTqAmm2nI7iP7kl(source));
 			} catch {
 			}
-			YIO7vneru8(source, target, option);
+			CopyExtendedProperties(source, target, option);
 		}
 	}
 }

@@ -6,7 +6,6 @@ namespace ExMixedFolders
     /// <summary>
     /// Representa una tarea de Sincronización de elementos entre Office 365 y Exchange Server.
     /// </summary>
-    [Serializable]
     public partial class MixJob
     {
         #region << Metodos Internos >>
@@ -57,21 +56,21 @@ namespace ExMixedFolders
                         object mSADT = null;
                         object mSADN = null;
                         object mSADA = null;
-                        if (mIte.TryGetProperty(PropertyInformation.KnownExtendedProperties.PidTagSenderAddressType, out mSADT) &&
-                            mIte.TryGetProperty(PropertyInformation.KnownExtendedProperties.PidTagSenderName, out mSADN) &&
-                            mIte.TryGetProperty(PropertyInformation.KnownExtendedProperties.PidTagSenderEmailAddress, out mSADA))
+                        if (mIte.TryGetProperty(PropertyInformation.KnownExtendedProperties.Instance.PidTagSenderAddressType, out mSADT) &&
+                            mIte.TryGetProperty(PropertyInformation.KnownExtendedProperties.Instance.PidTagSenderName, out mSADN) &&
+                            mIte.TryGetProperty(PropertyInformation.KnownExtendedProperties.Instance.PidTagSenderEmailAddress, out mSADA))
                         {
                             mNew.From = new EmailAddress(mSADN.ToString(), mSADA.ToString(), mSADT.ToString());
                         }
                         // Consultamos Dirección del Remitente.
-                        else if (mIte.TryGetProperty(PropertyInformation.KnownExtendedProperties.PidTagSenderEmailAddress, out mSADA))
+                        else if (mIte.TryGetProperty(PropertyInformation.KnownExtendedProperties.Instance.PidTagSenderEmailAddress, out mSADA))
                         {
                             // Consultamos Nombre del Remitente.
-                            mIte.TryGetProperty(PropertyInformation.KnownExtendedProperties.PidTagSenderName, out mSADN);
+                            mIte.TryGetProperty(PropertyInformation.KnownExtendedProperties.Instance.PidTagSenderName, out mSADN);
                             mNew.From = new EmailAddress(mSADA.ToString());
                         }
                         // Consultamos Dirección SMTP.
-                        else if (mIte.TryGetProperty(PropertyInformation.KnownExtendedProperties.PidTagSenderSmtpAddress, out mSADA))
+                        else if (mIte.TryGetProperty(PropertyInformation.KnownExtendedProperties.Instance.PidTagSenderSmtpAddress, out mSADA))
                         {
                             mNew.From = new EmailAddress(mSADA.ToString());
                         }

@@ -4,7 +4,6 @@ using Microsoft.Exchange.WebServices.Data;
 using System;
 using System.Linq;
 using System.Reflection;
-using static ExMixedFolders.Helper.Helper;
 using static global::ExMixedFolders.Logging.Logger;
 
 namespace ExMixedFolders
@@ -23,12 +22,6 @@ namespace ExMixedFolders
             try
             {
                 vcontact2.JobTitle = vcontact1.JobTitle;
-            }
-            catch { }
-
-            try
-            {
-                vcontact2.Title = vcontact1.Title;
             }
             catch { }
 
@@ -125,7 +118,7 @@ namespace ExMixedFolders
                 {
                     try
                     {
-                        bool booleancheck = property.Name == vfilter.FilterField;
+                        bool booleancheck = property.Name == vfilter.Property;
 
                         if (!booleancheck) continue;
 
@@ -137,12 +130,12 @@ namespace ExMixedFolders
                         {
                             vresult = result.ToString();
 
-                            if (result.ToString().Contains(vfilter.FilterContent))
+                            if (result.ToString().Contains(vfilter.Value))
                             {
-                                return !vfilter.FilterNegate;
+                                return !vfilter.Invert;
                             }
 
-                            return vfilter.FilterNegate;
+                            return vfilter.Invert;
                         }
                     }
                     catch { }
@@ -154,7 +147,7 @@ namespace ExMixedFolders
                 throw;
             }
 
-            return vfilter.FilterNegate;
+            return vfilter.Invert;
         }
     }
 }

@@ -27,7 +27,7 @@ namespace ExMixedFolders
 				view.OffsetBasePoint = OffsetBasePoint.Beginning;
 				SearchFilter searchFilter1 = new SearchFilter.IsEqualTo(property, displayname);
 				FindFoldersResults findResults;
-				var policy = RetryFactory.SetConstant(RetryStrategie.StBlindExchange);
+				var policy = RetryFactory.MakeEWSRetryPolicyL1("BlindExchange");
 				policy.Retrying += RetryFactory.policy_Retrying;
 				findResults = policy.ExecuteAction(() =>
 				{
@@ -48,7 +48,7 @@ namespace ExMixedFolders
 					id = f.Id.UniqueId;
 					break;
 				}
-				if (string.IsNullOrEmpty(id) && findResults.MoreItemsAvailable)
+				if (string.IsNullOrEmpty(id) && findResults.MoreAvailable)
 				{
 					result = GetRefIdFromName(targetparentfolderId, displayname, offset, service, property);
 				}
@@ -99,17 +99,17 @@ namespace ExMixedFolders
 			try
 			{
 				object x;
-				_sourceitem.TryGetProperty(Known.PidTagSearchKey, out x);
+				_sourceitem.TryGetProperty(KnownExtendedProperties.Instance.PidTagSearchKey, out x);
 				if (x != null)
 				{
 					Folder folder = ExMixedFoldersService.FolderBind(_sourceservice, _sourcefolderId, PropertySet.IdOnly, "");
 					ItemView view = new ItemView(100, 0);
 					view.Traversal = ItemTraversal.Shallow;
-					view.PropertySet = new PropertySet(BasePropertySet.IdOnly, new PropertyDefinitionBase[] { Known.PidTagSearchKey, ExMixedFoldersLinkId });
+					view.PropertySet = new PropertySet(BasePropertySet.IdOnly, new PropertyDefinitionBase[] { KnownExtendedProperties.Instance.PidTagSearchKey, ExMixedFoldersLinkId });
 					view.OffsetBasePoint = OffsetBasePoint.Beginning;
 					string afilter = Convert.ToBase64String((byte[])x);
-					SearchFilter searchFilter1 = new SearchFilter.IsEqualTo(Known.PidTagSearchKey, afilter);
-					var policy = RetryFactory.SetConstant(RetryStrategie.StBlindExchange);
+					SearchFilter searchFilter1 = new SearchFilter.IsEqualTo(KnownExtendedProperties.Instance.PidTagSearchKey, afilter);
+					var policy = RetryFactory.MakeEWSRetryPolicyL1("BlindExchange");
 					policy.Retrying += RetryFactory.policy_Retrying;
 					FindItemsResults<Item> findResults = policy.ExecuteAction(() =>
 					{
@@ -124,7 +124,7 @@ namespace ExMixedFolders
 							Log("_found_more_than_one_Item_entry_want_to_update_desturd_ref_same_item", Logger.loglevel.debug);
 							foreach (var item in findResults.Items)
 							{
-								if (ExMixedFoldersService.WHCompare(item.Id.UniqueId, _sourceitem.Id.UniqueId))
+								if (string.Equals(item.Id.UniqueId, _sourceitem.Id.UniqueId))
 								{
 									byte[] itemref;
 									if ((sync && item.TryGetProperty(ExMixedFoldersLinkId, out itemref)))
@@ -133,7 +133,7 @@ namespace ExMixedFolders
 										{
 											Log("_message_ref_already_set_maybe_copy", Logger.loglevel.debug);
 											byte[] guid = Convert.FromBase64String(Guid.NewGuid().ToString("N"));
-											_sourceitem.SetExtendedProperty(Known.PidTagSearchKey, guid);
+											_sourceitem.SetExtendedProperty(KnownExtendedProperties.Instance.PidTagSearchKey, guid);
 											_sourceitem.RemoveExtendedProperty(ExMixedFoldersLinkId);
 											try
 											{
@@ -160,8 +160,8 @@ namespace ExMixedFolders
 								{
 									if (!sync)
 									{
-										DeleteItem(item, DeleteMode.SoftDelete);
-										ExMixedFoldersService.ServiceExMixedFolders.items_links.Remove(item.Id.UniqueId, folder.Id.UniqueId);
+										DeleteJobItem(item, DeleteMode.SoftDelete);
+										ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkSetRemove(item.Id.UniqueId, folder.Id.UniqueId);
 										result = true;
 									}
 								}
@@ -171,11 +171,11 @@ namespace ExMixedFolders
 						{
 							Log("_found_more_than_one_Item_entry_want_to_create_new_Link", Logger.loglevel.debug);
 							byte[] guid = Convert.FromBase64String(Guid.NewGuid().ToString("N"));
-							_sourceitem.SetExtendedProperty(Known.PidTagSearchKey, guid);
+							_sourceitem.SetExtendedProperty(KnownExtendedProperties.Instance.PidTagSearchKey, guid);
 							_sourceitem.RemoveExtendedProperty(ExMixedFoldersLinkId);
 							try
 							{
-								UpdateItem(_sourceitem, ConflictResolutionMode.AutoResolve, 0);
+								MoveItem(_sourceitem, ConflictResolutionMode.AutoResolve, 0);
 								result = true;
 							}
 							catch (ServiceResponseException e)
@@ -211,7 +211,7 @@ namespace ExMixedFolders
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void DeleteFolder(Folder folder, DeleteMode mode = DeleteMode.SoftDelete)
 		{
-			var policy = RetryFactory.SetConstant(RetryStrategie.StBlindExchange);
+			var policy = RetryFactory.MakeEWSRetryPolicyL1("BlindExchange");
 			policy.Retrying += RetryFactory.policy_Retrying;
 			policy.ExecuteAction(() =>
 			{
@@ -223,7 +223,7 @@ namespace ExMixedFolders
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void UpdateFolder(Folder folder)
 		{
-			var policy = RetryFactory.SetConstant(RetryStrategie.StBlindExchangeLonger);
+			var policy = RetryFactory.MakeEWSRetryPolicyL2("BlindExchangeLonger");
 			policy.Retrying += RetryFactory.policy_Retrying;
 			policy.ExecuteAction(() =>
 			{
@@ -235,7 +235,7 @@ namespace ExMixedFolders
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void SaveFolder(Folder folder, FolderId parentfolderId)
 		{
-			var policy = RetryFactory.SetConstant(RetryStrategie.StBlindExchange);
+			var policy = RetryFactory.MakeEWSRetryPolicyL1("BlindExchange");
 			policy.Retrying += RetryFactory.policy_Retrying;
 			policy.ExecuteAction(() =>
 			{
@@ -253,7 +253,7 @@ namespace ExMixedFolders
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void DeleteItemById(ExchangeService service, ItemId itemid, DeleteMode mode, string loginfo)
 		{
-			var policy = RetryFactory.SetConstant(RetryStrategie.StBlindExchange);
+			var policy = RetryFactory.MakeEWSRetryPolicyL1("BlindExchange");
 			policy.Retrying += RetryFactory.policy_Retrying;
 			try
 			{

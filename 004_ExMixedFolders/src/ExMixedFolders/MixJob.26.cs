@@ -39,7 +39,7 @@ namespace ExMixedFolders
             }
             if (isAppointment)
             {
-                if ((int)item._GetService()._EwsMajorVersion() >= 4) // Exchange2007 doesnt support SendCancellation -> ArgumentException
+                if ((int)((Item)item).Service.RequestedServerVersion >= 4) // Exchange2007 doesnt support SendCancellation -> ArgumentException
                     canSendCancellations = true;
                 else
                     canSendCancellations = false;
@@ -51,18 +51,18 @@ namespace ExMixedFolders
                 // Catch ArgumentException from Exchange 2007
                 try
                 {
-                    if ((int)(item._GetService()._EwsMajorVersion()) < 4)
+                    if ((int)(((Item)item).Service.RequestedServerVersion) < 4)
                     { ((dynamic)item).Delete(mode); }
                     else
                         ((dynamic)item).Delete(mode, true);
                 }
                 catch (ArgumentException)
                 {
-                    var service = (ExchangeService)item._GetService();
-                    if ((int)(service._EwsMajorVersion()) >= 4)
+                    var service = ((Item)item).Service;
+                    if ((int)(service.RequestedServerVersion) >= 4)
                     {
                         service.DeleteItems(
-                            new ItemId[] { (ItemId)item._UniqueId() },
+                            new ItemId[] { ((Item)item).Id },
                             mode,
                             SendCancellationsMode.SendToNone,
                             AffectedTaskOccurrence.AllOccurrences,
@@ -72,7 +72,7 @@ namespace ExMixedFolders
                     else
                     {
                         service.DeleteItems(
-                            new ItemId[] { (ItemId)item._UniqueId() },
+                            new ItemId[] { ((Item)item).Id },
                             mode,
                             SendCancellationsMode.SendToNone,
                             AffectedTaskOccurrence.AllOccurrences
@@ -95,14 +95,14 @@ namespace ExMixedFolders
             string loginfo
         )
         {
-            RetryPolicy policy = RetryFactory.PolicyRemovePublicFolderItem;
+            RetryPolicy policy = RetryFactory.MakeEWSRetryPolicyL1("PolicyRemovePublicFolderItem");
             policy.Retrying += RetryFactory.policy_Retrying;
             try
             {
                 policy.ExecuteAction(() =>
                 {
                     // Delete the item.
-                    item.Delete(mode, SendCancellationsMode.SendToNone);
+                    if (item is Appointment) ((Appointment)item).Delete(mode, SendCancellationsMode.SendToNone); else item.Delete(mode);
                 });
             }
             catch
@@ -128,7 +128,7 @@ namespace ExMixedFolders
             FileAttachment attachment
         )
         {
-            RetryPolicy policy = RetryFactory.PolicyLoadAttachement;
+            RetryPolicy policy = RetryFactory.MakeEWSRetryPolicyL1("PolicyLoadAttachement");
 
             policy.Retrying += RetryFactory.policy_Retrying;
 
@@ -145,7 +145,7 @@ namespace ExMixedFolders
             PropertySet psPropset
         )
         {
-            RetryPolicy policy = RetryFactory.PolicyLoadItemAttachment;
+            RetryPolicy policy = RetryFactory.MakeEWSRetryPolicyL1("PolicyLoadItemAttachment");
             policy.Retrying += RetryFactory.policy_Retrying;
 
             policy.ExecuteAction(new Action(() =>
@@ -158,7 +158,7 @@ namespace ExMixedFolders
 
         public static void LoadProperties4Item(Item item, PropertySet psPropset)
         {
-            RetryPolicy policy = RetryFactory.PolicyLoadPropertiesForItem;
+            RetryPolicy policy = RetryFactory.MakeEWSRetryPolicyL1("PolicyLoadPropertiesForItem");
             policy.Retrying += RetryFactory.policy_Retrying;
 
             policy.ExecuteAction(new Action(() =>
@@ -176,7 +176,7 @@ namespace ExMixedFolders
         /// <param name="psPropset">Propertyset</param>
         public static void LoadItem(Item item, PropertySet psPropset)
         {
-            RetryPolicy policy = RetryFactory.PolicyLoadItem;
+            RetryPolicy policy = RetryFactory.MakeEWSRetryPolicyL1("PolicyLoadItem");
             policy.Retrying += RetryFactory.policy_Retrying;
 
             policy.ExecuteAction(new Action(() =>
@@ -192,7 +192,7 @@ namespace ExMixedFolders
             PropertySet psPropset
         )
         {
-            RetryPolicy policy = RetryFactory.PolicyLoadPropertiesForFolder;
+            RetryPolicy policy = RetryFactory.MakeEWSRetryPolicyL1("PolicyLoadPropertiesForFolder");
             policy.Retrying += RetryFactory.policy_Retrying;
             policy.ExecuteAction(new Action(() =>
             {
@@ -209,7 +209,7 @@ namespace ExMixedFolders
         {
             try
             {
-                RetryPolicy policy = RetryFactory.PolicyMoveItem();   //Mobility might disconnect momentarily
+                RetryPolicy policy = RetryFactory.MakeEWSRetryPolicyL2("PolicyMoveItem");   //Mobility might disconnect momentarily
                 policy.Retrying += RetryFactory.policy_Retrying;
                 policy.ExecuteAction(new Action(() =>
                 {
@@ -249,7 +249,7 @@ namespace ExMixedFolders
                     foreach (PropertyDefinitionBase propDef in ex.Response.ErrorProperties)
                     {
                         QEVDORNYin($"Item '{invItemId}' contains invalid extended property (or corrupted data) '{propDef}', counter:{counter}", Logger.loglevel.debug);
-                        bool isLoaded = item.IsPropertyLoaded((ExtendedPropertyDefinition)propDef);
+                        bool isLoaded = item.GetLoadedPropertyDefinitions().Contains(propDef);
                     }
                     if (counter < 3) { MoveItem(fid, item, counter = counter + 1); }
                     else { QEVDORNYin($"Item '{invItemId}' contains invalid extended property (or corrupted data) '{ex.ToString()}', counter:{counter}", Logger.loglevel.info); throw; }
@@ -257,11 +257,11 @@ namespace ExMixedFolders
                 else if (ex.ErrorCode== Microsoft.Exchange.WebServices.Data.ServiceError.ErrorTimeZone)
                 {
                     Folder destFolder = null;
-                    if (item._GetService()._EwsMajorVersion() > 3)
-                        destFolder = ExMixedFoldersService.FolderBind((ExchangeService)item._GetService(), fid, new PropertySet(FolderSchema.WellKnownFolderName, FolderSchema.DisplayName), "");
+                    if ((int)item.Service.RequestedServerVersion > 3)
+                        destFolder = ExMixedFoldersService.FolderBind(((Item)item).Service, fid, new PropertySet(FolderSchema.WellKnownFolderName, FolderSchema.DisplayName), "");
                     else
-                        destFolder = ExMixedFoldersService.FolderBind((ExchangeService)item._GetService(), fid, new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
-                    if (eQdDaJU6JS(destFolder, WellKnownFolderName.DeletedItems))
+                        destFolder = ExMixedFoldersService.FolderBind(((Item)item).Service, fid, new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
+                    if (getWellKnownFolderName(destFolder) == WellKnownFolderName.DeletedItems)
                     { 
                         QEVDORNYin(string.Format("Destination Folder '{0}' is a calendar, but item '{1}' cannot be moved there.", destFolder.DisplayName, item.Id.ToString()), Logger.loglevel.error);
                         throw;
@@ -276,7 +276,7 @@ namespace ExMixedFolders
                 {
                     if (ex.Message == @"Invalid recipients in specified list of recipients. Error Message: Global Address List could not be used for this action. Please use a single Mailbox")
                     {
-                        ((Microsoft.Exchange.WebServices.Data.Appointment)item)._LegacyFreeBusyStatus(Microsoft.Exchange.WebServices.Data.LegacyFreeBusyStatus.NoData);
+                        ((Microsoft.Exchange.WebServices.Data.Appointment)item).LegacyFreeBusyStatus = Microsoft.Exchange.WebServices.Data.LegacyFreeBusyStatus.NoData;
                         if (counter < 3) { MoveItem(fid, item, counter = counter + 1); }
                         else { var invItemId = item.Id.ToString(); QEVDORNYin($"'{invItemId}' contains invalid recipient of blocked senders, counter:{counter}", Logger.loglevel.info); throw; }
                     } else
@@ -323,7 +323,7 @@ namespace ExMixedFolders
                 isAppointment = true;
             }
             if (isAppointment)
-                appointment.Move(fid, SendInvitationsMode.SendToNone);
+                appointment.Move(fid);
             else
                 item.Move(fid);
         }
@@ -332,7 +332,7 @@ namespace ExMixedFolders
                 Item item
             )
         {
-            AwOlNQI9qc(item, ConflictResolutionMode.AutoResolve, 0);
+            MoveItem(item, ConflictResolutionMode.AutoResolve, 0);
         }
 
     }

@@ -12,7 +12,7 @@ namespace ExMixedFolders
       {
         try
         {
-          var policy = RetryFactory.Instance.RetryPolicy;
+          var policy = RetryFactory.MakeEWSRetryPolicyL1("MoveItem");
           policy.Retrying += RetryFactory.policy_Retrying;
           policy.ExecuteAction(() => MoveItemPlain(item, mode));
           policy.Retrying -= RetryFactory.policy_Retrying;
@@ -32,7 +32,7 @@ namespace ExMixedFolders
         }
         catch (ServiceResponseException e)
         {
-          if (e.ErrorCode == ServiceError.ErrorInvalidUpdatePropertyChange || e.ErrorCode == ServiceError.ErrorMoveCopyFailed)
+          if (e.ErrorCode == ServiceError.ErrorInvalidPropertyForOperation || e.ErrorCode == ServiceError.ErrorMoveCopyFailed)
           {
             var subject = item.Subject;
             foreach (var property in e.Response.ErrorProperties)
@@ -178,7 +178,7 @@ namespace ExMixedFolders
         if (folderItemLink1 != null)
         {
           item.SetExtendedProperty(ExMixedFoldersLinkId, folderItemLink1);
-          SaveItem(item);
+          UpdateItem(item);
           linkId = Convert.ToBase64String(folderItemLink1);
         }
         else
@@ -189,15 +189,15 @@ namespace ExMixedFolders
             linkId = Guid.NewGuid().ToString("D");
             folderItemLink1 = BytesFriedmanHash(linkId);
             savedItem.SetExtendedProperty(ExMixedFoldersLinkId, folderItemLink1);
-            SaveItem(savedItem);
+            UpdateItem(savedItem);
             linked = true;
             item.SetExtendedProperty(ExMixedFoldersLinkId, folderItemLink1);
-            SaveItem(item);
+            UpdateItem(item);
           }
           else
           {
             savedItem.SetExtendedProperty(ExMixedFoldersLinkId, folderItemLink1);
-            SaveItem(savedItem);
+            UpdateItem(savedItem);
             linked = true;
             linkId = Convert.ToBase64String(folderItemLink1);
           }
@@ -211,7 +211,7 @@ namespace ExMixedFolders
       private string MoveToSync(bool useMeetingWorkaround, FolderId linked_folder, FolderId fromfolder, ItemChange elem, ExtendedPropertyDefinition prop2, int offset, ExchangeService service_to, ExchangeService service_from)
       {
         string succ;
-        var policy = RetryFactory.Instance.RetryPolicy;
+        var policy = RetryFactory.MakeEWSRetryPolicyL1("MoveItem");
         policy.Retrying += RetryFactory.policy_Retrying;
         succ = policy.ExecuteAction(() => aev());
         policy.Retrying -= RetryFactory.policy_Retrying;

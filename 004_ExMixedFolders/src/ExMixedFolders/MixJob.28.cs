@@ -6,8 +6,6 @@ using System;
 using System.Linq;
 using ExMixedFolders.Logging;
 using ExMixedFolders.Helper;
-using ExMixedFolders.Interprocess;
-using ExMixedFolders.Security;
 using System.Threading;
 using System.Runtime.CompilerServices;
 
@@ -25,9 +23,9 @@ namespace ExMixedFolders
             object linkvalue = null;
 
             if (srcitem != null)
-                destid = GetLinkedDestId(targetMailboxAndfolderid, srcMailboxAndfolderid, srcitem);
+                destid = RetrieveItemId(targetMailboxAndfolderid, srcMailboxAndfolderid, srcitem);
             else
-                destid = GetLinkedDestIdBySrcId(targetMailboxAndfolderid, srcMailboxAndfolderid, ItemChange.ItemId.UniqueId);
+                destid = RetrieveItemId(targetMailboxAndfolderid, srcMailboxAndfolderid, ItemChange.ItemId.UniqueId);
 
             try
             {
@@ -42,18 +40,18 @@ namespace ExMixedFolders
                         }
                         catch (Exception ex)
                         {
-                            Logger.log(string.Concat("ExchangeHelper.Item.Bind链接的item不存在?错误:", ex.Message), Logger.loglevel.debug3);
+                            log(string.Concat("ExchangeHelper.Item.Bind链接的item不存在?错误:", ex.Message), Logger.loglevel.debug3);
                         }
 
                         if (destitem == null)
                         {
-                            Logger.log(string.Concat("链接的slave item没有找到 删除他 然后重新复制到从库:", ItemChange.Item.Subject), Logger.loglevel.debug);
+                            log(string.Concat("链接的slave item没有找到 删除他 然后重新复制到从库:", ItemChange.Item.Subject), Logger.loglevel.debug);
                         }
                     }
 
                     if ((ItemChange.ChangeType == ChangeType.Create && destitem != null) & Userbind && ItemChange.Item != null && ItemChange.Item.IsUnmodified && !ItemChange.Item.IsDraft && !ItemChange.Item.IsNew && (string.Equals(ItemChange.Item.GetType().FullName, "Microsoft.Exchange.WebServices.Data.MeetingRequest") || string.Equals(ItemChange.Item.GetType().FullName, "Microsoft.Exchange.WebServices.Data.MeetingMessage")))
                     {
-                        byte[] id1class = GetLinkKeyId(ItemChange.Item);
+                        byte[] id1class = GetSyncIdSafe(ItemChange.Item);
                         string id2 = Convert.ToBase64String(id1class);
 
                         Guid g = Guid.NewGuid();
@@ -63,17 +61,17 @@ namespace ExMixedFolders
 
                         UpdateItem(ItemChange.Item);
                         object searchkey = null;
-                        ItemChange.Item.TryGetProperty(new ExMixedFolders.PropertyInformation.KnownExtendedProperties().PidTagSearchKey, out searchkey);
+                        ItemChange.Item.TryGetProperty(ExMixedFolders.PropertyInformation.KnownExtendedProperties.Instance.PidTagSearchKey, out searchkey);
                         if (searchkey != null)
                         {
                             MeetingRequestHandling?.Invoke(this, new MeetingRequestEventArgs(Convert.ToBase64String((byte[])searchkey), id2, targetMailboxAndfolderid.UniqueId, srcMailboxAndfolderid.UniqueId));
                         }
                         else
                         {
-                            Logger.log("pidtagserach找不到", Logger.loglevel.info);
+                            log("pidtagserach找不到", Logger.loglevel.info);
                         }
                         SaveChangeKeyByFolderId(srcMailboxAndfolderid.UniqueId, destitem.Id, true);
-                        DeleteItem(destitem, DeleteMode.SoftDelete);
+                        DeleteJobItem(destitem, DeleteMode.SoftDelete);
                         id = "";
                         return id;
                     }
@@ -89,7 +87,7 @@ namespace ExMixedFolders
                                     if (item.Id.UniqueId != srcitem.Id.UniqueId)
                                     {
                                         destid = linkvalue.ToString();
-                                        Logger.log(string.Format("linked item found by link property"), Logger.loglevel.debug);
+                                        log(string.Format("linked item found by link property"), Logger.loglevel.debug);
                                     }
                                 }
                             }
@@ -101,15 +99,15 @@ namespace ExMixedFolders
                 }
                 else
                 {
-                    Logger.log(string.Format("no linked item and no link property"), Logger.loglevel.debug3);
+                    log(string.Format("no linked item and no link property"), Logger.loglevel.debug3);
                 }
             }
             catch (ServiceResponseException e)
             {
                 if (((int)e.ErrorCode) == 249)
-                    Logger.log(string.Format("error skip{0}code:{1}", e.Message, e.ErrorCode.ToString()), Logger.loglevel.debug);
+                    log(string.Format("error skip{0}code:{1}", e.Message, e.ErrorCode.ToString()), Logger.loglevel.debug);
                 else
-                    Logger.log(string.Format("error skip{0}code:{1}", e.Message, e.ErrorCode.ToString()), Logger.loglevel.error);
+                    log(string.Format("error skip{0}code:{1}", e.Message, e.ErrorCode.ToString()), Logger.loglevel.error);
                 destid = "";
             }
 
@@ -120,7 +118,7 @@ namespace ExMixedFolders
                 {
                     byte[] linkkeyid = null;
                     if (srcitem != null)
-                        linkkeyid = GetLinkKeyId(srcitem);
+                        linkkeyid = GetSyncIdSafe(srcitem);
                     else
                     {
                         object cc = SQLiteHelper.sqlitehelper.ExecuteScalar(string.Format("select linkid from {0} where srcid=@srcid"
@@ -145,7 +143,7 @@ namespace ExMixedFolders
                         view.OffsetBasePoint = OffsetBasePoint.Beginning;
 
                         var searchFilter1 = new SearchFilter.IsEqualTo(this.ExMixedFoldersLinkId, Convert.ToBase64String(linkkeyid));
-                        var rep = RetryFactory.GetRetryPolicy("RetryS3");
+                        var rep = RetryFactory.MakeEWSRetryPolicyL3("RetryS3");
                         rep.Retrying += RetryFactory.policy_Retrying;
                         var items = rep.ExecuteAction(() =>
                         f.folder.FindItems(searchFilter1, view));
@@ -153,7 +151,7 @@ namespace ExMixedFolders
                         if (items.Count() > 1)
                         {
                             var cid = srcitem.Subject;
-                            Logger.log(string.Concat("more than one item having the same linkkeyid:", cid), Logger.loglevel.error);
+                            log(string.Concat("more than one item having the same linkkeyid:", cid), Logger.loglevel.error);
                             int n = 0;
                             foreach (var item in items)
                             {
@@ -162,11 +160,11 @@ namespace ExMixedFolders
                                     Thread.Sleep(500);
                                     n++;
                                     var dditem = ExMixedFoldersService.ItemBind(service1, new ItemId(item.Id.UniqueId), new PropertySet(BasePropertySet.IdOnly, ItemSchema.Subject, this.ExMixedFoldersLinkId), "");
-                                    Logger.log(string.Concat(n, ":", dditem.Subject), Logger.loglevel.error);
-                                    byte[] ddlinkid = GetLinkKeyId(dditem);
+                                    log(string.Concat(n, ":", dditem.Subject), Logger.loglevel.error);
+                                    byte[] ddlinkid = GetSyncIdSafe(dditem);
                                     if (ddlinkid != null && ddlinkid.Length > 0)
                                     {
-                                        Logger.log(string.Concat(n, ":", Convert.ToBase64String(ddlinkid)), Logger.loglevel.debug);
+                                        log(string.Concat(n, ":", Convert.ToBase64String(ddlinkid)), Logger.loglevel.debug);
                                     }
                                 }
                                 catch
@@ -181,10 +179,10 @@ namespace ExMixedFolders
                                 break;
                             }
                             Item noneed = ExMixedFoldersService.ItemBind(service1, new ItemId(item.Id.UniqueId), new PropertySet(BasePropertySet.IdOnly, this.ExMixedFoldersLinkId), "");
-                            byte[] myitemlinkid = GetLinkKeyId(noneed);
+                            byte[] myitemlinkid = GetSyncIdSafe(noneed);
                             if (myitemlinkid == null)
                             {
-                                Logger.log(string.Format("linkid of found item not found"), Logger.loglevel.error);
+                                log(string.Format("linkid of found item not found"), Logger.loglevel.error);
                                 continue;
                             }
                             if (!myitemlinkid.SequenceEqual(linkkeyid))
@@ -203,18 +201,18 @@ namespace ExMixedFolders
                 }
                 catch (System.ArgumentException ex)
                 {
-                    Logger.log("validateguid" + ex.Message, Logger.loglevel.debug);
+                    log("validateguid" + ex.Message, Logger.loglevel.debug);
                     throw;
                 }
                 catch (Exception ex)
                 {
-                    if (IsFatalException(ex))
+                    if (IsExError(ex))
                         throw;
-                    Logger.log("validateguid" + ex.Message, Logger.loglevel.error);
+                    log("validateguid" + ex.Message, Logger.loglevel.error);
                 }
                 if (string.Equals(destid, ""))
                 {
-                    Logger.log(string.Format("serach folder new..."), Logger.loglevel.debug3);
+                    log(string.Format("serach folder new..."), Logger.loglevel.debug3);
                     destid = SearchMixedFolder(srcMailboxAndfolderid, srcitemid, service1, service2);
                 }
             }
@@ -225,7 +223,7 @@ namespace ExMixedFolders
                     Item destitem = ExMixedFoldersService.ItemBind(service1, new ItemId(destid), new PropertySet(BasePropertySet.IdOnly), "");
                     if (destitem == null)
                     {
-                        Logger.log("change process slave id not found", Logger.loglevel.debug);
+                        log("change process slave id not found", Logger.loglevel.debug);
                         SQLiteHelper.sqlitehelper.ExecuteNonQuery(string.Format("delete from {0} where srcid=@srcid and destfolderid=@destfolderid"
                         , ExMixedFoldersService.ServiceExMixedFolders.items_links), new SQLiteParameter("@srcid", destid), new SQLiteParameter("@destfolderid", targetMailboxAndfolderid.UniqueId));
                         destid = "";
@@ -239,7 +237,7 @@ namespace ExMixedFolders
                         {
                             if (((int)ex.ErrorCode) == 249)
                             {
-                                Logger.log("change process slave id not found", Logger.loglevel.debug);
+                                log("change process slave id not found", Logger.loglevel.debug);
                                 SQLiteHelper.sqlitehelper.ExecuteNonQuery(string.Format("delete from {0} where srcid=@srcid and destfolderid=@destfolderid"
                                     , ExMixedFoldersService.ServiceExMixedFolders.items_links), new SQLiteParameter("@srcid", destid), new SQLiteParameter("@destfolderid", targetMailboxAndfolderid.UniqueId));
                                 destid = "";
@@ -251,7 +249,7 @@ namespace ExMixedFolders
                 {
                     if (((int)e.ErrorCode) == 249)
                     {
-                        Logger.log("change process slave id not found", Logger.loglevel.debug);
+                        log("change process slave id not found", Logger.loglevel.debug);
                         SQLiteHelper.sqlitehelper.ExecuteNonQuery(string.Format("delete from {0} where srcid=@srcid and destfolderid=@destfolderid"
                                     , ExMixedFoldersService.ServiceExMixedFolders.items_links), new SQLiteParameter("@srcid", destid), new SQLiteParameter("@destfolderid", targetMailboxAndfolderid.UniqueId));
                         destid = "";
@@ -270,7 +268,7 @@ namespace ExMixedFolders
 
             if (flag == false)
             {
-                Logger.log("pidtag search key not needed", Logger.loglevel.debug3);
+                log("pidtag search key not needed", Logger.loglevel.debug3);
                 flag2 = "";
                 return flag2;
             }
@@ -278,12 +276,12 @@ namespace ExMixedFolders
             {
                 try
                 {
-                    flag2 = SearchFolderBySearchKey(srcmbandfolder, comitemid, service1, service2);
+                    flag2 = FindMatchingItemUniqueId(srcmbandfolder, comitemid, service1, service2);
                     return flag2;
                 }
                 catch (ArgumentException ex)
                 {
-                    Logger.log("serach folder by library..." + ex.Message, Logger.loglevel.debug);
+                    log("serach folder by library..." + ex.Message, Logger.loglevel.debug);
                     if (num >= 5)
                     {
                         flag2 = "";

@@ -26,8 +26,8 @@ public partial class MixJob
     {
         string ret = "";
         string result;
-        ExtendedPropertyDefinition a = KnownExtendedProperties.Singleton().PidTagSearchKey;
-        ExtendedPropertyDefinition a2 = KnownExtendedProperties.Singleton().PidTagSubject;
+        ExtendedPropertyDefinition a = KnownExtendedProperties.Instance.PidTagSearchKey;
+        ExtendedPropertyDefinition a2 = KnownExtendedProperties.Instance.PidTagSubject;
         Item origOrCopy = null;
 
         try
@@ -36,7 +36,7 @@ public partial class MixJob
         }
         catch (Exception ex)
         {
-            Mixfolders.Singleton().MyLogger.Log(String.Concat("Mix", ex), Logger.loglevel.debug);
+            Log(String.Concat("Mix", ex), Logger.loglevel.debug);
         }
 
         if (origOrCopy == null)
@@ -61,7 +61,7 @@ public partial class MixJob
 
                 String aorCopyKeyString = (String)ExMixedFolders.Helper.Base64.SkUrlDecode((Byte[])tryGetProperty);
                 SearchFilter p = new SearchFilter.IsEqualTo(a, aorCopyKeyString);
-                var policy = RetryFactory.RetryPolicy<ExserviceTransientErrorDetectionStrategy>();
+                var policy = RetryFactory.MakeEWSRetryPolicyL2("FindMatchingItemUniqueId");
                 policy.Retrying += new EventHandler<RetryingEventArgs>(ExMixedFolders.Helper.RetryFactory.policy_Retrying);
                 FindItemsResults<Item> f1A = policy.ExecuteAction(() => f1.FindItems(p, view));
                 policy.Retrying -= new EventHandler<RetryingEventArgs>(ExMixedFolders.Helper.RetryFactory.policy_Retrying);
@@ -75,7 +75,7 @@ public partial class MixJob
                         new PropertySet(BasePropertySet.IdOnly, a, a2, ExMixedFoldersLinkId),
                         String.Empty);
 
-                    byte[] linkId = fKXlcfSuia(origOrCopy2Bound);
+                    byte[] linkId = GetSyncIdSafe(origOrCopy2Bound);
                     if (linkId == null)
                     {
                         object aorCopyKeyObj;
@@ -93,7 +93,7 @@ public partial class MixJob
                                     if (String.Equals(subject1.ToString(), subject2.ToString()))
                                     {
                                         ret = origOrCopy2.Id.ToString();
-                                        Mixfolders.Singleton().MyLogger.Log("Mix get SO_UniqueId", Logger.loglevel.info);
+                                        Log("Mix get SO_UniqueId", Logger.loglevel.info);
                                         break;
                                     }
                                 }
@@ -106,7 +106,7 @@ public partial class MixJob
                         }
                         else
                         {
-                            Mixfolders.Singleton().MyLogger.Log("Mix SKU binary empty", Logger.loglevel.error);
+                            Log("Mix SKU binary empty", Logger.loglevel.error);
                         }
                     }
                     Thread.Sleep(100);
@@ -130,20 +130,20 @@ public partial class MixJob
             if (!tochek)
                 return;
 
-            Mixfolders.Singleton().MyLogger.Log("Error: SOAP Exception\r\n" + ex + plus, Logger.loglevel.info);
+            Log("Error: SOAP Exception\r\n" + ex + plus, Logger.loglevel.info);
             throw ex;
         }
 
         if (ex is System.AggregateException)
         {
             System.AggregateException ae = (System.AggregateException)ex;
-            Mixfolders.Singleton().MyLogger.Log("Error: aggregate exception handling Folder " + plus, Logger.loglevel.info);
+            Log("Error: aggregate exception handling Folder " + plus, Logger.loglevel.info);
             foreach (Exception exI in ae.InnerExceptions)
                 HandleMixException(exI, plus);
             return;
         }
 
-        Mixfolders.Singleton().MyLogger.Log("Error: try again in 5 seconds\r\n" + ex + plus, Logger.loglevel.error);
+        Log("Error: try again in 5 seconds\r\n" + ex + plus, Logger.loglevel.error);
     }
 
     /// <summary>
@@ -155,7 +155,7 @@ public partial class MixJob
   public void SaveChangeKeyByFolderId(String folderid, ItemId itemId, bool I_Deleted)
   {
 
-      if (String.Equals(folderid, FolderUniqueId1))
+      if (String.Equals(folderid, A4ISWVvBi5 != null ? A4ISWVvBi5.UniqueId : FolderUniqueId1))
       {
           lock ((Hashtable)WRWStj5oRP)
           {
@@ -202,7 +202,7 @@ public partial class MixJob
     internal void SerializeChangeKeys()
     {
         StringBuilder sb = new StringBuilder();
-        Mixfolders.Singleton().MyLogger.Log("Serializing change keys", Logger.loglevel.debug);
+        Log("Serializing change keys", Logger.loglevel.debug);
 
         foreach (DictionaryEntry de in ((Hashtable)WRWStj5oRP))
         {
@@ -224,12 +224,12 @@ public partial class MixJob
     
     internal void MarkBothPending()
     {
-        PqKteBCnit = Ib9trPqATJ = true;
+        sBaSZKwyjC = lQOSfZFE8F = true;
     }
 
     internal void ResetAfterRetryExceeded()
     {
-          Mixfolders.Singleton().MyLogger.Log("Exceeded retry count " + ErrorRetry, Logger.loglevel.error);
+          Log("Exceeded retry count " + ErrorRetry, Logger.loglevel.error);
           Syncdata1 = Syncdata2 = "";
           Subfoldersyncdata1 = Subfoldersyncdata2 = ""; 
            WRWStj5oRP = new Hashtable(); 

@@ -4,12 +4,10 @@ using Microsoft.Exchange.WebServices.Data;
 using ExMixedFolders.Logging;
 using ExMixedFolders.PropertyInformation;
 using ExMixedFolders.Helper;
-using ExMixedFolders.Cache;
 using System.Security.Principal;
 using System.Configuration;
 using Microsoft.Practices.TransientFaultHandling;
 using System.IO;
-using ExMixedFolders.FolderPermissionsControl;
 
 namespace ExMixedFolders
 {
@@ -113,15 +111,15 @@ namespace ExMixedFolders
             return false;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public Item FindDeletedObjectInSoftDeletedObjects( string id, Folder folder, ItemTraversal it = ItemTraversal.Deep)
+        public Item FindDeletedObjectInSoftDeletedObjects( string id, Folder folder, ItemTraversal it = ItemTraversal.SoftDeleted)
         {
             var view = new ItemView(10, 0);
             view.Traversal = it;
-            view.PropertySet = new PropertySet(BasePropertySet.IdOnly, ItemSchema.Subject, ItemSchema.LastModifiedTime, ExMixedFoldersLinkId, ExMixedFolders.PropertyInformation.KnownExtendedProperties.PidTagSearchKey.description);
+            view.PropertySet = new PropertySet(BasePropertySet.IdOnly, ItemSchema.Subject, ItemSchema.LastModifiedTime, ExMixedFoldersLinkId, ExMixedFolders.PropertyInformation.KnownExtendedProperties.Instance.PidTagSearchKey);
             view.OffsetBasePoint = OffsetBasePoint.Beginning;
             view.OrderBy.Add(ItemSchema.LastModifiedTime, SortDirection.Descending);
             SearchFilter sf = new SearchFilter.IsGreaterThan(ItemSchema.LastModifiedTime, DateTime.Now.AddDays(-1));
-            var roption = new RetryPolicy<ExWebServicesTransientErrorDetectionStrategy>(10, TimeSpan.FromSeconds(1.5));
+            var roption = new RetryPolicy<EWSRetryStrategy>(10, TimeSpan.FromSeconds(1.5));
             roption.Retrying += ExMixedFolders.Helper.RetryFactory.policy_Retrying;
             FindItemsResults<Item> findResults;
             do
@@ -131,7 +129,7 @@ namespace ExMixedFolders
                 {
                     if (xresult.Id.UniqueId == id)
                     {
-                        Logger.WriteLine("FindDelItem ItemId " + xresult.Id.UniqueId + " " + PidTagSearchKey.asHex(xresult), Logger.loglevel.debug);
+                        WriteLog("FindDelItem ItemId " + xresult.Id.UniqueId + " " + SearchKeyHex(xresult), Logger.loglevel.debug);
                         return xresult;
                     }
                 }

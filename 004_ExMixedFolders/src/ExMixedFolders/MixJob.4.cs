@@ -119,14 +119,14 @@ namespace ExMixedFolders
 
                         try
                         {
-                            var otherItemId = GetLinkedItemId(false, mixedFolderId, thisFolderId, itemChange,
-                                         null, 0, service2, thisService);
+                            var otherItemId = ChangeProcess(false, mixedFolderId, thisFolderId, itemChange,
+                                         null, 0, service2, thisService, true);
                             if (otherItemId != "")
                             {
                                 Item otherItem = BindForceWrite(otherItemId);
                                 try
                                 {
-                                    SaveItem(otherItem);
+                                    UpdateItem(otherItem);
                                 }
                                 catch (ServiceResponseException ex1)
                                 {
@@ -134,7 +134,7 @@ namespace ExMixedFolders
                                     {
                                         Log($@"CATCH skipDelete conflict {thisItemClass} {ex1.Message}", Logger.loglevel.debug);
                                         otherItem = BindForceWrite(otherItemId);
-                                        SaveItem(otherItem);
+                                        UpdateItem(otherItem);
                                     }
                                     else
                                         throw;
@@ -161,12 +161,12 @@ namespace ExMixedFolders
                 }
                 else if (itemChange.ChangeType == Microsoft.Exchange.WebServices.Data.ChangeType.ReadFlagChange)
                 {
-                    if (Program.Settings.DontSyncReadFlags)
+                    if (Properties.Settings.Default.DontSyncReadFlags)
                     {
                         Log($@"ReadFlagChange skipped", Logger.loglevel.info);
                         return;
                     }
-                    if (Program.Settings.DontSyncPublicReadFlags && (Is1PublicFolder || Is2PublicFolder))
+                    if (Properties.Settings.Default.DontSyncPublicReadFlags && (Is1PublicFolder || Is2PublicFolder))
                     {
                         Log($@"ReadFlagChange skipped for public folder", Logger.loglevel.info);
                         return;
@@ -181,7 +181,7 @@ namespace ExMixedFolders
                     try
                     {
                         PropertySet sourcePropertySet = new PropertySet(BasePropertySet.IdOnly);
-                        if (Program.Settings.LogDetails > 1)
+                        if (Properties.Settings.Default.LogDetails > 1)
                             sourcePropertySet.Add(ItemSchema.Subject);
                         sourceItem = ExMixedFoldersService.ItemBind(thisService, new ItemId(itemChange.ItemId.UniqueId), sourcePropertySet, "");
                     }
@@ -208,7 +208,7 @@ namespace ExMixedFolders
                         message.IsRead = itemChange.IsRead;
                         try
                         {
-                            SaveItem(message);
+                            UpdateItem(message);
                         }
                         catch
                         {
@@ -217,7 +217,7 @@ namespace ExMixedFolders
                         }
                     }
 
-                    LinkId = GetLinkedItemId(false, mixedFolderId, thisFolderId, itemChange, extPropDef, 0, service2, thisService);
+                    LinkId = ChangeProcess(false, mixedFolderId, thisFolderId, itemChange, extPropDef, 0, service2, thisService, true);
                     if (LinkId != "")
                     {
                         if (sourceType == nameof(EmailMessage))
@@ -260,7 +260,7 @@ namespace ExMixedFolders
                             mixedPost.IsRead = itemChange.IsRead;
                             try
                             {
-                                SaveItem(mixedPost);
+                                UpdateItem(mixedPost);
                             }
                             catch
                             {
@@ -269,7 +269,7 @@ namespace ExMixedFolders
                             }
                         }
 
-                        if (Program.Settings.LogDetails > 1)
+                        if (Properties.Settings.Default.LogDetails > 1)
                         {
                             string sourceDescription = (string)MixJob.docExMixedFunctions.GetItemLastModifTime(sourceItem);
                             Log($@"Sync read flag item ReadFlagChange... {sourceType} {sourceDescription} {itemChange.IsRead}", Logger.loglevel.info);
@@ -289,7 +289,7 @@ namespace ExMixedFolders
                         Log($@"LOGERR4215125 {ShortMixID()}, NO ITEM:{itemsCount}", Logger.loglevel.error);
                         return;
                     }
-                    if (!PassesItemFilter(itemChange.Item) || !PassesCategoryFilter(itemChange.Item))
+                    if (!IsValidEnvelope(itemChange.Item) || !IsIncludedByCategory(itemChange.Item))
                     {
                         if (itemChange.ChangeType == Microsoft.Exchange.WebServices.Data.ChangeType.Update)
                         {
@@ -323,7 +323,7 @@ namespace ExMixedFolders
                     }
 
                     bool backwardLink = !(Direction != 2 && !(thisIsPublic & mixedIsPublic) && !(Direction == 0 & mixedIsPublic)) || Direction == 1 && !mixedIsPublic;
-                    LinkId = GetLinkedItemId(backwardLink, mixedFolderId, thisFolderId, itemChange, extPropDef, 0, service2, thisService);
+                    LinkId = ChangeProcess(backwardLink, mixedFolderId, thisFolderId, itemChange, extPropDef, 0, service2, thisService, true);
 
                     if (itemChange.ChangeType == Microsoft.Exchange.WebServices.Data.ChangeType.Create)
                     {
@@ -337,7 +337,7 @@ namespace ExMixedFolders
                                     Log($@"Orphaned item '{MixJob.docExMixedFunctions.GetItemLastModifTime(itemChange.Item)}' will be deleted.", Logger.loglevel.info);
                                     int removedLinks = ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkRemoveAll(itemChange.ItemId.UniqueId, thisFolderId.UniqueId);
                                     Log($@"Links removed for '{MixJob.docExMixedFunctions.GetItemLastModifTime(itemChange.Item)}': {removedLinks}", Logger.loglevel.info);
-                                    DeleteItem(thisService, itemChange.ItemId, DeleteMode.SoftDelete);
+                                    DeleteItemById(thisService, itemChange.ItemId, DeleteMode.SoftDelete);
                                 }
 
                                 if (LinkId != "")
@@ -347,16 +347,16 @@ namespace ExMixedFolders
                                         Item otherItem = BindForceWrite(LinkId);
                                         try
                                         {
-                                            SaveItem(otherItem);
+                                            UpdateItem(otherItem);
                                             if (MixJob.docExMixedFunctions.IsMeeting(itemChange.Item))
                                             {
                                                 Log("Meeting item is deleted at source", Logger.loglevel.debug);
-                                                DeleteItem(thisService, itemChange.ItemId, DeleteMode.SoftDelete);
+                                                DeleteItemById(thisService, itemChange.ItemId, DeleteMode.SoftDelete);
                                             }
                                             else if (SetMeetingAsAppointment)
                                             {
                                                 Log("SetMeetingAsAppointment && item is Appointment", Logger.loglevel.debug);
-                                                DeleteItem(thisService, itemChange.ItemId, DeleteMode.SoftDelete);
+                                                DeleteItemById(thisService, itemChange.ItemId, DeleteMode.SoftDelete);
                                             }
                                             else
                                             {
@@ -370,7 +370,7 @@ namespace ExMixedFolders
                                             {
                                                 Log($@"CATCH conflict {thisItemClass} {ex1.Message}", Logger.loglevel.debug);
                                                 otherItem = BindForceWrite(LinkId);
-                                                SaveItem(otherItem);
+                                                UpdateItem(otherItem);
                                                 Log("Linked item touched", Logger.loglevel.debug);
                                                 NeedMoveFoldersToOffline = true;
                                             }
@@ -388,7 +388,7 @@ namespace ExMixedFolders
 
                                 ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkSetRemove(itemChange.ItemId.UniqueId, thisFolderId.UniqueId);
                                 Log($@"Unlinked item '{MixJob.docExMixedFunctions.GetItemLastModifTime(itemChange.Item)}' is deleted at source.", Logger.loglevel.info);
-                                DeleteItem(thisService, itemChange.ItemId, DeleteMode.SoftDelete);
+                                DeleteItemById(thisService, itemChange.ItemId, DeleteMode.SoftDelete);
                             }
                             catch (ServiceResponseException ex)
                             {
@@ -421,7 +421,7 @@ namespace ExMixedFolders
                             try
                             {
                                 Item otherItem = BindForceWrite(LinkId);
-                                SaveItem(otherItem);
+                                UpdateItem(otherItem);
                                 NeedMoveFoldersToOffline = true;
                             }
                             catch (Exception ex12)
@@ -434,7 +434,7 @@ namespace ExMixedFolders
                         {
                             Log($@"Linked item not found", Logger.loglevel.info);
                             Log($@"Item '{MixJob.docExMixedFunctions.GetItemLastModifTime(itemChange.Item)}' is deleted at source.", Logger.loglevel.info);
-                            DeleteItem(thisService, itemChange.ItemId, DeleteMode.SoftDelete);
+                            DeleteItemById(thisService, itemChange.ItemId, DeleteMode.SoftDelete);
                         }
                         return;
                     }
@@ -450,7 +450,7 @@ namespace ExMixedFolders
                                 if (itm.LastModifiedTime == itemChange.Item.LastModifiedTime)
                                 {
                                     string __strou = (string)MixJob.docExMixedFunctions.GetItemLastModifTime(itemChange.Item);
-                                    byte[] __LinkId = GetLinkIDBytes(itm);
+                                    byte[] __LinkId = GetSyncIdSafe(itm);
                                     if (__LinkId == null)
                                     {
                                         var __itm = ExMixedFoldersService.ItemBind(thisService, (ItemId)MixJob.docExMixedFunctions.UnWrapItemID(itemChange.ItemId.UniqueId), new PropertySet(ExMixedFoldersLinkId), "");
@@ -459,7 +459,7 @@ namespace ExMixedFolders
                                     }
                                     else if (__LinkId != null && __LinkId.Length != 0)
                                     {
-                                        if (Encoding.UTF8.GetString(__LinkId) != ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkGetValue(LinkId))
+                                        if (Convert.ToBase64String(__LinkId) != ExMixedFoldersService.ServiceExMixedFolders.items_links.GetLinkId(LinkId))
                                         {
                                             var __itm = ExMixedFoldersService.ItemBind(thisService, (ItemId)MixJob.docExMixedFunctions.UnWrapItemID(itemChange.ItemId.UniqueId), new PropertySet(ExMixedFoldersLinkId), "");
                                             RestoreLink(__itm, itm, thisFolderId, mixedFolderId);
@@ -512,7 +512,7 @@ namespace ExMixedFolders
                         byte[] sEmlx = null;
                         try
                         {
-                            sEmlx = ExportItem(thisService, itemChange.ItemId);
+                            sEmlx = LoadCopyItemIfChanged(thisService, itemChange.ItemId);
                         }
                         catch (Exception e)
                         {
@@ -574,14 +574,14 @@ namespace ExMixedFolders
                                             {
                                                 PrepareMeetingCopy(mixedAppointment);
                                             }
-                                            SaveItem(mixedAppointment);
+                                            UpdateItem(mixedAppointment);
                                         }
                                         else
                                         {
                                             Item mixedItem = ExMixedFoldersService.ItemBind(service2, new ItemId(LinkId), IDPropertySet, "");
                                             GetChangeKey(itemChange.Item, mixedItem, changeKeyLastModTime, mixedIsPublic);
                                             mixedItem.RemoveExtendedProperty(extPropDef);
-                                            UpdateItem(mixedItem, ConflictResolutionMode.NeverOverwrite, 0);
+                                            MoveItem(mixedItem, ConflictResolutionMode.NeverOverwrite, 0);
                                         }
                                     }
                                 }
@@ -606,7 +606,7 @@ namespace ExMixedFolders
                                             Log("SetReminder to false..", Logger.loglevel.debug);
                                             it.IsReminderSet = false;
                                         }
-                                        SaveItem(it);
+                                        UpdateItem(it);
                                         mixed_id = it.Id;
                                     }
                                     else
@@ -617,7 +617,7 @@ namespace ExMixedFolders
                                     Item it = ExMixedFoldersService.ItemBind(service2, mixed_id, new PropertySet(BasePropertySet.IdOnly), "");
                                     if (it != null)
                                     {
-                                        SaveItem(it);
+                                        UpdateItem(it);
                                         mixed_id = it.Id;
                                     }
                                     else
@@ -647,8 +647,8 @@ namespace ExMixedFolders
                             {
                                 mixedContact = new Contact(service2);
                                 Log("EntourageCopyContactProps", Logger.loglevel.debug);
-                                EntourageCopyProps(thisContact, mixedContact, mixedIsPublic);
-                                EntourageCopyContactProps(thisContact, mixedContact, mixedIsPublic);
+                                CopyExtendedProperties(thisContact, mixedContact, mixedIsPublic);
+                                Merge_Contact(thisContact, mixedContact, mixedIsPublic);
                                 SetLinkIDBytes(mixedFolderId, mixedContact, 0);
                                 oldAppByForwarding = true;
                             }
@@ -657,11 +657,11 @@ namespace ExMixedFolders
                                 Log("EntourageCopyContactProps MIXED", Logger.loglevel.debug);
 
                                 mixedContact = ExMixedFoldersService.ContactItemBind(service2, new ItemId(LinkId), pss.lPropertyNames1, "");
-                                EntourageCopyProps(thisContact, mixedContact, mixedIsPublic);
-                                EntourageCopyContactProps(thisContact, mixedContact, mixedIsPublic);
+                                CopyExtendedProperties(thisContact, mixedContact, mixedIsPublic);
+                                Merge_Contact(thisContact, mixedContact, mixedIsPublic);
                                 try
                                 {
-                                    SaveItem(mixedContact);
+                                    UpdateItem(mixedContact);
                                 }
                                 catch (ServiceResponseException ex)
                                 {
@@ -675,7 +675,7 @@ namespace ExMixedFolders
                                             mixedContact.RemoveExtendedProperty((ExtendedPropertyDefinition)moveNextErrorProperty);
                                         }
 
-                                        SaveItem(mixedContact);
+                                        UpdateItem(mixedContact);
                                     }
                                     else if (ex.Message.Contains("ErrorCorruptData"))
                                     {
@@ -683,7 +683,7 @@ namespace ExMixedFolders
                                         if (thisContact.Body != null && thisContact.Body.Text != null)
                                         {
                                             mixedContact.Body.Text = MixJob.docExMixedFunctions.GetRidOfInvalidXmlString(mixedContact.Body.Text);
-                                            SaveItem(mixedContact);
+                                            UpdateItem(mixedContact);
                                         }
                                         else
                                         {
@@ -701,7 +701,7 @@ namespace ExMixedFolders
                                         if (thisContact.Body != null && thisContact.Body.Text != null)
                                         {
                                             mixedContact.Body.Text = MixJob.docExMixedFunctions.GetRidOfInvalidXmlString(mixedContact.Body.Text);
-                                            SaveItem(mixedContact);
+                                            UpdateItem(mixedContact);
                                         }
                                         else
                                         {
@@ -734,13 +734,13 @@ namespace ExMixedFolders
                                 mixedAppointment = new Appointment(service2);
                                 Log($@"EntourageCopyAppProps_00)", Logger.loglevel.debug);
                                 if (!MixJob.docExMixedFunctions.IsMeeting(thisAppointment) || !SetMeetingAsAppointment)
-                                    EntourageCopyProps(thisAppointment, mixedAppointment, mixedIsPublic);
+                                    CopyExtendedProperties(thisAppointment, mixedAppointment, mixedIsPublic);
                                 else
                                 {
                                     EntourageCopyAppPropsMeetingAsAppointments(thisAppointment, mixedAppointment);
                                 }
                                 Log($@"EntourageCopyAppProps_00_1)", Logger.loglevel.debug);
-                                EntourageCopyAppProps2(thisAppointment, mixedAppointment, mixedIsPublic);
+                                MixAppointment(thisAppointment, mixedAppointment, mixedIsPublic);
                                 if (RemoveReminders & mixedIsPublic)
                                 {
                                     Log($@"SetReminder REMINDERTAG to false..", Logger.loglevel.debug);
@@ -765,10 +765,10 @@ namespace ExMixedFolders
                                 if (mixedAppointment != null)
                                 {
                                     Log($@"EntourageCopyAppProps_00_1)", Logger.loglevel.debug);
-                                    EntourageCopyAppProps2(thisAppointment, mixedAppointment, mixedIsPublic);
+                                    MixAppointment(thisAppointment, mixedAppointment, mixedIsPublic);
                                     Log($@"EntourageCopyAppProps_00)", Logger.loglevel.debug);
                                     if (!MixJob.docExMixedFunctions.IsMeeting(thisAppointment) || !SetMeetingAsAppointment)
-                                        EntourageCopyProps(thisAppointment, mixedAppointment, mixedIsPublic);
+                                        CopyExtendedProperties(thisAppointment, mixedAppointment, mixedIsPublic);
                                     else
                                     {
                                         EntourageCopyAppPropsMeetingAsAppointments(thisAppointment, mixedAppointment);
@@ -782,7 +782,7 @@ namespace ExMixedFolders
                                     if (MixJob.docExMixedFunctions.IsMeeting(mixedAppointment))
                                         PrepareMeetingCopy(mixedAppointment);
                                     Log("EntourageCopyContactProps MIXED", Logger.loglevel.debug);
-                                    SaveItem(mixedAppointment);
+                                    UpdateItem(mixedAppointment);
                                 }
                                 oldAppByForwarding = false;
                             }
@@ -799,8 +799,8 @@ namespace ExMixedFolders
                             {
                                 newItems = newItems + 1;
                                 mixedTask = new Microsoft.Exchange.WebServices.Data.Task(service2);
-                                EntourageCopyProps(thisTask, mixedTask, mixedIsPublic);
-                                EntourageCopyTaskProps2(thisTask, mixedTask);
+                                CopyExtendedProperties(thisTask, mixedTask, mixedIsPublic);
+                                CopyTaskChanges(thisTask, mixedTask);
                                 if (RemoveReminders & mixedIsPublic)
                                 {
                                     Log($@"SetReminder REMINDERTAG to false..", Logger.loglevel.debug);
@@ -814,8 +814,8 @@ namespace ExMixedFolders
                             {
                                 oldAppByForwarding = false;
                                 mixedTask = ExMixedFoldersService.TaskItemBind(service2, new ItemId(LinkId), pss.lPropertyNames2, "");
-                                EntourageCopyProps(thisTask, mixedTask, mixedIsPublic);
-                                EntourageCopyTaskProps2(thisTask, mixedTask);
+                                CopyExtendedProperties(thisTask, mixedTask, mixedIsPublic);
+                                CopyTaskChanges(thisTask, mixedTask);
                                 if (RemoveReminders & mixedIsPublic)
                                 {
                                     Log($@"SetReminder REMINDERTAG to false..", Logger.loglevel.debug);
@@ -824,7 +824,7 @@ namespace ExMixedFolders
                                 }
                                 try
                                 {
-                                    SaveItem(mixedTask);
+                                    UpdateItem(mixedTask);
                                 }
                                 catch (Exception e)
                                 {
@@ -834,7 +834,7 @@ namespace ExMixedFolders
                                         if (thisTask.Body != null && thisTask.Body.Text != null)
                                         {
                                             mixedTask.Body.Text = MixJob.docExMixedFunctions.GetRidOfInvalidXmlString(mixedTask.Body.Text);
-                                            SaveItem(mixedTask);
+                                            UpdateItem(mixedTask);
                                         }
                                         else
                                         {
@@ -858,8 +858,8 @@ namespace ExMixedFolders
                                 newItems = newItems + 1;
                                 mixedMessage = new ContactGroup(service2);
                                 Log("EntourageCopyContactProps", Logger.loglevel.debug);
-                                EntourageCopyProps(thisMessage, mixedMessage, mixedIsPublic);
-                                EntourageCopyContactGroupProps(thisMessage, mixedMessage, mixedIsPublic);
+                                CopyExtendedProperties(thisMessage, mixedMessage, mixedIsPublic);
+                                MixContactGroup(thisMessage, mixedMessage, mixedIsPublic);
                                 SetLinkIDBytes(mixedFolderId, mixedMessage, 0);
                                 oldAppByForwarding = true;
                             }
@@ -869,9 +869,9 @@ namespace ExMixedFolders
                                 mixedMessage = ExMixedFoldersService.ContactGroupBind(service2, new ItemId(LinkId),
                                     pss.lPropertyNames7, "");
 
-                                EntourageCopyProps(thisMessage, mixedMessage, mixedIsPublic);
-                                EntourageCopyContactGroupProps(thisMessage, mixedMessage, mixedIsPublic);
-                                SaveItem(mixedMessage);
+                                CopyExtendedProperties(thisMessage, mixedMessage, mixedIsPublic);
+                                MixContactGroup(thisMessage, mixedMessage, mixedIsPublic);
+                                UpdateItem(mixedMessage);
                             }
                             mixed_id = mixedMessage.Id;
                         }
@@ -896,11 +896,11 @@ namespace ExMixedFolders
                                 mixedMessage = new EmailMessage(service2);
                                 mixedMessage.InternetMessageId = thisMessage.InternetMessageId;
                                 try
-                                { EntourageCopyProps(thisMessage, mixedMessage, mixedIsPublic); }
+                                { CopyExtendedProperties(thisMessage, mixedMessage, mixedIsPublic); }
                                 catch
                                 { Log($@"LOGERR1253123 {thisItemClass}", Logger.loglevel.error); throw; }
                                 try
-                                { EntourageCopyMessageProps(thisMessage, mixedMessage, mixedIsPublic); }
+                                { ConvertaEmailMessage(thisMessage, mixedMessage, mixedIsPublic); }
                                 catch
                                 { Log($@"LOGERR129D8123 {thisItemClass}", Logger.loglevel.error); throw; }
                                 try
@@ -948,10 +948,10 @@ namespace ExMixedFolders
                                         Log($@"LOGERR1273456 {thisItemClass}", Logger.loglevel.error);
                                     throw;
                                 }
-                                EntourageCopyProps(thisMessage, mixedMessage, mixedIsPublic);
-                                EntourageCopyMessageProps(thisMessage, mixedMessage, mixedIsPublic);
+                                CopyExtendedProperties(thisMessage, mixedMessage, mixedIsPublic);
+                                ConvertaEmailMessage(thisMessage, mixedMessage, mixedIsPublic);
                                 EntourageCopyEmailMessageBody(thisMessage, mixedMessage);
-                                SaveItem(mixedMessage);
+                                UpdateItem(mixedMessage);
                             }
 
                             mixed_id = mixedMessage.Id;
@@ -964,16 +964,16 @@ namespace ExMixedFolders
                             {
                                 newItems = newItems + 1;
                                 mixedMessage = new PostItem(service2);
-                                EntourageCopyProps(thisMessage, mixedMessage, mixedIsPublic);
-                                EntourageCopyMessageProps2(thisMessage, mixedMessage);
+                                CopyExtendedProperties(thisMessage, mixedMessage, mixedIsPublic);
+                                ConvertaPostItem(thisMessage, mixedMessage);
                                 SetLinkIDBytes(mixedFolderId, mixedMessage, 0);
                             }
                             else
                             {
                                 mixedMessage = ExMixedFoldersService.PostItemBind(service2, new ItemId(LinkId), pss.lPropertyNames10, "");
-                                EntourageCopyProps(thisMessage, mixedMessage, mixedIsPublic);
-                                EntourageCopyMessageProps2(thisMessage, mixedMessage);
-                                SaveItem(mixedMessage);
+                                CopyExtendedProperties(thisMessage, mixedMessage, mixedIsPublic);
+                                ConvertaPostItem(thisMessage, mixedMessage);
+                                UpdateItem(mixedMessage);
                             }
                             mixed_id = mixedMessage.Id;
                         }
@@ -998,8 +998,8 @@ namespace ExMixedFolders
                                     EmailMessage emlxMixedMessage = null;
                                     emlxMixedMessage = new EmailMessage(service2);
                                     emlxMixedMessage.InternetMessageId = thisMessage.InternetMessageId;
-                                    EntourageCopyProps(thisMessage, emlxMixedMessage, mixedIsPublic);
-                                    EntourageCopyMeetingMessageProps(thisMessage, emlxMixedMessage, mixedIsPublic);
+                                    CopyExtendedProperties(thisMessage, emlxMixedMessage, mixedIsPublic);
+                                    MixMeetingMessage(thisMessage, emlxMixedMessage, mixedIsPublic);
                                     try
                                     {
                                         SetLinkIDBytes(mixedFolderId, emlxMixedMessage, 0);
@@ -1029,9 +1029,9 @@ namespace ExMixedFolders
                                         Log($@"LOGLOGG5403 {e.Message} {itemsCount} {newItems}", Logger.loglevel.error);
                                     }
                                     mixed_id = mixedMessage.Id;
-                                    EntourageCopyProps(thisMessage, mixedMessage, mixedIsPublic);
-                                    EntourageCopyMeetingMessageProps(thisMessage, mixedMessage, mixedIsPublic);
-                                    SaveItem(mixedMessage);
+                                    CopyExtendedProperties(thisMessage, mixedMessage, mixedIsPublic);
+                                    MixMeetingMessage(thisMessage, mixedMessage, mixedIsPublic);
+                                    UpdateItem(mixedMessage);
                                 }
                             }
                             else
@@ -1083,7 +1083,7 @@ namespace ExMixedFolders
                                     if (thisIsPublic && !mixedIsPublic)
                                         Log($@"Source item not found, link kept {thisMailboxAddress}", Logger.loglevel.info);
                                     else
-                                        ReindexAppointment(service2, thisMailboxAddress, mixed_id, responseException);
+                                        LinkBothItems(service2, thisMailboxAddress, mixed_id, responseException);
                                     return;
                                 }
                             }
@@ -1094,7 +1094,7 @@ namespace ExMixedFolders
                                     if (thisIsPublic && !mixedIsPublic)
                                         Log($@"Source item not found, link kept {thisMailboxAddress}", Logger.loglevel.info);
                                     else
-                                        ReindexAppointment(service2, thisMailboxAddress, mixed_id, ex);
+                                        LinkBothItems(service2, thisMailboxAddress, mixed_id, ex);
                                     return;
                                 }
                                 throw;
@@ -1111,9 +1111,9 @@ namespace ExMixedFolders
                                         new PropertySet(ExMixedFoldersLinkId), "");
                                 if (RestoreLink(srcItm, linkedItm, thisFolderId, mixedFolderId))
                                 {
-                                    SavePublicFolderAssociation(thisFolderId.UniqueId, srcItm.Id);
+                                    UpdateChangeKeys1(thisFolderId.UniqueId, srcItm.Id);
                                 }
-                                CopyCategoriesFromSourceItem(itemChange.Item, linkedItm);
+                                CategorizeAndSaveItem(itemChange.Item, linkedItm);
                             }
                             else
                             {
@@ -1130,7 +1130,7 @@ namespace ExMixedFolders
                             else
                                 linkedItm = ExMixedFoldersService.ItemBind(service2, (ItemId)MixJob.docExMixedFunctions.UnWrapItemID(mixed_id.UniqueId),
                                     new PropertySet(ExMixedFoldersLinkId), "");
-                            byte[] linkBytes = GetLinkIDBytes(linkedItm);
+                            byte[] linkBytes = GetSyncIdSafe(linkedItm);
                             if (linkBytes == null)
                             {
                                 Item srcItm = ExMixedFoldersService.ItemBind(thisService, (ItemId)MixJob.docExMixedFunctions.UnWrapItemID(itemChange.ItemId.UniqueId),
@@ -1139,14 +1139,14 @@ namespace ExMixedFolders
                             }
                             else if (linkBytes != null && linkBytes.Length != 0)
                             {
-                                if (Encoding.UTF8.GetString(linkBytes) != ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkGetValue(mixed_id.UniqueId))
+                                if (Convert.ToBase64String(linkBytes) != ExMixedFoldersService.ServiceExMixedFolders.items_links.GetLinkId(mixed_id.UniqueId))
                                 {
                                     Item srcItm = ExMixedFoldersService.ItemBind(thisService, (ItemId)MixJob.docExMixedFunctions.UnWrapItemID(itemChange.ItemId.UniqueId),
                                         new PropertySet(ExMixedFoldersLinkId), "");
                                     RestoreLink(srcItm, linkedItm, thisFolderId, mixedFolderId);
                                 }
                             }
-                            CopyCategoriesFromSourceItem(itemChange.Item, linkedItm);
+                            CategorizeAndSaveItem(itemChange.Item, linkedItm);
                         }
 
                         string itemDescription = (string)MixJob.docExMixedFunctions.GetItemLastModifTime(itemChange.Item);
@@ -1168,7 +1168,7 @@ namespace ExMixedFolders
                                 if (!tempInt.Subject.Contains(Add2Subject2))
                                 {
                                     tempInt.Subject = $"{Add2Subject2}{tempInt.Subject}";
-                                    SaveItem(tempInt);
+                                    UpdateItem(tempInt);
                                 }
                             }
                             if (!string.IsNullOrEmpty(Add2Subject1) && Direction == 1)
@@ -1177,7 +1177,7 @@ namespace ExMixedFolders
                                 if (!tempInt.Subject.Contains(Add2Subject1))
                                 {
                                     tempInt.Subject = $"{Add2Subject1}{tempInt.Subject}";
-                                    SaveItem(tempInt);
+                                    UpdateItem(tempInt);
                                 }
                             }
                         }
@@ -1194,7 +1194,7 @@ namespace ExMixedFolders
                         catch
                         {
                         }
-                        SavePublicFolderAssociation(mixedFolderId.UniqueId, mixed_id);
+                        UpdateChangeKeys1(mixedFolderId.UniqueId, mixed_id);
                     }
                     else
                     {
@@ -1211,7 +1211,7 @@ namespace ExMixedFolders
             }
             catch (Exception exception)
             {
-                ProcMixedExceptions(exception, itemChange, thisMailboxAddress, thisService, service2, thisFolderId, mixedFolderId); return;
+                HandleMixException(exception, itemChange, thisMailboxAddress, thisService, service2, thisFolderId, mixedFolderId); return;
             }
         }
 

@@ -1,4 +1,3 @@
-using ExMixedFolders.Exchange;
 using ExMixedFolders.Logging;
 using ExMixedFolders.PropertyInformation;
 using Humanizer;
@@ -6,7 +5,6 @@ using Microsoft.Exchange.WebServices.Data;
 using System;
 using System.ComponentModel.Design;
 using System.Linq;
-using System.Management.Instrumentation;
 using System.Xml.Serialization;
 
 namespace ExMixedFolders
@@ -22,7 +20,7 @@ namespace ExMixedFolders
         static void CopyExtendedProperties(ServiceObject sourceitem, Item targetitem)
         {
             //workaround known extended property
-            ExtendedPropertyDefinition prop = KnownExtendedProperties.PidTagSearchKey as ExtendedPropertyDefinition;
+            ExtendedPropertyDefinition prop = KnownExtendedProperties.Instance.PidTagSearchKey as ExtendedPropertyDefinition;
             object v;
             sourceitem.TryGetProperty(prop, out v);
 
@@ -33,49 +31,49 @@ namespace ExMixedFolders
                 //recurrence
                 object val;
 
-                if (sourceitem.TryGetProperty(KnownExtendedProperties.PidLidAppointmentRecur, out val) && null != val)
+                if (sourceitem.TryGetProperty(KnownExtendedProperties.Instance.PidLidAppointmentRecur, out val) && null != val)
                 {
-                    targetitem.SetExtendedProperty(KnownExtendedProperties.PidLidAppointmentRecur, val);
+                    targetitem.SetExtendedProperty(KnownExtendedProperties.Instance.PidLidAppointmentRecur, val);
                 }
 
-                if (sourceitem.TryGetProperty(KnownExtendedProperties.PidLidIsRecurring, out val) && null != val)
+                if (sourceitem.TryGetProperty(KnownExtendedProperties.Instance.PidLidIsRecurring, out val) && null != val)
                 {
-                    targetitem.SetExtendedProperty(KnownExtendedProperties.PidLidIsRecurring, val);
+                    targetitem.SetExtendedProperty(KnownExtendedProperties.Instance.PidLidIsRecurring, val);
                 }
 
-                if (sourceitem.TryGetProperty(KnownExtendedProperties.PidLidRecurrenceDuration, out val) && null != val)
+                if (sourceitem.TryGetProperty(KnownExtendedProperties.Instance.PidLidRecurrenceDuration, out val) && null != val)
                 {
-                    targetitem.SetExtendedProperty(KnownExtendedProperties.PidLidRecurrenceDuration, val);
+                    targetitem.SetExtendedProperty(KnownExtendedProperties.Instance.PidLidRecurrenceDuration, val);
                 }
 
-                if (sourceitem.TryGetProperty(KnownExtendedProperties.PidLidRecurrenceDuration, out val) && null != val)
+                if (sourceitem.TryGetProperty(KnownExtendedProperties.Instance.PidLidRecurrenceDuration, out val) && null != val)
                 {
-                    targetitem.SetExtendedProperty(KnownExtendedProperties.PidLidRecurrenceDuration, val);
+                    targetitem.SetExtendedProperty(KnownExtendedProperties.Instance.PidLidRecurrenceDuration, val);
                 }
 
-                if (sourceitem.TryGetProperty(KnownExtendedProperties.PidLidRecurrencePattern, out val) && null != val)
+                if (sourceitem.TryGetProperty(KnownExtendedProperties.Instance.PidLidRecurrencePattern, out val) && null != val)
                 {
-                    targetitem.SetExtendedProperty(KnownExtendedProperties.PidLidRecurrencePattern, val);
+                    targetitem.SetExtendedProperty(KnownExtendedProperties.Instance.PidLidRecurrencePattern, val);
                 }
 
-                if (sourceitem.TryGetProperty(KnownExtendedProperties.PidLidRecurrenceType, out val) && null != val)
+                if (sourceitem.TryGetProperty(KnownExtendedProperties.Instance.PidLidRecurrenceType, out val) && null != val)
                 {
-                    targetitem.SetExtendedProperty(KnownExtendedProperties.PidLidRecurrenceType, val);
+                    targetitem.SetExtendedProperty(KnownExtendedProperties.Instance.PidLidRecurrenceType, val);
                 }
 
-                if (sourceitem.TryGetProperty(KnownExtendedProperties.PidLidStartRecurrenceDate, out val) && null != val)
+                if (sourceitem.TryGetProperty(KnownExtendedProperties.Instance.PidLidStartRecurrenceDate, out val) && null != val)
                 {
-                    targetitem.SetExtendedProperty(KnownExtendedProperties.PidLidStartRecurrenceDate, val);
+                    targetitem.SetExtendedProperty(KnownExtendedProperties.Instance.PidLidStartRecurrenceDate, val);
                 }
 
-                if (sourceitem.TryGetProperty(KnownExtendedProperties.PidLidStartRecurrenceTime, out val) && null != val)
+                if (sourceitem.TryGetProperty(KnownExtendedProperties.Instance.PidLidStartRecurrenceTime, out val) && null != val)
                 {
-                    targetitem.SetExtendedProperty(KnownExtendedProperties.PidLidStartRecurrenceTime, val);
+                    targetitem.SetExtendedProperty(KnownExtendedProperties.Instance.PidLidStartRecurrenceTime, val);
                 }
             }
             catch (Exception e)
             {
-                Logger.WriteToLogFile("MixJob [copyExtendedProperties]", $"error [copyExtendedProperties] {e.StackTraceString()}");
+                Logger.Log("MixJob [copyExtendedProperties]", $"error [copyExtendedProperties] {e.StackTraceString()}");
 
                 //if we throw, the whole task gets failed
                 throw;
@@ -84,10 +82,10 @@ namespace ExMixedFolders
 
         void SetMeetingResponseAccepted(Appointment appointment)
         {
-            if (!eiNtMUGXjK && SetMeetingAccepted)
+            if (!SetMeetingAsAppointment && SetMeetingAccepted)
             {
-                appointment.RemoveExtendedProperty(KnownExtendedProperties.PidLidResponseStatus);
-                appointment.SetExtendedProperty(KnownExtendedProperties.PidLidResponseStatus, 3);
+                appointment.RemoveExtendedProperty(KnownExtendedProperties.Instance.PidLidResponseStatus);
+                appointment.SetExtendedProperty(KnownExtendedProperties.Instance.PidLidResponseStatus, 3);
             }
         }
 
@@ -105,13 +103,13 @@ namespace ExMixedFolders
             try
             {
                 var itemToLink = ExMixedFoldersService.ItemBind
-                              (service, AlternateId.ToItemId(newLinkedItemId.GetId()), new PropertySet(ExMixedFoldersLinkId,
+                              (service, new ItemId(newLinkedItemId.UniqueId), new PropertySet(ExMixedFoldersLinkId,
                               ItemSchema.ParentFolderId), "");
 
-                SaveChangeKeyByFolderId(itemToLink.ParentFolderId.GetId(), itemToLink.Id, true);
+                SaveChangeKeyByFolderId(itemToLink.ParentFolderId.UniqueId, itemToLink.Id, true);
 
                 //soft delete the item (avoid ghost-items)
-                DeleteItem(itemToLink, DeleteMode.SoftDelete);
+                DeleteJobItem(itemToLink, DeleteMode.SoftDelete);
             }
             catch (AggregateException ex)
             {
@@ -179,7 +177,7 @@ namespace ExMixedFolders
                             itemToSave.Categories.Add(owner);
 
                             //the final save
-                            SaveItem(itemToSave);
+                            UpdateItem(itemToSave);
                         }
                         else
                             WriteLog($"item has no Organizer object {owner}", Logger.loglevel.info);
@@ -207,7 +205,7 @@ namespace ExMixedFolders
                             itemToSave.Categories.Add(appointment.Organizer.Name);
 
                             //the final save
-                            SaveItem(itemToSave);
+                            UpdateItem(itemToSave);
                         }
                         else
                             WriteLog($"item has no Organizer object {appointment.Organizer}", Logger.loglevel.info);

@@ -8,7 +8,6 @@ using Microsoft.Exchange.WebServices.Data;
 
 using ExMixedFolders.Logging;
 
-using ExMixedFoldersService;
 using ExMixedFolders.Helper;
 using ExMixedFolders.PropertyInformation;
 
@@ -16,7 +15,6 @@ using Newtonsoft.Json;
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
 
-using static ExMixedFoldersService.ServiceExMixedFolders;
 
 namespace ExMixedFolders
 {
@@ -65,7 +63,7 @@ namespace ExMixedFolders
 			string retVal = "";
 			if(elem != null)
 			{
-				if(StaticContextInformation.DevConfig.ExtendedFeatures)
+				if(Properties.Settings.Default.CanShowNamesInLog)
 				{ 
 					try
 					{
@@ -73,7 +71,7 @@ namespace ExMixedFolders
 					}
 					catch(ServiceObjectPropertyException exData)
 					{
-						if(!elem.TryGetProperty(KnownExtendedProperties.PidTagSubject, out retVal))
+						if(!elem.TryGetProperty(KnownExtendedProperties.Instance.PidTagSubject, out retVal))
 							retVal = "{No Subject}";
 						
 					}
@@ -85,7 +83,7 @@ namespace ExMixedFolders
 
 				try
 				{
-					switch(StaticContextInformation.LoggingConfig.LogLevel)
+					switch(Properties.Settings.Default.LogLevel)
                     {
 						case 2:
 							retVal = $"{retVal} [{elem.Id.UniqueId}]";
@@ -201,7 +199,7 @@ namespace ExMixedFolders
 				Dictionary<ItemId, byte[]> MissingItems = new Dictionary<ItemId, byte[]>();
 				foreach (ItemChange c in ItemChanges.Where(ix => (ix.Item != null)))
 				{
-					if (tXxDMmiJtW(c.Item) && IsValidEnvelope(c.Item))
+					if (IsIncludedByCategory(c.Item) && IsValidEnvelope(c.Item))
 					{
 						if (!FT_ItemCache.Exists(c.ItemId.UniqueId, c.ItemId.ChangeKey))
 							MissingItems.Add(c.ItemId, null);

@@ -39,19 +39,19 @@ public partial class MixJob
                         {
                             target.SetExtendedProperty(property.PropertyDefinition, (Int32)property.Value + 1);
                         }
-                        else if (AddOrganizer2Appointments && (property.PropertyDefinition.Equals(KnownExtendedProperties.PidTagSubject) || property.PropertyDefinition.Equals(KnownExtendedProperties.PidTagNormalizedSubject)))
+                        else if (AddOrganizer2Appointments && (property.PropertyDefinition.Equals(KnownExtendedProperties.Instance.PidTagSubject) || property.PropertyDefinition.Equals(KnownExtendedProperties.Instance.PidTagNormalizedSubject)))
                         {
                             continue;
                         }
                         else if (EwsIsEdited(target) && (target is EmailMessage || target is PostItem)
-                            && (property.PropertyDefinition.Equals(KnownExtendedProperties.PidTagSenderAddressType)
-                            | property.PropertyDefinition.Equals(KnownExtendedProperties.PidTagSenderEmailAddress)
-                            | property.PropertyDefinition.Equals(KnownExtendedProperties.PidTagSenderFlags)
-                            | property.PropertyDefinition.Equals(KnownExtendedProperties.PidTagSenderIdStatus)
-                            | property.PropertyDefinition.Equals(KnownExtendedProperties.PidTagSenderName)
-                            | property.PropertyDefinition.Equals(KnownExtendedProperties.PidTagSenderSearchKey)
-                            | property.PropertyDefinition.Equals(KnownExtendedProperties.PidTagSenderSimpleDisplayName)
-                            | property.PropertyDefinition.Equals(KnownExtendedProperties.PidTagSenderEntryId)))
+                            && (property.PropertyDefinition.Equals(KnownExtendedProperties.Instance.PidTagSenderAddressType)
+                            | property.PropertyDefinition.Equals(KnownExtendedProperties.Instance.PidTagSenderEmailAddress)
+                            | property.PropertyDefinition.Equals(KnownExtendedProperties.Instance.PidTagSenderFlags)
+                            | property.PropertyDefinition.Equals(KnownExtendedProperties.Instance.PidTagSenderIdStatus)
+                            | property.PropertyDefinition.Equals(KnownExtendedProperties.Instance.PidTagSenderName)
+                            | property.PropertyDefinition.Equals(KnownExtendedProperties.Instance.PidTagSenderSearchKey)
+                            | property.PropertyDefinition.Equals(KnownExtendedProperties.Instance.PidTagSenderSimpleDisplayName)
+                            | property.PropertyDefinition.Equals(KnownExtendedProperties.Instance.PidTagSenderEntryId)))
                         {
                             continue;
                         }
@@ -66,7 +66,7 @@ public partial class MixJob
                                 if (targetText == "") targetText = " ";
                                 if (targetType != sourceType && sourceText != targetText)
                                 {
-                                    if (property.PropertyDefinition.Type == MapiPropertyType.String)
+                                    if (property.PropertyDefinition.MapiType == MapiPropertyType.String)
                                     {
                                         target.SetExtendedProperty(property.PropertyDefinition, property.Value.ToString());
                                     }
@@ -198,7 +198,7 @@ public partial class MixJob
                 Boolean notEdited = !EwsIsEdited(target);
                 if (notEdited)
                 {
-                    AwOlNQI9qc(target, ConflictResolutionMode.NeverOverwrite, 0);
+                    MoveItem(target, ConflictResolutionMode.NeverOverwrite, 0);
                 }
             }
         }
@@ -266,7 +266,7 @@ public partial class MixJob
             if (!item.Categories.Contains(category))
             {
                 item.Categories.Add(category);
-                khdlRetcLR(item);
+                UpdateItem(item);
             }
         }
     }

@@ -90,5 +90,27 @@ namespace ExMixedFolders.Properties
         {
             get { return ((bool)(this["CanShowNamesInLog"])); }
         }
+
+        // MIX job (MixJob.4.cs): read flags are not synchronised / not in public folders; 2 and more: subjects in the sync log
+        [global::System.Configuration.ApplicationScopedSetting()]
+        [global::System.Configuration.DefaultSettingValue("False")]
+        public bool DontSyncReadFlags
+        {
+            get { return ((bool)(this["DontSyncReadFlags"])); }
+        }
+
+        [global::System.Configuration.ApplicationScopedSetting()]
+        [global::System.Configuration.DefaultSettingValue("False")]
+        public bool DontSyncPublicReadFlags
+        {
+            get { return ((bool)(this["DontSyncPublicReadFlags"])); }
+        }
+
+        [global::System.Configuration.ApplicationScopedSetting()]
+        [global::System.Configuration.DefaultSettingValue("1")]
+        public int LogDetails
+        {
+            get { return ((int)(this["LogDetails"])); }
+        }
     }
 }

@@ -1,0 +1,742 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using ExMixedFolders.Data;
+using ExMixedFolders.Helper;
+using ExMixedFolders.Logging;
+using Microsoft.Exchange.WebServices.Data;
+using Microsoft.Practices.TransientFaultHandling;
+
+namespace ExMixedFolders
+{
+    /// <summary>
+    /// The property sets n_IItemChange (MixJob.4.cs) binds the items of each kind with, taken from ItemPropertySets.
+    /// A new instance for each sync, because the sync removes properties the server version does not know.
+    /// </summary>
+    internal class PropertySets
+    {
+        internal readonly PropertySet lPropertyNames0;
+        internal readonly PropertySet lPropertyNames1;
+        internal readonly PropertySet lPropertyNames2;
+        internal readonly PropertySet lPropertyNames3;
+        internal readonly PropertySet lPropertyNames5;
+        internal readonly PropertySet lPropertyNames7;
+        internal readonly PropertySet lPropertyNames8;
+        internal readonly PropertySet lPropertyNames10;
+        internal readonly PropertySet lPropertyNames11;
+
+        internal PropertySets()
+        {
+            ItemPropertySets sets = ItemPropertySets.Create();
+            lPropertyNames0 = sets.propReference;
+            lPropertyNames1 = sets.propContact;
+            lPropertyNames2 = sets.propReminder;
+            lPropertyNames3 = sets.propAppointment;
+            lPropertyNames5 = sets.propAppointmentWithoutAttachments;
+            lPropertyNames7 = sets.propContactGroup;
+            lPropertyNames8 = sets.propEmail;
+            lPropertyNames10 = sets.propPostItem;
+            lPropertyNames11 = sets.propReceipt;
+        }
+    }
+
+    /// <summary>
+    /// The change keys a job wrote itself (MixJob.29.cs SaveChangeKeyByFolderId): item id -> change key, or the
+    /// deleted mark for an item the job deleted. The sync skips these changes, so a copy does not travel back.
+    /// </summary>
+    internal static class ChangeKeyTable
+    {
+        internal const string DeletedMark = "deleted";
+
+        internal static void UpdateItem(this Hashtable table, ItemId itemId, bool deleted)
+        {
+            table[itemId.UniqueId] = deleted ? DeletedMark : itemId.ChangeKey;
+        }
+
+        /// <summary>True (and forgotten) when the change is one the job made itself.</summary>
+        internal static bool IsOwnChange(this Hashtable table, ItemChange change)
+        {
+            lock (table)
+            {
+                object value = table[change.ItemId.UniqueId];
+                if (value == null)
+                    return false;
+                bool own = change.ChangeType == ChangeType.Delete ? (string)value == DeletedMark : (string)value == change.ItemId.ChangeKey;
+                if (own)
+                    table.Remove(change.ItemId.UniqueId);
+                return own;
+            }
+        }
+    }
+
+    internal static class ExchangeServiceCopy
+    {
+        /// <summary>A service of its own for one change (MixJob.4.cs), with the same server, credentials, user and headers.</summary>
+        internal static ExchangeService CloneEx(this ExchangeService service)
+        {
+            ExchangeService copy = new ExchangeService(service.RequestedServerVersion);
+            copy.Url = service.Url;
+            copy.Credentials = service.Credentials;
+            copy.UseDefaultCredentials = service.UseDefaultCredentials;
+            copy.ImpersonatedUserId = service.ImpersonatedUserId;
+            copy.Timeout = service.Timeout;
+            foreach (KeyValuePair<string, string> header in service.HttpHeaders)
+                copy.HttpHeaders[header.Key] = header.Value;
+            return copy;
+        }
+    }
+
+    internal static class ExceptionText
+    {
+        /// <summary>The exception with its stack trace, for the log (MixJob.5.cs).</summary>
+        internal static string StackTraceString(this Exception ex)
+        {
+            return ex.ToString();
+        }
+    }
+
+    public partial class MixJob
+    {
+        private static readonly ExProperties linkProperties = new ExProperties();
+        private static readonly object itemCacheLock = new object();
+        private static FTItemCache itemCache;
+
+        /// <summary>The link id the copies of an item share.</summary>
+        internal ExtendedPropertyDefinition ExMixedFoldersLinkId
+        {
+            get { return linkProperties.ExMixedFoldersLinkId; }
+        }
+
+        /// <summary>The item cache of the service when Settings.UseFTItemCache is set, else null.</summary>
+        internal static FTItemCache FT_ItemCache
+        {
+            get
+            {
+                if (!Properties.Settings.Default.UseFTItemCache)
+                    return null;
+                lock (itemCacheLock)
+                {
+                    if (itemCache == null)
+                        itemCache = new FTItemCache(ExMixedFoldersService.GetDBDataPath(ExMixedFoldersService.ServiceExMixedFolders.ServiceName) + "FTItemCache.db");
+                    return itemCache;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A run of the job (ExMixedFoldersService.ProcessJob). MIX: the subfolders of both sides, then the items of
+        /// folder 1 into folder 2 and of folder 2 into folder 1, as Direction says (SynchronizeItems checks it).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void u9blkacHBk()
+        {
+            if (JobType != SyncType.MIX || Paused)
+                return;
+            if (!ResolveFolderIds())
+                return;
+            SynchronizeSubfolders1();
+            SynchronizeSubfolders2();
+            SynchronizeItems(true);
+            SynchronizeItems(false);
+            LastSyncTime = DateTime.Now;
+            InSync = !InErrorState && !sBaSZKwyjC && !lQOSfZFE8F;
+            CountMessages();
+        }
+
+        /// <summary>The two folders by their unique ids (a job may name a well-known folder); false when one does not exist.</summary>
+        private bool ResolveFolderIds()
+        {
+            try
+            {
+                if (A4ISWVvBi5 != null && A4ISWVvBi5.UniqueId == null)
+                    A4ISWVvBi5 = ExMixedFoldersService.FolderBind(IADSbVqyFp.Service, A4ISWVvBi5, new PropertySet(BasePropertySet.IdOnly), "").Id;
+                if (kAcSE64vPC != null && kAcSE64vPC.UniqueId == null)
+                    kAcSE64vPC = ExMixedFoldersService.FolderBind(C6YS4uWecS.Service, kAcSE64vPC, new PropertySet(BasePropertySet.IdOnly), "").Id;
+            }
+            catch (Exception ex)
+            {
+                InErrorState = true;
+                Log(string.Format("Folder of the job not found ({0} / {1}): {2}", FolderPath1, FolderPath2, ex.Message), Logger.loglevel.error);
+                return false;
+            }
+            if (A4ISWVvBi5 == null || kAcSE64vPC == null)
+            {
+                InErrorState = true;
+                Log(string.Format("Job without folder ({0} / {1})", FolderPath1, FolderPath2), Logger.loglevel.error);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Copies the changes of folder thisFolderId since the sync state into the folder mixedFolderId
+        /// (n_IItemChange for each change), skipping the changes this job made itself, and keeps the new sync state.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal int SyncFolderItems(ExchangeService thisService, ExchangeService service2, FolderId thisFolderId, FolderId mixedFolderId,
+            bool thisIsPublic, bool mixedIsPublic, ExtendedPropertyDefinition extPropDef, ref Hashtable thisChangeKeys, ref Hashtable mixedChangeKeys,
+            ref string syncState, ref bool pending, string description, bool settingsFolders, bool doSync1)
+        {
+            int newItems = 0;
+            int itemsCount = 0;
+            int changes = 0;
+            string thisMailboxAddress = doSync1 ? Mailbox1 : Mailbox2;
+            PropertySets pss = new PropertySets();
+            PropertySet changeProperties = new PropertySet(BasePropertySet.FirstClassProperties, ExMixedFoldersLinkId);
+            pending = true;
+            bool more;
+            do
+            {
+                string state = syncState;
+                RetryPolicy policy = RetryFactory.MakeEWSRetryPolicySyncFolderItemsStrategy();
+                policy.Retrying += RetryFactory.policy_Retrying;
+                ChangeCollection<ItemChange> itemChanges;
+                try
+                {
+                    itemChanges = policy.ExecuteAction(() => thisService.SyncFolderItems(thisFolderId, changeProperties, null, 512, SyncFolderItemsScope.NormalItems, state));
+                }
+                finally
+                {
+                    policy.Retrying -= RetryFactory.policy_Retrying;
+                }
+                CacheItemsIfChanged(thisService, itemChanges.ToList());
+                foreach (ItemChange itemChange in itemChanges)
+                {
+                    if (!ExMixedFoldersService.service_is_running)
+                        return changes;
+                    itemsCount++;
+                    if (thisChangeKeys.IsOwnChange(itemChange))
+                        continue;
+                    changes++;
+                    n_IItemChange(thisService, service2, thisFolderId, mixedFolderId, extPropDef, thisMailboxAddress, thisIsPublic, mixedIsPublic, pss,
+                        ref newItems, ref itemsCount, itemChange);
+                }
+                syncState = itemChanges.SyncState;
+                more = itemChanges.MoreChangesAvailable;
+                SerializeChangeKeys();
+            } while (more && ExMixedFoldersService.service_is_running);
+            pending = more;
+            if (doSync1)
+                GciSr3vqtH = changes;
+            else
+                IW8S3iaXIb = changes;
+            Log(string.Format("{0}: {1} changes, {2} new items{3}", description, changes, newItems, settingsFolders ? " (settings folders)" : ""), Logger.loglevel.debug);
+            return changes;
+        }
+
+        internal static int GetChangeCount(object changes)
+        {
+            return (int)changes;
+        }
+
+        /// <summary>Deletes the linked copy of a deleted (or no longer wanted) item in the other folder, and its links.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void DeleteLinkedItem(FolderId mixedFolderId, FolderId thisFolderId, ItemChange itemChange, ExtendedPropertyDefinition extPropDef,
+            ExchangeService service2, ExchangeService thisService, bool mixedIsPublic)
+        {
+            string linkedId = ChangeProcess(false, mixedFolderId, thisFolderId, itemChange, extPropDef, 0, service2, thisService, false);
+            if (string.IsNullOrEmpty(linkedId))
+            {
+                Log("Linked item of a deleted item not found", Logger.loglevel.debug);
+                return;
+            }
+            SaveChangeKeyByFolderId(mixedFolderId.UniqueId, new ItemId(linkedId), true);
+            try
+            {
+                DeleteItemById(service2, new ItemId(linkedId), DeleteMode.SoftDelete);
+                Log("Linked item deleted" + (mixedIsPublic ? " (folder 1)" : " (folder 2)"), Logger.loglevel.info);
+            }
+            catch (ServiceResponseException ex)
+            {
+                if (ex.ErrorCode != ServiceError.ErrorItemNotFound)
+                    throw;
+            }
+            ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkRemoveAll(itemChange.ItemId.UniqueId, thisFolderId.UniqueId);
+            ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkSetRemove(linkedId, thisFolderId.UniqueId);
+        }
+
+        /// <summary>
+        /// An item that carries a link id none of whose copies stands in the other folder any more.
+        /// dropLink: the link of the item is forgotten, so it is copied anew.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool IsOrphanedItem(Item item, ExchangeService thisService, FolderId thisFolderId, ExchangeService service2, FolderId mixedFolderId, bool dropLink)
+        {
+            byte[] linkBytes = GetSyncIdSafe(item);
+            if (linkBytes == null || linkBytes.Length == 0)
+                return false;
+            string linkedId = RetrieveItemId(thisFolderId, mixedFolderId, item);
+            if (linkedId != "")
+            {
+                try
+                {
+                    if (ExMixedFoldersService.ItemBind(service2, new ItemId(linkedId), new PropertySet(BasePropertySet.IdOnly), "") != null)
+                        return false;
+                }
+                catch (Exception ex)
+                {
+                    if (!IsItemNotFound(ex))
+                        throw;
+                }
+            }
+            Folder mixedFolder = ExMixedFoldersService.FolderBind(service2, mixedFolderId, new PropertySet(BasePropertySet.IdOnly), "");
+            FindItemsResults<Item> found = mixedFolder.FindItems(new SearchFilter.IsEqualTo(ExMixedFoldersLinkId, Convert.ToBase64String(linkBytes)), new ItemView(1));
+            if (found.Items.Count > 0)
+                return false;
+            if (dropLink)
+                ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkRemoveAll(item.Id.UniqueId, thisFolderId.UniqueId);
+            return true;
+        }
+
+        private static bool IsItemNotFound(Exception ex)
+        {
+            if (ex is AggregateException)
+                return ((AggregateException)ex).InnerExceptions.All(IsItemNotFound);
+            ServiceResponseException sre = ex as ServiceResponseException;
+            return sre != null && sre.ErrorCode == ServiceError.ErrorItemNotFound;
+        }
+
+        /// <summary>Gives a new copy the link id (a new one) and saves it into the folder.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void SetLinkIDBytes(FolderId mixedFolderId, Item mixedItem, int retries)
+        {
+            mixedItem.SetExtendedProperty(ExMixedFoldersLinkId, BytesFriedmanHash(Guid.NewGuid().ToString("D")));
+            try
+            {
+                if (mixedItem is Appointment)
+                    ((Appointment)mixedItem).Save(mixedFolderId, SendInvitationsMode.SendToNone);
+                else
+                    mixedItem.Save(mixedFolderId);
+            }
+            catch (ServiceRequestException ex)
+            {
+                if (retries >= 3)
+                    throw;
+                Log("Saving the copy failed, retrying: " + ex.Message, Logger.loglevel.debug);
+                Thread.Sleep(1000 * (retries + 1));
+                SetLinkIDBytes(mixedFolderId, mixedItem, retries + 1);
+            }
+        }
+
+        /// <summary>The 16 bytes of the link id made from a text.</summary>
+        private static byte[] BytesFriedmanHash(string text)
+        {
+            using (MD5 md5 = MD5.Create())
+                return md5.ComputeHash(Encoding.UTF8.GetBytes(text));
+        }
+
+        /// <summary>
+        /// Makes the source item carry the link id of its copy and records both in items_links.
+        /// True when the source item was saved (its new change key is then the job's own).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool RestoreLink(Item srcItem, Item linkedItem, FolderId thisFolderId, FolderId mixedFolderId)
+        {
+            bool sourceSaved = GetSyncIdSafe(linkedItem) != null || GetSyncIdSafe(srcItem) == null;
+            CompareItemCreationTimes(linkedItem, srcItem, thisFolderId, mixedFolderId);
+            return sourceSaved;
+        }
+
+        /// <summary>When did the copy last take a change from its source (the job's own stamp), else now.</summary>
+        private DateTime GetChangeKeyLastModifiedTimestamp(Item sourceItem, Item mixedItem)
+        {
+            DateTime stamp;
+            if (mixedItem.TryGetProperty(ExProperties.propPidTagLastModificationTime, out stamp))
+                return stamp;
+            return DateTime.Now;
+        }
+
+        /// <summary>Stamps the copy with the source's last modification and raises its version.</summary>
+        private void GetChangeKey(Item sourceItem, Item mixedItem, DateTime lastStamp, bool mixedIsPublic)
+        {
+            int version;
+            if (!mixedItem.TryGetProperty(ExProperties.propVersion, out version))
+                version = 0;
+            if (sourceItem.LastModifiedTime > lastStamp || version == 0)
+                mixedItem.SetExtendedProperty(ExProperties.propVersion, version + 1);
+            mixedItem.SetExtendedProperty(ExProperties.propPidTagLastModificationTime, sourceItem.LastModifiedTime);
+            if (!string.IsNullOrEmpty(sourceItem.LastModifiedName))
+                mixedItem.SetExtendedProperty(ExProperties.propLastModifier, sourceItem.LastModifiedName);
+        }
+
+        /// <summary>Before the content of an appointment is copied as a whole: drop what must not travel to the other side.</summary>
+        private void EmptyAppointmentProperties(Item item, bool mixedIsPublic)
+        {
+            if (!(item is Appointment))
+                return;
+            if (RemoveReminders && mixedIsPublic)
+                item.RemoveExtendedProperty(PropertyInformation.KnownExtendedProperties.Instance.PidLidReminderSet);
+            if (SetMeetingAsAppointment)
+                item.RemoveExtendedProperty(PropertyInformation.KnownExtendedProperties.Instance.PidLidMeetingType);
+        }
+
+        /// <summary>A copy of a meeting: accepted when the job says so (SetMeetingResponseAccepted), never sending anything.</summary>
+        private void PrepareMeetingCopy(Appointment appointment)
+        {
+            SetMeetingResponseAccepted(appointment);
+        }
+
+        /// <summary>A meeting copied as a plain appointment: its own fields without the attendees.</summary>
+        private void EntourageCopyAppPropsMeetingAsAppointments(Appointment source, Appointment target)
+        {
+            CopyExtendedProperties(source, target, false);
+            target.RemoveExtendedProperty(PropertyInformation.KnownExtendedProperties.Instance.PidLidResponseStatus);
+            target.RemoveExtendedProperty(PropertyInformation.KnownExtendedProperties.Instance.PidLidMeetingType);
+        }
+
+        /// <summary>The body of a mail, as the source has it.</summary>
+        private void EntourageCopyEmailMessageBody(EmailMessage source, EmailMessage target)
+        {
+            if (source.Body != null)
+                target.Body = new MessageBody(source.Body.BodyType, source.Body.Text);
+        }
+
+        /// <summary>A contact copied forward or backward (ProcessContactsForward/Backward): its names merged once more.</summary>
+        private void PostProcessContact(ExchangeService service, ItemId contactId)
+        {
+            Contact contact = ExMixedFoldersService.ContactItemBind(service, contactId, new PropertySet(BasePropertySet.FirstClassProperties), "");
+            if (string.IsNullOrEmpty(contact.FileAs) && !string.IsNullOrEmpty(contact.DisplayName))
+            {
+                contact.FileAs = contact.DisplayName;
+                UpdateItem(contact);
+            }
+        }
+
+        /// <summary>Errors the caller must see (a lost connection, a stopping service) rather than log.</summary>
+        private static bool IsExError(Exception ex)
+        {
+            if (ex is AggregateException)
+                return ((AggregateException)ex).InnerExceptions.Any(IsExError);
+            return ex is ServiceRequestException || ex is ThreadAbortException || ex is OperationCanceledException;
+        }
+
+        private string ShortMixID()
+        {
+            return string.IsNullOrEmpty(SMixJobID) || SMixJobID.Length <= 8 ? SMixJobID : SMixJobID.Substring(0, 8);
+        }
+
+        /// <summary>The name the job logs under (its id).</summary>
+        internal string WylSltCPP7
+        {
+            get { return SMixJobID; }
+        }
+
+        // The job's log: one method, called under the names the files use.
+        internal void Log(string text, Logger.loglevel level)
+        {
+            Logger.Log(WylSltCPP7, text, level);
+        }
+
+        internal void WriteLog(string text, Logger.loglevel level) => Log(text, level);
+
+        internal void log(string text, Logger.loglevel level) => Log(text, level);
+
+        internal void QEVDORNYin(string text, Logger.loglevel level) => Log(text, level);
+
+        // What CopyExtendedProperties (MixJob_PropertIesRevision.cs) needs: the job's own link properties, which are
+        // not copied, and the texts of PidLidResponseStatus (id 33304) as EWS names them.
+        /// <summary>The property set of the job's own properties (ExProperties.myguid).</summary>
+        internal static Guid DiStnlZlC0
+        {
+            get { return ExProperties.myguid; }
+        }
+
+        /// <summary>On an item of folder 1 / 2: the id of its copy in the other folder (ChangeProcess reads it).</summary>
+        internal ExtendedPropertyDefinition Myprop1
+        {
+            get { return new ExtendedPropertyDefinition(DiStnlZlC0, "ExMixedFoldersCopy1", MapiPropertyType.String); }
+        }
+
+        internal ExtendedPropertyDefinition Myprop2
+        {
+            get { return new ExtendedPropertyDefinition(DiStnlZlC0, "ExMixedFoldersCopy2", MapiPropertyType.String); }
+        }
+
+        private const string PR_SENSITIVITY_NORMAL = "Unknown";
+        private const string PR_SENSITIVITY_PERSONAL = "Organizer";
+        private const string PR_SENSITIVITY_PRIVATE = "Tentative";
+        private const string PR_SENSITIVITY_CONFIDENTIAL = "Accept";
+        private const string PR_VALUE_4 = "Decline";
+        private const string PR_VALUE_5 = "NoResponseReceived";
+        private const string PROP_MAYBE = "Value of property {1} (id {2}) has an unknown format: {0}";
+        private const string PROP_THANG1 = "Value of property {1} (id {2}) could not be converted: {0}";
+        private const string PROP_THANG2 = "Property {1} (id {2}) not copied: {0}";
+
+        /// <summary>The item has changes not yet saved.</summary>
+        private static bool EwsIsEdited(Item item)
+        {
+            return item.IsNew || item.IsDirty;
+        }
+
+        /// <summary>The categories the job's category filter (Category, ';'-separated, '~' = excluded) names.</summary>
+        private CategoryPatterns pujlyQy8aG
+        {
+            get { return string.IsNullOrEmpty(Category) ? null : new CategoryPatterns(Category); }
+        }
+
+        /// <summary>
+        /// The content of a mail (ConvertaEmailMessage, MixJob.20.cs): subject, body and the file attachments,
+        /// which a new copy gets once (skipBody: the copy keeps the body it has).
+        /// </summary>
+        private void CopyMessageContent(EmailMessage source, EmailMessage target, bool skipBody)
+        {
+            try { target.Subject = source.Subject; } catch (ServiceObjectPropertyException) { }
+            if (!skipBody && source.Body != null)
+                target.Body = new MessageBody(source.Body.BodyType, source.Body.Text);
+            if (!target.IsNew || !source.HasAttachments)
+                return;
+            foreach (Attachment attachment in source.Attachments)
+            {
+                FileAttachment file = attachment as FileAttachment;
+                if (file == null)
+                    continue;
+                LoadFileAttachment(file);
+                FileAttachment copy = target.Attachments.AddFileAttachment(file.Name, file.Content);
+                copy.ContentType = file.ContentType;
+                copy.ContentId = file.ContentId;
+                copy.IsInline = file.IsInline;
+            }
+        }
+
+        /// <summary>Folder classes of the store's own folders: not shown in the window (002), not synchronised as subfolders.</summary>
+        public static readonly List<string> excludedFolderTypes = new List<string>
+        {
+            "IPF.Configuration", "IPF.Contact.RecipientCache", "IPF.Contact.MOC.QuickContacts", "IPF.Contact.MOC.ImContactList",
+            "IPF.Contact.GalContacts", "IPF.Note.OutlookHomepage"
+        };
+
+        /// <summary>Well-known folders of the store's own housekeeping, never synchronised as subfolders (CanSyncSubfolder, MixJob.12.cs).</summary>
+        private static readonly List<WellKnownFolderName> F4OS1fshIl = new List<WellKnownFolderName>
+        {
+            WellKnownFolderName.SyncIssues, WellKnownFolderName.Conflicts, WellKnownFolderName.LocalFailures, WellKnownFolderName.ServerFailures,
+            WellKnownFolderName.RecoverableItemsRoot, WellKnownFolderName.RecoverableItemsDeletions, WellKnownFolderName.RecoverableItemsVersions,
+            WellKnownFolderName.RecoverableItemsPurges, WellKnownFolderName.RecipientCache, WellKnownFolderName.QuickContacts
+        };
+
+        // MixSubfolders (MixJob.11.cs): the subfolders it looks at, the folders it creates, the jobs it gives up.
+        /// <summary>Every subfolder (CanSyncSubfolder then leaves out the hidden and excluded ones).</summary>
+        private SearchFilter GVPSoSAEBb
+        {
+            get { return new SearchFilter.Exists(FolderSchema.DisplayName); }
+        }
+
+        /// <summary>Folder 1 is gone: the service drops this (sub)job.</summary>
+        private void DeleteSourceExMixJobID()
+        {
+            uSRSGlQQOc?.Invoke(this, new SubfolderEventArgs(FolderUniqueId1, FolderUniqueId2, "Folder does not exist anymore", FolderUniqueId1));
+        }
+
+        /// <summary>Folder 2 is gone: the service drops this (sub)job.</summary>
+        private void DeleteSubfolderExMixJobID()
+        {
+            uSRSGlQQOc?.Invoke(this, new SubfolderEventArgs(FolderUniqueId1, FolderUniqueId2, "Folder does not exist anymore", FolderUniqueId2));
+        }
+
+        private void CreateContactsFolder(FolderId parentId, Folder source, ContactsFolder target) => CreateLikeFolder(parentId, source, target);
+
+        private void CreateCalendarFolder(FolderId parentId, Folder source, CalendarFolder target) => CreateLikeFolder(parentId, source, target);
+
+        private void CreateTasksFolder(FolderId parentId, Folder source, TasksFolder target) => CreateLikeFolder(parentId, source, target);
+
+        private void CleaneOutlookFolderAndCreate(FolderId parentId, Folder source, Folder target) => CreateLikeFolder(parentId, source, target);
+
+        /// <summary>Creates under parentId a folder with the name and class of source.</summary>
+        private void CreateLikeFolder(FolderId parentId, Folder source, Folder target)
+        {
+            target.DisplayName = source.DisplayName;
+            if (!string.IsNullOrEmpty(source.FolderClass))
+                target.FolderClass = source.FolderClass;
+            SaveFolder(target, parentId);
+        }
+
+        /// <summary>The copy of a subfolder takes its name from the original (a renamed folder) and the window hears of it.</summary>
+        private void SyncFolderSettings(Folder source, Folder target)
+        {
+            if (target.DisplayName == source.DisplayName)
+                return;
+            Log(string.Format("Mixfolder: renamed {0} to {1}", target.DisplayName, source.DisplayName), Logger.loglevel.info);
+            target.DisplayName = source.DisplayName;
+            UpdateFolder(target);
+            OnFolderUpdate?.Invoke(this, new SubfolderEventArgs(source.Id.UniqueId, target.Id.UniqueId, source.DisplayName, source.Id.UniqueId));
+        }
+
+        /// <summary>The number of items in folder 1 or 2 (ItemCount1/2 of the status).</summary>
+        internal int CountMsgs(bool folder1)
+        {
+            ExchangeServiceAcc account = folder1 ? IADSbVqyFp : C6YS4uWecS;
+            FolderId folderId = folder1 ? A4ISWVvBi5 : kAcSE64vPC;
+            if (account == null || folderId == null || !account.Service_is_connected)
+                return 0;
+            Folder folder = ExMixedFoldersService.FolderBind(account.Service, folderId, new PropertySet(BasePropertySet.IdOnly, FolderSchema.TotalCount), "");
+            if (folder1)
+                ItemCount1 = folder.TotalCount;
+            else
+                ItemCount2 = folder.TotalCount;
+            return folder.TotalCount;
+        }
+
+        /// <summary>The mailbox the requests of a domain are routed to: the impersonated user of that domain, else the first the directory knows.</summary>
+        private static string ResolveRoutingMailbox(ExchangeService service, string domain)
+        {
+            string user = service.ImpersonatedUserId != null ? service.ImpersonatedUserId.Id : null;
+            if (!string.IsNullOrEmpty(user) && user.EndsWith("@" + domain, StringComparison.OrdinalIgnoreCase))
+                return user;
+            NameResolutionCollection found = service.ResolveName("@" + domain, ResolveNameSearchLocation.DirectoryOnly, false);
+            return found.Count > 0 ? found[0].Mailbox.Address : user;
+        }
+
+        /// <summary>The names of a contact (Merge_Contact, MixJob.22.cs); a dry run only logs what differs.</summary>
+        private void Merge_Contact_Names(Contact source, Contact target, bool dryRun)
+        {
+            Action<string, Func<Contact, string>, Action<string>> merge = (name, get, set) =>
+            {
+                string value;
+                try { value = get(source); } catch (ServiceObjectPropertyException) { return; }
+                string current = null;
+                try { current = get(target); } catch (ServiceObjectPropertyException) { }
+                if (current == value)
+                    return;
+                if (dryRun)
+                    Log(string.Format("Contact {0}: '{1}' -> '{2}'", name, current, value), Logger.loglevel.debug);
+                else
+                    set(value);
+            };
+            merge("GivenName", c => c.GivenName, v => target.GivenName = v);
+            merge("MiddleName", c => c.MiddleName, v => target.MiddleName = v);
+            merge("Surname", c => c.Surname, v => target.Surname = v);
+            merge("Initials", c => c.Initials, v => target.Initials = v);
+            merge("NickName", c => c.NickName, v => target.NickName = v);
+            merge("DisplayName", c => c.DisplayName, v => target.DisplayName = v);
+            merge("FileAs", c => c.FileAs, v => target.FileAs = v);
+            merge("CompanyName", c => c.CompanyName, v => target.CompanyName = v);
+            merge("Department", c => c.Department, v => target.Department = v);
+        }
+
+        /// <summary>The item's PR_SEARCH_KEY in hex, for the log.</summary>
+        private static string SearchKeyHex(Item item)
+        {
+            byte[] key;
+            return item.TryGetProperty(PropertyInformation.KnownExtendedProperties.Instance.PidTagSearchKey, out key) && key != null ? BitConverter.ToString(key) : "";
+        }
+
+        /// <summary>Single appointments that ended before this are not copied (LastModificationLimit days back), else null.</summary>
+        internal DateTime? MinModificationTime
+        {
+            get { return LastModificationLimit.HasValue ? DateTime.Now.AddDays(-LastModificationLimit.Value) : (DateTime?)null; }
+        }
+
+        // What MoveToSync (MixJob.27.cs) calls.
+        /// <summary>The kind of item an item class names (IPM.Contact -> Contact ...).</summary>
+        private static object ItemTypeGetClassName(string itemClass)
+        {
+            if (string.IsNullOrEmpty(itemClass)) return nameof(Item);
+            if (itemClass.StartsWith("IPM.Appointment")) return nameof(Appointment);
+            if (itemClass.StartsWith("IPM.Contact")) return nameof(Contact);
+            if (itemClass.StartsWith("IPM.DistList")) return nameof(ContactGroup);
+            if (itemClass.StartsWith("IPM.Task")) return nameof(Task);
+            if (itemClass.StartsWith("IPM.Post")) return nameof(PostItem);
+            if (itemClass.StartsWith("IPM.Schedule.Meeting")) return nameof(MeetingMessage);
+            if (itemClass.StartsWith("IPM.Note")) return nameof(EmailMessage);
+            return nameof(Item);
+        }
+
+        /// <summary>A meeting item on a server up to the given version: its content must be re-read before it is mirrored.</summary>
+        private bool CheckMeetingWorkaround(Item item, ExchangeVersion version)
+        {
+            if (item.Service.RequestedServerVersion > version || !docExMixedFunctions.IsMeeting(item))
+                return false;
+            item.Load(new PropertySet(BasePropertySet.FirstClassProperties));
+            return true;
+        }
+
+        /// <summary>The copy of an item made through its exported content, saved by the other service next to the item.</summary>
+        private Item CreateMirror(Item item, ExchangeService serviceTo)
+        {
+            byte[] content = LoadCopyItemIfChanged(item.Service, item.Id);
+            ItemId copyId = (ItemId)docExMixedFunctions.ImportExchangeMimeContent(serviceTo, item.ParentFolderId, EWS_Proxy.CreateActionType.CreateNew, "", content);
+            return ExMixedFoldersService.ItemBind(serviceTo, copyId, new PropertySet(BasePropertySet.FirstClassProperties, ExMixedFoldersLinkId), "");
+        }
+
+        /// <summary>Search the other folder for a copy by PR_SEARCH_KEY when no link finds it (ChangeProcess, MixJob.28.cs).</summary>
+        internal bool NeedPR_SEARCH_KEY = true;
+
+        // The calls of MixJob.10.cs whose definitions are missing.
+        internal static bool IsConnected(ExchangeServiceAcc account) => account.Service_is_connected;
+
+        internal static bool Connect(ExchangeServiceAcc account, string password) => account.Init(password);
+
+        internal static void Disconnect(ExchangeServiceAcc account) => account.Unconnect();
+
+        internal static object GetService(ExchangeServiceAcc account) => account.Service;
+
+        /// <summary>The service with the anchor mailbox header of its impersonated user (MixJob.cs).</summary>
+        internal object PrepareService(object service)
+        {
+            SetImpersonationAnchorHeader((ExchangeService)service);
+            return service;
+        }
+
+        internal static string GetMessage(Exception ex) => ex.Message;
+
+        internal static object Concat(object first, object second) => string.Concat(first, second);
+
+        internal static object Format(string format, object first, object second, object third) => string.Format(format, first, second, third);
+
+        internal static object FormatWithArgs(string format, object[] args) => string.Format(format, args);
+
+        internal static int GetTickCount() => Environment.TickCount;
+
+        internal static bool ContainsText(string text, string part) => text != null && text.Contains(part);
+
+        internal static string GetOwner() => ExMixedFoldersService.ServiceExMixedFolders.ServiceName;
+
+        internal static void ReportRate(string owner, string logname, object text, bool isError, MixJob job)
+        {
+            ExMixedFoldersService.sendLogInformationToConfigurator(owner, logname, (string)text, isError, job);
+        }
+
+        /// <summary>How the job learns of changes in folder 1, for the log.</summary>
+        internal string getSubscriptionInfo1()
+        {
+            return Properties.Settings.Default.StreamingNotificationAllowed ? "streaming notifications" : "polling";
+        }
+
+        internal static object GetCurrentThread() => Thread.CurrentThread;
+
+        internal static int GetManagedThreadId(object thread) => ((Thread)thread).ManagedThreadId;
+    }
+
+    /// <summary>The patterns of a job's category filter: "a;b;~c" (MixJob.9.cs reads the same text).</summary>
+    internal class CategoryPatterns
+    {
+        private readonly string[] patterns;
+
+        internal CategoryPatterns(string category)
+        {
+            patterns = category.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        /// <summary>The category starts with one of the included patterns.</summary>
+        internal bool IfMatchPatternDoCategory(string category)
+        {
+            return patterns.Any(p => !p.StartsWith("~") && category.StartsWith(p, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The category contains one of the patterns (included or excluded).</summary>
+        internal bool ifContainsDoCategory(string category)
+        {
+            return patterns.Any(p => category.IndexOf(p.TrimStart('~'), StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+    }
+
+    /// <summary>The format of the short link id a meeting request gets (Guid.ToString format "N", valid base64).</summary>
+    internal enum PropertyWhyTs
+    {
+        PropertyConst = 'N'
+    }
+}
