@@ -230,6 +230,8 @@ namespace ExMixedFolders
                 jobFileTimes.Remove(gone);
             lock (mixJobsLock)
             {
+                // jobs without a file (the sub-jobs the service made for subfolders) stay
+                loaded.AddRange(mixJobs.Where(j => j.filename == null));
                 mixJobs.Clear();
                 mixJobs.AddRange(loaded);
             }

@@ -33,9 +33,9 @@ namespace ExMixedFolders
         public string ProxyPassword { get; set; }
         public string ErrorMailAddress { get; set; }
 
-        public ExchangeService Service { get; internal set; }
-        public bool Service_is_connected { get; internal set; }
-        public bool HasErrorMail { get { return !string.IsNullOrEmpty(ErrorMailAddress); } }
+        internal ExchangeService Service { get; set; }
+        internal bool Service_is_connected { get; set; }
+        internal bool HasErrorMail { get { return !string.IsNullOrEmpty(ErrorMailAddress); } }
 
         public static implicit operator ExchangeService(ExchangeServiceAcc acc)
         {
