@@ -73,9 +73,9 @@ namespace ExMixedFolders
                 }
                 Service_is_connected = true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Logging.Logger.Log(Serviceid, "Connecting to " + Serviceurl + " failed: " + ex.Message, Logging.Logger.loglevel.error);
+                // the caller logs that the connection failed
                 if (testserver)
                     Service = null;
             }
