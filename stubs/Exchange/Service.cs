@@ -99,7 +99,7 @@ namespace Microsoft.Exchange.WebServices.Data
             Trace("EwsRequest", "ResolveFolder " + id);
             if (id.UniqueId != null) return Store.GetFolder(id.UniqueId);
             var name = id.FolderName.Value;
-            if (name == WellKnownFolderName.PublicFoldersRoot) return Store.WellKnownFolder(PublicKey, name);
+            if (name == WellKnownFolderName.PublicFoldersRoot) return Store.WellKnownFolder(Store.MailboxKey(PublicKey), name);
             return Store.WellKnownFolder(Store.MailboxKey(id.Mailbox?.Address ?? UserName), name);
         }
 

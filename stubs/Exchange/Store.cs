@@ -114,7 +114,7 @@ namespace Microsoft.Exchange.WebServices.StandIn
             var entries = Field(type, "Entries");
             if (entries != null)
                 return new XElement("v", new XAttribute("t", "dict"), new XAttribute("c", type.FullName),
-                    ((IDictionary)entries.GetValue(v)).Cast<DictionaryEntry>().Select(de => new XElement("k", new XAttribute("i", Convert.ToInt32(de.Key)), Encode(de.Value))));
+                    ((IDictionary)entries.GetValue(v)) is IDictionary dict ? dict.Keys.Cast<object>().Select(k => new XElement("k", new XAttribute("i", Convert.ToInt32(k)), Encode(dict[k]))) : null);
             throw new ServiceXmlSerializationException("The store can't keep values of type " + type.FullName + ".");
         }
 
