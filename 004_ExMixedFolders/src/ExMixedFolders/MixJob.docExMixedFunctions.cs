@@ -12,12 +12,14 @@ namespace ExMixedFolders
         /// <summary>Static item helpers of the sync (MixJob.4.cs).</summary>
         internal static class docExMixedFunctions
         {
-            /// <summary>An item that came in from outside: a message or meeting message not sent by the mailbox, or a meeting it was invited to.</summary>
+            /// <summary>An item that came in from outside: a delivered message not sent by the mailbox, or a meeting it was invited to.</summary>
             internal static bool TMixIsRecievedAndMixing(Item item)
             {
+                bool isDraft;
+                int responseType;
                 if (item is EmailMessage)
-                    return !GetIsFromMe(item);
-                return item is Appointment && IsMeeting(item) && !GetIsFromMe(item);
+                    return item.TryGetProperty(ItemSchema.IsDraft, out isDraft) && !isDraft && !GetIsFromMe(item);
+                return IsMeeting(item) && item.TryGetProperty(AppointmentSchema.MyResponseType, out responseType) && responseType != 1;
             }
 
             /// <summary>Describes the item for the log: subject, class and last modification time.</summary>
