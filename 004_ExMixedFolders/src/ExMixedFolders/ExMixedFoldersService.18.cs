@@ -10,11 +10,8 @@ using System.Linq;
 using System.Management;
 using System.ServiceProcess;
 using System.Threading.Tasks;
-using static ExMixedFolders.Base;
 using static ExMixedFolders.Logging.Logger;
 using static ExMixedFolders.Properties.Resources;
-using static ExMixedFolders.SQLiteDB;
-using static ExMixedFolders.Win32;
 
 namespace ExMixedFolders
 {
@@ -29,6 +26,18 @@ namespace ExMixedFolders
                 if (errormailcounter > 6)
                 {
                     errormailcounter = 0;
+                    SendErrorMail();
+                }
+                await System.Threading.Tasks.Task.Delay(10 * 60 * 1000, ServiceCancellation.Token);
+                errormailcounter++;
+            }
+        }
+
+        // one pass of ErrorMailTask: errors.log (with service.log, zipped over 1 MB) to the accounts with an error mail address
+        internal void SendErrorMail()
+        {
+            {
+                {
                     string datapath = GetDataPath(ServiceName);
                     string logfile = Path.Combine(datapath, "errors.log");
                     string attachmentfile = Path.Combine(datapath, "service.log");
@@ -86,8 +95,6 @@ namespace ExMixedFolders
                         }
                     }
                 }
-                await System.Threading.Tasks.Task.Delay(10 * 60 * 1000, ServiceCancellation.Token);
-                errormailcounter++;
             }
         }
     }

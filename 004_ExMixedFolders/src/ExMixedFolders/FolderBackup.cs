@@ -21,13 +21,12 @@ namespace ExMixedFolders
         static FolderBackup()
         {
             InitializeRuntime();
-            hiddenFilter = new SearchFilter.IsNotEqualTo(KnownExtendedProperties.Instance().PidTagAttributeHidden, true);
+            hiddenFilter = new SearchFilter.IsNotEqualTo(KnownExtendedProperties.Instance.PidTagAttributeHidden, true);
         }
 
         public FolderBackup(Folder folder)
         {
             InitializeRuntime();
-            SRWxegPWW5UwujdJKMcu(this);
             rootFolder = folder;
         }
 

@@ -41,7 +41,7 @@ namespace ExMixedFolders
 
                 if (null != currentFolder)
                 {
-                    byte[] content = backupDb.GetDataContent(recoverData.ItemId);
+                    byte[] content = backupDb.GetItemData(recoverData.ItemId);
                     if (null != content)
                     {
                         Helper.EWSProxy.UploadItem(destinationFolder.Service, currentFolder.Id, EWS_Proxy.CreateActionType.CreateNew, "", content);
@@ -93,7 +93,7 @@ namespace ExMixedFolders
             Folder returnedFolder = root;
             FolderView fview = new FolderView(1000);
             int foundCount = 0;
-            char[] separator = { '/' };
+            char[] separator = { '/', '\\' };
             string[] folderNames = folderpath.Split(separator, StringSplitOptions.RemoveEmptyEntries);
 
             for (int index = 0; index < folderNames.Length; index++)

@@ -22,11 +22,11 @@ namespace ExMixedFolders
             BackupStartDate = new DateTime(ad.Year, ad.Month, ad.Day,
                 BackupStartDate.Hour, BackupStartDate.Minute, 0);
 
-            bool dd = !MSyncMBs(IADSbVqyFp);
+            bool dd = !IADSbVqyFp.Service_is_connected;
             if (dd)
-                ConnectService(IADSbVqyFp, null);
+                IADSbVqyFp.Init(null);
 
-            bool df = MSyncMBs(IADSbVqyFp);
+            bool df = IADSbVqyFp.Service_is_connected;
             if (!df) {
                 WriteLog((string) Strings.Get(33090), Logger.loglevel.error);
             } else if (CountMailboxes(IADSbVqyFp) < 1) {
@@ -35,7 +35,7 @@ namespace ExMixedFolders
                 PropertySet hdc = new PropertySet(BasePropertySet.IdOnly,
                     new PropertyDefinitionBase[]
                     {
-                        PropertyInformation.KnownExtendedProperties.Instance().PidTagAttributeHidden,
+                        PropertyInformation.KnownExtendedProperties.Instance.PidTagAttributeHidden,
                         FolderSchema.DisplayName,
                         FolderSchema.ChildFolderCount,
                         FolderSchema.ParentFolderId,
@@ -45,12 +45,12 @@ namespace ExMixedFolders
 
                 Folder mixfolder =
                     ExMixedFoldersService.FolderBind(
-                        IADSbVqyFp.mex, A4ISWVvBi5, hdc, "");
+                        IADSbVqyFp.Service, A4ISWVvBi5, hdc, "");
 
-                FolderMixRecover mixfolderRecover =
-                    new FolderMixRecover(mixfolder);
+                FolderRecover mixfolderRecover =
+                    new FolderRecover(mixfolder);
 
-                mixfolderRecover.RestoreMixFolderMailbox(SMixJobID, Backup_directory);
+                mixfolderRecover.Recover(SMixJobID, Backup_directory);
             }
 
             WriteLog((string) Strings.Get(33182), Logger.loglevel.info);
@@ -80,11 +80,11 @@ namespace ExMixedFolders
             BackupStartDate = new DateTime(dg.Year, dg.Month, dg.Day,
                 BackupStartDate.Hour, BackupStartDate.Minute, 0);
 
-            bool dd = !MSyncMBs(IADSbVqyFp);
+            bool dd = !IADSbVqyFp.Service_is_connected;
             if (dd)
-                ConnectService(IADSbVqyFp, null);
+                IADSbVqyFp.Init(null);
 
-            bool df = MSyncMBs(IADSbVqyFp);
+            bool df = IADSbVqyFp.Service_is_connected;
             if (!df) {
                 WriteLog((string) Strings.Get(33292),
                     Logger.loglevel.error);
@@ -94,7 +94,7 @@ namespace ExMixedFolders
                 PropertySet hdc = new PropertySet(BasePropertySet.IdOnly,
                     new PropertyDefinitionBase[]
                     {
-                        PropertyInformation.KnownExtendedProperties.Instance().PidTagAttributeHidden,
+                        PropertyInformation.KnownExtendedProperties.Instance.PidTagAttributeHidden,
                         FolderSchema.DisplayName,
                         FolderSchema.ChildFolderCount,
                         FolderSchema.ParentFolderId,
@@ -104,16 +104,32 @@ namespace ExMixedFolders
 
                 Folder mixfolder =
                     ExMixedFoldersService.FolderBind(
-                        IADSbVqyFp.mex, A4ISWVvBi5, hdc, "");
+                        IADSbVqyFp.Service, A4ISWVvBi5, hdc, "");
 
-                FolderMixBackup mixfolderBackup =
-                    new FolderMixBackup(mixfolder);
+                FolderBackup mixfolderBackup =
+                    new FolderBackup(mixfolder);
 
-                mixfolderBackup.Sync2Mailboxes(logname, SMixJobID,
+                mixfolderBackup.Backup(logname, SMixJobID,
                     Backup_directory, AfterBackupCMD, AfterBackupArgs, SyncSubfolders);
             }
 
             WriteLog((string) Strings.Get(33380), Logger.loglevel.info);
+        }
+
+        // the job's mailbox of side 1 on that connection: 1 when its folder tree can be bound, else 0
+        private int CountMailboxes(ExchangeServiceAcc account)
+        {
+            string mailbox = string.IsNullOrEmpty(Mailbox1) ? account.MailAddress : Mailbox1;
+            try
+            {
+                Folder.Bind(account.Service, string.IsNullOrEmpty(mailbox) ? new FolderId(WellKnownFolderName.MsgFolderRoot)
+                    : new FolderId(WellKnownFolderName.MsgFolderRoot, new Mailbox(mailbox)), PropertySet.IdOnly);
+                return 1;
+            }
+            catch (ServiceResponseException)
+            {
+                return 0;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -165,7 +181,7 @@ namespace ExMixedFolders
                 if (syncThis)
                 {
                     PropertySet ps = new PropertySet(BasePropertySet.IdOnly,
-                                        PropertyInformation.KnownExtendedProperties.Instance().PidTagAttributeHidden);
+                                        PropertyInformation.KnownExtendedProperties.Instance.PidTagAttributeHidden);
 
 
                     if (service_from.RequestedServerVersion >= ExchangeVersion.Exchange2013)
@@ -193,7 +209,7 @@ namespace ExMixedFolders
                     if (syncThis)
                     {
                         Folder mixsubsubfolder_details = null;
-                        if (sf1.GetLoadedPropertyDefinitions().Contains(PropertyInformation.KnownExtendedProperties.Instance().PidTagAttributeHidden))
+                        if (sf1.GetLoadedPropertyDefinitions().Contains(PropertyInformation.KnownExtendedProperties.Instance.PidTagAttributeHidden))
                         {
                             mixsubsubfolder_details = sf1;
                         }
@@ -203,7 +219,7 @@ namespace ExMixedFolders
                           service_from, sf1.Id.UniqueId, ps, "");
                         }
 
-                        if (mixsubsubfolder_details.TryGetProperty(PropertyInformation.KnownExtendedProperties.Instance().PidTagAttributeHidden, out isHidden))
+                        if (mixsubsubfolder_details.TryGetProperty(PropertyInformation.KnownExtendedProperties.Instance.PidTagAttributeHidden, out isHidden))
                             if (isHidden)
                                 syncThis = false;
 

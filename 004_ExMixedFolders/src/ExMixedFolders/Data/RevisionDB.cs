@@ -147,7 +147,7 @@ create index idxprio on clockworkV2 (zPClockworkIDOld,ItemId1,ItemId2)";
                     Subject = "";
                 Subject = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(Subject));
 
-                string sql = string.Format("select ItemId1 from {2} where Subject1='{1}' AND (FolderId1=@FolderID) UNION ALL select ItemId2 from {2} where Subject2='{1}' AND (FolderId2=@FolderID)", FolderID, Subject, Table);
+                string sql = string.Format("select ItemId1 from {2} where Subject1='{1}' AND (FolderId1=@FolderID) UNION select ItemId2 from {2} where Subject2='{1}' AND (FolderId2=@FolderID)", FolderID, Subject, Table);
 
                 using (SQLiteConnection m_dbConnection = new SQLiteConnection(_connectionstring))
                 {
@@ -189,7 +189,7 @@ create index idxprio on clockworkV2 (zPClockworkIDOld,ItemId1,ItemId2)";
                 foldername = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(foldername));
 
                 string sql = string.Format(@"SELECT 1 from {4} where
-(     ItemId1 =@ItemID or ItemId2=@ItemID or ExMixedFoldersID =@ExMixedFoldersID or ExMixedFoldersID2 =@ExMixedFoldersID or FolderId1=@FolderID or FolderId2=@FolderID or Subject1='{3}' or Subject2='{3}' )
+(     ItemId1 =@ItemID or ItemId2=@ItemID )
 limit 1;", ItemID, ExMixedFoldersID, FolderID, Subject, Table);
                 using (SQLiteConnection m_dbConnection = new SQLiteConnection(_connectionstring))
                 {
@@ -205,8 +205,8 @@ limit 1;", ItemID, ExMixedFoldersID, FolderID, Subject, Table);
                         long count = result == null ? 0 : (long)result;
                         if (count == 0)
                         {
-                            sql = string.Format(@"insert into {4} (ItemId1, ExMixedFoldersID, FolderId1, Subject1, Subject2, ItemId2, ItemCount1, ExchangeItemCount1, ItemCount2, ExchangeItemCount2, FolderName, LastModified, LastModifier1, ItemClass1) select @ItemID, @ExMixedFoldersID, @FolderID, '{3}', '' , '', {5}, {6},0,0,'{7}', {8} , @LastModifierName, @ItemClass;
-insert into {4} (ItemId2, ExMixedFoldersID, FolderId2, Subject2, Subject1, ItemId1, ItemCount1,ExchangeItemCount1, ItemCount2, ExchangeItemCount2, FolderName, LastModified, LastModifier1, ItemClass1) select @ItemID, @ExMixedFoldersID, @FolderID, '{3}', '' , '', {5},{6},0,0,'{7}', {8} , @LastModifierName, @ItemClass
+                            sql = string.Format(@"insert into {4} (ItemId1, zPClockworkID, FolderId1, Subject1, Subject2, ItemId2, ItemCount1, ExchangeItemCount1, ItemCount2, ExchangeItemCount2, FolderName, LastModication1, LastModifier1, ItemClass1) select @ItemID, @ExMixedFoldersID, @FolderID, '{3}', '' , '', {5}, {6},0,0,'{7}', {8} , @LastModifierName, @ItemClass;
+insert into {4} (ItemId2, zPClockworkID, FolderId2, Subject2, Subject1, ItemId1, ItemCount1,ExchangeItemCount1, ItemCount2, ExchangeItemCount2, FolderName, LastModication2, LastModifier1, ItemClass1) select @ItemID, @ExMixedFoldersID, @FolderID, '{3}', '' , '', {5},{6},0,0,'{7}', {8} , @LastModifierName, @ItemClass
 where not EXISTS(SELECT 1 FROM {4} WHERE ItemId2=@ItemID);
 ", ItemID, ExMixedFoldersID, FolderID, Subject, Table, ItemCount, ExchangeItemCount, foldername, this.convertDateTime(LastModifiedTime), LastModifiedName, itemClass);
                             SQLiteCommand insertCommand = new SQLiteCommand(sql, m_dbConnection);
@@ -241,7 +241,7 @@ where not EXISTS(SELECT 1 FROM {4} WHERE ItemId2=@ItemID);
                 int i = 0;
                 do
                 {
-                    string sql = string.Format(@"select ItemCount{0},ItemClass{0},FolderName{0} from clockworkV2 where ItemCount{0}>0 group by ItemCount{0} order by ItemCount{0} desc", (i == 0 ? "1" : "2"));
+                    string sql = string.Format(@"select ItemCount{0},ItemClass{0},FolderName from clockworkV2 where ItemCount{0}>0 group by ItemCount{0} order by ItemCount{0} desc", (i == 0 ? "1" : "2"));
                     using (SQLiteConnection m_dbConnection = new SQLiteConnection(_connectionstring))
                     {
                         m_dbConnection.Open();

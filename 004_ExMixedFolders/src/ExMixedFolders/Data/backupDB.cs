@@ -169,7 +169,7 @@ namespace ExMixedFolders.Data
                     con.Open();
                     lock (_lock)
                     {
-                        sql = (string)"INSERT INTO Folders(ItemID, FolderID, Type, foldername, Subject, FolderClass, FolderLevel, foldernameshort) VALUES(@ItemID, @FolderID, @Table, @foldername, @subject, @folderclass, @lvl, @foldernameshort)";
+                        sql = (string)"INSERT INTO Folders(ItemID, FolderID, Type, foldername, Subject, FolderClass, FolderLevel, foldernameshort, itemdata) VALUES(@ItemID, @FolderID, @Table, @foldername, @subject, @folderclass, @lvl, @foldernameshort, @itemdata)";
 
                         command = new SQLiteCommand(sql, con);
                         command.Parameters.AddWithValue("@ItemID", ItemID);
@@ -254,8 +254,8 @@ namespace ExMixedFolders.Data
                         if (!rdr.IsDBNull(index)) val.Subject = rdr.GetString(index);
                         if (!rdr.IsDBNull(++index)) val.ItemId = rdr.GetString(index);
                         if (!rdr.IsDBNull(++index)) val.Level = rdr.GetInt32(index);
-                        if (!rdr.IsDBNull(++index)) val.FolderName = rdr.GetString(index);
                         if (!rdr.IsDBNull(++index)) val.FolderPath = rdr.GetString(index);
+                        if (!rdr.IsDBNull(++index)) val.FolderName = rdr.GetString(index);
                         if (!rdr.IsDBNull(++index)) val.FolderClass = rdr.GetString(index);
 
                         if (!string.IsNullOrEmpty(val.FolderName)) val.FolderName =(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(val.FolderName)));

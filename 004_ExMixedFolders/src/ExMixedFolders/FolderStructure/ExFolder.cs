@@ -46,7 +46,7 @@ namespace ExMixedFolders.FolderStructure {
             loadPropertySet = new PropertySet
                 (
                     BasePropertySet.IdOnly,
-                    KnownExtendedProperties.Instance().PidTagAttributeHidden,
+                    KnownExtendedProperties.Instance.PidTagAttributeHidden,
                     FolderSchema.DisplayName,
                     FolderSchema.ChildFolderCount,
                     FolderSchema.ParentFolderId,
@@ -91,7 +91,7 @@ namespace ExMixedFolders.FolderStructure {
             loadPropertySet = new PropertySet
                 (
                     BasePropertySet.IdOnly,
-                    KnownExtendedProperties.Instance().PidTagAttributeHidden,
+                    KnownExtendedProperties.Instance.PidTagAttributeHidden,
                     FolderSchema.DisplayName,
                     FolderSchema.ChildFolderCount,
                     FolderSchema.ParentFolderId,

@@ -15,7 +15,7 @@ namespace ExMixedFolders.FolderStructure
         private RevisionDB cache;
         Folder t;
         Folder s;
-        private static SearchFilter folderfilter = new SearchFilter.IsNotEqualTo(KnownExtendedProperties.Instance().PidTagAttributeHidden, true);
+        private static SearchFilter folderfilter = new SearchFilter.IsNotEqualTo(KnownExtendedProperties.Instance.PidTagAttributeHidden, true);
         private bool removeall;
         private bool removedouble;
 
