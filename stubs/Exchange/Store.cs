@@ -511,7 +511,9 @@ namespace Microsoft.Exchange.WebServices.StandIn
         static void Apply(StoreRecord rec, Dictionary<string, object> set, Dictionary<string, ExtendedProperty> setExt, IEnumerable<string> removedExt, bool content)
         {
             foreach (var kv in set) if (kv.Value == null) rec.Props.Remove(kv.Key); else rec.Props[kv.Key] = StoreCodec.Copy(kv.Value);
-            foreach (var kv in setExt) rec.Ext[kv.Key] = new ExtendedProperty(kv.Value.PropertyDefinition, StoreCodec.Copy(kv.Value.Value));
+            foreach (var kv in setExt)
+                if (StoreQuery.Aliases.TryGetValue(kv.Key, out var alias)) rec.Props[alias] = StoreCodec.Copy(kv.Value.Value);
+                else rec.Ext[kv.Key] = new ExtendedProperty(kv.Value.PropertyDefinition, StoreCodec.Copy(kv.Value.Value));
             foreach (var k in removedExt) rec.Ext.Remove(k);
             rec.Version++;
             if (content) rec.ContentVersion++;
@@ -527,6 +529,9 @@ namespace Microsoft.Exchange.WebServices.StandIn
                 var g = Guid.NewGuid().ToString("N");
                 rec.Id = MakeId(key, g); rec.ParentId = folder.Id; rec.Version = rec.ContentVersion = 1;
                 foreach (var a in rec.Attachments() ?? new List<Attachment>()) if (a.Id == null) a.Id = Guid.NewGuid().ToString("N");
+                foreach (var kv in rec.Ext.Where(x => StoreQuery.Aliases.ContainsKey(x.Key)).ToList()) { rec.Props[StoreQuery.Aliases[kv.Key]] = kv.Value.Value; rec.Ext.Remove(kv.Key); }
+                if (!rec.Ext.ContainsKey("t:300b"))
+                    rec.Ext["t:300b"] = new ExtendedProperty(new ExtendedPropertyDefinition(0x300B, MapiPropertyType.Binary), Guid.NewGuid().ToByteArray());
                 if (rec.Type == "EmailMessage" || rec.Type == "PostItem")
                 {
                     if (!rec.Props.ContainsKey("IsRead")) rec.Props["IsRead"] = true;
@@ -677,7 +682,7 @@ namespace Microsoft.Exchange.WebServices.StandIn
             {
                 if (d is ExtendedPropertyDefinition ed)
                 {
-                    if (rec.Ext.TryGetValue(ed.Key, out var e)) ext.Set(ed, StoreCodec.Copy(e.Value));
+                    if (ExtValue(rec, ed) is object e) ext.Set(ed, StoreCodec.Copy(e));
                 }
                 else if (d is IndexedPropertyDefinition ip)
                 {
@@ -712,12 +717,38 @@ namespace Microsoft.Exchange.WebServices.StandIn
             return ip.Field == null ? v : ((ComplexProperty)v).Bag.TryGetValue(ip.Field, out var f) ? f : null;
         }
 
+        // MAPI properties the server derives from a record's own properties (read by tag / named id like any other).
+        static object From(StoreRecord r, Func<EmailAddress, string> f) => r.Props.TryGetValue("From", out var v) && v is EmailAddress a ? f(a) : null;
+        static object P(StoreRecord r, string n) => r.Props.TryGetValue(n, out var v) ? v : null;
+        internal static readonly Dictionary<string, string> Aliases = new Dictionary<string, string>
+        {
+            { "t:0037", "Subject" }, { "t:001a", "ItemClass" }, { "t:3001", "DisplayName" }, { "t:3613", "FolderClass" },
+            { "g:00062008-0000-0000-c000-000000000046:i:34051", "IsReminderSet" }
+        };
+        static readonly Dictionary<string, Func<StoreRecord, object>> Computed = new Dictionary<string, Func<StoreRecord, object>>
+        {
+            { "t:0e1d", r => P(r, "Subject") is string s ? System.Text.RegularExpressions.Regex.Replace(s, "^((RE|AW|FW|WG|FWD): *)+", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase) : null },
+            { "t:0e08", r => P(r, "Size") }, { "t:3007", r => P(r, "DateTimeCreated") }, { "t:3008", r => P(r, "LastModifiedTime") },
+            { "t:3602", r => P(r, "TotalCount") }, { "t:360a", r => P(r, "ChildFolderCount") is int c ? (object)(c > 0) : null },
+            { "t:340d", r => Store.MailboxOf(r.Id).StartsWith("~public.") ? 0x57EFD : 0x53EFD },
+            { "t:0c1a", r => From(r, a => a.Name) }, { "t:0c1e", r => From(r, a => a.RoutingType ?? "SMTP") },
+            { "t:0c1f", r => From(r, a => a.Address) }, { "t:5d01", r => From(r, a => a.Address) },
+            { "g:00062008-0000-0000-c000-000000000046:i:34054", r => P(r, "Sensitivity") is Sensitivity x ? (object)(x == Sensitivity.Private) : null },
+            { "g:6ed8da90-450b-101b-98da-00aa003f1305:i:5", r => P(r, "IsRecurring") },
+        };
+        internal static object ExtValue(StoreRecord r, ExtendedPropertyDefinition d)
+        {
+            if (r.Ext.TryGetValue(d.Key, out var e)) return e.Value;
+            if (Aliases.TryGetValue(d.Key, out var n)) return P(r, n);
+            return Computed.TryGetValue(d.Key, out var f) ? f(r) : null;
+        }
+
         static bool TryValue(StoreRecord r, PropertyDefinitionBase d, out object v)
         {
             v = null;
             switch (d)
             {
-                case ExtendedPropertyDefinition ed: if (r.Ext.TryGetValue(ed.Key, out var e)) v = e.Value; break;
+                case ExtendedPropertyDefinition ed: v = ExtValue(r, ed); break;
                 case IndexedPropertyDefinition ip: if (r.Props.TryGetValue(ip.Name, out var dict) && dict != null) v = IndexedValue(dict, ip); break;
                 case PropertyDefinition pd:
                     if (pd.Name == "Id") v = r.Id;
