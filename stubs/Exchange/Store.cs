@@ -532,6 +532,12 @@ namespace Microsoft.Exchange.WebServices.StandIn
                 foreach (var kv in rec.Ext.Where(x => StoreQuery.Aliases.ContainsKey(x.Key)).ToList()) { rec.Props[StoreQuery.Aliases[kv.Key]] = kv.Value.Value; rec.Ext.Remove(kv.Key); }
                 if (!rec.Ext.ContainsKey("t:300b"))
                     rec.Ext["t:300b"] = new ExtendedProperty(new ExtendedPropertyDefinition(0x300B, MapiPropertyType.Binary), Guid.NewGuid().ToByteArray());
+                if (rec.Type == "Appointment")
+                {
+                    var owner = key.StartsWith("~") ? user : key;
+                    if (!rec.Props.ContainsKey("Organizer") && owner != null) rec.Props["Organizer"] = new EmailAddress(owner.Split('@')[0], owner, "SMTP", MailboxType.Mailbox);
+                    if (!rec.Props.ContainsKey("ICalUid")) rec.Props["ICalUid"] = Guid.NewGuid().ToString("N").ToUpperInvariant();
+                }
                 if (rec.Type == "EmailMessage" || rec.Type == "PostItem")
                 {
                     if (!rec.Props.ContainsKey("IsRead")) rec.Props["IsRead"] = true;
@@ -673,6 +679,8 @@ namespace Microsoft.Exchange.WebServices.StandIn
                 if (name == "TextBody") return rec.Props.TryGetValue("Body", out var b) && b is MessageBody mb ? new MessageBody(BodyType.Text, mb.BodyType == BodyType.HTML ? System.Text.RegularExpressions.Regex.Replace(mb.Text ?? "", "<[^>]*>", "") : mb.Text) : null;
                 return rec.Props.TryGetValue(name, out var v) ? StoreCodec.Copy(v) : null;
             }
+            rec = new StoreRecord { Id = rec.Id, ParentId = rec.ParentId, Type = rec.Type, Version = rec.Version, ContentVersion = rec.ContentVersion, Props = new Dictionary<string, object>(rec.Props), Ext = rec.Ext };
+            foreach (var kv in Defaults(rec)) if (!rec.Props.ContainsKey(kv.Key)) rec.Props[kv.Key] = kv.Value;
             if (ps.BasePropertySet == BasePropertySet.FirstClassProperties)
             {
                 foreach (var k in rec.Props.Keys.Concat(new[] { "ParentFolderId" }))
@@ -698,6 +706,29 @@ namespace Microsoft.Exchange.WebServices.StandIn
                     if (v != null || !pd.Type.IsValueType || Nullable.GetUnderlyingType(pd.Type) != null) Put(pd.Name, v);
                 }
             }
+        }
+        // What the server answers for properties an item never had set.
+        static Dictionary<string, object> Defaults(StoreRecord r)
+        {
+            var d = new Dictionary<string, object>();
+            if (r.IsFolder) return d;
+            d["IsReminderSet"] = false; d["Sensitivity"] = Sensitivity.Normal; d["IsDraft"] = false; d["IsUnmodified"] = false;
+            d["HasAttachments"] = false; d["IsAssociated"] = false; d["IsFromMe"] = false; d["IsResend"] = false; d["IsSubmitted"] = false;
+            d["ReminderMinutesBeforeStart"] = 15;
+            if (r.Props.TryGetValue("DateTimeCreated", out var created)) { d["DateTimeReceived"] = created; d["DateTimeSent"] = created; }
+            switch (r.Type)
+            {
+                case "Appointment":
+                    d["IsAllDayEvent"] = false; d["IsMeeting"] = false; d["IsCancelled"] = false; d["IsRecurring"] = false;
+                    d["IsResponseRequested"] = false; d["LegacyFreeBusyStatus"] = LegacyFreeBusyStatus.Busy;
+                    d["AppointmentType"] = r.Props.TryGetValue("Recurrence", out var rec) && rec != null ? AppointmentType.RecurringMaster : AppointmentType.Single;
+                    break;
+                case "Task": d["PercentComplete"] = 0.0; d["Status"] = TaskStatus.NotStarted; d["IsComplete"] = false; break;
+                case "Contact": d["HasPicture"] = false; break;
+                case "ContactGroup": case "Item": break;
+                default: d["IsRead"] = true; d["IsDeliveryReceiptRequested"] = false; d["IsReadReceiptRequested"] = false; break;
+            }
+            return d;
         }
         static IDictionary Entries(object dict) => (IDictionary)dict.GetType().BaseType.GetField("Entries", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dict);
         static void CopyEntry(object src, object target, IndexedPropertyDefinition ip)
@@ -841,12 +872,12 @@ namespace Microsoft.Exchange.WebServices.StandIn
     internal static class StoreSync
     {
         internal const int PollMilliseconds = 1000;
-        internal sealed class Seen { public long Content; public bool Read; public string Parent; }
+        internal sealed class Seen { public long Content; public bool Read; public string Parent; public bool Folder; }
         internal sealed class Delta { public ChangeType Type; public string Id; public StoreRecord Record; }
         static bool IsRead(StoreRecord r) => r.Props.TryGetValue("IsRead", out var v) && v is bool b && b;
 
         internal static Dictionary<string, Seen> Snapshot(IEnumerable<StoreRecord> records)
-            => records.ToDictionary(r => r.Id, r => new Seen { Content = r.ContentVersion, Read = IsRead(r), Parent = r.ParentId });
+            => records.ToDictionary(r => r.Id, r => new Seen { Content = r.ContentVersion, Read = IsRead(r), Parent = r.ParentId, Folder = r.IsFolder });
 
         internal static string Encode(Dictionary<string, Seen> seen, string folderId)
         {
@@ -910,7 +941,7 @@ namespace Microsoft.Exchange.WebServices.StandIn
             NotificationEvent Ev(EventType t, StoreRecord r, string id, Seen old)
             {
                 var parent = r?.ParentId ?? old?.Parent;
-                if (r?.IsFolder ?? old?.Parent != null && s.Service.Store.TryGetItem(id) == null && IsFolderId(s, id))
+                if (r?.IsFolder ?? old.Folder)
                     return new FolderEvent(t, time) { FolderId = new FolderId(id), ParentFolderId = parent == null ? null : new FolderId(parent), OldParentFolderId = old?.Parent == null ? null : new FolderId(old.Parent) };
                 return new ItemEvent(t, time) { ItemId = new ItemId(id), ParentFolderId = parent == null ? null : new FolderId(parent), OldParentFolderId = old?.Parent == null ? null : new FolderId(old.Parent) };
             }
@@ -927,10 +958,6 @@ namespace Microsoft.Exchange.WebServices.StandIn
             foreach (var kv in s.Seen) if (!now.ContainsKey(kv.Key)) events.Add(Ev(EventType.Deleted, null, kv.Key, kv.Value));
             s.Seen = now;
             return s.Types.Count == 0 ? events : events.Where(e => s.Types.Contains(e.EventType)).ToList();
-        }
-        static bool IsFolderId(StreamingSubscription s, string id)
-        {
-            try { s.Service.Store.GetFolder(id); return true; } catch (ServiceResponseException) { return false; }
         }
     }
 
