@@ -23,6 +23,15 @@ namespace Microsoft.Exchange.WebServices.Data
         internal ServiceObject(ExchangeService service) { Service = service; }
         public ExchangeService Service { get; internal set; }
         public virtual bool IsNew => Record == null;
+        public bool IsDirty
+        {
+            get
+            {
+                if (IsNew) return true;
+                Changes(out var set, out var removed, out var setExt);
+                return set.Count > 0 || removed.Count > 0 || setExt.Count > 0;
+            }
+        }
         public ExtendedPropertyCollection ExtendedProperties => Ext;
         internal abstract string StoreType { get; }
 
@@ -119,7 +128,8 @@ namespace Microsoft.Exchange.WebServices.Data
         {
             set = new Dictionary<string, object>();
             foreach (var kv in Props)
-                if (!StoreQuery.ReadOnly.Contains(kv.Key) && (!Snapshot.TryGetValue(kv.Key, out var s) || s != StoreCodec.EncodeString(kv.Value)))
+                if (!StoreQuery.ReadOnly.Contains(kv.Key) && (Snapshot.TryGetValue(kv.Key, out var s) ? s != StoreCodec.EncodeString(kv.Value)
+                    : !(kv.Value is System.Collections.IEnumerable e && !(kv.Value is string) && !e.Cast<object>().Any())))
                     set[kv.Key] = kv.Value;
             setExt = new Dictionary<string, ExtendedProperty>();
             removedExt = new List<string>();

@@ -184,7 +184,7 @@ namespace Microsoft.Exchange.WebServices.Data
             foreach (var d in diff)
                 r.Add(new ItemChange
                 {
-                    ChangeType = d.Type, ItemId = new ItemId(d.Id),
+                    ChangeType = d.Type, ItemId = new ItemId(d.Id) { ChangeKey = d.Record?.Version.ToString() },
                     Item = d.Record == null || d.Type == ChangeType.Delete || d.Type == ChangeType.ReadFlagChange ? null : Item.FromRecord(this, d.Record, propertySet, true),
                     IsRead = d.Record != null && d.Record.Props.TryGetValue("IsRead", out var ir) && ir is bool b && b
                 });
@@ -199,7 +199,7 @@ namespace Microsoft.Exchange.WebServices.Data
             var diff = StoreSync.Diff(seen, Store.ChildFolders(folder.Id, true), int.MaxValue, null, false, out bool more);
             var r = new ChangeCollection<FolderChange> { MoreChangesAvailable = more };
             foreach (var d in diff)
-                r.Add(new FolderChange { ChangeType = d.Type, FolderId = new FolderId(d.Id), Folder = d.Type == ChangeType.Delete ? null : Folder.FromRecord(this, d.Record, propertySet, true) });
+                r.Add(new FolderChange { ChangeType = d.Type, FolderId = new FolderId(d.Id) { ChangeKey = d.Record?.Version.ToString() }, Folder = d.Type == ChangeType.Delete ? null : Folder.FromRecord(this, d.Record, propertySet, true) });
             r.SyncState = StoreSync.Encode(seen, folder.Id);
             return r;
         }

@@ -808,7 +808,9 @@ namespace Microsoft.Exchange.WebServices.StandIn
         }
         static int Compare(object a, object b)
         {
+            bool binary = a is byte[] || b is byte[];
             a = Norm(a); b = Norm(b);
+            if (binary) return string.CompareOrdinal(a as string, b as string);
             if (a is string sa && b is string sb) return string.Compare(sa, sb, StringComparison.OrdinalIgnoreCase);
             if (a is string && !(b is string)) b = Convert.ToString(b, CultureInfo.InvariantCulture);
             else if (b is string s2 && a is double) { if (!double.TryParse(s2, NumberStyles.Any, CultureInfo.InvariantCulture, out var bd)) return -1; b = bd; }
