@@ -510,7 +510,7 @@ namespace ExMixedFolders
 
         internal static object InvokeServiceHelper(object value)
         {
-            return gFYXBix5ji(value);
+            return GetService(value);
         }
 
         internal static object GetKnownExtendedProperties()

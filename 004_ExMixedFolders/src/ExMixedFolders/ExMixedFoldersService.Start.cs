@@ -408,10 +408,21 @@ namespace ExMixedFolders
             }
         }
 
-        // the ExchangeService an object stands for (ExFolder and the forwarders pass the service on through it)
-        internal static Microsoft.Exchange.WebServices.Data.ExchangeService gFYXBix5ji(object service)
+        // the ExchangeService an object stands for (ExFolder, ExItems and the forwarders pass the service on through it)
+        internal static Microsoft.Exchange.WebServices.Data.ExchangeService GetService(object service)
         {
             return (Microsoft.Exchange.WebServices.Data.ExchangeService)service;
+        }
+
+        // the folder is the well known folder of that name (in the folder id's mailbox)
+        internal static bool IsWellKnownFolderName(Microsoft.Exchange.WebServices.Data.ExchangeService service, Microsoft.Exchange.WebServices.Data.FolderId folderId, Microsoft.Exchange.WebServices.Data.WellKnownFolderName name)
+        {
+            if (folderId == null)
+                return false;
+            if (folderId.FolderName.HasValue)
+                return folderId.FolderName.Value == name;
+            Microsoft.Exchange.WebServices.Data.Folder folder = FolderBind(service, new Microsoft.Exchange.WebServices.Data.FolderId(name, folderId.Mailbox), Microsoft.Exchange.WebServices.Data.PropertySet.IdOnly, "");
+            return folder != null && folder.Id.UniqueId == folderId.UniqueId;
         }
 
         private ExchangeServiceAcc FKeXGcvVEw(string serviceid)
