@@ -106,6 +106,7 @@ namespace ExMixedFolders
         public string SelectedGALList { get; set; }
         public int CategorySyncInterval { get; set; }
         public string ImportFile { get; set; }
+        public bool CSVDeleteItems { get; set; }
 
         // ---- job file: sync state, written back by the service ----
         public string Syncdata1 { get { return EyVSH3Mo5i; } set { EyVSH3Mo5i = value; } }
