@@ -113,6 +113,14 @@ namespace Microsoft.Exchange.WebServices.Data
             Snapshot = StoreCodec.Snapshot(Props, Ext);
         }
         internal virtual void AfterFill() { }
+        // After a create the object keeps what it was given, now unchanged, and gets its id.
+        internal void Saved(StoreRecord rec)
+        {
+            Record = rec;
+            foreach (var k in Props.Keys.ToList()) if (!LoadedDefs.ContainsKey(k)) LoadedDefs[k] = ServiceObjectSchema.Find(k);
+            AfterFill();
+            Snapshot = StoreCodec.Snapshot(Props, Ext);
+        }
 
         public void Load() => Load(PropertySet.FirstClassProperties);
         public void Load(PropertySet propertySet)
@@ -245,7 +253,7 @@ namespace Microsoft.Exchange.WebServices.Data
             if (!IsNew) throw new InvalidOperationException("This operation can't be performed because this service object already has an ID. To update this service object, use the Update() method instead.");
             var folder = Service.ResolveFolder(parentFolderId ?? new FolderId(DefaultFolder));
             var rec = Service.Store.CreateItem(folder, ToRecord(true), Service.UserName);
-            Fill(rec, new PropertySet(BasePropertySet.IdOnly), false);
+            Saved(rec);
         }
         internal virtual WellKnownFolderName DefaultFolder => WellKnownFolderName.Drafts;
 
@@ -541,7 +549,7 @@ namespace Microsoft.Exchange.WebServices.Data
             foreach (var kv in Props) if (!StoreQuery.ReadOnly.Contains(kv.Key)) rec.Props[kv.Key] = kv.Value;
             if (!rec.Props.ContainsKey("FolderClass")) rec.Props["FolderClass"] = DefaultFolderClass;
             foreach (var e in Ext) rec.Ext[e.PropertyDefinition.Key] = e;
-            Fill(Service.Store.CreateFolder(parent, rec), new PropertySet(BasePropertySet.IdOnly), false);
+            Saved(Service.Store.CreateFolder(parent, rec));
         }
         public void Update()
         {

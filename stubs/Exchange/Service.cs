@@ -215,18 +215,21 @@ namespace Microsoft.Exchange.WebServices.Data
         public NameResolutionCollection ResolveName(string nameToResolve, IEnumerable<FolderId> parentFolderIds, ResolveNameSearchLocation searchScope, bool returnContactDetails, PropertySet contactDataPropertySet)
         {
             var found = new List<NameResolution>();
-            bool dir = searchScope != ResolveNameSearchLocation.ContactsOnly, contacts = searchScope != ResolveNameSearchLocation.DirectoryOnly;
-            if (contacts)
+            void Add(IEnumerable<Tuple<EmailAddress, StoreRecord>> entries)
             {
-                var folders = parentFolderIds?.Select(ResolveFolder).ToList() ?? new List<StoreRecord> { ResolveFolder(new FolderId(WellKnownFolderName.Contacts)) };
-                foreach (var f in folders)
-                    foreach (var e in StoreDirectory.Match(Store.Items(f.Id, false), nameToResolve, false))
-                        found.Add(new NameResolution(e.Item1, returnContactDetails && e.Item2 != null ? (Contact)Item.FromRecord(this, e.Item2, contactDataPropertySet, false) as Contact : null));
-            }
-            if (dir && (!contacts || searchScope == ResolveNameSearchLocation.DirectoryOnly || searchScope == ResolveNameSearchLocation.DirectoryThenContacts || found.Count == 0 || searchScope == ResolveNameSearchLocation.ContactsThenDirectory))
-                if (!(searchScope == ResolveNameSearchLocation.ContactsThenDirectory && found.Count > 0))
-                    foreach (var e in StoreDirectory.Match(StoreDirectory.Entries(Store), nameToResolve, true))
+                foreach (var e in entries)
+                    if (!found.Any(f => string.Equals(f.Mailbox.Address, e.Item1.Address, StringComparison.OrdinalIgnoreCase)))
                         found.Add(new NameResolution(e.Item1, returnContactDetails && e.Item2 != null ? Item.FromRecord(this, e.Item2, contactDataPropertySet, false) as Contact : null));
+            }
+            void Contacts()
+            {
+                foreach (var f in parentFolderIds?.Select(ResolveFolder).ToList() ?? new List<StoreRecord> { ResolveFolder(new FolderId(WellKnownFolderName.Contacts)) })
+                    Add(StoreDirectory.Match(Store.Items(f.Id, false), nameToResolve, false));
+            }
+            void Directory() => Add(StoreDirectory.Match(StoreDirectory.Entries(Store), nameToResolve, true));
+            if (searchScope == ResolveNameSearchLocation.DirectoryThenContacts || searchScope == ResolveNameSearchLocation.DirectoryOnly) Directory();
+            if (searchScope != ResolveNameSearchLocation.DirectoryOnly) Contacts();
+            if (searchScope == ResolveNameSearchLocation.ContactsThenDirectory) Directory();
             if (found.Count == 0)
                 throw new ServiceResponseException(new ServiceResponse(ServiceError.ErrorNameResolutionNoResults, "No results were found."));
             var r = new NameResolutionCollection { IncludesAllResolutions = found.Count <= 100 };
