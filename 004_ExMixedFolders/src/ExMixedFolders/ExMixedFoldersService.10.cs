@@ -20,7 +20,6 @@ using Humanizer;
 using Microsoft.Exchange.WebServices.Data;
 using Microsoft.Practices.TransientFaultHandling;
 using Newtonsoft.Json;
-using ServiceStarterClass;
 using File = System.IO.File;
 using System.Net.NetworkInformation;
 using System.DirectoryServices;
@@ -49,20 +48,20 @@ namespace ExMixedFolders
         {
             try
             {
-                new MixJobStore((string)DatabaseFile).DeleteMixJob(b.MixJobID);
+                new C.SQLExecutor(ServiceName).DeleteMixJob(b.SMixJobID);
 
-                removeOldSubfoldersFromCallingList(b.MixJobID);
+                removeOldSubfoldersFromCallingList(b.SMixJobID);
 
-                lock (KbUXzA01QC)
+                lock (subfolderJobsLock)
                 {
-                    MVuDPsCD5G.Remove(b);
+                    subfolderJobs.Remove(b);
                 }
 
-                b.MeetingRequestHandling -= invokeMeetingRequestHandlingHandler;
-                b.SubFolderCreated -= subFolderCreated;
-                b.SubFolderBeforeCreate -= SubFolderBeforeSubFolderCreate;
-                b.SubFolderDeleted -= subFolderDeleted;
-                b.FolderUpdated -= subFolderUpdated;
+                b.OnMeetingRequestHandling -= OnMeetingRequestRemoval;
+                b.OnSyncSubfolder -= subFolderCreated;
+                b.OnBeforeSubfolderCreate -= SubFolderBeforeSubFolderCreate;
+                b.OnDeleteSubfolder -= subFolderDeleted;
+                b.OnFolderUpdate -= subFolderUpdated;
 
                 b = null;
             }
@@ -75,54 +74,53 @@ namespace ExMixedFolders
         private void removeOldSubfoldersFromCallingList(string id)
         {
             List<MixJob> subfolderJobs = new List<MixJob>();
-            lock (KbUXzA01QC)
+            lock (this.subfolderJobsLock)
             {
-                subfolderJobs = MVuDPsCD5G.Where(x => x.SMixJobID == id).ToList();
+                subfolderJobs = this.subfolderJobs.Where(x => x.MainJobID == id).ToList();
             }
 
             foreach (var sus in subfolderJobs)
             {
-                new MixJobStore((string)DatabaseFile).DeleteMixJob(sus.MixJobID);
-                lock (KbUXzA01QC)
+                new C.SQLExecutor(ServiceName).DeleteMixJob(sus.SMixJobID);
+                lock (this.subfolderJobsLock)
                 {
-                    MVuDPsCD5G.Remove(sus);
+                    this.subfolderJobs.Remove(sus);
                 }
-                sus.MeetingRequestHandling -= invokeMeetingRequestHandlingHandler;
-                sus.SubFolderCreated -= subFolderCreated;
-                sus.SubFolderBeforeCreate -= SubFolderBeforeSubFolderCreate;
-                sus.SubFolderDeleted -= subFolderDeleted;
+                sus.OnMeetingRequestHandling -= OnMeetingRequestRemoval;
+                sus.OnSyncSubfolder -= subFolderCreated;
+                sus.OnBeforeSubfolderCreate -= SubFolderBeforeSubFolderCreate;
+                sus.OnDeleteSubfolder -= subFolderDeleted;
             }
         }
 
         private void subFolderChildFolderExists(string subfolderfilenamepart, string foldername,
             string idFolder1, string idFolder2, MixJob mixjob)
         {
-            string newSubfolderMixJobId = mixjob.MixJobID + GetResourceString(13018) + subfolderfilenamepart;
+            string newSubfolderMixJobId = mixjob.SMixJobID + GetResourceString(13018) + subfolderfilenamepart;
 
             try
             {
                 MixJob subfolderjob = null;
                 bool SubFolderChildFolderExistsIgnore = false;
 
-                MixJobStore store = new MixJobStore((string)ServiceExMixedFolders.SettingsFile);
-                byte[] data = (byte[])store.GetValue(newSubfolderMixJobId, 1);
+                C.SQLExecutor store = new C.SQLExecutor(ServiceName);
+                byte[] data = (byte[])store.get_config(newSubfolderMixJobId, 1);
 
                 List<MixJob> MixJobIsInList = null;
-                lock (KbUXzA01QC)
+                lock (subfolderJobsLock)
                 {
-                    MixJobIsInList = MVuDPsCD5G.Where(x => x.MixJobID == newSubfolderMixJobId).ToList();
+                    MixJobIsInList = subfolderJobs.Where(x => x.SMixJobID == newSubfolderMixJobId).ToList();
                 }
 
                 if (MixJobIsInList.Count() == 1 &&
-                    MixJobIsInList.First().FirstPublicFolderID == idFolder1 &&
-                    MixJobIsInList.First().SecondPublicFolderID == idFolder2)
+                    MixJobIsInList.First().FolderUniqueId1 == idFolder1 &&
+                    MixJobIsInList.First().FolderUniqueId2 == idFolder2)
                 {
                     SubFolderChildFolderExistsIgnore = true;
                 }
                 else if (data != null)
                 {
-                    subfolderjob = (MixJob)mixjob.Clone();
-                    subfolderjob.MixJobID = newSubfolderMixJobId;
+                    subfolderjob = mixjob.cloneAsNewJob(newSubfolderMixJobId);
 
                     try
                     {
@@ -133,16 +131,16 @@ namespace ExMixedFolders
                                 subfolderjob = (MixJob)HCdDSmEsq5.Deserialize(stream);
                             }
 
-                            if ((subfolderjob.FirstPublicFolderID != idFolder1) ||
-                                (subfolderjob.SecondPublicFolderID != idFolder2))
+                            if ((subfolderjob.FolderUniqueId1 != idFolder1) ||
+                                (subfolderjob.FolderUniqueId2 != idFolder2))
                             {
-                                subfolderjob.FirstPublicFolderID = idFolder1;
-                                subfolderjob.SecondPublicFolderID = idFolder2;
-                                subfolderjob.runningJob = true;
+                                subfolderjob.FolderUniqueId1 = idFolder1;
+                                subfolderjob.FolderUniqueId2 = idFolder2;
+                                subfolderjob.ClearSyncData();
                                 MarkFolderHierarchieChange(subfolderjob, true);
                                 MarkFolderHierarchieChange(subfolderjob, false);
 
-                                Logger.WriteLine(subfolderjob.MixJobID, GetResourceString(13024), Logger.loglevel.error);
+                                Logger.WriteLine(subfolderjob.SMixJobID, GetResourceString(13024), Logger.loglevel.error);
                             }
                             else
                             {
@@ -150,7 +148,7 @@ namespace ExMixedFolders
                                 {
                                     if (mixjob.FolderInfoId != subfolderjob.FolderInfoId)
                                     {
-                                        Logger.WriteLine(subfolderjob.MixJobID,
+                                        Logger.WriteLine(subfolderjob.SMixJobID,
                                             GetResourceString(13082), Logger.loglevel.info);
                                         mixjob.FolderInfoId = subfolderjob.FolderInfoId;
                                     }
@@ -159,7 +157,7 @@ namespace ExMixedFolders
 
                             subfolderjob.SaveConfig(false);
 
-                            Logger.WriteLine(subfolderjob.MixJobID, GetResourceString(13120),
+                            Logger.WriteLine(subfolderjob.SMixJobID, GetResourceString(13120),
                                 Logger.loglevel.info);
                         }
                     }
@@ -177,13 +175,13 @@ namespace ExMixedFolders
                         .Union(loadCopiedMixJobs(idFolder2, idFolder1, mixjob));
                     if (copiedMixJobs.Count() > 0)
                     {
-                        Logger.WriteLine(mixjob.MixJobID, GetResourceString(12810) + copiedMixJobs.First().MixJobID,
+                        Logger.WriteLine(mixjob.SMixJobID, GetResourceString(12810) + copiedMixJobs.First().SMixJobID,
                             Logger.loglevel.info);
                         return;
                     }
 
                     string oldDataFile = string.Format(GetResourceString(7818),
-                        System.IO.Path.GetDirectoryName((string)DatabaseFile), newSubfolderMixJobId);
+                        GetDBDataPath(ServiceName), newSubfolderMixJobId);
                     try
                     {
                         File.Delete(oldDataFile);
@@ -192,52 +190,54 @@ namespace ExMixedFolders
                     {
                     }
 
-                    subfolderjob = (MixJob)mixjob.Clone();
-                    subfolderjob.MixJobID = newSubfolderMixJobId;
-                    subfolderjob.FirstPublicFolderID = idFolder1;
-                    subfolderjob.SecondPublicFolderID = idFolder2;
+                    subfolderjob = mixjob.cloneAsNewJob(newSubfolderMixJobId);
+                    subfolderjob.FolderUniqueId1 = idFolder1;
+                    subfolderjob.FolderUniqueId2 = idFolder2;
+                    subfolderjob.MainJobID = string.IsNullOrEmpty(mixjob.MainJobID) ? mixjob.SMixJobID : mixjob.MainJobID;
+                    subfolderjob.IsSubfolder = true;
 
-                    if (subfolderjob.FirstFolderPath.EndsWith(GetResourceString(13214)))
-                        subfolderjob.FirstFolderPath = subfolderjob.FirstFolderPath + foldername;
+                    if (subfolderjob.FolderPath1.EndsWith(GetResourceString(13214)))
+                        subfolderjob.FolderPath1 = subfolderjob.FolderPath1 + foldername;
                     else
-                        subfolderjob.FirstFolderPath = subfolderjob.FirstFolderPath + GetResourceString(13214) + foldername;
+                        subfolderjob.FolderPath1 = subfolderjob.FolderPath1 + GetResourceString(13214) + foldername;
 
-                    if (subfolderjob.SecondFolderPath.EndsWith(GetResourceString(13214)))
-                        subfolderjob.SecondFolderPath = subfolderjob.SecondFolderPath + foldername;
+                    if (subfolderjob.FolderPath2.EndsWith(GetResourceString(13214)))
+                        subfolderjob.FolderPath2 = subfolderjob.FolderPath2 + foldername;
                     else
-                        subfolderjob.SecondFolderPath = subfolderjob.SecondFolderPath + GetResourceString(13214) + foldername;
+                        subfolderjob.FolderPath2 = subfolderjob.FolderPath2 + GetResourceString(13214) + foldername;
 
-                    subfolderjob.SecondItemCount = subfolderjob.FirstItemCount = 0;
+                    subfolderjob.ItemCount2 = subfolderjob.ItemCount1 = 0;
+                    subfolderjob.SaveConfig(false);
 
-                    Logger.WriteLine(subfolderjob.MixJobID, GetResourceString(13220), Logger.loglevel.info);
+                    Logger.WriteLine(subfolderjob.SMixJobID, GetResourceString(13220), Logger.loglevel.info);
                 }
 
                 if ((SubFolderChildFolderExistsIgnore == false) &&
                     (subfolderjob != null))
                 {
-                    var emxchangeServiceAccounts = S3gD7hWdNx.Where(x => x.UpdateSubfolder == true);
+                    var emxchangeServiceAccounts = new[] { mixjob.IADSbVqyFp, mixjob.C6YS4uWecS }.Where(x => x != null);
                     if (emxchangeServiceAccounts.Count() > 0)
                     {
-                        lock (KbUXzA01QC)
+                        lock (subfolderJobsLock)
                         {
-                            var parentmixjobs = MVuDPsCD5G.Where(x => x.SubFoldersClass.startfolderid_exchange == subfolderjob.SubFoldersClass.startfolderid_exchange);
+                            var parentmixjobs = subfolderJobs.Where(x => x.SMixJobID == subfolderjob.SMixJobID);
                             if (parentmixjobs.Count() <= 0)
                             {
-                                if (emxchangeServiceAccounts.First().EmailAddress == subfolderjob.FirstMailboxAddress)
+                                if (emxchangeServiceAccounts.First().MailAddress == subfolderjob.Mailbox1)
                                 {
-                                    subfolderjob.Preconditions(emxchangeServiceAccounts.First(), emxchangeServiceAccounts.Last(), false);
+                                    subfolderjob.Init(emxchangeServiceAccounts.First(), emxchangeServiceAccounts.Last(), false);
                                 }
                                 else
                                 {
-                                    subfolderjob.Preconditions(emxchangeServiceAccounts.Last(), emxchangeServiceAccounts.First(), false);
+                                    subfolderjob.Init(emxchangeServiceAccounts.Last(), emxchangeServiceAccounts.First(), false);
                                 }
 
-                                MVuDPsCD5G.Add(subfolderjob);
+                                subfolderJobs.Add(subfolderjob);
                                 LogMixJobAction(GetResourceString(1124), subfolderjob);
-                                subfolderjob.MeetingRequestHandling += invokeMeetingRequestHandlingHandler;
-                                subfolderjob.SubFolderCreated += subFolderCreated;
-                                subfolderjob.SubFolderBeforeCreate += SubFolderBeforeSubFolderCreate;
-                                subfolderjob.SubFolderDeleted += subFolderDeleted;
+                                subfolderjob.OnMeetingRequestHandling += OnMeetingRequestRemoval;
+                                subfolderjob.OnSyncSubfolder += subFolderCreated;
+                                subfolderjob.OnBeforeSubfolderCreate += SubFolderBeforeSubFolderCreate;
+                                subfolderjob.OnDeleteSubfolder += subFolderDeleted;
                             }
                         }
                     }
@@ -253,10 +253,10 @@ namespace ExMixedFolders
         {
             if (WithHost1)
             {
-                return MVuDPsCD5G.Union(LRdXi9NCV7).Where(execute => execute.FirstPublicFolderID == folderId);
+                return subfolderJobs.Union(LRdXi9NCV7).Where(execute => execute.FolderUniqueId1 == folderId);
             }
 
-            return MVuDPsCD5G.Union(LRdXi9NCV7).Where(execute => execute.FolderInfoId == folderId);
+            return subfolderJobs.Union(LRdXi9NCV7).Where(execute => execute.FolderInfoId == folderId);
         }
 
         private IEnumerable<MixJob> loadCopiedMixJobs(string folder1, string folder2, MixJob mixJob)
@@ -269,9 +269,9 @@ namespace ExMixedFolders
                 mainjobname = mixJob.SMixJobID;
             }
 
-            IEnumerable<MixJob> copiedMixJobs = MVuDPsCD5G.Where(x =>
-                                      x.FirstPublicFolderID == folder1 &&
-                                      x.SecondPublicFolderID == folder2 &&
+            IEnumerable<MixJob> copiedMixJobs = subfolderJobs.Where(x =>
+                                      x.FolderUniqueId1 == folder1 &&
+                                      x.FolderUniqueId2 == folder2 &&
                                       x.MainJobID == mainjobname);
             return copiedMixJobs;
         }

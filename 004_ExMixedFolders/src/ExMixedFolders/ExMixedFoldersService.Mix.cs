@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.ServiceProcess;
 using System.Threading.Tasks;
 using ExMixedFolders.Data;
 using ExMixedFolders.Helper;
+using ExMixedFolders.Logging;
 using Microsoft.Exchange.WebServices.Data;
 using Microsoft.Practices.TransientFaultHandling;
 
@@ -44,6 +48,128 @@ namespace ExMixedFolders
             {
                 policy.Retrying -= RetryFactory.policy_Retrying;
             }
+        }
+
+        // The sub-jobs of subfolders (ExMixedFoldersService.10.cs creates and persists them): what the jobs raise.
+        /// <summary>
+        /// Joins a job to the service: its subfolders become sub-jobs; its persisted sub-jobs are loaded, and a subfolder
+        /// renamed on one side is renamed on the other (CheckCreateFolders, ExMixedFoldersService.11.cs).
+        /// </summary>
+        internal void AttachMixJob(MixJob job)
+        {
+            job.OnMeetingRequestHandling -= OnMeetingRequestRemoval;
+            job.OnSyncSubfolder -= subFolderCreated;
+            job.OnBeforeSubfolderCreate -= SubFolderBeforeSubFolderCreate;
+            job.OnDeleteSubfolder -= subFolderDeleted;
+            job.OnFolderUpdate -= subFolderUpdated;
+            job.OnMeetingRequestHandling += OnMeetingRequestRemoval;
+            job.OnSyncSubfolder += subFolderCreated;
+            job.OnBeforeSubfolderCreate += SubFolderBeforeSubFolderCreate;
+            job.OnDeleteSubfolder += subFolderDeleted;
+            job.OnFolderUpdate += subFolderUpdated;
+            if (!job.SyncSubfolders)
+                return;
+            C.SQLExecutor store = new C.SQLExecutor(ServiceName);
+            foreach (string id in store.GetList(job.SMixJobID))
+            {
+                lock (subfolderJobsLock)
+                {
+                    if (subfolderJobs.Any(x => x.SMixJobID == id))
+                        continue;
+                }
+                byte[] data = store.get_config(id, 1);
+                if (data == null)
+                    continue;
+                MixJob subfolderjob;
+                using (MemoryStream stream = new MemoryStream(data))
+                {
+                    lock (vIZDtv1PVk)
+                    {
+                        subfolderjob = (MixJob)HCdDSmEsq5.Deserialize(stream);
+                    }
+                }
+                subfolderjob.Paused = job.Paused;
+                if (job.IADSbVqyFp != null && job.C6YS4uWecS != null)
+                    subfolderjob.Init(job.IADSbVqyFp, job.C6YS4uWecS, false);
+                lock (subfolderJobsLock)
+                {
+                    subfolderJobs.Add(subfolderjob);
+                }
+                AttachMixJob(subfolderjob);
+                LogMixJobAction("Subfolder job loaded", subfolderjob);
+            }
+            List<MixJob> subjobs;
+            lock (subfolderJobsLock)
+            {
+                subjobs = subfolderJobs.Where(x => x.MainJobID == job.SMixJobID && x.IADSbVqyFp != null && x.C6YS4uWecS != null).ToList();
+            }
+            foreach (MixJob subfolderjob in subjobs)
+                CheckCreateFolders(subfolderjob);
+        }
+
+        /// <summary>After a run of a MIX job: its status (with its sub-jobs' in SlideChanges_<id>.svg) goes to the window.</summary>
+        internal void ReportMixJob(MixJob job)
+        {
+            List<MixJob> jobs;
+            lock (mixJobsLock)
+            {
+                jobs = new List<MixJob>(mixJobs);
+            }
+            lock (subfolderJobsLock)
+            {
+                jobs.AddRange(subfolderJobs);
+            }
+            sendLogInformationToConfigurator(job, jobs);
+        }
+
+        /// <summary>A subfolder without a copy on the other side: created (1), unless it had a sub-job (its copy was deleted: 2).</summary>
+        private void invokeSubFolderBeforeSubFolderCreate(object b, SubfolderEventArgs c)
+        {
+            MixJob job = (MixJob)b;
+            string id = job.SMixJobID + GetResourceString(13018) + c.subfolderfilenamepart;
+            c.retval = new C.SQLExecutor(ServiceName).get_config(id, 1) == null ? 1 : 2;
+        }
+
+        /// <summary>One folder of a (sub)job is gone: its sub-jobs (and the job itself when it is a sub-job) are removed.</summary>
+        private void subFolderDeleted(object b, SubfolderEventArgs c)
+        {
+            MixJob job = (MixJob)b;
+            List<MixJob> gone;
+            lock (subfolderJobsLock)
+            {
+                gone = subfolderJobs.Where(x => x == job || x.FolderUniqueId1 == c.idFolder1 || x.FolderUniqueId2 == c.idFolder2).ToList();
+            }
+            foreach (MixJob subfolderjob in gone.Where(x => x.IsSubfolder))
+            {
+                LogMixJobAction("Subfolder job removed", subfolderjob);
+                RemoveMixJob(subfolderjob);
+            }
+            if (!job.IsSubfolder)
+            {
+                job.IsErrordisabled = true;
+                Logger.Log(job.SMixJobID, "Folder of the job deleted: " + c.foldername, Logger.loglevel.error);
+            }
+        }
+
+        /// <summary>A subfolder was renamed: its sub-job takes the new name.</summary>
+        private void subFolderUpdated(object b, SubfolderEventArgs c)
+        {
+            List<MixJob> renamed;
+            lock (subfolderJobsLock)
+            {
+                renamed = subfolderJobs.Where(x => x.FolderUniqueId1 == c.idFolder1 || x.FolderUniqueId2 == c.idFolder2).ToList();
+            }
+            foreach (MixJob subfolderjob in renamed)
+            {
+                subfolderjob.LastFolderName1 = subfolderjob.LastFolderName2 = c.foldername;
+                subfolderjob.SaveConfig(false);
+                LogMixJobAction("Subfolder job renamed", subfolderjob);
+            }
+        }
+
+        private static void LogMixJobAction(string action, MixJob job)
+        {
+            Logger.Log(job.SMixJobID, string.Format("{0}: {1} / {2}", action, job.FolderPath1, job.FolderPath2), Logger.loglevel.info);
         }
 
         /// <summary>The messages of an exception and of its inner exceptions, for the log.</summary>

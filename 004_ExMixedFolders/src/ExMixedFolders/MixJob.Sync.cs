@@ -6,6 +6,8 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using System.IO;
+using System.Xml.Serialization;
 using ExMixedFolders.Data;
 using ExMixedFolders.Helper;
 using ExMixedFolders.Logging;
@@ -42,6 +44,9 @@ namespace ExMixedFolders
             lPropertyNames8 = sets.propEmail;
             lPropertyNames10 = sets.propPostItem;
             lPropertyNames11 = sets.propReceipt;
+            // n_IItemChange gives a new copy of a mail or meeting message the InternetMessageId of its source
+            lPropertyNames8.Add(EmailMessageSchema.InternetMessageId);
+            lPropertyNames11.Add(EmailMessageSchema.InternetMessageId);
         }
     }
 
@@ -135,10 +140,12 @@ namespace ExMixedFolders
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void u9blkacHBk()
         {
-            if (JobType != SyncType.MIX || Paused)
+            if (JobType != SyncType.MIX || IsGAL || IsCategorySync || Paused)
                 return;
             if (!ResolveFolderIds())
                 return;
+            if (SyncSubfolders)
+                ExMixedFoldersService.ServiceExMixedFolders.AttachMixJob(this);
             SynchronizeSubfolders1();
             SynchronizeSubfolders2();
             SynchronizeItems(true);
@@ -146,6 +153,7 @@ namespace ExMixedFolders
             LastSyncTime = DateTime.Now;
             InSync = !InErrorState && !sBaSZKwyjC && !lQOSfZFE8F;
             CountMessages();
+            ExMixedFoldersService.ServiceExMixedFolders.ReportMixJob(this);
         }
 
         /// <summary>The two folders by their unique ids (a job may name a well-known folder); false when one does not exist.</summary>
@@ -488,7 +496,7 @@ namespace ExMixedFolders
             try { target.Subject = source.Subject; } catch (ServiceObjectPropertyException) { }
             if (!skipBody && source.Body != null)
                 target.Body = new MessageBody(source.Body.BodyType, source.Body.Text);
-            if (!target.IsNew || !source.HasAttachments)
+            if (!target.IsNew || source.Attachments.Count == 0)
                 return;
             foreach (Attachment attachment in source.Attachments)
             {
@@ -563,6 +571,34 @@ namespace ExMixedFolders
             target.DisplayName = source.DisplayName;
             UpdateFolder(target);
             OnFolderUpdate?.Invoke(this, new SubfolderEventArgs(source.Id.UniqueId, target.Id.UniqueId, source.DisplayName, source.Id.UniqueId));
+        }
+
+        /// <summary>
+        /// Keeps the job: a job of a job file in its file, a sub-job of a subfolder in the service's database
+        /// (its main job's id names it there, ExMixedFoldersService.AttachMixJob loads it back).
+        /// </summary>
+        internal void SaveConfig(bool clearSyncData)
+        {
+            if (clearSyncData)
+                ClearSyncData();
+            XmlSerializer serializer = ExMixedFoldersService.HCdDSmEsq5;
+            if (filename != null)
+            {
+                lock (ExMixedFoldersService.vIZDtv1PVk)
+                {
+                    using (StreamWriter writer = new StreamWriter(filename))
+                        serializer.Serialize(writer, this);
+                }
+                return;
+            }
+            using (MemoryStream stream = new MemoryStream())
+            {
+                lock (ExMixedFoldersService.vIZDtv1PVk)
+                {
+                    serializer.Serialize(stream, this);
+                }
+                new C.SQLExecutor(ExMixedFoldersService.ServiceExMixedFolders.ServiceName).set_config(SMixJobID, MainJobID, FolderPath1, 1, stream.ToArray());
+            }
         }
 
         /// <summary>The number of items in folder 1 or 2 (ItemCount1/2 of the status).</summary>

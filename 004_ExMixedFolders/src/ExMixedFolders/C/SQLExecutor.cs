@@ -276,6 +276,24 @@ namespace ExMixedFolders.C
             return resultsData;
         }
 
+        /// <summary>Removes every slot of a path (a persisted sub-job, ExMixedFoldersService.10.cs).</summary>
+        internal void DeleteMixJob(string pathname)
+        {
+            pathname = Sanitize(pathname);
+            lock (lockObj)
+            {
+                using (var dbConnection = new SQLiteConnection(path))
+                {
+                    dbConnection.Open();
+                    using (var command = new SQLiteCommand("DELETE FROM config WHERE pathname=@p", dbConnection))
+                    {
+                        command.Parameters.AddWithValue("@p", pathname);
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+        }
+
         internal bool has_Folder(string pathname)
         {
             bool value = false;

@@ -16,8 +16,8 @@ namespace ExMixedFolders.Data
 
         public FTItemCache(string dbfile)
         {
-            this.dbfile = dbfile;
-            connectionString = string.Format("Data Source={0};Version=3;", dbfile);
+            this.dbfile = dbfile.Replace('\\', Path.DirectorySeparatorChar);
+            connectionString = string.Format("Data Source={0};Version=3;", this.dbfile);
             Execute(c =>
             {
                 c.CommandText = "create table if not exists items (uniqueid text not null, changekey text not null, content blob, primary key (uniqueid, changekey))";

@@ -68,6 +68,13 @@ namespace ExMixedFolders.Data
                 new SQLiteParameter("@srcid", itemId), new SQLiteParameter("@destfolderid", folderId));
         }
 
+        /// <summary>Removes the links of a link id to the items standing in folderId (a meeting request removed there); returns how many.</summary>
+        internal int RemoveSubfolderLink(string linkId, string folderId)
+        {
+            return Db.ExecuteNonQuery("delete from " + Table + " where linkid=@linkid and srcfolderid=@srcfolderid",
+                new SQLiteParameter("@linkid", linkId), new SQLiteParameter("@srcfolderid", folderId));
+        }
+
         /// <summary>Removes every link of the link id that item itemId carries; returns how many were removed.</summary>
         internal int LinkRemoveAll(string itemId, string folderId)
         {

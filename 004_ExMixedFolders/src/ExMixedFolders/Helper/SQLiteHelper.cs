@@ -15,7 +15,7 @@ namespace ExMixedFolders.Helper
 
         internal SQLiteHelper(string dbfile)
         {
-            connectionString = string.Format("Data Source={0};Version=3;", dbfile);
+            connectionString = string.Format("Data Source={0};Version=3;", dbfile.Replace('\\', System.IO.Path.DirectorySeparatorChar));
         }
 
         /// <summary>The helper of the running service's database (GetDBDataPath of the service).</summary>
