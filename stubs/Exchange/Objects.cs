@@ -282,12 +282,6 @@ namespace Microsoft.Exchange.WebServices.Data
             var rec = Service.Store.MoveItem(Record.Id, Service.ResolveFolder(destinationFolderId), false);
             return FromRecord(Service, rec, PropertySet.IdOnly);
         }
-        public Item Copy(FolderId destinationFolderId)
-        {
-            var rec = Service.Store.MoveItem(Record.Id, Service.ResolveFolder(destinationFolderId), true);
-            return FromRecord(Service, rec, PropertySet.IdOnly);
-        }
-        public Item Copy(WellKnownFolderName destinationFolderName) => Copy(new FolderId(destinationFolderName));
     }
 
     public class Contact : Item
@@ -335,18 +329,11 @@ namespace Microsoft.Exchange.WebServices.Data
             a.IsContactPhoto = true;
             Set("HasPicture", true);
         }
-        public void SetContactPicture(byte[] content)
-        {
-            RemoveContactPicture();
-            Attachments.AddFileAttachment("ContactPicture.jpg", content).IsContactPhoto = true;
-            Set("HasPicture", true);
-        }
         public void RemoveContactPicture()
         {
             foreach (var a in Attachments.OfType<FileAttachment>().Where(a => a.IsContactPhoto).ToList()) Attachments.Remove(a);
             Set("HasPicture", false);
         }
-        public FileAttachment GetContactPictureAttachment() => Attachments.OfType<FileAttachment>().FirstOrDefault(a => a.IsContactPhoto);
     }
 
     public class ContactGroup : Item
@@ -373,17 +360,13 @@ namespace Microsoft.Exchange.WebServices.Data
             : Props.ContainsKey("Recurrence") ? (Recurrence != null ? AppointmentType.RecurringMaster : AppointmentType.Single) : Get<AppointmentType>("AppointmentType");
         public DateTime Start { get => Get<DateTime>("Start"); set => Set("Start", value); }
         public DateTime End { get => Get<DateTime>("End"); set => Set("End", value); }
-        public TimeSpan Duration => Get<TimeSpan>("Duration");
         public bool IsAllDayEvent { get => Get<bool>("IsAllDayEvent"); set => Set("IsAllDayEvent", value); }
-        public bool IsCancelled => Get<bool>("IsCancelled");
         public bool IsMeeting => Get<bool>("IsMeeting");
-        public bool IsRecurring => Get<bool>("IsRecurring");
         public bool IsResponseRequested { get => Get<bool>("IsResponseRequested"); set => Set("IsResponseRequested", value); }
         public LegacyFreeBusyStatus LegacyFreeBusyStatus { get => Get<LegacyFreeBusyStatus>("LegacyFreeBusyStatus"); set => Set("LegacyFreeBusyStatus", value); }
         public string Location { get => Get<string>("Location"); set => Set("Location", value); }
         public EmailAddress Organizer => Get<EmailAddress>("Organizer");
         public Recurrence Recurrence { get => Get<Recurrence>("Recurrence"); set => Set("Recurrence", value); }
-        public string ICalUid => Get<string>("ICalUid");
 
         public void Save(SendInvitationsMode sendInvitationsMode) => Save((FolderId)null);
         public void Save(FolderId destinationFolderId, SendInvitationsMode sendInvitationsMode) => Save(destinationFolderId);
@@ -413,7 +396,6 @@ namespace Microsoft.Exchange.WebServices.Data
         public DateTime? StartDate { get => Get<DateTime?>("StartDate"); set => Set("StartDate", value); }
         public TaskStatus Status { get => Get<TaskStatus>("Status"); set => Set("Status", value); }
         public int? TotalWork { get => Get<int?>("TotalWork"); set => Set("TotalWork", value); }
-        public void Delete(DeleteMode deleteMode, AffectedTaskOccurrence affectedTaskOccurrences) => Delete(deleteMode);
     }
 
     public class EmailMessage : Item
@@ -425,20 +407,13 @@ namespace Microsoft.Exchange.WebServices.Data
         public EmailAddressCollection ToRecipients => Get<EmailAddressCollection>("ToRecipients");
         public EmailAddressCollection CcRecipients => Get<EmailAddressCollection>("CcRecipients");
         public EmailAddressCollection BccRecipients => Get<EmailAddressCollection>("BccRecipients");
-        public EmailAddressCollection ReplyTo => Get<EmailAddressCollection>("ReplyTo");
         public EmailAddress From { get => Get<EmailAddress>("From"); set => Set("From", value); }
-        public EmailAddress Sender { get => Get<EmailAddress>("Sender"); set => Set("Sender", value); }
         public string InternetMessageId { get => Get<string>("InternetMessageId"); set => Set("InternetMessageId", value); }
-        public string ConversationTopic => Get<string>("ConversationTopic");
         public bool IsRead { get => Get<bool>("IsRead"); set => Set("IsRead", value); }
-        public bool IsDeliveryReceiptRequested { get => Get<bool>("IsDeliveryReceiptRequested"); set => Set("IsDeliveryReceiptRequested", value); }
-        public bool IsReadReceiptRequested { get => Get<bool>("IsReadReceiptRequested"); set => Set("IsReadReceiptRequested", value); }
-        public string References { get => Get<string>("References"); set => Set("References", value); }
 
         // Delivers a copy to every recipient that has a mailbox in the store (groups of the address list expanded).
         public void Send() => SendCore(null);
         public void SendAndSaveCopy() => SendCore(new FolderId(WellKnownFolderName.SentItems));
-        public void SendAndSaveCopy(WellKnownFolderName destinationFolderName) => SendCore(new FolderId(destinationFolderName));
         public void SendAndSaveCopy(FolderId destinationFolderId) => SendCore(destinationFolderId);
         void SendCore(FolderId saveCopyIn)
         {
@@ -455,11 +430,8 @@ namespace Microsoft.Exchange.WebServices.Data
         public static new PostItem Bind(ExchangeService service, ItemId id) => Bind<PostItem>(service, id, PropertySet.FirstClassProperties);
         public static new PostItem Bind(ExchangeService service, ItemId id, PropertySet propertySet) => Bind<PostItem>(service, id, propertySet);
         public EmailAddress From { get => Get<EmailAddress>("From"); set => Set("From", value); }
-        public EmailAddress Sender { get => Get<EmailAddress>("Sender"); set => Set("Sender", value); }
         public bool IsRead { get => Get<bool>("IsRead"); set => Set("IsRead", value); }
         public string References { get => Get<string>("References"); set => Set("References", value); }
-        public string InternetMessageId => Get<string>("InternetMessageId");
-        public DateTime PostedTime => Get<DateTime>("DateTimeSent");
     }
 
     public class MeetingMessage : EmailMessage
@@ -534,7 +506,6 @@ namespace Microsoft.Exchange.WebServices.Data
         public EffectiveRights EffectiveRights => Get<EffectiveRights>("EffectiveRights");
         public string FolderClass { get => Get<string>("FolderClass"); set => Set("FolderClass", value); }
         public int TotalCount => Get<int>("TotalCount");
-        public int UnreadCount => Get<int>("UnreadCount");
         public WellKnownFolderName? WellKnownFolderName => Props.TryGetValue("WellKnownFolderName", out var v) ? (WellKnownFolderName?)v : Get<WellKnownFolderName?>("WellKnownFolderName");
 
         public void SetExtendedProperty(ExtendedPropertyDefinition extendedPropertyDefinition, object value) => Ext.Set(extendedPropertyDefinition, value);
@@ -558,9 +529,6 @@ namespace Microsoft.Exchange.WebServices.Data
             Snapshot = StoreCodec.Snapshot(Props, Ext);
         }
         public void Delete(DeleteMode deleteMode) => Service.Store.DeleteFolder(Record.Id, deleteMode);
-        public void Empty(DeleteMode deleteMode, bool deleteSubFolders) => Service.Store.EmptyFolder(Record.Id, deleteMode, deleteSubFolders);
-        public Folder Move(FolderId destinationFolderId) => FromRecord(Service, Service.Store.MoveFolder(Record.Id, Service.ResolveFolder(destinationFolderId)), PropertySet.IdOnly);
-        public Folder Move(WellKnownFolderName destinationFolderName) => Move(new FolderId(destinationFolderName));
 
         public FindFoldersResults FindFolders(FolderView view) => Service.FindFolders(Id, view);
         public FindFoldersResults FindFolders(SearchFilter searchFilter, FolderView view) => Service.FindFolders(Id, searchFilter, view);

@@ -257,7 +257,6 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public class EmailAddress : ComplexProperty
     {
-        public const string SmtpRoutingType = "SMTP";
         public EmailAddress() { }
         public EmailAddress(string smtpAddress) { Address = smtpAddress; }
         public EmailAddress(string name, string smtpAddress) { Name = name; Address = smtpAddress; }
@@ -350,9 +349,8 @@ namespace Microsoft.Exchange.WebServices.Data
         internal Recurrence() { }
         internal Recurrence(DateTime startDate) { StartDate = startDate; }
         public DateTime StartDate { get => G<DateTime>("StartDate"); set => Bag["StartDate"] = value; }
-        public DateTime? EndDate { get => Bag.TryGetValue("EndDate", out var v) ? (DateTime?)v : null; set => S("EndDate", value); }
-        public int? NumberOfOccurrences { get => Bag.TryGetValue("NumberOfOccurrences", out var v) ? (int?)v : null; set => S("NumberOfOccurrences", value); }
-        public bool HasEnd => EndDate.HasValue || NumberOfOccurrences.HasValue;
+        internal DateTime? EndDate { get => Bag.TryGetValue("EndDate", out var v) ? (DateTime?)v : null; set => S("EndDate", value); }
+        internal int? NumberOfOccurrences { get => Bag.TryGetValue("NumberOfOccurrences", out var v) ? (int?)v : null; set => S("NumberOfOccurrences", value); }
         public void NeverEnds() { Bag.Remove("EndDate"); Bag.Remove("NumberOfOccurrences"); }
 
         public sealed class YearlyPattern : Recurrence
@@ -362,28 +360,20 @@ namespace Microsoft.Exchange.WebServices.Data
             public Month Month { get => G<Month>("Month"); set => Bag["Month"] = value; }
             public int DayOfMonth { get => G<int>("DayOfMonth"); set => Bag["DayOfMonth"] = value; }
         }
-        public sealed class DailyPattern : Recurrence
-        {
-            public DailyPattern() { }
-            public DailyPattern(DateTime startDate, int interval) : base(startDate) { Interval = interval; }
-            public int Interval { get => G<int>("Interval"); set => Bag["Interval"] = value; }
-        }
     }
 
     public class GroupMember : ComplexProperty
     {
         public GroupMember() { }
-        public GroupMember(string smtpAddress) { AddressInformation = new EmailAddress(null, smtpAddress, EmailAddress.SmtpRoutingType, Data.MailboxType.OneOff); }
-        public GroupMember(string name, string smtpAddress) { AddressInformation = new EmailAddress(name, smtpAddress, EmailAddress.SmtpRoutingType, Data.MailboxType.OneOff); }
+        public GroupMember(string smtpAddress) { AddressInformation = new EmailAddress(null, smtpAddress, "SMTP", Data.MailboxType.OneOff); }
+        public GroupMember(string name, string smtpAddress) { AddressInformation = new EmailAddress(name, smtpAddress, "SMTP", Data.MailboxType.OneOff); }
         public GroupMember(EmailAddress addressInformation) { AddressInformation = addressInformation; }
         public EmailAddress AddressInformation { get => G<EmailAddress>("AddressInformation"); private set => S("AddressInformation", value); }
-        public string Key { get => G<string>("Key"); internal set => S("Key", value); }
     }
 
     public sealed class GroupMemberCollection : ComplexPropertyCollection<GroupMember>
     {
-        public void Add(GroupMember member) { if (member.Key == null) member.Key = Guid.NewGuid().ToString("N"); AddItem(member); }
-        public void AddOneOff(string displayName, string smtpAddress) => Add(new GroupMember(displayName, smtpAddress));
+        public void Add(GroupMember member) => AddItem(member);
         public void Clear() => Items.Clear();
         public bool Remove(GroupMember member) => Items.Remove(member);
     }

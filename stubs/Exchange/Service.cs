@@ -30,9 +30,6 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         internal ExchangeServerInfo() { }
         public int MajorVersion { get; internal set; } = 15;
-        public int MinorVersion { get; internal set; } = 0;
-        public int MajorBuildNumber { get; internal set; } = 1497;
-        public int MinorBuildNumber { get; internal set; } = 2;
         public string VersionString { get; internal set; } = "V2_23";
     }
 
@@ -50,7 +47,6 @@ namespace Microsoft.Exchange.WebServices.Data
         public ExchangeVersion RequestedServerVersion { get; }
         public string ClientRequestId { get; set; }
         public ExchangeCredentials Credentials { get; set; }
-        public bool UseDefaultCredentials { get; set; }
         public IDictionary<string, string> HttpHeaders { get; } = new Dictionary<string, string>();
         public bool KeepAlive { get; set; } = true;
         public bool PreAuthenticate { get; set; }
@@ -59,8 +55,6 @@ namespace Microsoft.Exchange.WebServices.Data
         public bool TraceEnabled { get; set; }
         public TraceFlags TraceFlags { get; set; } = TraceFlags.All;
         public ITraceListener TraceListener { get; set; }
-        public string UserAgent { get; set; } = "ExchangeServicesClient/15.00.0913.015";
-        public IWebProxy WebProxy { get; set; }
         internal void Trace(string type, string message)
         {
             if (TraceEnabled && TraceListener != null) TraceListener.Trace(type, message);
@@ -136,27 +130,6 @@ namespace Microsoft.Exchange.WebServices.Data
             var r = new FindItemsResults<Item> { TotalCount = page.Total, MoreAvailable = more, NextPageOffset = next };
             foreach (var rec in page.Items) r.Items.Add(Item.FromRecord(this, rec, view.PropertySet, true));
             return r;
-        }
-
-        public ServiceResponseCollection<GetItemResponse> BindToItems(IEnumerable<ItemId> itemIds, PropertySet propertySet)
-        {
-            var c = new ServiceResponseCollection<GetItemResponse>();
-            foreach (var id in itemIds)
-            {
-                try { c.Add(new GetItemResponse(Item.Bind(this, id, propertySet))); }
-                catch (ServiceResponseException ex) { c.Add(new GetItemResponse(ex.Response)); }
-            }
-            return c;
-        }
-        public ServiceResponseCollection<ServiceResponse> LoadPropertiesForItems(IEnumerable<Item> items, PropertySet propertySet)
-        {
-            var c = new ServiceResponseCollection<ServiceResponse>();
-            foreach (var i in items)
-            {
-                try { i.Load(propertySet); c.Add(new ServiceResponse()); }
-                catch (ServiceResponseException ex) { c.Add(ex.Response); }
-            }
-            return c;
         }
 
         public ServiceResponseCollection<ServiceResponse> DeleteItems(IEnumerable<ItemId> itemIds, DeleteMode deleteMode, SendCancellationsMode? sendCancellationsMode, AffectedTaskOccurrence? affectedTaskOccurrences)
@@ -257,7 +230,7 @@ namespace Microsoft.Exchange.WebServices.Data
             var c = new Collection<Groups.UnifiedGroupsSet>();
             foreach (var req in requestedUnifiedGroupsSets ?? new[] { new Groups.RequestedUnifiedGroupsSet() })
             {
-                var set = new Groups.UnifiedGroupsSet { FilterType = req.FilterType };
+                var set = new Groups.UnifiedGroupsSet();
                 foreach (var g in StoreDirectory.GroupsOf(Store, user))
                     set.Groups.Add(new Groups.UnifiedGroup { SmtpAddress = g.Item1, DisplayName = g.Item2 });
                 var sorted = req.SortType == Groups.UnifiedGroupsSortType.DisplayName
@@ -265,12 +238,6 @@ namespace Microsoft.Exchange.WebServices.Data
                 set.Groups = sorted;
                 c.Add(set);
             }
-            return c;
-        }
-        public ServiceResponseCollection<ConvertIdResponse> ConvertIds(IEnumerable<AlternateId> ids, IdFormat destinationFormat)
-        {
-            var c = new ServiceResponseCollection<ConvertIdResponse>();
-            foreach (var id in ids) c.Add(new ConvertIdResponse(ConvertId(id, destinationFormat)));
             return c;
         }
         // Ids of the store are the same in every format: converting keeps the id and checks it names a stored object.
@@ -283,8 +250,6 @@ namespace Microsoft.Exchange.WebServices.Data
         // ------------------------------------------------------------ notifications
         public StreamingSubscription SubscribeToStreamingNotifications(IEnumerable<FolderId> folderIds, params EventType[] eventTypes)
             => new StreamingSubscription(this, folderIds.Select(ResolveFolder).Select(f => f.Id).ToList(), eventTypes);
-        public StreamingSubscription SubscribeToStreamingNotificationsOnAllFolders(params EventType[] eventTypes)
-            => new StreamingSubscription(this, new List<string> { ResolveFolder(new FolderId(WellKnownFolderName.Root)).Id }, eventTypes) { Deep = true };
     }
 
     public enum ResolveNameSearchLocation { DirectoryOnly, DirectoryThenContacts, ContactsOnly, ContactsThenDirectory }
@@ -464,7 +429,6 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         internal ExpandGroupResults() { }
         public int Count => Members.Count;
-        public bool IncludesAllMembers => true;
         public Collection<EmailAddress> Members { get; } = new Collection<EmailAddress>();
         public IEnumerator<EmailAddress> GetEnumerator() => Members.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => Members.GetEnumerator();
@@ -479,19 +443,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public ServiceResult Result { get; }
         public ServiceError ErrorCode { get; }
         public string ErrorMessage { get; }
-        public IDictionary<string, string> ErrorDetails { get; } = new Dictionary<string, string>();
         public Collection<PropertyDefinitionBase> ErrorProperties { get; } = new Collection<PropertyDefinitionBase>();
-    }
-    public sealed class GetItemResponse : ServiceResponse
-    {
-        internal GetItemResponse(Item item) { Item = item; }
-        internal GetItemResponse(ServiceResponse error) : base(error.ErrorCode, error.ErrorMessage) { }
-        public Item Item { get; }
-    }
-    public sealed class ConvertIdResponse : ServiceResponse
-    {
-        internal ConvertIdResponse(AlternateId id) { ConvertedId = id; }
-        public AlternateId ConvertedId { get; }
     }
     public sealed class ServiceResponseCollection<TResponse> : IEnumerable<TResponse> where TResponse : ServiceResponse
     {
@@ -500,7 +452,6 @@ namespace Microsoft.Exchange.WebServices.Data
         internal void Add(TResponse r) => responses.Add(r);
         public int Count => responses.Count;
         public TResponse this[int index] => responses[index];
-        public ServiceResult OverallResult => responses.Any(r => r.Result == ServiceResult.Error) ? ServiceResult.Error : ServiceResult.Success;
         public IEnumerator<TResponse> GetEnumerator() => responses.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => responses.GetEnumerator();
     }
@@ -553,7 +504,6 @@ namespace Microsoft.Exchange.WebServices.Data
     public class ServerBusyException : ServiceResponseException
     {
         public ServerBusyException(ServiceResponse response) : base(response) { }
-        public int BackOffMilliseconds { get; internal set; }
     }
     public class AutodiscoverLocalException : ServiceLocalException
     {
@@ -564,9 +514,8 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public abstract class NotificationEvent
     {
-        internal NotificationEvent(EventType eventType, DateTime timestamp) { EventType = eventType; TimeStamp = timestamp; }
+        internal NotificationEvent(EventType eventType, DateTime timestamp) { EventType = eventType; }
         public EventType EventType { get; }
-        public DateTime TimeStamp { get; }
         public FolderId ParentFolderId { get; internal set; }
         public FolderId OldParentFolderId { get; internal set; }
     }
@@ -574,13 +523,11 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         internal ItemEvent(EventType eventType, DateTime timestamp) : base(eventType, timestamp) { }
         public ItemId ItemId { get; internal set; }
-        public ItemId OldItemId { get; internal set; }
     }
     public sealed class FolderEvent : NotificationEvent
     {
         internal FolderEvent(EventType eventType, DateTime timestamp) : base(eventType, timestamp) { }
         public FolderId FolderId { get; internal set; }
-        public FolderId OldFolderId { get; internal set; }
     }
     public class NotificationEventArgs : EventArgs
     {
@@ -597,17 +544,15 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public abstract class SubscriptionBase
     {
-        internal SubscriptionBase(ExchangeService service) { Service = service; Id = Guid.NewGuid().ToString("N"); Watermark = Id; }
+        internal SubscriptionBase(ExchangeService service) { Service = service; Id = Guid.NewGuid().ToString("N"); }
         public ExchangeService Service { get; }
         public string Id { get; }
-        public string Watermark { get; internal set; }
     }
     // Watches folders of the store: each poll compares what the folders hold with what it saw last time.
     public sealed class StreamingSubscription : SubscriptionBase
     {
         internal readonly List<string> FolderIds;
         internal readonly HashSet<EventType> Types;
-        internal bool Deep;
         internal Dictionary<string, StoreSync.Seen> Seen;
         internal StreamingSubscription(ExchangeService service, List<string> folderIds, EventType[] types) : base(service)
         {
@@ -621,12 +566,12 @@ namespace Microsoft.Exchange.WebServices.Data
             foreach (var f in FolderIds)
             {
                 list.AddRange(Service.Store.Items(f, false));
-                list.AddRange(Service.Store.ChildFolders(f, Deep));
-                if (Deep) foreach (var c in Service.Store.ChildFolders(f, true)) list.AddRange(Service.Store.Items(c.Id, false));
+                list.AddRange(Service.Store.ChildFolders(f, false));
             }
             return list;
         }
-        public void Unsubscribe() { }
+        internal bool Active = true;
+        public void Unsubscribe() => Active = false;
     }
 
     public sealed class StreamingSubscriptionConnection : IDisposable
@@ -652,9 +597,8 @@ namespace Microsoft.Exchange.WebServices.Data
         public event SubscriptionErrorDelegate OnSubscriptionError;
         public event SubscriptionErrorDelegate OnDisconnect;
         public bool IsOpen => open;
-        public IEnumerable<StreamingSubscription> CurrentSubscriptions { get { lock (subscriptions) return subscriptions.ToList(); } }
+        IEnumerable<StreamingSubscription> CurrentSubscriptions { get { lock (subscriptions) return subscriptions.Where(s => s.Active).ToList(); } }
         public void AddSubscription(StreamingSubscription subscription) { lock (subscriptions) subscriptions.Add(subscription); }
-        public void RemoveSubscription(StreamingSubscription subscription) { lock (subscriptions) subscriptions.Remove(subscription); }
 
         public void Open()
         {
@@ -705,13 +649,9 @@ namespace Microsoft.Exchange.WebServices.Data.Groups
     {
         public string SmtpAddress { get; set; }
         public string DisplayName { get; set; }
-        public string MailboxGuid { get; set; }
-        public string AccessType { get; set; }
     }
     public class UnifiedGroupsSet
     {
-        public UnifiedGroupsFilterType FilterType { get; set; }
-        public int TotalGroups => Groups.Count;
         public List<UnifiedGroup> Groups { get; internal set; } = new List<UnifiedGroup>();
     }
 }
@@ -726,7 +666,6 @@ namespace Microsoft.Exchange.WebServices.Autodiscover
     {
         public AutodiscoverErrorCode ErrorCode { get; internal set; }
         public string ErrorMessage { get; internal set; }
-        public Uri RedirectionUrl { get; internal set; }
     }
     public sealed class GetUserSettingsResponse : AutodiscoverResponse
     {
@@ -742,10 +681,6 @@ namespace Microsoft.Exchange.WebServices.Autodiscover
     }
     public sealed class AlternateMailbox
     {
-        public string Type { get; internal set; }
-        public string DisplayName { get; internal set; }
-        public string LegacyDN { get; internal set; }
-        public string Server { get; internal set; }
         public string SmtpAddress { get; internal set; }
         public string OwnerSmtpAddress { get; internal set; }
     }
@@ -759,9 +694,6 @@ namespace Microsoft.Exchange.WebServices.Autodiscover
     {
         public AutodiscoverService() : this(ExchangeVersion.Exchange2013_SP1) { }
         public AutodiscoverService(ExchangeVersion requestedServerVersion) : base(requestedServerVersion) { }
-        public AutodiscoverService(string domain) : this() { Domain = domain; }
-        public AutodiscoverService(Uri url) : this() { Url = url; }
-        public string Domain { get; set; }
         public Uri Url { get; set; }
         public bool EnableScpLookup { get; set; } = true;
         public AutodiscoverRedirectionUrlValidationCallback RedirectionUrlValidationCallback { get; set; }
@@ -788,7 +720,7 @@ namespace Microsoft.Exchange.WebServices.Autodiscover
                     case UserSettingName.InternalMailboxServer: case UserSettingName.ExternalMailboxServer: r.Settings[n] = new Uri(ews).Host; break;
                     case UserSettingName.AlternateMailboxes:
                         var c = new AlternateMailboxCollection();
-                        c.Entries.Add(new AlternateMailbox { Type = "Archive", DisplayName = "In-Place Archive - " + key, SmtpAddress = key, OwnerSmtpAddress = key, Server = new Uri(ews).Host });
+                        c.Entries.Add(new AlternateMailbox { OwnerSmtpAddress = key });   // the archive: its owner, no address of its own
                         r.Settings[n] = c;
                         break;
                 }
