@@ -29,7 +29,6 @@ namespace ExMixedFolders.Tracing
     [MethodImpl(MethodImplOptions.NoInlining)]
     public EwsTraceListener(string fileName)
     {
-      eK7ecKYs1E3hLoZMmLy(this);
       this.fileName=fileName;
     }
 
