@@ -492,8 +492,13 @@ namespace Microsoft.Exchange.WebServices.StandIn
         }
         public StoreRecord GetItem(string id) => (ItemPath(id) is string p ? Read(p) : null) ?? throw NoItem();
 
+        // Times are kept in UTC and handed out in local time (the service's time zone), as EWS does.
+        internal static object Local(object v) => v is DateTime d && d.Kind == DateTimeKind.Utc ? d.ToLocalTime() : v;
+        static object Utc(object v) => v is DateTime d && d.Kind != DateTimeKind.Utc ? d.ToUniversalTime() : v;
         static void Stamp(StoreRecord rec, string user)
         {
+            foreach (var k in rec.Props.Keys.ToList()) rec.Props[k] = Utc(rec.Props[k]);
+            foreach (var x in rec.Ext.Values) x.Value = Utc(x.Value);
             var now = DateTime.UtcNow;
             rec.Props["LastModifiedTime"] = now;
             if (user != null) rec.Props["LastModifiedName"] = user.Split('@')[0];
@@ -677,7 +682,7 @@ namespace Microsoft.Exchange.WebServices.StandIn
             {
                 if (name == "ParentFolderId") return rec.ParentId == null ? null : new FolderId(rec.ParentId);
                 if (name == "TextBody") return rec.Props.TryGetValue("Body", out var b) && b is MessageBody mb ? new MessageBody(BodyType.Text, mb.BodyType == BodyType.HTML ? System.Text.RegularExpressions.Regex.Replace(mb.Text ?? "", "<[^>]*>", "") : mb.Text) : null;
-                return rec.Props.TryGetValue(name, out var v) ? StoreCodec.Copy(v) : null;
+                return rec.Props.TryGetValue(name, out var v) ? Store.Local(StoreCodec.Copy(v)) : null;
             }
             rec = new StoreRecord { Id = rec.Id, ParentId = rec.ParentId, Type = rec.Type, Version = rec.Version, ContentVersion = rec.ContentVersion, Props = new Dictionary<string, object>(rec.Props), Ext = rec.Ext };
             foreach (var kv in Defaults(rec)) if (!rec.Props.ContainsKey(kv.Key)) rec.Props[kv.Key] = kv.Value;
@@ -690,7 +695,7 @@ namespace Microsoft.Exchange.WebServices.StandIn
             {
                 if (d is ExtendedPropertyDefinition ed)
                 {
-                    if (ExtValue(rec, ed) is object e) ext.Set(ed, StoreCodec.Copy(e));
+                    if (ExtValue(rec, ed) is object e) ext.Set(ed, Store.Local(StoreCodec.Copy(e)));
                 }
                 else if (d is IndexedPropertyDefinition ip)
                 {
