@@ -203,8 +203,7 @@ namespace Microsoft.Exchange.WebServices.Data
             if (searchScope == ResolveNameSearchLocation.DirectoryThenContacts || searchScope == ResolveNameSearchLocation.DirectoryOnly) Directory();
             if (searchScope != ResolveNameSearchLocation.DirectoryOnly) Contacts();
             if (searchScope == ResolveNameSearchLocation.ContactsThenDirectory) Directory();
-            if (found.Count == 0)
-                throw new ServiceResponseException(new ServiceResponse(ServiceError.ErrorNameResolutionNoResults, "No results were found."));
+            // no match is an empty result (the API ignores ErrorNameResolutionNoResults here)
             var r = new NameResolutionCollection { IncludesAllResolutions = found.Count <= 100 };
             r.Items.AddRange(found.Take(100));
             return r;
@@ -215,12 +214,6 @@ namespace Microsoft.Exchange.WebServices.Data
                 ?? throw new ServiceResponseException(new ServiceResponse(ServiceError.ErrorNameResolutionNoResults, "No results were found."));
             var r = new ExpandGroupResults();
             foreach (var m in StoreDirectory.Members(g)) r.Members.Add(m);
-            return r;
-        }
-        public ExpandGroupResults ExpandGroup(ItemId groupId)
-        {
-            var r = new ExpandGroupResults();
-            foreach (var m in StoreDirectory.Members(Store.GetItem(groupId.UniqueId))) r.Members.Add(m);
             return r;
         }
         public Collection<Groups.UnifiedGroupsSet> GetUserUnifiedGroups(IEnumerable<Groups.RequestedUnifiedGroupsSet> requestedUnifiedGroupsSets, string userSmtpAddress)

@@ -834,7 +834,7 @@ namespace Microsoft.Exchange.WebServices.StandIn
                     return c.LogicalOperator == LogicalOperator.And ? c.Filters.All(x => Evaluate(x, r)) : c.Filters.Any(x => Evaluate(x, r));
                 case SearchFilter.Exists e: return TryValue(r, e.PropertyDefinition, out _);
                 case SearchFilter.RelationalFilter rf:
-                    if (!TryValue(r, rf.PropertyDefinition, out var v)) return false;
+                    if (!TryValue(r, rf.PropertyDefinition, out var v)) return f is SearchFilter.IsNotEqualTo;   // unset differs from any value
                     object other = rf.Value;
                     if (rf.OtherPropertyDefinition != null && !TryValue(r, rf.OtherPropertyDefinition, out other)) return false;
                     if (f is SearchFilter.IsEqualTo) return Values(v).Any(x => Compare(x, other) == 0);
