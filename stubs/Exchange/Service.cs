@@ -47,6 +47,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public ExchangeVersion RequestedServerVersion { get; }
         public string ClientRequestId { get; set; }
         public ExchangeCredentials Credentials { get; set; }
+        public bool UseDefaultCredentials { get; set; }
         public IDictionary<string, string> HttpHeaders { get; } = new Dictionary<string, string>();
         public bool KeepAlive { get; set; } = true;
         public bool PreAuthenticate { get; set; }
