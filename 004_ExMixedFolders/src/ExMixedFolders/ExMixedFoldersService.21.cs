@@ -9,6 +9,7 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using Microsoft.Exchange.WebServices.Data;
 using ExMixedFolders.Logging;
+using ExMixedFoldersConfig;
 using Humanizer;
 
 namespace ExMixedFolders
@@ -21,7 +22,7 @@ namespace ExMixedFolders
         {
             try
             {
-                var job = buildWorkJobs(e.idFolder1, e.idFolder1, (MixJob)sender).ToList();
+                var job = loadCopiedMixJobs(e.idFolder1, e.idFolder1, (MixJob)sender).ToList();
 
                 if (job.Count() == 1)
                 {
@@ -40,7 +41,7 @@ namespace ExMixedFolders
                         {
 
                             writeToDatabase(job[0].SMixJobID);
-                            DeleteMix(job[0]);
+                            RemoveMixJob(job[0]);
                         }
 
                         folder1 = null;
@@ -60,7 +61,7 @@ namespace ExMixedFolders
                         {
 
                             writeToDatabase(job[0].SMixJobID);
-                            DeleteMix(job[0]);
+                            RemoveMixJob(job[0]);
                         }
 
                         folder1 = null;
@@ -100,10 +101,10 @@ namespace ExMixedFolders
                 NetNamedPipeBinding namedPipeBinding = new NetNamedPipeBinding(NetNamedPipeSecurityMode.None);
                 ChannelFactory<IExServiceInformation> channelFactory = null;
 
-                if (servicename == "ExMixedFoldersService")
-                    channelFactory = new ChannelFactory<IExServiceInformation>(namedPipeBinding, new EndpointAddress(@"net.pipe://localhost/ExService/"));
+                if (servicename == "ExMixedFolders")
+                    channelFactory = new ChannelFactory<IExServiceInformation>(namedPipeBinding, new EndpointAddress(@"net.pipe://localhost/ExMixedFoldersConfig/ExMixedFoldersPipeServiceInformation"));
                 else
-                    channelFactory = new ChannelFactory<IExServiceInformation>(new NetNamedPipeBinding(NetNamedPipeSecurityMode.None), new EndpointAddress(@"net.pipe://localhost/" + servicename + @"/"));
+                    channelFactory = new ChannelFactory<IExServiceInformation>(new NetNamedPipeBinding(NetNamedPipeSecurityMode.None), new EndpointAddress(@"net.pipe://localhost/ExMixedFoldersConfig" + servicename + @"/ExMixedFoldersPipeServiceInformation"));
 
                 IExServiceInformation exService = channelFactory.CreateChannel();
 

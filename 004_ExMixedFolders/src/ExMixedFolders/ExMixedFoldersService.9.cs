@@ -10,6 +10,7 @@ using Newtonsoft.Json;
 using System.Data.SQLite;
 using System.Linq;
 using ExMixedFolders.Logging;
+using ExMixedFoldersConfig;
 
 namespace ExMixedFolders
 {
@@ -29,27 +30,27 @@ namespace ExMixedFolders
                 return;
             }
             configuratorConnected = false;
-            if (job != null && job.synchronized) {
-                mixid = job.mixid;
+            if (job != null && job.IsSubfolder) {
+                mixid = job.MainJobID;
             }
             if (!configuratorStarted) {
                 return;
             }
             lastLogMessage = logtext;
             try {
-                var channelFactory = servicename == "ExMixedFoldersService"
+                var channelFactory = servicename == "ExMixedFolders"
                     ? new System.ServiceModel.ChannelFactory<IExServiceInformation>(
                             new System.ServiceModel.NetNamedPipeBinding(System.ServiceModel.NetNamedPipeSecurityMode.None),
-                            new System.ServiceModel.EndpointAddress("net.pipe://localhost/ExMixedFoldersInformation/ExService"))
+                            new System.ServiceModel.EndpointAddress("net.pipe://localhost/ExMixedFoldersConfig/ExMixedFoldersPipeServiceInformation"))
                          : new System.ServiceModel.ChannelFactory<IExServiceInformation>(
                             new System.ServiceModel.NetNamedPipeBinding(System.ServiceModel.NetNamedPipeSecurityMode.None),
-                            new System.ServiceModel.EndpointAddress(string.Format("net.pipe://localhost/{0}/ExService", servicename)));
+                            new System.ServiceModel.EndpointAddress(string.Format("net.pipe://localhost/ExMixedFoldersConfig{0}/ExMixedFoldersPipeServiceInformation", servicename)));
                 var proxy = channelFactory.CreateChannel();
                 if (channelFactory.State == System.ServiceModel.CommunicationState.Opened) {
                     if (proxy != null) {
                         var _mixid = mixid;
                         try {
-                            proxy.processMessage(_mixid, logtext, isError);
+                            proxy.serviceStatusInformation(_mixid, logtext, isError);
                             configuratorConnected = true;
                         } catch (System.ServiceModel.EndpointNotFoundException) {
                         } catch (Exception) {
@@ -93,23 +94,23 @@ namespace ExMixedFolders
                 int count = 0;
 
                 string text = "Removing";
-                if (job.sourcefolder == c.sourcefolder && job.targetfolder == c.targetfolder) {
-                    foreach (var n in blhX1HgaR3(c.sourcefolder, true).Except(new List<MixJob>(){job})) {
+                if (job.FolderUniqueId1 == c.sourcefolder && job.FolderUniqueId2 == c.targetfolder) {
+                    foreach (var n in GetMixJobsByFolder(c.sourcefolder, true).Except(new List<MixJob>(){job})) {
                         count++;
-                        num += removeItemsBySearchKey(c.searchkey, (string)n.targetfolder, n.connection?.Service, n);
+                        num += removeItemsBySearchKey(c.searchkey, (string)n.FolderUniqueId2, n.C6YS4uWecS?.Service, n);
                     }
                     num2 = (int)items_links.RemoveSubfolderLink(c.oldMixedFoldersID, c.targetfolder);
                 } else {
-                    foreach (var n in blhX1HgaR3(c.sourcefolder, false).Except(new List<MixJob>(){job})) {
+                    foreach (var n in GetMixJobsByFolder(c.sourcefolder, false).Except(new List<MixJob>(){job})) {
                         count++;
-                        num += removeItemsBySearchKey(c.searchkey, (string)n.targetfolder, n.connection?.Service, n);
+                        num += removeItemsBySearchKey(c.searchkey, (string)n.FolderUniqueId2, n.C6YS4uWecS?.Service, n);
                     }
                     text = "Removal in this direction is not allowed";
                     num2 = (int)items_links.RemoveSubfolderLink(c.oldMixedFoldersID, c.sourcefolder);
                 }
                 ExMixedFolders.Logging.Logger.msg(System.Reflection.MethodInfo.GetCurrentMethod().Name, string.Format("{0} : found {1} items, removed {3} items, removed {2} links", num, count, num2, text), ExMixedFolders.Logging.Logger.loglevel.info);
             } catch (Exception exc) {
-                ExMixedFolders.Logging.Logger.msg(System.Reflection.MethodInfo.GetCurrentMethod().Name, string.Format("Removal of items not successful: {0}", ExMixedFolders.ExceptionHelper.GetExceptionDetails(exc)), ExMixedFolders.Logging.Logger.loglevel.error);
+                ExMixedFolders.Logging.Logger.msg(System.Reflection.MethodInfo.GetCurrentMethod().Name, string.Format("Removal of items not successful: {0}", GetExceptionMessageChain(exc)), ExMixedFolders.Logging.Logger.loglevel.error);
             }
         }
 
@@ -120,7 +121,7 @@ namespace ExMixedFolders
                 ExMixedFolders.Logging.Logger.msg(System.Reflection.MethodInfo.GetCurrentMethod().Name, "recoverItems: Unable to bind to folder", ExMixedFolders.Logging.Logger.loglevel.error);
                 return 0;
             }
-            sourceservice = ExMixedFolders.Helper.WSHelper.cloneService(sourceservice);
+            sourceservice = sourceservice.CloneEx();
             int removed = 0;
             Microsoft.Exchange.WebServices.Data.ExtendedPropertyDefinition extendedPropertyDefinition = ExMixedFolders.PropertyInformation.KnownExtendedProperties.Instance.PidTagSearchKey;
             Microsoft.Exchange.WebServices.Data.ExtendedPropertyDefinition subjectprop = ExMixedFolders.PropertyInformation.KnownExtendedProperties.Instance.PidTagSubject;
@@ -137,15 +138,15 @@ namespace ExMixedFolders
             query.view.OffsetBasePoint = Microsoft.Exchange.WebServices.Data.OffsetBasePoint.Beginning;
             query.searchFilter1 = new Microsoft.Exchange.WebServices.Data.SearchFilter.IsEqualTo (extendedPropertyDefinition, searchkey);
 
-            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = ExMixedFolders.Helper.RetryFactory.GetPolicy();
+            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = ExMixedFolders.Helper.RetryFactory.MakeEWSRetryPolicyL3("removeItemsBySearchKey");
             policy.Retrying += ExMixedFolders.Helper.RetryFactory.policy_Retrying;
             Microsoft.Exchange.WebServices.Data.FindItemsResults<Microsoft.Exchange.WebServices.Data.Item> findResults = policy.ExecuteAction<Microsoft.Exchange.WebServices.Data.FindItemsResults<Microsoft.Exchange.WebServices.Data.Item>>(query.ux);
             policy.Retrying -= ExMixedFolders.Helper.RetryFactory.policy_Retrying;
 
             foreach (var item in findResults) {
-                ExMixedFolders.Logging.Logger.msg(job.suffix, string.Format("Found '{0}' and removing it", ExMixedFolders.Item.Item.getSubject(item)), ExMixedFolders.Logging.Logger.loglevel.debug);
-                ExMixedFolders.Helper.WSHelper.recoverItem (job, sourcepath, item.Id, true);
-                item.Delete (Microsoft.Exchange.WebServices.Data.DeleteMode.SoftDelete, "Item was moved to another mixedfolders path and is removed during ReAuthorizationMeetingRequest");
+                ExMixedFolders.Logging.Logger.msg(job.SMixJobID, string.Format("Found '{0}' and removing it", MixJob.GetSubject(item)), ExMixedFolders.Logging.Logger.loglevel.debug);
+                items_links.LinkRemoveAll(item.Id.UniqueId, sourcepath);
+                MixJob.DeleteItem(item, Microsoft.Exchange.WebServices.Data.DeleteMode.SoftDelete, "Item was moved to another mixedfolders path and is removed during ReAuthorizationMeetingRequest");
                 removed++;
             }
             return removed;
@@ -161,16 +162,16 @@ namespace ExMixedFolders
             MixJob job = (MixJob)b;
             int retval = 1;
             try {
-                IEnumerable<MixJob> source = this.oIPXoITYMG(c.idFolder1, c.idFolder1, job);
+                IEnumerable<MixJob> source = this.loadCopiedMixJobs(c.idFolder1, c.idFolder1, job);
                 if (source.Count<MixJob>() > 0) {
-                    ExMixedFolders.Logging.Logger.msg(job.suffix, "Registering meetingrequest '" + source.First<MixJob>().suffix, ExMixedFolders.Logging.Logger.loglevel.info);
+                    ExMixedFolders.Logging.Logger.msg(job.SMixJobID, "Registering meetingrequest '" + source.First<MixJob>().SMixJobID, ExMixedFolders.Logging.Logger.loglevel.info);
                     retval = 2;
                     if (source.Count<MixJob>() == 1 && this.yaLXC6ln2m (source.First<MixJob>())) {
                         retval = 0;
                     }
                 }
             } catch (Exception exc) {
-                ExMixedFolders.Logging.Logger.msg(c.foldername, "Error occured (OnRegisterMeetingRequest): " + ExMixedFolders.ExceptionHelper.GetExceptionDetails(exc), ExMixedFolders.Logging.Logger.loglevel.error);
+                ExMixedFolders.Logging.Logger.msg(c.foldername, "Error occured (OnRegisterMeetingRequest): " + GetExceptionMessageChain(exc), ExMixedFolders.Logging.Logger.loglevel.error);
             }
             c.retval = retval;
         }
@@ -183,18 +184,18 @@ namespace ExMixedFolders
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void recoverSubfolders(object b, SubfolderEventArgs c) {
             MixJob match = null;
-            foreach (MixJob job in MVuDPsCD5G) {
-                if ((job.sourcefolder == c.idFolder1 && job.targetfolder == c.idFolder2) ||
-                    (job.sourcefolder == c.idFolder2 && job.targetfolder == c.idFolder1)) {
+            foreach (MixJob job in mixJobs) {
+                if ((job.FolderUniqueId1 == c.idFolder1 && job.FolderUniqueId2 == c.idFolder2) ||
+                    (job.FolderUniqueId1 == c.idFolder2 && job.FolderUniqueId2 == c.idFolder1)) {
                     match = job;
                     break;
                 }
             }
             if (match == null) {
-                lock (KbUXzA01QC) {
-                    foreach (MixJob job in MVuDPsCD5G) {
-                        if ((job.sourcefolder == c.idFolder1 && AnyFolderId == c.idFolder2) ||
-                            (AnyFolderId == c.idFolder2 && job.targetfolder == c.idFolder1)) {
+                lock (mixJobsLock) {
+                    foreach (MixJob job in mixJobs) {
+                        if ((job.FolderUniqueId1 == c.idFolder1 && AnyFolderId == c.idFolder2) ||
+                            (AnyFolderId == c.idFolder2 && job.FolderUniqueId2 == c.idFolder1)) {
                             match = job;
                             break;
                         }

@@ -56,7 +56,7 @@ namespace ExMixedFolders
             WriteLog((string) Strings.Get(33182), Logger.loglevel.info);
 
             Paused = true;
-            SaveJob();
+            SaveConfig(false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

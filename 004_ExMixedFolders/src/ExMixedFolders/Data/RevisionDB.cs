@@ -42,7 +42,7 @@ namespace ExMixedFolders.Data
         {
             try
             {
-                string dbpath = ExMixedFoldersService.GetDBDataPath(mandant);
+                string dbpath = ExMixedFoldersService.GetDBDataPath(mandant).Replace('\\', '/');
                 _connectionstring = string.Format("Data Source = {0}; Version=3; FailIfMissing=False; Foreign Keys=True;Pooling=True;Max Pool Size=100;Cache=Shared;Journal Mode=WAL", Path.Combine(dbpath, dbname + ".db"));
 
                 if (!Directory.Exists(dbpath))

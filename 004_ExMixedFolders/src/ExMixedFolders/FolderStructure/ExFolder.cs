@@ -60,7 +60,7 @@ namespace ExMixedFolders.FolderStructure {
                 loadPropertySet.Add(FolderSchema.WellKnownFolderName);
             }
 
-            m_serv = ExMixedFoldersService.gFYXBix5ji(service);
+            m_serv = ExMixedFoldersService.GetService(service);
             this.Folderid = folderid;
 
             if (Folderid != null)
@@ -159,7 +159,7 @@ namespace ExMixedFolders.FolderStructure {
         internal IEnumerable<ExFolder> GetChildren(SearchFilter query)
         {
             List<ExFolder> exFolders = new List<ExFolder>();
-            ExchangeService service = ExMixedFoldersService.gFYXBix5ji(o_exchangeFolder.Service);
+            ExchangeService service = ExMixedFoldersService.GetService(o_exchangeFolder.Service);
             try
             {
                 PropertySet testLodpropertySet = new PropertySet(loadPropertySet);

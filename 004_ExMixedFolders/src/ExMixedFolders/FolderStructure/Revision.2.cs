@@ -10,6 +10,8 @@ using System.Linq;
 
 namespace ExMixedFolders.FolderStructure
 {
+    using Resources = ExMixedFolders.Properties.Resources;
+
     public class Revision
     {
         private RevisionDB cache;
