@@ -97,6 +97,12 @@ namespace ExMixedFolders
             return Domain;
         }
 
+        // the directory server of the account's domain (the GAL job reads the address lists there)
+        internal AD.LdapServer ServerLDAP
+        {
+            get { return new AD.LdapServer(GetDomain()); }
+        }
+
         public static bool RedirectionUrlValidationCallback(string redirectionUrl)
         {
             return new Uri(redirectionUrl).Scheme == "https";

@@ -1,6 +1,5 @@
 using Microsoft.Exchange.WebServices.Data;
 using OpenXMLExcel;
-using OpenXMLExcel.SLExcelUtility;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -10,13 +9,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.XPath;
-using ExMixedFolders.Conditions;
 using ExMixedFolders.Logging;
-using ExMixedFolders.ExchangeHelper;
-using static ExMixedFolders.ExchangeHelper.CalendarHandling;
-using static ExMixedFolders.ExchangeHelper.EmailHandling;
-using static ExMixedFolders.ExchangeHelper.MailBoxUtilities;
-using OpenXMLExcel.Common;
 
 namespace ExMixedFolders
 {
@@ -32,12 +25,12 @@ namespace ExMixedFolders
             try {
                 if (!IsCategorySync)
                 {
-                    LogMessage("This job is not a category sync job. It is for export/import.", Logger.loglevel.error);
+                    Log("This job is not a category sync job. It is for export/import.", Logger.loglevel.error);
                     return;
                 }   
                 else
                 {
-                    LogMessage("Check syncronisation exchange services for mixjob......", Logger.loglevel.debug);
+                    Log("Check syncronisation exchange services for mixjob......", Logger.loglevel.debug);
                     if (!isExchangeServiceValid(IADSbVqyFp)) IADSbVqyFp.Init(null);
                     if (!isExchangeServiceValid(C6YS4uWecS)) C6YS4uWecS.Init(null);
                     if (isExchangeServiceValid(C6YS4uWecS) && isExchangeServiceValid(IADSbVqyFp))
@@ -106,9 +99,9 @@ namespace ExMixedFolders
                 }
             } catch (Exception ex)
             {
-                LogMessage("- MixJob for categorysync failed - " + RecursiveExceptionMessage(ex), Logger.loglevel.error);
+                Log("- MixJob for categorysync failed - " + RecursiveExceptionMessage(ex), Logger.loglevel.error);
             }
-            ExMixedFoldersService.UpdateMixJobState(GetServiceState(), WylSltCPP7, 0, this);
+            ExMixedFoldersService.sendProgressInformationToConfigurator(GetOwner(), WylSltCPP7, 0, this);
         }
 
         private static string GetAdressFromSMTPString(string AdressSMTP)
@@ -133,7 +126,7 @@ namespace ExMixedFolders
             bool input = (JobType == SyncType.CSV);
             if (!input)
             {
-                LogMessage("CSV interface not set to Export not input. Neither or both are set..aborting job.", Logger.loglevel.error);
+                Log("CSV interface not set to Export not input. Neither or both are set..aborting job.", Logger.loglevel.error);
                 return;
             }
             try
@@ -142,10 +135,10 @@ namespace ExMixedFolders
                 while (IsFileLocked(ImportFile))
                 {
                     counter--;
-                    LogMessage("Import file: " + ImportFile + " is in use!", Logger.loglevel.info);
+                    Log("Import file: " + ImportFile + " is in use!", Logger.loglevel.info);
                     if (counter <= 0)
                     {
-                        LogMessage("Import file: " + ImportFile + " is in use!", Logger.loglevel.error);
+                        Log("Import file: " + ImportFile + " is in use!", Logger.loglevel.error);
                         return;
                     }
                 }
@@ -190,21 +183,21 @@ namespace ExMixedFolders
                                 if (linkid != null) ids.Add(linkid);
                             });
                     }
-                    if (CSVDeleteItems) deleteMissingItemsFromExchange(ids.ToList(), 0);
+                    if (CSVDeleteItems) CheckDeleted(ids.ToList(), 0);
                     LastSyncTime = File.GetLastWriteTimeUtc(ImportFile);
                 }
                 else
                 {
-                    LogMessage("exchangeservice not ready!", Logger.loglevel.error);
+                    Log("exchangeservice not ready!", Logger.loglevel.error);
                 }
             }
             catch (IOException ex)
             {
-                LogMessage("Exception in Import CSV" + RecursiveExceptionMessage(ex), Logger.loglevel.info);
+                Log("Exception in Import CSV" + RecursiveExceptionMessage(ex), Logger.loglevel.info);
             }
             catch (Exception ex)
             {
-                LogMessage("Exception in Import CSV" + RecursiveExceptionMessage(ex), Logger.loglevel.error);
+                Log("Exception in Import CSV" + RecursiveExceptionMessage(ex), Logger.loglevel.error);
             }
         }
 
@@ -217,25 +210,25 @@ namespace ExMixedFolders
                 if (headerfromfirstline.Contains("autodetectionlogic"))
                     logicelement = contentline[headerfromfirstline.FindIndex(hl => hl == "autodetectionlogic")];
                 else
-                    LogMessage("autodetectionlogic element was not found!", Logger.loglevel.info);
+                    Log("autodetectionlogic element was not found!", Logger.loglevel.info);
                 if (logicelement == "addreminders")
                 {
-                    Item tmpitemforremindercheck = getPSFolderItem(settings);
+                    Item tmpitemforremindercheck = FindByIDProperty2(settings);
                     if (tmpitemforremindercheck != null)
                     {
-                        LogMessage(string.Format("deleting {0} with subject {1}", settings, GetSubject(tmpitemforremindercheck)), Logger.loglevel.info);
-                        deletePSFolderItem(tmpitemforremindercheck, Microsoft.Exchange.WebServices.Data.DeleteMode.SoftDelete);
+                        Log(string.Format("deleting {0} with subject {1}", settings, GetSubject(tmpitemforremindercheck)), Logger.loglevel.info);
+                        DeleteItem(tmpitemforremindercheck, Microsoft.Exchange.WebServices.Data.DeleteMode.SoftDelete, WylSltCPP7);
 
                     }
                     else
                     {
-                        LogMessage(string.Format("can't delete because it was not found in public folders: {0}.", settings), Logger.loglevel.info);
+                        Log(string.Format("can't delete because it was not found in public folders: {0}.", settings), Logger.loglevel.info);
                     }
                     return null;
                 }
                 if (DefaultItemType.ToUpper().Contains("APPOINTMENT"))
                 {
-                    Appointment targetitem = (Appointment)getPSFolderItem(settings);
+                    Appointment targetitem = (Appointment)FindByIDProperty2(settings);
                     if (targetitem == null)
                     {
                         targetitem = new Appointment(service);
@@ -244,21 +237,21 @@ namespace ExMixedFolders
                     {
                         return settings;
                     }
-                    setSchemaCSVPropertiesOnItem(contentline, headerfromfirstline, targetitem);
+                    SetPropertyToItem(contentline, headerfromfirstline, targetitem);
                     if (targetitem.IsNew)
                     {
                         CreateTargetItem(kAcSE64vPC, targetitem, MessageDisposition.SaveOnly);
-                        LogMessage(string.Format("New item in PublicFolders, subject: {0}", settings), Logger.loglevel.info);
+                        Log(string.Format("New item in PublicFolders, subject: {0}", settings), Logger.loglevel.info);
                     }
                     else
                     {
-                        LogMessage(string.Format("updated item, subject: {0}", settings), Logger.loglevel.info);
-                        updateTargetItem(targetitem);
+                        Log(string.Format("updated item, subject: {0}", settings), Logger.loglevel.info);
+                        UpdateItem(targetitem);
                     }
                 }
                 else if (DefaultItemType.ToUpper().Contains("CONTACT"))
                 {
-                    Contact targetitem = (Contact)getPSFolderItem(settings);
+                    Contact targetitem = (Contact)FindByIDProperty2(settings);
                     if (targetitem == null)
                     {
                         targetitem = new Contact(service);
@@ -268,21 +261,21 @@ namespace ExMixedFolders
                     {
                         return settings;
                     }
-                    setSchemaCSVPropertiesOnItem(contentline, headerfromfirstline, targetitem);
+                    SetPropertyToItem(contentline, headerfromfirstline, targetitem);
                     if (targetitem.IsNew)
                     {
                         CreateTargetItem(kAcSE64vPC, targetitem, MessageDisposition.SaveOnly);
-                        LogMessage(string.Format("New item in PublicFolders, subject: {0}", settings), Logger.loglevel.info);
+                        Log(string.Format("New item in PublicFolders, subject: {0}", settings), Logger.loglevel.info);
                     }
                     else
                     {
-                        LogMessage(string.Format("updated item, subject: {0}", settings), Logger.loglevel.info);
-                        updateTargetItem(targetitem);
+                        Log(string.Format("updated item, subject: {0}", settings), Logger.loglevel.info);
+                        UpdateItem(targetitem);
                     }
                 }
                 else if (DefaultItemType.ToUpper().Contains("POSTITEM") || DefaultItemType.ToUpper().Contains("MESSAGE"))
                 {
-                    PostItem targetitem = (PostItem)getPSFolderItem(settings);
+                    PostItem targetitem = (PostItem)FindByIDProperty2(settings);
                     if (targetitem == null)
                     {
                         targetitem = new PostItem(service);
@@ -291,21 +284,21 @@ namespace ExMixedFolders
                     {
                         return settings;
                     }
-                    setSchemaCSVPropertiesOnItem(contentline, headerfromfirstline, targetitem);
+                    SetPropertyToItem(contentline, headerfromfirstline, targetitem);
                     if (targetitem.IsNew)
                     {
                         CreateTargetItem(kAcSE64vPC, targetitem, MessageDisposition.SaveOnly);
-                        LogMessage(string.Format("New item in PublicFolders, subject: {0}", settings), Logger.loglevel.info);
+                        Log(string.Format("New item in PublicFolders, subject: {0}", settings), Logger.loglevel.info);
                     }
                     else
                     {
-                        LogMessage(string.Format("updated item, subject: {0}", settings), Logger.loglevel.info);
-                        updateTargetItem(targetitem);
+                        Log(string.Format("updated item, subject: {0}", settings), Logger.loglevel.info);
+                        UpdateItem(targetitem);
                     }
                 }
                 else if (DefaultItemType.ToUpper().Contains("TASK"))
                 {
-                    Microsoft.Exchange.WebServices.Data.Task targetitem = (Microsoft.Exchange.WebServices.Data.Task)getPSFolderItem(settings);
+                    Microsoft.Exchange.WebServices.Data.Task targetitem = (Microsoft.Exchange.WebServices.Data.Task)FindByIDProperty2(settings);
                     if (targetitem == null)
                     {
                         targetitem = new Microsoft.Exchange.WebServices.Data.Task(service);
@@ -314,23 +307,23 @@ namespace ExMixedFolders
                     {
                         return settings;
                     }
-                    setSchemaCSVPropertiesOnItem(contentline, headerfromfirstline, targetitem);
+                    SetPropertyToItem(contentline, headerfromfirstline, targetitem);
                     if (targetitem.IsNew)
                     {
                         CreateTargetItem(kAcSE64vPC, targetitem, MessageDisposition.SaveOnly);
-                        LogMessage(string.Format("New item in PublicFolders, subject: {0}", settings), Logger.loglevel.info);
+                        Log(string.Format("New item in PublicFolders, subject: {0}", settings), Logger.loglevel.info);
                     }
                     else
                     {
-                        LogMessage(string.Format("updated item, subject: {0}", settings), Logger.loglevel.info);
-                        updateTargetItem(targetitem);
+                        Log(string.Format("updated item, subject: {0}", settings), Logger.loglevel.info);
+                        UpdateItem(targetitem);
                     }
                 }
                 return settings;
             }
             else
             {
-                LogMessage("autodetectionsettings element was not found!", Logger.loglevel.error);
+                Log("autodetectionsettings element was not found!", Logger.loglevel.error);
                 return null;
             }
         }

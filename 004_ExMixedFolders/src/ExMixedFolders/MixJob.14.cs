@@ -20,11 +20,11 @@ namespace ExMixedFolders
 
             SearchFilter searchFilter1 = new SearchFilter.IsEqualTo(CSVLinkID, idstring);
 
-            Microsoft.Practices.TransientFaultHandling.RetryPolicy retryPolicy = new Microsoft.Practices.TransientFaultHandling.RetryPolicy<Microsoft.Practices.EnterpriseLibrary.WindowsAzure.TransientFaultHandling.ServiceBus.ServiceBusTransientErrorDetectionStrategy>(ExMixedFolders.Settings.Instance().ThrottleRetries, ExMixedFolders.Settings.Instance().ThrottleRetriesDelay);
+            Microsoft.Practices.TransientFaultHandling.RetryPolicy retryPolicy = new Microsoft.Practices.TransientFaultHandling.RetryPolicy<Microsoft.Practices.EnterpriseLibrary.WindowsAzure.TransientFaultHandling.ServiceBus.ServiceBusTransientErrorDetectionStrategy>(Properties.Settings.Default.ThrottleRetries, Properties.Settings.Default.ThrottleRetriesDelay);
             retryPolicy.Retrying += ExMixedFolders.Helper.RetryFactory.policy_Retrying;
             FindItemsResults<Item> findResults1 = retryPolicy.ExecuteAction(() =>
             {
-                FindItemsResults<Item> findResults = C6YS4uWecS._ExchangeService.FindItems(folderf2.Id, searchFilter1, view);
+                FindItemsResults<Item> findResults = C6YS4uWecS.Service.FindItems(folderf2.Id, searchFilter1, view);
 
                 return findResults;
             });
@@ -252,7 +252,7 @@ namespace ExMixedFolders
                                     }
                                     else if (pr.PropertyType.FullName.EndsWith("FlagStatus"))
                                     {
-                                        item.SetExtendedProperty(PropertyInformation.KnownExtendedProperties.Instance().PidTagFlagStatus, Convert.ToInt32(values[i]));
+                                        item.SetExtendedProperty(PropertyInformation.KnownExtendedProperties.Instance.PidTagFlagStatus, Convert.ToInt32(values[i]));
                                     }
                                     else if (pr.PropertyType.FullName == "System.Double")
                                     {

@@ -96,9 +96,9 @@ namespace ExMixedFolders
                             Log(String.Format("ID {0} Subject {1} Not In Source Source Was Deleted Deleting In Destination", CSV_LINK_ID_CP.ToString(), GetSubject(item)), ExMixedFolders.Logging.Logger.loglevel.info);
 
                             if (Is2PublicFolder)
-                                DeleteItem(item, DeleteMode.SoftDelete);
+                                DeleteItem(item, DeleteMode.SoftDelete, WylSltCPP7);
                             else
-                                DeleteItem(item, DeleteMode.MoveToDeletedItems);
+                                DeleteItem(item, DeleteMode.MoveToDeletedItems, WylSltCPP7);
                         }
                     }
                     if (results.MoreAvailable)

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.Windows.Forms;
-using static ExMixedFolders.K3Mwk3xywjpPVmvsrE;
 
 namespace ExMixedFolders
 {
@@ -42,7 +41,7 @@ namespace ExMixedFolders
                     InSync = false;
                     int percent = 0;
                     int i = 0;
-                    FolderId calendarFolder = new FolderId(pdmt1LS9Z8);
+                    FolderId calendarFolder = kAcSE64vPC;
                     List<NameResolution> members = new List<NameResolution>();
                     if (SelectedGALList == null || SelectedGALList == "" || SelectedGALList == hrtS295kYN.galsyncSpecialFilters_Allusers)
                     {
@@ -72,7 +71,7 @@ namespace ExMixedFolders
                                 }
                                 string cn;
                                 bool include;
-                                include = EvaluateIfRecipientIs(members[idx].Contact, out cn, filter);
+                                include = Find_String_In_Contact(members[idx].Contact, out cn, filter);
                                 if (include)
                                 {
                                     continue;
@@ -166,7 +165,7 @@ namespace ExMixedFolders
                                 break;
                             }
                             percent = (100 * i / members.Count());
-                            AnzeigeGlobal(GetMainDialog(), WylSltCPP7, percent, this);
+                            ExMixedFoldersService.sendProgressInformationToConfigurator(GetOwner(), WylSltCPP7, percent, this);
                             i++;
 
                             Microsoft.Exchange.WebServices.Data.Contact contactObj = null;
@@ -192,7 +191,7 @@ namespace ExMixedFolders
                                 if (member.Mailbox.MailboxType == MailboxType.PublicGroup || member.Mailbox.MailboxType == MailboxType.ContactGroup)
                                 {
                                     groupcontactObj = new Microsoft.Exchange.WebServices.Data.ContactGroup(C6YS4uWecS);
-                                    UpdateObjekt(member, member.Contact, groupcontactObj);
+                                    UpdateContactGroup(member, member.Contact, groupcontactObj);
                                     groupcontactObj.SetExtendedProperty(GalLinkID, member.Mailbox.Address);
                                     try
                                     {
@@ -208,7 +207,7 @@ namespace ExMixedFolders
                                 else
                                 {
                                     contactObj = new Microsoft.Exchange.WebServices.Data.Contact(C6YS4uWecS);
-                                    UpdateObjekt(member, member.Contact, contactObj, null);
+                                    FixContact(member, member.Contact, contactObj, null);
                                     contactObj.SetExtendedProperty(GalLinkID, member.Mailbox.Address);
                                     try
                                     {
@@ -231,7 +230,7 @@ namespace ExMixedFolders
                                     // Gruppe erkannt
                                     groupcontactObj.Load(attribs);
                                     groupcontactObj.Load(propset2);
-                                    if (UpdateObjekt(member, member.Contact, groupcontactObj))
+                                    if (UpdateContactGroup(member, member.Contact, groupcontactObj))
                                     {
                                         groupcontactObj.SetExtendedProperty(GalLinkID, member.Mailbox.Address);
                                         try
@@ -255,7 +254,7 @@ namespace ExMixedFolders
                                     // Einzelkontakt erkannt
                                     PropertySet propsetone = attribs;
                                     propsetone.AddRange(propset1);
-                                    if (UpdateObjekt(member, member.Contact, contactObj, propsetone))
+                                    if (FixContact(member, member.Contact, contactObj, propsetone))
                                     {
                                         contactObj.SetExtendedProperty(GalLinkID, member.Mailbox.Address);
                                         try
@@ -322,7 +321,7 @@ namespace ExMixedFolders
             {
                 this.Log($@"Es gab einen Fehler: {e.ToString()}", Logger.loglevel.error);
             }
-            AnzeigeGlobal(GetMainDialog(), WylSltCPP7, 0, this);
+            ExMixedFoldersService.sendProgressInformationToConfigurator(GetOwner(), WylSltCPP7, 0, this);
         }
 
         private List<Filter> ConvertXmlFilterList(List<Filter> inFilters = null)

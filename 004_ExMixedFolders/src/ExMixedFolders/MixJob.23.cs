@@ -1,7 +1,4 @@
-using ExMixedFolders.Config;
-using ExMixedFolders.Helpers;
 using ExMixedFolders.Logging;
-using ExMixedFolders.Structures;
 using Microsoft.Exchange.WebServices.Data;
 using Newtonsoft.Json;
 using System;
@@ -11,11 +8,7 @@ using System.Reflection;
 using System.Security.Principal;
 using Task = System.Threading.Tasks.Task;
 using Newtonsoft.Json.Serialization;
-using ExMixedFolders.Helpers.MySQL;
-using ExMixedFolders.ExEWS;
-using ExMixedFolders.Sync;
 using System.Threading.Tasks;
-using ExMixedFolders.Helpers.MsExchange;
 
 namespace ExMixedFolders
 {
@@ -165,12 +158,12 @@ namespace ExMixedFolders
                                                     }
                                                     else
                                                     {
-                                                        Log.QuickLog("Skipped non-smtp Address " + ((EmailAddressDictionary)value)[(EmailAddressKey)j] + " from ", Logger.loglevel.debug);
+                                                        Log("Skipped non-smtp Address " + ((EmailAddressDictionary)value)[(EmailAddressKey)j] + " from ", Logger.loglevel.debug);
                                                     }
                                                 }
                                                 catch (Exception e)
                                                 {
-                                                    Log.QuickLog("Expection in SetMailboxType: " + e.InnerException, Logger.loglevel.debug);
+                                                    Log("Expection in SetMailboxType: " + e.InnerException, Logger.loglevel.debug);
                                                 }
                                             }
                                         }
@@ -231,21 +224,21 @@ namespace ExMixedFolders
                                                             if (((PhoneNumberDictionary)targetContact.PhoneNumbers)[key] != ((PhoneNumberDictionary)value)[key])
                                                             {
                                                                 targetContact.PhoneNumbers[(PhoneNumberKey)j] = ((PhoneNumberDictionary)value)[(PhoneNumberKey)j];
-                                                                Log.QuickLog("Changed phone number " + key.ToString(), Logger.loglevel.debug);
+                                                                Log("Changed phone number " + key.ToString(), Logger.loglevel.debug);
                                                                 bModified = true;
                                                             }
                                                         }
                                                         else if (((PhoneNumberDictionary)targetContact.PhoneNumbers).Contains(key))
                                                         {
                                                             targetContact.PhoneNumbers[(PhoneNumberKey)j] = null;
-                                                            Log.QuickLog("Removed phone number " + key.ToString(), Logger.loglevel.debug);
+                                                            Log("Removed phone number " + key.ToString(), Logger.loglevel.debug);
                                                             bModified = true;
                                                         }
                                                         else if (((PhoneNumberDictionary)value).Contains(key) && (((PhoneNumberDictionary)value)[(PhoneNumberKey)j] != null))
                                                         {
                                                             // Key does not exist -> add to target
                                                             targetContact.PhoneNumbers[(PhoneNumberKey)j] = ((PhoneNumberDictionary)value)[(PhoneNumberKey)j];
-                                                            Log.QuickLog("Added phone number " + key.ToString(), Logger.loglevel.debug);
+                                                            Log("Added phone number " + key.ToString(), Logger.loglevel.debug);
                                                             bModified = true;
                                                         }
 
@@ -254,7 +247,7 @@ namespace ExMixedFolders
                                                     {
                                                         if (string.IsNullOrEmpty(((PhoneNumberDictionary)value)[key]))
                                                         {
-                                                            Log.QuickLog("Expection in PhoneNumberDictionary " + key.ToString() + ": " + e.InnerException, Logger.loglevel.debug);
+                                                            Log("Expection in PhoneNumberDictionary " + key.ToString() + ": " + e.InnerException, Logger.loglevel.debug);
                                                         }
                                                     }
                                                 }
@@ -264,7 +257,7 @@ namespace ExMixedFolders
                                             }
                                             catch (Exception e)
                                             {
-                                                Log.QuickLog("Expection in PhoneNumberDictionary " + e.InnerException, Logger.loglevel.debug);
+                                                Log("Expection in PhoneNumberDictionary " + e.InnerException, Logger.loglevel.debug);
                                             }
                                         }
                                     }
@@ -290,7 +283,7 @@ namespace ExMixedFolders
                                                         else if (((PhysicalAddressDictionary)targetContact.PhysicalAddresses).Contains(key))
                                                         {
                                                             targetContact.PhysicalAddresses[(PhysicalAddressKey)j] = null;
-                                                            Log.QuickLog("Removed PhysicalAddress " + key.ToString(), Logger.loglevel.debug);
+                                                            Log("Removed PhysicalAddress " + key.ToString(), Logger.loglevel.debug);
                                                             bModified = true;
                                                         }
                                                         else if (((PhysicalAddressDictionary)value).Contains(key) && (((PhysicalAddressDictionary)value)[(PhysicalAddressKey)j] != null))
@@ -299,13 +292,13 @@ namespace ExMixedFolders
 
                                                             if ((entry.Street == null) && (entry.City == null) && (entry.State == null) && (entry.CountryOrRegion == null) && (entry.PostalCode == null))
                                                             {
-                                                                Log.QuickLog("Skipped PhysicalAddress " + key.ToString() + ", source is empty", Logger.loglevel.debug);
+                                                                Log("Skipped PhysicalAddress " + key.ToString() + ", source is empty", Logger.loglevel.debug);
                                                             }
                                                             else
                                                             {
                                                                 // Key does not exist -> Key was new -> add
                                                                 targetContact.PhysicalAddresses[key] = new PhysicalAddressEntry();
-                                                                Log.QuickLog("Added PhysicalAddress " + key.ToString(), Logger.loglevel.debug);
+                                                                Log("Added PhysicalAddress " + key.ToString(), Logger.loglevel.debug);
                                                                 bModified = UpdatePhysicalAddress(targetContact, bModified, value, j, key);
                                                             }
                                                         }
@@ -313,7 +306,7 @@ namespace ExMixedFolders
                                                     }
                                                     catch (Exception e)
                                                     {
-                                                        Log.QuickLog("Exc setting PhysicalAddress " + key.ToString() + ": " + e.InnerException, Logger.loglevel.debug);
+                                                        Log("Exc setting PhysicalAddress " + key.ToString() + ": " + e.InnerException, Logger.loglevel.debug);
                                                     }
                                                 }
 
@@ -322,7 +315,7 @@ namespace ExMixedFolders
                                             }
                                             catch (Exception e)
                                             {
-                                                Log.QuickLog("Expection in PhysicalAddressDictionary " + e.InnerException, Logger.loglevel.debug);
+                                                Log("Expection in PhysicalAddressDictionary " + e.InnerException, Logger.loglevel.debug);
                                             }
                                         }
                                     }
@@ -343,13 +336,13 @@ namespace ExMixedFolders
 
                                                         if (isDifferent)
                                                         {
-                                                            Log.QuickLog("Modified: " + prop.Name, Logger.loglevel.debug);
+                                                            Log("Modified: " + prop.Name, Logger.loglevel.debug);
                                                             bModified = true;
                                                         }
                                                     }
                                                     catch (Exception e)
                                                     {
-                                                        Log.QuickLog("Expection in ImAddressDictionary setting key '" + key + "': " + e.InnerException, Logger.loglevel.debug);
+                                                        Log("Expection in ImAddressDictionary setting key '" + key + "': " + e.InnerException, Logger.loglevel.debug);
                                                     }
 
 
@@ -363,7 +356,7 @@ namespace ExMixedFolders
                                             }
                                             catch (Exception e)
                                             {
-                                                Log.QuickLog("Expection in ImAddressDictionary " + e.InnerException, Logger.loglevel.debug);
+                                                Log("Expection in ImAddressDictionary " + e.InnerException, Logger.loglevel.debug);
                                             }
                                         }
                                     }
@@ -383,7 +376,7 @@ namespace ExMixedFolders
 
                                         targetContact.DisplayName = sourceContact.DisplayName;  // for now: Rewrite each time
 
-                                        if (ConfigFile.GlobalConfig.InitalSync == SyncType.fullsync)  // split displayname into given name and surname
+                                        if (!Incremental)  // split displayname into given name and surname
                                         {
                                             if (sourceContact.DisplayName.Contains(" "))
                                             {
@@ -394,9 +387,9 @@ namespace ExMixedFolders
                                         }
                                     }
 
-                                    if ((prop.Name == "GivenName") && (sourceContact.DisplayName.Contains(" ")) && (ConfigFile.GlobalConfig.InitalSync == SyncType.fullsync)) continue;
+                                    if ((prop.Name == "GivenName") && (sourceContact.DisplayName.Contains(" ")) && (!Incremental)) continue;
 
-                                    if ((prop.Name == "Surname") && (sourceContact.DisplayName.Contains(" ")) && (ConfigFile.GlobalConfig.InitalSync == SyncType.fullsync)) continue;
+                                    if ((prop.Name == "Surname") && (sourceContact.DisplayName.Contains(" ")) && (!Incremental)) continue;
 
                                     if ((prop.CanWrite == true) && !(value is ExchangeService))
                                     {
@@ -425,7 +418,7 @@ namespace ExMixedFolders
                                                     {
                                                         if ((k >= stringList.Count) || (valueList[k] != stringList[k]))
                                                         {
-                                                            Log.QuickLog("StringList Modified: " + prop.Name, Logger.loglevel.debug);
+                                                            Log("StringList Modified: " + prop.Name, Logger.loglevel.debug);
                                                             prop.SetValue(targetContact, value, null);
                                                             bModified = true;
                                                         }
@@ -436,7 +429,7 @@ namespace ExMixedFolders
                                                     prop.SetValue(targetContact, value, null);
                                                     if ((prop.Name != "GivenName") && (prop.Name != "Surname"))
                                                     {
-                                                        Log.QuickLog("Modified: " + prop.Name, Logger.loglevel.debug);
+                                                        Log("Modified: " + prop.Name, Logger.loglevel.debug);
                                                         bModified = true;
                                                     }
                                                 }
@@ -444,7 +437,7 @@ namespace ExMixedFolders
                                         }
                                         else
                                         {
-                                            Log.QuickLog("Mutated Property: " + prop.Name, Logger.loglevel.debug);
+                                            Log("Mutated Property: " + prop.Name, Logger.loglevel.debug);
                                             prop.SetValue(targetContact, value, null);
                                             bModified = true;
                                         }
@@ -488,7 +481,7 @@ namespace ExMixedFolders
                     }
                     catch (Exception e)
                     {
-                        Log.QuickLog("InvocationException (target: " + prop.Name + "): " + e.InnerException, Logger.loglevel.debug);
+                        Log("InvocationException (target: " + prop.Name + "): " + e.InnerException, Logger.loglevel.debug);
                     }
                 }
 

@@ -1,0 +1,20 @@
+namespace ExMixedFolders.Properties
+{
+    // The retries of a request the server refuses as busy (MixJob.14.cs FindByIDProperty2).
+    public sealed partial class Settings
+    {
+        [global::System.Configuration.ApplicationScopedSetting()]
+        [global::System.Configuration.DefaultSettingValue("5")]
+        public int ThrottleRetries
+        {
+            get { return ((int)(this["ThrottleRetries"])); }
+        }
+
+        [global::System.Configuration.ApplicationScopedSetting()]
+        [global::System.Configuration.DefaultSettingValue("00:00:05")]
+        public global::System.TimeSpan ThrottleRetriesDelay
+        {
+            get { return ((global::System.TimeSpan)(this["ThrottleRetriesDelay"])); }
+        }
+    }
+}
