@@ -109,6 +109,16 @@ namespace ExMixedFolders.Helper
             return retryPolicy;
         }
 
+        /// <summary>
+        /// The WebException behind a failed request (the exception itself or one of its inner exceptions), else null.
+        /// </summary>
+        public static System.Net.WebException GetWebException(Exception ex)
+        {
+            while (ex != null && !(ex is System.Net.WebException))
+                ex = ex.InnerException;
+            return (System.Net.WebException)ex;
+        }
+
 /// <summary>
 /// Log policy retryingg during a request.
 /// </summary>
