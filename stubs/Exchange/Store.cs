@@ -422,7 +422,8 @@ namespace Microsoft.Exchange.WebServices.StandIn
             foreach (var k in new[] { "ChildFolderCount", "TotalCount", "EffectiveRights" }) r.Props.Remove(k);
             Write(Dir(MailboxOf(r.Id), "folders", GuidOf(r.Id) + ".xml"), r);
         }
-        public StoreRecord MoveFolder(string id, StoreRecord dest)
+        // Deleting a folder (not hard) moves it into the mailbox's bin, where names may repeat.
+        StoreRecord MoveFolder(string id, StoreRecord dest)
         {
             var key = MailboxOf(id);
             if (MailboxOf(dest.Id) != key) throw Error(ServiceError.ErrorCrossMailboxMoveCopy, "Cross mailbox moves or copies are not supported.");
@@ -432,7 +433,6 @@ namespace Microsoft.Exchange.WebServices.StandIn
                 var rec = all.FirstOrDefault(f => f.Id == id) ?? throw NoFolder();
                 for (var p = dest; p != null; p = all.FirstOrDefault(f => f.Id == p.ParentId))
                     if (p.Id == id) throw Error(ServiceError.ErrorMoveCopyFailed, "The move or copy operation failed.");
-                CheckName(all, dest.Id, rec.Props.TryGetValue("DisplayName", out var n) ? n as string : null, id);
                 rec.ParentId = dest.Id; rec.Version++; rec.ContentVersion++;
                 WriteFolder(rec);
                 return GetFolder(id);
@@ -456,11 +456,6 @@ namespace Microsoft.Exchange.WebServices.StandIn
                     File.Delete(Dir(key, "folders", g + ".xml"));
                 }
             }
-        }
-        public void EmptyFolder(string id, DeleteMode mode, bool deleteSubFolders)
-        {
-            foreach (var i in Items(id, false)) DeleteItem(i.Id, mode);
-            if (deleteSubFolders) foreach (var f in ChildFolders(id, false)) DeleteFolder(f.Id, mode);
         }
 
         // ------------------------------------------------------------ items
