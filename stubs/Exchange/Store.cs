@@ -944,8 +944,8 @@ namespace Microsoft.Exchange.WebServices.StandIn
             {
                 var parent = r?.ParentId ?? old?.Parent;
                 if (r?.IsFolder ?? old.Folder)
-                    return new FolderEvent(t, time) { FolderId = new FolderId(id), ParentFolderId = parent == null ? null : new FolderId(parent), OldParentFolderId = old?.Parent == null ? null : new FolderId(old.Parent) };
-                return new ItemEvent(t, time) { ItemId = new ItemId(id), ParentFolderId = parent == null ? null : new FolderId(parent), OldParentFolderId = old?.Parent == null ? null : new FolderId(old.Parent) };
+                    return new FolderEvent(t, time) { FolderId = new FolderId(id), ParentFolderId = parent == null ? null : new FolderId(parent), OldParentFolderId = t != EventType.Moved ? null : new FolderId(old.Parent) };
+                return new ItemEvent(t, time) { ItemId = new ItemId(id), ParentFolderId = parent == null ? null : new FolderId(parent), OldParentFolderId = t != EventType.Moved ? null : new FolderId(old.Parent) };
             }
             foreach (var r in current)
             {
@@ -957,7 +957,9 @@ namespace Microsoft.Exchange.WebServices.StandIn
                 else if (old.Parent != r.ParentId) events.Add(Ev(EventType.Moved, r, r.Id, old));
                 else if (old.Content != r.ContentVersion || old.Read != IsRead(r)) events.Add(Ev(EventType.Modified, r, r.Id, old));
             }
-            foreach (var kv in s.Seen) if (!now.ContainsKey(kv.Key)) events.Add(Ev(EventType.Deleted, null, kv.Key, kv.Value));
+            foreach (var kv in s.Seen)
+                if (!now.ContainsKey(kv.Key))
+                    events.Add(!kv.Value.Folder && s.Service.Store.TryGetItem(kv.Key) is StoreRecord moved ? Ev(EventType.Moved, moved, kv.Key, kv.Value) : Ev(EventType.Deleted, null, kv.Key, kv.Value));
             s.Seen = now;
             return s.Types.Count == 0 ? events : events.Where(e => s.Types.Contains(e.EventType)).ToList();
         }
