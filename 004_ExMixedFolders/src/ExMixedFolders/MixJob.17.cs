@@ -32,7 +32,7 @@ namespace ExMixedFolders
                     SearchFilter sfCol;
                     sfCol = new SearchFilter.SearchFilterCollection(LogicalOperator.And, new SearchFilter[] { contactFilter, bdFilter });
 
-                    RetryPolicy retryPolicy = Policies.GetDefaultExchangePolicy();
+                    RetryPolicy retryPolicy = RetryFactory.MakeEWSRetryPolicyL1("Birthday");
                     retryPolicy.Retrying += RetryFactory.policy_Retrying;
                     FindItemsResults<Item> findResults = retryPolicy.ExecuteAction<FindItemsResults<Item>>(delegate
                     {
@@ -44,7 +44,7 @@ namespace ExMixedFolders
                     {
                         foreach (Item itemResult in findResults)
                         {
-                            DeleteItem(itemResult, DeleteMode.SoftDelete);
+                            DeleteJobItem(itemResult, DeleteMode.SoftDelete);
                             WriteLog("Deleted Event for " + contactItem.Subject, Logging.Logger.loglevel.info);
                         }
                     }
@@ -57,7 +57,7 @@ namespace ExMixedFolders
                         Appointment appBirthday = ExMixedFoldersService.AppointmntItemBind(objSourceMailbox, findResults.Items.First().Id, new PropertySet(AppointmentSchema.Recurrence), "");
                         if (appBirthday.Recurrence.StartDate != DateTimeValue)
                         {
-                            DeleteItem(appBirthday, DeleteMode.SoftDelete);
+                            DeleteJobItem(appBirthday, DeleteMode.SoftDelete);
                             string contactname = contactItem.Subject;
                             WriteLog("Deleted Event for " + contactname, Logging.Logger.loglevel.info);
                             CreateNew = true;
@@ -77,7 +77,7 @@ namespace ExMixedFolders
                         birtyhayEvent.IsResponseRequested = false;
                         birtyhayEvent.IsReminderSet = false;
                         birtyhayEvent.IsAllDayEvent = true;
-                        birtyhayEvent.Body = new MessageBody(body);
+                        birtyhayEvent.Body = new MessageBody(Properties.Resources.birthdayBody);
                         birtyhayEvent.LegacyFreeBusyStatus = LegacyFreeBusyStatus.Free;
                         birtyhayEvent.SetExtendedProperty(IsContactLink4Birthday, 1);
                         birtyhayEvent.SetExtendedProperty(KnownExtendedProperties.Instance.PidLidContactLinkName, GetCNMapping(contactItem));
@@ -114,7 +114,7 @@ namespace ExMixedFolders
                     SearchFilter sfCol2;
                     sfCol2 = new SearchFilter.SearchFilterCollection(LogicalOperator.And, new SearchFilter[] { contactFilter, bdFilter });
 
-                    RetryPolicy retryPolicy3 = Policies.GetDefaultExchangePolicy();
+                    RetryPolicy retryPolicy3 = RetryFactory.MakeEWSRetryPolicyL1("Birthday");
                     retryPolicy3.Retrying += RetryFactory.policy_Retrying;
                     FindItemsResults<Item> findResults3 = retryPolicy3.ExecuteAction<FindItemsResults<Item>>(delegate
                     {
@@ -128,7 +128,7 @@ namespace ExMixedFolders
                         {
                             string contactname = contactItem.Subject;
                             WriteLog("Deleted Event for " + contactname, Logging.Logger.loglevel.info);
-                            DeleteItem(itemResult, DeleteMode.SoftDelete);
+                            DeleteJobItem(itemResult, DeleteMode.SoftDelete);
                         }
                     }
 
@@ -141,7 +141,7 @@ namespace ExMixedFolders
                         string contactname = contactItem.Subject;
                         if (appBirthday.Recurrence.StartDate != weddingDateTimeValue)
                         {
-                            DeleteItem(appBirthday, DeleteMode.SoftDelete);
+                            DeleteJobItem(appBirthday, DeleteMode.SoftDelete);
                             WriteLog("Deleted Event for " + contactname, Logging.Logger.loglevel.info);
                             createWd = true;
                         }
@@ -160,7 +160,7 @@ namespace ExMixedFolders
                         weddingEvent.IsResponseRequested = false;
                         weddingEvent.IsReminderSet = false;
                         weddingEvent.IsAllDayEvent = true;
-                        weddingEvent.Body = new MessageBody(body);
+                        weddingEvent.Body = new MessageBody(Properties.Resources.weddingAnniversary);
                         weddingEvent.LegacyFreeBusyStatus = LegacyFreeBusyStatus.Free;
                         weddingEvent.SetExtendedProperty(IsContactLink4Birthday, 0);
                         weddingEvent.SetExtendedProperty(KnownExtendedProperties.Instance.PidLidContactLinkName, GetCNMapping(contactItem));

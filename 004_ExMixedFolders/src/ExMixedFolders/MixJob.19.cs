@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Exchange.WebServices.Data;
 using ExMixedFolders.Logging;
+using ExMixedFolders.Helper;
 
 namespace ExMixedFolders
 {
@@ -25,8 +26,8 @@ namespace ExMixedFolders
 					}
 					FileAttachment srcFile = (FileAttachment)srcAtt;
 					FileAttachment dstFile = (FileAttachment)dstMessage.Attachments[dstIndex];
-					LoadAllPropertiesOfFileAttachment(srcFile);
-					LoadAllPropertiesOfFileAttachment(dstFile);
+					LoadFileAttachment(srcFile);
+					LoadFileAttachment(dstFile);
 					if (srcFile.Content.Length != dstFile.Content.Length)
 					{
 						attachmentsDiffer = true;
@@ -73,7 +74,7 @@ namespace ExMixedFolders
 					try
 					{
 						FileAttachment srcAttTyped = (FileAttachment)srcAtt;
-						LoadAllPropertiesOfFileAttachment(srcAttTyped);
+						LoadFileAttachment(srcAttTyped);
 						if (primaryFolders.Count >= 1 && secondaryFolders.Count >= 1)
 						{
 							if (previousWasInline && srcAttTyped.IsInline)
@@ -93,7 +94,7 @@ namespace ExMixedFolders
 							try
 							{
 								int refIndex = 0;
-								HashSet<int> inlineRefs = FindDuplicateInlineIndexes(srcItem.Body.Text);
+								HashSet<int> inlineRefs = FindPositionsAfterMarker(srcItem.Body.Text);
 								if (inlineRefs.Count > 0)
 								{
 									foreach (int index in inlineRefs)
@@ -104,14 +105,14 @@ namespace ExMixedFolders
 										if (attachmentIndex != refIndex) continue;
 										if (filename == null || !filename.Contains("."))
 										{
-											contentType = GetContentTypeFromContent(srcAttTyped.Content);
+											contentType = ImageHelper.GetImageMimeType(srcAttTyped.Content);
 											if (filename == null)
 											{
-												filename = "InlineAttachtment" + attachmentIndex.ToString() + GetExtensionFromContentType(contentType);
+												filename = "InlineAttachtment" + attachmentIndex.ToString() + ImageHelper.GetFileExtentionFromContentType(contentType);
 											}
 											else
 											{
-												filename = filename + GetExtensionFromContentType(contentType);
+												filename = filename + ImageHelper.GetFileExtentionFromContentType(contentType);
 											}
 										}
 										contentId = rawheader;
@@ -161,7 +162,7 @@ namespace ExMixedFolders
 					}
 					catch (Exception excptFull)
 					{
-						Log("Error in copy of attachment. Aborting." + ExceptionFormatter.FormatExceptionMessage(excptFull), Logger.loglevel.info);
+						Log("Error in copy of attachment. Aborting." + ExMixedFoldersService.GetExceptionMessageChain(excptFull), Logger.loglevel.info);
 						throw;
 					}
 				}
@@ -170,13 +171,13 @@ namespace ExMixedFolders
 					try
 					{
 						ItemAttachment srcAttTyped = (ItemAttachment)srcAtt;
-						LoadAllPropertiesOfAttachmentItem(srcAttTyped, null);
+						LoadItemAttachment(srcAttTyped, null);
 						if (srcAttTyped.Item is EmailMessage)
 						{
 							ItemAttachment<EmailMessage> tempAttachmentEmailMessage = dstMessage.Attachments.AddItemAttachment<EmailMessage>();
-							LoadAllPropertiesOfAttachmentItem(srcAttTyped, TaggedPropertySetPropertySets.EmailMessageAttachmentWithItemMimePlusExtended);
-							CopyEMailItemToMimeMessage((EmailMessage)srcAttTyped.Item, tempAttachmentEmailMessage.Item, fixPidTagFlags);
-							CopyItemBaseProperties(srcAttTyped.Item, tempAttachmentEmailMessage.Item, fixPidTagFlags);
+							LoadItemAttachment(srcAttTyped, TaggedPropertySetPropertySets.EmailMessageAttachmentWithItemMimePlusExtended);
+							ConvertaEmailMessage((EmailMessage)srcAttTyped.Item, tempAttachmentEmailMessage.Item, fixPidTagFlags);
+							CopyExtendedProperties(srcAttTyped.Item, tempAttachmentEmailMessage.Item, fixPidTagFlags);
 							tempAttachmentEmailMessage.ContentId = srcAttTyped.ContentId;
 							tempAttachmentEmailMessage.ContentLocation = srcAttTyped.ContentLocation;
 							tempAttachmentEmailMessage.ContentType = srcAttTyped.ContentType;
@@ -189,9 +190,9 @@ namespace ExMixedFolders
 						else if (srcAttTyped.Item is Appointment)
 						{
 							ItemAttachment<Appointment> tempAttachmentAppointment = dstMessage.Attachments.AddItemAttachment<Appointment>();
-							LoadAllPropertiesOfAttachmentItem(srcAttTyped, TaggedPropertySetPropertySets.AppointmentAttachmentWithItemMime);
-							CopyAppointmentItemToMimeMessage((Appointment)srcAttTyped.Item, tempAttachmentAppointment.Item, fixPidTagFlags);
-							CopyItemBaseProperties(srcAttTyped.Item, tempAttachmentAppointment.Item, fixPidTagFlags);
+							LoadItemAttachment(srcAttTyped, TaggedPropertySetPropertySets.AppointmentAttachmentWithItemMime);
+							MixAppointment((Appointment)srcAttTyped.Item, tempAttachmentAppointment.Item, fixPidTagFlags);
+							CopyExtendedProperties(srcAttTyped.Item, tempAttachmentAppointment.Item, fixPidTagFlags);
 							tempAttachmentAppointment.ContentId = srcAttTyped.ContentId;
 							tempAttachmentAppointment.ContentLocation = srcAttTyped.ContentLocation;
 							tempAttachmentAppointment.ContentType = srcAttTyped.ContentType;
@@ -204,9 +205,9 @@ namespace ExMixedFolders
 						else if (srcAttTyped.Item is Task)
 						{
 							ItemAttachment<Task> tempAttachmentTask = dstMessage.Attachments.AddItemAttachment<Task>();
-							LoadAllPropertiesOfAttachmentItem(srcAttTyped, TaggedPropertySetPropertySets.TaskAttachmentWithItemMime);
-							CopyTaskItemToMimeMessage((Task)srcAttTyped.Item, tempAttachmentTask.Item);
-							CopyItemBaseProperties(srcAttTyped.Item, tempAttachmentTask.Item, fixPidTagFlags);
+							LoadItemAttachment(srcAttTyped, TaggedPropertySetPropertySets.TaskAttachmentWithItemMime);
+							CopyTaskChanges((Task)srcAttTyped.Item, tempAttachmentTask.Item);
+							CopyExtendedProperties(srcAttTyped.Item, tempAttachmentTask.Item, fixPidTagFlags);
 							tempAttachmentTask.ContentId = srcAttTyped.ContentId;
 							tempAttachmentTask.ContentLocation = srcAttTyped.ContentLocation;
 							tempAttachmentTask.ContentType = srcAttTyped.ContentType;
@@ -219,9 +220,9 @@ namespace ExMixedFolders
 						else if (srcAttTyped.Item is MeetingMessage)
 						{
 							ItemAttachment<MeetingMessage> tempAttachmentMeetingMessage = dstMessage.Attachments.AddItemAttachment<MeetingMessage>();
-							LoadAllPropertiesOfAttachmentItem(srcAttTyped, TaggedPropertySetPropertySets.MeetingMessageAttachmentWithItemMime);
-							CopyMeetingMessageItemToMimeMessage((MeetingMessage)srcAttTyped.Item, tempAttachmentMeetingMessage.Item, fixPidTagFlags);
-							CopyItemBaseProperties(srcAttTyped.Item, tempAttachmentMeetingMessage.Item, fixPidTagFlags);
+							LoadItemAttachment(srcAttTyped, TaggedPropertySetPropertySets.MeetingMessageAttachmentWithItemMime);
+							MixMeetingMessage((MeetingMessage)srcAttTyped.Item, tempAttachmentMeetingMessage.Item, fixPidTagFlags);
+							CopyExtendedProperties(srcAttTyped.Item, tempAttachmentMeetingMessage.Item, fixPidTagFlags);
 							tempAttachmentMeetingMessage.ContentId = srcAttTyped.ContentId;
 							tempAttachmentMeetingMessage.ContentLocation = srcAttTyped.ContentLocation;
 							tempAttachmentMeetingMessage.ContentType = srcAttTyped.ContentType;
@@ -243,9 +244,9 @@ namespace ExMixedFolders
 							{
 								contactPropertySet.Remove(ItemSchema.TextBody);
 							}
-							LoadAllPropertiesOfAttachmentItem(srcAttTyped, contactPropertySet);
-							CopyContactItemToMimeMessage((Contact)srcAttTyped.Item, tempAttachmentContact.Item, fixPidTagFlags);
-							CopyItemBaseProperties(srcAttTyped.Item, tempAttachmentContact.Item, fixPidTagFlags);
+							LoadItemAttachment(srcAttTyped, contactPropertySet);
+							Merge_Contact((Contact)srcAttTyped.Item, tempAttachmentContact.Item, fixPidTagFlags);
+							CopyExtendedProperties(srcAttTyped.Item, tempAttachmentContact.Item, fixPidTagFlags);
 							tempAttachmentContact.ContentId = srcAttTyped.ContentId;
 							tempAttachmentContact.ContentLocation = srcAttTyped.ContentLocation;
 							tempAttachmentContact.ContentType = srcAttTyped.ContentType;
@@ -258,9 +259,9 @@ namespace ExMixedFolders
 						else if (srcAttTyped.Item is PostItem)
 						{
 							ItemAttachment<PostItem> tempAttachmentPostItem = dstMessage.Attachments.AddItemAttachment<PostItem>();
-							LoadAllPropertiesOfAttachmentItem(srcAttTyped, TaggedPropertySetPropertySets.PostItemAttachmentWithItemMime);
-							CopyPostItemItemToMimeMessage((PostItem)srcAttTyped.Item, tempAttachmentPostItem.Item);
-							CopyItemBaseProperties(srcAttTyped.Item, tempAttachmentPostItem.Item, fixPidTagFlags);
+							LoadItemAttachment(srcAttTyped, TaggedPropertySetPropertySets.PostItemAttachmentWithItemMime);
+							ConvertaPostItem((PostItem)srcAttTyped.Item, tempAttachmentPostItem.Item);
+							CopyExtendedProperties(srcAttTyped.Item, tempAttachmentPostItem.Item, fixPidTagFlags);
 							tempAttachmentPostItem.ContentId = srcAttTyped.ContentId;
 							tempAttachmentPostItem.ContentLocation = srcAttTyped.ContentLocation;
 							tempAttachmentPostItem.ContentType = srcAttTyped.ContentType;
@@ -273,7 +274,7 @@ namespace ExMixedFolders
 					}
 					catch (Exception excp)
 					{
-						Log("Error in copy of attachment. Aborting." + ExceptionFormatter.FormatExceptionMessage(excp), Logger.loglevel.error);
+						Log("Error in copy of attachment. Aborting." + ExMixedFoldersService.GetExceptionMessageChain(excp), Logger.loglevel.error);
 
 						throw;
 					}

@@ -12,12 +12,7 @@ using ExMixedFolders.PropertyInformation;
 using ExMixedFolders.Logging;
 using ExProperties = ExMixedFolders.PropertyInformation.KnownExtendedProperties;
 using Microsoft.Practices.TransientFaultHandling;
-using ExMixedFolders.Views;
-using ExMixedFolders.Helpers;
 using ExMixedFolders.Helper;
-using ExMixedFolders.Helper.VersionUpdate;
-using ExMixedFolders.WebServices;
-using ExMixedFolders.UpdateConstruct;
 using Newtonsoft.Json;
 
 

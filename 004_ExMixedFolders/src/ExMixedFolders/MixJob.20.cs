@@ -33,7 +33,7 @@ namespace ExMixedFolders
             }
 
             if (mGen)
-                CopyMessageContent(mIte, mNew, mSkipBody);
+                CopyAttachmentsToMimeMessage(mIte, mNew, mSkipBody);
 
             try
             {

@@ -1156,7 +1156,7 @@ namespace ExMixedFolders
                         {
                             if ((ProcessContactsForward && !mixedIsPublic) || ProcessContactsBackward & mixedIsPublic)
                             {
-                                PostProcessContact(service2, (ItemId)MixJob.docExMixedFunctions.UnWrapItemID(mixed_id.UniqueId));
+                                SyncContactBitrhdayWithAppointmentsmex005(service2, (ItemId)MixJob.docExMixedFunctions.UnWrapItemID(mixed_id.UniqueId));
                             }
                         }
 

@@ -17,7 +17,7 @@ namespace ExMixedFolders
             bool aggregate;
             AggregateException agex;
 
-            if (uOFDJG2pve(exeption))
+            if (IsTransientError(exeption))
             {
                 return;
             }

@@ -79,6 +79,35 @@ namespace ExMixedFolders
         }
     }
 
+    /// <summary>What an attached item is loaded with before it is copied (MixJob.19.cs): all its first-class properties and its MIME content.</summary>
+    internal static class TaggedPropertySetPropertySets
+    {
+        private static PropertySet WithItemMime()
+        {
+            return new PropertySet(BasePropertySet.FirstClassProperties, ItemSchema.MimeContent);
+        }
+
+        internal static PropertySet EmailMessageAttachmentWithItemMimePlusExtended
+        {
+            get
+            {
+                PropertySet set = WithItemMime();
+                set.AddRange(PropertyInformation.KnownExtendedProperties.Instance.GetAllPropertyDefinitions());
+                return set;
+            }
+        }
+
+        internal static PropertySet AppointmentAttachmentWithItemMime => WithItemMime();
+
+        internal static PropertySet TaskAttachmentWithItemMime => WithItemMime();
+
+        internal static PropertySet MeetingMessageAttachmentWithItemMime => WithItemMime();
+
+        internal static PropertySet ContactAttachmentWithItemMime => WithItemMime();
+
+        internal static PropertySet PostItemAttachmentWithItemMime => WithItemMime();
+    }
+
     internal static class ExchangeServiceCopy
     {
         /// <summary>A service of its own for one change (MixJob.4.cs), with the same server, credentials, user and headers.</summary>
@@ -115,6 +144,24 @@ namespace ExMixedFolders
         internal ExtendedPropertyDefinition ExMixedFoldersLinkId
         {
             get { return linkProperties.ExMixedFoldersLinkId; }
+        }
+
+        /// <summary>Marks the appointments a contact's birthday (1) or wedding anniversary (0) made (MixJob.17.cs).</summary>
+        internal ExtendedPropertyDefinition IsContactLink4Birthday
+        {
+            get { return linkProperties.IsContactLink4Birthday; }
+        }
+
+        /// <summary>The name a contact's birthday appointment carries and finds it by.</summary>
+        private static string GetCNMapping(Contact contact)
+        {
+            return contact.Subject;
+        }
+
+        /// <summary>The bytes a birthday appointment keeps of its contact: the contact's link id, else its id.</summary>
+        private byte[] GetBinary(Contact contact)
+        {
+            return GetSyncIdSafe(contact) ?? Encoding.UTF8.GetBytes(contact.Id.UniqueId);
         }
 
         /// <summary>The item cache of the service when Settings.UseFTItemCache is set, else null.</summary>
@@ -404,17 +451,6 @@ namespace ExMixedFolders
                 target.Body = new MessageBody(source.Body.BodyType, source.Body.Text);
         }
 
-        /// <summary>A contact copied forward or backward (ProcessContactsForward/Backward): its names merged once more.</summary>
-        private void PostProcessContact(ExchangeService service, ItemId contactId)
-        {
-            Contact contact = ExMixedFoldersService.ContactItemBind(service, contactId, new PropertySet(BasePropertySet.FirstClassProperties), "");
-            if (string.IsNullOrEmpty(contact.FileAs) && !string.IsNullOrEmpty(contact.DisplayName))
-            {
-                contact.FileAs = contact.DisplayName;
-                UpdateItem(contact);
-            }
-        }
-
         /// <summary>Errors the caller must see (a lost connection, a stopping service) rather than log.</summary>
         private static bool IsExError(Exception ex)
         {
@@ -487,28 +523,15 @@ namespace ExMixedFolders
             get { return string.IsNullOrEmpty(Category) ? null : new CategoryPatterns(Category); }
         }
 
-        /// <summary>
-        /// The content of a mail (ConvertaEmailMessage, MixJob.20.cs): subject, body and the file attachments,
-        /// which a new copy gets once (skipBody: the copy keeps the body it has).
-        /// </summary>
-        private void CopyMessageContent(EmailMessage source, EmailMessage target, bool skipBody)
+        /// <summary>The folders the job mixes on side 1 / side 2 (MixJob.19.cs copies inline attachments as such when both have one).</summary>
+        private List<FolderId> primaryFolders
         {
-            try { target.Subject = source.Subject; } catch (ServiceObjectPropertyException) { }
-            if (!skipBody && source.Body != null)
-                target.Body = new MessageBody(source.Body.BodyType, source.Body.Text);
-            if (!target.IsNew || source.Attachments.Count == 0)
-                return;
-            foreach (Attachment attachment in source.Attachments)
-            {
-                FileAttachment file = attachment as FileAttachment;
-                if (file == null)
-                    continue;
-                LoadFileAttachment(file);
-                FileAttachment copy = target.Attachments.AddFileAttachment(file.Name, file.Content);
-                copy.ContentType = file.ContentType;
-                copy.ContentId = file.ContentId;
-                copy.IsInline = file.IsInline;
-            }
+            get { return new List<FolderId> { A4ISWVvBi5 }.Where(f => f != null).ToList(); }
+        }
+
+        private List<FolderId> secondaryFolders
+        {
+            get { return new List<FolderId> { kAcSE64vPC }.Where(f => f != null).ToList(); }
         }
 
         /// <summary>Folder classes of the store's own folders: not shown in the window (002), not synchronised as subfolders.</summary>

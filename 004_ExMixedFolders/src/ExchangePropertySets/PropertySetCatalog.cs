@@ -425,7 +425,7 @@ namespace ExchangePropertySets
 
         internal static KnownExtendedProperties GetKnownExtendedProperties()
         {
-            return KnownExtendedProperties.Instance();
+            return KnownExtendedProperties.Instance;
         }
 
         internal static void AddPropertyDefinition(PropertySet propertySet, PropertyDefinitionBase definition)
