@@ -53,7 +53,8 @@ namespace ExMixedFolders
         // The sub-jobs of subfolders (ExMixedFoldersService.10.cs creates and persists them): what the jobs raise.
         /// <summary>
         /// Joins a job to the service: its subfolders become sub-jobs; its persisted sub-jobs are loaded, and a subfolder
-        /// renamed on one side is renamed on the other (CheckCreateFolders, ExMixedFoldersService.11.cs).
+        /// deleted or renamed on one side is deleted or renamed on the other (CheckFolderDeleting, CheckCreateFolders,
+        /// ExMixedFoldersService.11.cs).
         /// </summary>
         internal void AttachMixJob(MixJob job)
         {
@@ -104,7 +105,10 @@ namespace ExMixedFolders
                 subjobs = subfolderJobs.Where(x => x.MainJobID == job.SMixJobID && x.IADSbVqyFp != null && x.C6YS4uWecS != null).ToList();
             }
             foreach (MixJob subfolderjob in subjobs)
-                CheckCreateFolders(subfolderjob);
+            {
+                if (!CheckFolderDeleting(subfolderjob))
+                    CheckCreateFolders(subfolderjob);
+            }
         }
 
         /// <summary>After a run of a MIX job: its status (with its sub-jobs' in SlideChanges_<id>.svg) goes to the window.</summary>
