@@ -70,7 +70,7 @@ namespace ExMixedFolders.PropertyInformation
         public readonly ExtendedPropertyDefinition PidTagSenderIdStatus;
         public readonly ExtendedPropertyDefinition PidTagSenderSmtpAddress;
 
-        public KnownExtendedProperties()
+        private KnownExtendedProperties()
         {
             PidLidAppointmentRecur = Lid(DefaultExtendedPropertySet.Appointment, 0x8216, MapiPropertyType.Binary, "Calendar", "PidLidAppointmentRecur", "[MS-OXOCAL]");
             PidLidRecurrenceType = Lid(DefaultExtendedPropertySet.Appointment, 0x8231, MapiPropertyType.Integer, "Calendar", "PidLidRecurrenceType", "[MS-OXOCAL]");
