@@ -126,7 +126,8 @@ namespace Microsoft.Exchange.WebServices.Data
         public FindItemsResults<Item> FindItems(FolderId parentFolderId, SearchFilter searchFilter, ItemView view)
         {
             var parent = ResolveFolder(parentFolderId);
-            var all = Store.Items(parent.Id, view.Traversal == ItemTraversal.SoftDeleted);
+            var all = Store.Items(parent.Id, view.Traversal == ItemTraversal.SoftDeleted)
+                .Where(r => (view.Traversal == ItemTraversal.Associated) == (r.Props.TryGetValue("IsAssociated", out var a) && a is bool b && b)).ToList();
             var page = StoreQuery.Page(all, searchFilter, view, out bool more, out int? next);
             var r = new FindItemsResults<Item> { TotalCount = page.Total, MoreAvailable = more, NextPageOffset = next };
             foreach (var rec in page.Items) r.Items.Add(Item.FromRecord(this, rec, view.PropertySet, true));
