@@ -470,7 +470,8 @@ namespace Microsoft.Exchange.WebServices.StandIn
                     .Where(r => r.Props.TryGetValue("LastActiveParentFolderId", out var p) && (string)p == folderId).ToList();
             }
             var d = Dir(key, "items", GuidOf(folder.Id));
-            return Directory.Exists(d) ? Directory.GetFiles(d, "*.xml").Select(Read).Where(r => r != null).ToList() : new List<StoreRecord>();
+            try { return Directory.GetFiles(d, "*.xml").Select(Read).Where(r => r != null).ToList(); }
+            catch (DirectoryNotFoundException) { return new List<StoreRecord>(); }   // no item yet, or the folder was just deleted
         }
         string ItemPath(string id)
         {
