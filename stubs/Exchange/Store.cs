@@ -980,24 +980,29 @@ namespace Microsoft.Exchange.WebServices.StandIn
             foreach (var r in items)
             {
                 if (r.Type == "ContactGroup")
-                    list.Add(Tuple.Create(new EmailAddress(S(r, "DisplayName"), GroupAddress(r), "SMTP", directory ? MailboxType.PublicGroup : MailboxType.ContactGroup) { Id = directory ? null : new ItemId(r.Id) }, (StoreRecord)null));
+                    list.Add(Tuple.Create(new EmailAddress(S(r, "DisplayName"), GroupAddress(r), "SMTP", directory ? MailboxType.PublicGroup : MailboxType.ContactGroup) { Id = directory ? null : new ItemId(r.Id) },
+                        ContactOf(S(r, "DisplayName"), GroupAddress(r), r.Props.TryGetValue("Body", out var body) ? body : null)));
                 else if (r.Type == "Contact" && ContactAddress(r) is string a)
                     list.Add(Tuple.Create(new EmailAddress(S(r, "DisplayName"), a, "SMTP", directory ? MailboxType.Contact : MailboxType.Contact) { Id = directory ? null : new ItemId(r.Id) }, r));
             }
             return list;
         }
+        // The contact data a resolution carries for a mailbox or a group (name, address, the group's notes).
+        static StoreRecord ContactOf(string name, string address, object body)
+        {
+            var c = new StoreRecord { Type = "Contact", Version = 1 };
+            c.Props["DisplayName"] = name;
+            if (body != null) c.Props["Body"] = body;
+            var d = new EmailAddressDictionary();
+            d[EmailAddressKey.EmailAddress1] = new EmailAddress(name, address, "SMTP");
+            c.Props["EmailAddresses"] = d;
+            return c;
+        }
         internal static List<Tuple<EmailAddress, StoreRecord>> Entries(Store store)
         {
             var list = new List<Tuple<EmailAddress, StoreRecord>>();
             foreach (var m in store.Mailboxes())
-            {
-                var c = new StoreRecord { Type = "Contact", Version = 1 };
-                c.Props["DisplayName"] = m.Split('@')[0];
-                var d = new EmailAddressDictionary();
-                d[EmailAddressKey.EmailAddress1] = new EmailAddress(m.Split('@')[0], m, "SMTP", MailboxType.Mailbox);
-                c.Props["EmailAddresses"] = d;
-                list.Add(Tuple.Create(new EmailAddress(m.Split('@')[0], m, "SMTP", MailboxType.Mailbox), c));
-            }
+                list.Add(Tuple.Create(new EmailAddress(m.Split('@')[0], m, "SMTP", MailboxType.Mailbox), ContactOf(m.Split('@')[0], m, null)));
             if (Directory.Exists(Path.Combine(store.Root, Store.AddressListKey)))
                 list.AddRange(FromFolder(store.Items(store.WellKnownFolder(Store.AddressListKey, WellKnownFolderName.Contacts).Id, false), true));
             return list;
