@@ -45,8 +45,8 @@ namespace ExMixedFolders
                     var query = from j in jobs 
                                 where 
                                 // Determine job state for prerevision scenarios
-                                ((_flag == 1 && (j.State.Equals("Synced", StringComparison.OrdinalIgnoreCase) || j.State.Equals("Queued", StringComparison.OrdinalIgnoreCase))) || 
-                                 (_flag != 1 && !j.State.Equals("Synced", StringComparison.OrdinalIgnoreCase) && !j.State.Equals("Queued", StringComparison.OrdinalIgnoreCase)))                              
+                                ((_flag == 1 && (string.Equals(j.State, "Synced", StringComparison.OrdinalIgnoreCase) || string.Equals(j.State, "Queued", StringComparison.OrdinalIgnoreCase))) || 
+                                 (_flag != 1 && !string.Equals(j.State, "Synced", StringComparison.OrdinalIgnoreCase) && !string.Equals(j.State, "Queued", StringComparison.OrdinalIgnoreCase)))                              
                                 select j;
                     Parallel.ForEach(query.Cast<object>(), new ParallelOptions
                     {
@@ -54,6 +54,7 @@ namespace ExMixedFolders
                     }, delegate (object job2)
                     {
                         MixJob job3 = (MixJob)job2;
+                        RevisionJob(job3, mandant);
                     });
                 }
 
