@@ -229,7 +229,7 @@ namespace ExMixedFolders
                                 {
                                     // Gruppe erkannt
                                     groupcontactObj.Load(attribs);
-                                    groupcontactObj.Load(propset2);
+                                    groupcontactObj.Load(new PropertySet(BasePropertySet.FirstClassProperties, propset2));
                                     if (UpdateContactGroup(member, member.Contact, groupcontactObj))
                                     {
                                         groupcontactObj.SetExtendedProperty(GalLinkID, member.Mailbox.Address);

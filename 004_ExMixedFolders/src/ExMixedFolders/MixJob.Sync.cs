@@ -187,6 +187,12 @@ namespace ExMixedFolders
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void u9blkacHBk()
         {
+            if (IsGAL)
+                MakeGalSync();
+            else if (IsCategorySync)
+                pollDataFromExchange();
+            else if (JobType == SyncType.CSV)
+                doCSV();
             if (JobType != SyncType.MIX || IsGAL || IsCategorySync || Paused)
                 return;
             if (!ResolveFolderIds())
