@@ -262,15 +262,18 @@ namespace ExMixedFolders
             try
             {
                 List<MixJob> jobs;
+                List<MixJob> subjobs;
                 lock (mixJobsLock)
                 {
                     jobs = new List<MixJob>(mixJobs);
                 }
                 lock (subfolderJobsLock)
                 {
-                    jobs.AddRange(subfolderJobs);
+                    subjobs = new List<MixJob>(subfolderJobs);
                 }
-                foreach (MixJob job in jobs)
+                if (CheckDatabaseAsync(jobs).Result)
+                    ProcessJobs(subjobs, jobs, ServiceName, false);
+                foreach (MixJob job in jobs.Concat(subjobs))
                 {
                     if (!service_is_running)
                         break;
