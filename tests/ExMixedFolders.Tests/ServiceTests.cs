@@ -13,10 +13,11 @@ namespace ExMixedFolders.Tests
     // tenant of its own, with files written the way the window writes them and mailboxes in the Exchange stand-in.
     public class ServiceTests : IDisposable
     {
-        const string Tenant = "Tests004";
+        // a tenant and store of this process, so that runs side by side don't meet
+        static readonly string Tenant = "Tests004-" + System.Diagnostics.Process.GetCurrentProcess().Id;
         static readonly string Root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ExMixedFolders");
         static readonly string Data = Path.Combine(Root, Tenant);
-        readonly string store = Path.Combine(Path.GetTempPath(), "ExMixedFolders.Tests004.store");
+        readonly string store = Path.Combine(Path.GetTempPath(), "ExMixedFolders." + Tenant + ".store");
         readonly TestService service = new TestService();
         bool started;
 
@@ -43,6 +44,8 @@ namespace ExMixedFolders.Tests
         public void Dispose()
         {
             if (started) service.Stop();
+            Directory.Delete(Data, true);
+            Directory.Delete(store, true);
         }
 
         static void WriteAccount(string id, string mail)

@@ -94,6 +94,7 @@ namespace ExMixedFolders
             if (string.IsNullOrEmpty(GetThreadName(current)))
                 SetThreadName(current, ServiceName);
             Logger.LogInfo(ServiceName, "Service starting, version " + GetAssemblyVersion(GetAssemblyName(GetExecutingAssembly())));
+            CleanLog(ServiceName);
 
             try
             {
