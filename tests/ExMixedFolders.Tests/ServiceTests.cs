@@ -44,6 +44,7 @@ namespace ExMixedFolders.Tests
         public void Dispose()
         {
             if (started) service.Stop();
+            ExMixedFoldersService.ServiceExMixedFolders = null;
             Directory.Delete(Data, true);
             Directory.Delete(store, true);
         }
