@@ -149,9 +149,9 @@ namespace Microsoft.Exchange.WebServices.Data
         public static readonly PropertyDefinition DirectReports = Def("DirectReports", typeof(EmailAddressCollection));
         public static readonly PropertyDefinition DirectoryId = Def("DirectoryId", typeof(string));
         public static readonly PropertyDefinition DisplayName = Def("DisplayName", typeof(string));
-        public static readonly IndexedPropertyDefinition EmailAddress1 = new IndexedPropertyDefinition("EmailAddressses", EmailAddressKey.EmailAddress1, null);
-        public static readonly IndexedPropertyDefinition EmailAddress2 = new IndexedPropertyDefinition("EmailAddressses", EmailAddressKey.EmailAddress2, null);
-        public static readonly IndexedPropertyDefinition EmailAddress3 = new IndexedPropertyDefinition("EmailAddressses", EmailAddressKey.EmailAddress3, null);
+        public static readonly IndexedPropertyDefinition EmailAddress1 = new IndexedPropertyDefinition("EmailAddresses", EmailAddressKey.EmailAddress1, null);
+        public static readonly IndexedPropertyDefinition EmailAddress2 = new IndexedPropertyDefinition("EmailAddresses", EmailAddressKey.EmailAddress2, null);
+        public static readonly IndexedPropertyDefinition EmailAddress3 = new IndexedPropertyDefinition("EmailAddresses", EmailAddressKey.EmailAddress3, null);
         public static readonly PropertyDefinition EmailAddresses = Def("EmailAddresses", typeof(EmailAddressDictionary));
         public static readonly PropertyDefinition FileAs = Def("FileAs", typeof(string));
         public static readonly PropertyDefinition FileAsMapping = Def("FileAsMapping", typeof(int));
@@ -166,9 +166,9 @@ namespace Microsoft.Exchange.WebServices.Data
         public static readonly IndexedPropertyDefinition HomeFax = new IndexedPropertyDefinition("PhoneNumbers", PhoneNumberKey.HomeFax, null);
         public static readonly IndexedPropertyDefinition HomePhone = new IndexedPropertyDefinition("PhoneNumbers", PhoneNumberKey.HomePhone, null);
         public static readonly IndexedPropertyDefinition HomePhone2 = new IndexedPropertyDefinition("PhoneNumbers", PhoneNumberKey.HomePhone2, null);
-        public static readonly IndexedPropertyDefinition ImAddress1 = new IndexedPropertyDefinition("ImAddressses", ImAddressKey.ImAddress1, null);
-        public static readonly IndexedPropertyDefinition ImAddress2 = new IndexedPropertyDefinition("ImAddressses", ImAddressKey.ImAddress2, null);
-        public static readonly IndexedPropertyDefinition ImAddress3 = new IndexedPropertyDefinition("ImAddressses", ImAddressKey.ImAddress3, null);
+        public static readonly IndexedPropertyDefinition ImAddress1 = new IndexedPropertyDefinition("ImAddresses", ImAddressKey.ImAddress1, null);
+        public static readonly IndexedPropertyDefinition ImAddress2 = new IndexedPropertyDefinition("ImAddresses", ImAddressKey.ImAddress2, null);
+        public static readonly IndexedPropertyDefinition ImAddress3 = new IndexedPropertyDefinition("ImAddresses", ImAddressKey.ImAddress3, null);
         public static readonly PropertyDefinition ImAddresses = Def("ImAddresses", typeof(ImAddressDictionary));
         public static readonly PropertyDefinition Initials = Def("Initials", typeof(string));
         public static readonly IndexedPropertyDefinition Isdn = new IndexedPropertyDefinition("PhoneNumbers", PhoneNumberKey.Isdn, null);

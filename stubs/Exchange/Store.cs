@@ -219,6 +219,7 @@ namespace Microsoft.Exchange.WebServices.StandIn
         // ------------------------------------------------------------ mailboxes and ids
         static ServiceResponseException Error(ServiceError e, string message) => new ServiceResponseException(new ServiceResponse(e, message));
         internal static ServiceResponseException NoItem() => Error(ServiceError.ErrorItemNotFound, "The specified object was not found in the store.");
+        // a folder named by its id that isn't there answers ErrorItemNotFound, as EWS does; ErrorFolderNotFound is for distinguished folders
         static ServiceResponseException NoFolder() => Error(ServiceError.ErrorFolderNotFound, "The specified folder could not be found in the store.");
 
         public string TryMailboxKey(string smtp)
@@ -365,14 +366,14 @@ namespace Microsoft.Exchange.WebServices.StandIn
         {
             ParseId(id, out var key, out var guid);
             EnsureInit(key);
-            return AllFolders(key).FirstOrDefault(f => f.Id == id) ?? throw NoFolder();
+            return AllFolders(key).FirstOrDefault(f => f.Id == id) ?? throw NoItem();
         }
         public StoreRecord WellKnownFolder(string key, WellKnownFolderName name)
             => AllFolders(key).FirstOrDefault(f => f.Props.TryGetValue("WellKnownFolderName", out var w) && (WellKnownFolderName)w == name) ?? throw NoFolder();
         public List<StoreRecord> ChildFolders(string folderId, bool deep)
         {
             var all = AllFolders(MailboxOf(folderId));
-            if (!all.Any(f => f.Id == folderId)) throw NoFolder();
+            if (!all.Any(f => f.Id == folderId)) throw NoItem();
             var result = new List<StoreRecord>();
             var queue = new Queue<string>(new[] { folderId });
             while (queue.Count > 0)
@@ -393,7 +394,7 @@ namespace Microsoft.Exchange.WebServices.StandIn
             using (Lock(key))
             {
                 var all = AllFolders(key);
-                if (!all.Any(f => f.Id == parent.Id)) throw NoFolder();
+                if (!all.Any(f => f.Id == parent.Id)) throw NoItem();
                 CheckName(all, parent.Id, rec.Props.TryGetValue("DisplayName", out var n) ? n as string : null, null);
                 var g = Guid.NewGuid().ToString("N");
                 rec = rec.Clone();
@@ -409,7 +410,7 @@ namespace Microsoft.Exchange.WebServices.StandIn
             using (Lock(key))
             {
                 var all = AllFolders(key);
-                var rec = all.FirstOrDefault(f => f.Id == id) ?? throw NoFolder();
+                var rec = all.FirstOrDefault(f => f.Id == id) ?? throw NoItem();
                 if (set.TryGetValue("DisplayName", out var n)) CheckName(all, rec.ParentId, n as string, id);
                 Apply(rec, set, setExt, removedExt, true);
                 WriteFolder(rec);
@@ -430,7 +431,7 @@ namespace Microsoft.Exchange.WebServices.StandIn
             using (Lock(key))
             {
                 var all = AllFolders(key);
-                var rec = all.FirstOrDefault(f => f.Id == id) ?? throw NoFolder();
+                var rec = all.FirstOrDefault(f => f.Id == id) ?? throw NoItem();
                 for (var p = dest; p != null; p = all.FirstOrDefault(f => f.Id == p.ParentId))
                     if (p.Id == id) throw Error(ServiceError.ErrorMoveCopyFailed, "The move or copy operation failed.");
                 rec.ParentId = dest.Id; rec.Version++; rec.ContentVersion++;
