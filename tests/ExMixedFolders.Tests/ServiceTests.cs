@@ -140,12 +140,13 @@ namespace ExMixedFolders.Tests
         public void MainRefusesWithoutALicence()
         {
             ExMixedFoldersService.ServiceExMixedFolders = null;
+            int logged = Log(Root, "errors.log").Length;
             MethodInfo main = typeof(ExMixedFoldersService).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
 
             var e = Assert.Throws<TargetInvocationException>(() => main.Invoke(null, new object[] { new[] { Tenant } }));
             Assert.IsType<LicenseException>(e.InnerException);
             Assert.Null(ExMixedFoldersService.ServiceExMixedFolders);
-            Assert.Contains("Licence: Licence refused", Log(Root, "errors.log"));
+            Assert.Contains("Licence: Licence refused", Log(Root, "errors.log").Substring(logged));
         }
     }
 }
