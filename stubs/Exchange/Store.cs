@@ -717,7 +717,8 @@ namespace Microsoft.Exchange.WebServices.StandIn
             d["IsReminderSet"] = false; d["Sensitivity"] = Sensitivity.Normal; d["IsDraft"] = false; d["IsUnmodified"] = false;
             d["HasAttachments"] = false; d["IsAssociated"] = false; d["IsFromMe"] = false; d["IsResend"] = false; d["IsSubmitted"] = false;
             d["ReminderMinutesBeforeStart"] = 15;
-            if (r.Props.TryGetValue("DateTimeCreated", out var created)) { d["DateTimeReceived"] = created; d["DateTimeSent"] = created; }
+            if (r.Props.TryGetValue("DateTimeCreated", out var created)) { d["DateTimeReceived"] = created; d["DateTimeSent"] = created; d["ReminderDueBy"] = created; }
+            if (r.Props.TryGetValue("Start", out var start) || r.Props.TryGetValue("DueDate", out start)) d["ReminderDueBy"] = start;
             switch (r.Type)
             {
                 case "Appointment":
