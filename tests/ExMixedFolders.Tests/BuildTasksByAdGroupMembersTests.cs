@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.ServiceProcess;
 using Xunit;
 
 namespace ExMixedFolders.Tests
@@ -42,12 +43,13 @@ namespace ExMixedFolders.Tests
             File.WriteAllText(Path.Combine(Data, "Sales-alice@example.com.job.settings.conf"), "alice's job");
             File.WriteAllText(Path.Combine(Data, "Sales-dave@example.com.job.settings.conf"), "dave's job");
             File.WriteAllText(Path.Combine(dir, "template"), "<Mail>%USERMAIL%</Mail>");
-            // the tenant's service "runs": its lock file names a live process; no service exe to start again
+            // the tenant's service "runs": its lock file names a live process; started again, it is 004's exe
             Environment.SetEnvironmentVariable("EXMIXEDFOLDERS_LOCK_DIR", dir);
-            Environment.SetEnvironmentVariable("EXMIXEDFOLDERS_SERVICE_EXE", Path.Combine(dir, "none.exe"));
+            Environment.SetEnvironmentVariable("EXMIXEDFOLDERS_SERVICE_EXE", ServiceMaintenanceTests.ServiceExe);
             Process service = Process.Start("sleep", "60");
             File.WriteAllText(Path.Combine(dir, Tenant + ".lock"), service.Id.ToString());
 
+            long logged = ServiceMaintenanceTests.LogLength();
             string output = Run(Tenant, Domain, "Sales", Path.Combine(dir, "template"));
 
             Assert.Equal(new[] { Path.Combine(Data, "Sales-bob@example.com.job.settings.tpl") }, Directory.GetFiles(Data, "*.tpl"));
@@ -55,7 +57,9 @@ namespace ExMixedFolders.Tests
             Assert.Equal("alice's job", File.ReadAllText(Path.Combine(Data, "Sales-alice@example.com.job.settings.conf")));
             Assert.False(File.Exists(Path.Combine(Data, "Sales-dave@example.com.job.settings.conf")));
             Assert.True(service.WaitForExit(5000));
-            Assert.Contains("Cannot start service " + Tenant, output);
+            Assert.Contains("Service " + Tenant + " wird gestartet", output);
+            Assert.NotNull(ServiceMaintenanceTests.HostRefusal(logged));
+            Assert.Equal(ServiceControllerStatus.Stopped, ServiceMaintenanceTests.StatusAfterStart("BuildTasksByAdGroupMembers", Tenant));
         }
 
         [Fact]
