@@ -25,7 +25,7 @@ namespace ExMixedFoldersConfig.ViewModel
             _acc = acc;
             _mainview = mainview;
             if (connect && !string.IsNullOrEmpty(acc.MailAddress))
-                Task.Run(() => Connect());
+                Task.Run(() => Service);
         }
 
         public ExchangeServiceAcc GetServiceAcc()
@@ -40,9 +40,12 @@ namespace ExMixedFoldersConfig.ViewModel
         {
             get
             {
-                if (_acc.Service == null)
-                    Connect();
-                return _acc.Service;
+                lock (_acc)
+                {
+                    if (_acc.Service == null)
+                        Connect();
+                    return _acc.Service;
+                }
             }
         }
 
