@@ -7,8 +7,8 @@ using Microsoft.Exchange.WebServices.Data;
 namespace ExMixedFoldersConfig
 {
     /// <summary>
-    /// Backs up a folder (with its subfolders) into &lt;folder name&gt;.sqlite and restores it from there, with the
-    /// service's FolderBackup and FolderRecover
+    /// Backs up a folder (with its subfolders) into &lt;folder name&gt;.sqlite in a directory and restores a folder from
+    /// there, with the service's FolderBackup and FolderRecover
     /// </summary>
     public static class BackupFolder
     {
@@ -26,7 +26,11 @@ namespace ExMixedFoldersConfig
             Run(progresstitle, () =>
             {
                 Folder folder = Folder.Bind(service, new FolderId(folderid));
+                // the backup of this folder, else the one backup in the chosen directory
                 string dbfile = Dir(path) + folder.DisplayName + ".sqlite";
+                string[] backups = Directory.GetFiles(path, "*.sqlite");
+                if (!File.Exists(dbfile) && backups.Length == 1)
+                    dbfile = backups[0];
                 if (!File.Exists(dbfile))
                     throw new FileNotFoundException(dbfile);
                 new FolderRecover(folder).Recover(folder.DisplayName, dbfile);
