@@ -162,9 +162,9 @@ namespace ExMixedFolders.Tests
             new EmailMessage(alice) { Subject = "Good" }.Save(broken.Id);
             // a record whose id names no item file: listed in the folder, but its export fails (ErrorItemNotFound)
             string file = Directory.GetFiles(Path.Combine(Store, "alice@example.com", "items"), "*.xml", SearchOption.AllDirectories).Single(f => File.ReadAllText(f).Contains("Good"));
-            string id = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(Items(alice, broken.Id).Single().Id.UniqueId));
-            string ghost = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(id.Split('|')[0] + "|" + Guid.NewGuid()));
-            File.WriteAllText(Path.Combine(Path.GetDirectoryName(file), Guid.NewGuid() + ".xml"), File.ReadAllText(file).Replace(Items(alice, broken.Id).Single().Id.UniqueId, ghost).Replace("Good", "Ghost"));
+            string id = Items(alice, broken.Id).Single().Id.UniqueId;
+            string ghost = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("alice@example.com|" + Guid.NewGuid()));
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(file), Guid.NewGuid() + ".xml"), File.ReadAllText(file).Replace(id, ghost).Replace("Good", "Ghost"));
             MixJob notYet = Job("later", "alice@example.com", later);
             notYet.IsBackup = true;
             notYet.BackupStartDate = DateTime.Now.AddDays(1);
