@@ -1,5 +1,4 @@
 using Microsoft.Exchange.WebServices.Data;
-using ExMixedFolders.LogInfo;
 
 namespace ExMixedFolders.Data
 {

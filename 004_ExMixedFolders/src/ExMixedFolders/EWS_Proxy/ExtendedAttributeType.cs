@@ -48,7 +48,6 @@ public partial class ExtendedAttributeType {
         )]
     public ExtendedAttributeType() {
         InitializeRuntime();
-        L40qCV7NNR7YIlvUK2q(this);
     }
     [System.Runtime.CompilerServices.MethodImpl(
             System.Runtime.CompilerServices.MethodImplOptions.NoInlining
