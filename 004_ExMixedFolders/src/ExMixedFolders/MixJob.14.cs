@@ -35,7 +35,7 @@ namespace ExMixedFolders
             bool twActiveItem1 = findResults1.Count() == 1;
             if (twActiveItem1)
             {
-                return findResults1.Items[0];
+                return Item.Bind(C6YS4uWecS.Service, findResults1.Items[0].Id, new PropertySet(BasePropertySet.FirstClassProperties, CSVLinkID));
             }
 
             bool twActiveConflict = findResults1.Count() > 1;
