@@ -175,6 +175,25 @@ namespace ExMixedFolders.Tests
         }
 
         [Fact]
+        public void CsvContactsAreUpdatedExceptLinesWhoseLogicIsAdd()
+        {
+            ExchangeService csv = Mailbox("csv");
+            string file = Path.Combine(store, "contacts.csv");
+            string header = "autodetectionsettings;autodetectionlogic;GIVENNAME;SURNAME;BUSINESSADRESSCITY";
+            File.WriteAllLines(file, new[] { header, "k1;add;Ann;Smith;Berlin", "k2;;Bob;Jones;Paris" });
+            Job("contacts", j => { j.JobType = MixJob.SyncType.CSV; j.Servicename1 = j.Servicename2 = "csv"; j.DefaultItemType = "IPF.Contact"; j.ImportFile = file;
+                j.FolderUniqueId2 = Folder.Bind(csv, WellKnownFolderName.Contacts).Id.UniqueId; });
+            MixJob job = Start("contacts");
+
+            File.WriteAllLines(file, new[] { header, "k1;add;Anna;Smith;Rome", "k2;;Bobby;Jones;Lyon" });
+            File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
+            service.RunJob(job);
+
+            Assert.Equal(new[] { "Ann Berlin", "Bobby Lyon" }, Items(csv, WellKnownFolderName.Contacts)
+                .Select(i => Contact.Bind(csv, i.Id)).Select(c => c.GivenName + " " + c.PhysicalAddresses[PhysicalAddressKey.Home].City).OrderBy(c => c));
+        }
+
+        [Fact]
         public void MissingFileMalformedLineAndEmptyAddressListAreLoggedAndChangeNothing()
         {
             ExchangeService csv = Mailbox("csv"), gal = Mailbox("gal");
