@@ -637,7 +637,16 @@ namespace ExMixedFolders
             FolderId folderId = folder1 ? A4ISWVvBi5 : kAcSE64vPC;
             if (account == null || folderId == null || !account.Service_is_connected)
                 return 0;
-            Folder folder = ExMixedFoldersService.FolderBind(account.Service, folderId, new PropertySet(BasePropertySet.IdOnly, FolderSchema.TotalCount), "");
+            Folder folder;
+            try
+            {
+                folder = ExMixedFoldersService.FolderBind(account.Service, folderId, new PropertySet(BasePropertySet.IdOnly, FolderSchema.TotalCount), "");
+            }
+            catch (ServiceResponseException ex)
+            {
+                Log(string.Format("Items of {0} not counted: {1}", folder1 ? FolderPath1 : FolderPath2, ex.Message), Logger.loglevel.error);
+                return 0;
+            }
             if (folder1)
                 ItemCount1 = folder.TotalCount;
             else

@@ -1,0 +1,263 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Serialization;
+using Microsoft.Exchange.WebServices.Data;
+using Xunit;
+
+namespace ExMixedFolders.Tests
+{
+    // J4: MIX jobs run by the service behind the licence check (what OnStart runs), in a tenant of their own, with
+    // the job and accounts written the way the window writes them and two mailboxes in the Exchange stand-in's store.
+    public class MixJobTests : IDisposable
+    {
+        const string Tenant = "Tests004Mix";
+        static readonly string Data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ExMixedFolders", Tenant);
+        static readonly ExtendedPropertyDefinition LinkName = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Common, 0x8586, MapiPropertyType.String);
+        readonly string store = Path.Combine(Path.GetTempPath(), "ExMixedFolders.Tests004Mix.store");
+        readonly TestService service = new TestService();
+        readonly ExchangeService alice, bob;
+        bool started;
+
+        class TestService : ExMixedFoldersService
+        {
+            public void Start() { ServiceName = Tenant; OnStart(new string[0]); }
+            public void Stop() { OnStop(); }
+        }
+
+        public MixJobTests()
+        {
+            foreach (string dir in new[] { Data, store })
+            {
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+                Directory.CreateDirectory(dir);
+            }
+            Environment.SetEnvironmentVariable("EXCHANGE_STANDIN_DIR", store);
+            alice = Mailbox("alice@example.com");
+            bob = Mailbox("bob@example.com");
+        }
+
+        public void Dispose()
+        {
+            if (!started) return;
+            service.Stop();
+            Thread.Sleep(1500); // the monitoring loop (1 s ticks) ends before the next test's service starts
+        }
+
+        ExchangeService Mailbox(string mail)
+        {
+            Directory.CreateDirectory(Path.Combine(store, mail));
+            var account = new ExchangeServiceAcc
+            {
+                Serviceid = mail, Serviceurl = "http://localhost/EWS/Exchange.asmx", MailAddress = mail, Username = mail,
+                Password = ExchangeServiceAcc.EncryptMessage("secret", "service1@exchangeserver1"), Requested_server_version = 4
+            };
+            using (var writer = new StreamWriter(Path.Combine(Data, mail + ".service.settings.conf")))
+                new XmlSerializer(typeof(ExchangeServiceAcc)).Serialize(writer, account);
+            return new ExchangeService(ExchangeVersion.Exchange2013) { Url = new Uri(account.Serviceurl), Credentials = new WebCredentials(mail, "secret") };
+        }
+
+        static Folder NewFolder(ExchangeService service, string name, FolderId parent = null)
+        {
+            var folder = new Folder(service) { DisplayName = name };
+            folder.Save(parent ?? new FolderId(WellKnownFolderName.MsgFolderRoot));
+            return folder;
+        }
+
+        static Contact NewContact(ExchangeService service, FolderId folder, string givenName)
+        {
+            var contact = new Contact(service) { GivenName = givenName, Surname = "Smith", FileAs = "Smith, " + givenName };
+            contact.Save(folder);
+            return contact;
+        }
+
+        static MixJob WriteJob(string id, Folder folder1, Folder folder2, MixJob.SyncDirection direction, bool subfolders = false, bool paused = false)
+        {
+            var job = new MixJob
+            {
+                SMixJobID = id, JobType = MixJob.SyncType.MIX, Servicename1 = "alice@example.com", Servicename2 = "bob@example.com",
+                Mailbox1 = "alice@example.com", Mailbox2 = "bob@example.com", FolderPath1 = "alice/" + id,
+                FolderPath2 = "bob/" + id, FolderUniqueId1 = folder1.Id.UniqueId, FolderUniqueId2 = folder2.Id.UniqueId,
+                Folder1_valid = true, Folder2_valid = true, Direction = (int)direction, SyncSubfolders = subfolders, Paused = paused
+            };
+            using (var writer = new StreamWriter(Path.Combine(Data, id + ".job.settings.conf")))
+                new XmlSerializer(typeof(MixJob)).Serialize(writer, job);
+            return job;
+        }
+
+        static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++) Thread.Sleep(100);
+            return condition();
+        }
+
+        // the service as OnStart starts it (the accounts, no job yet)
+        void Start()
+        {
+            started = true;
+            service.Start();
+        }
+
+        // the job files written since are loaded as the loop loads them and run once; the timer's first tick (1 s after
+        // the start) has passed, its next one is a minute away, so the test runs the jobs itself
+        MixJob[] Load(params string[] ids)
+        {
+            Thread.Sleep(1500);
+            service.ReloadJobs();
+            MixJob[] jobs = ids.Select(id => service.mixJobs.Single(j => j.SMixJobID == id)).ToArray();
+            foreach (MixJob job in jobs.Where(j => !j.Paused))
+                Run(job);
+            return jobs;
+        }
+
+        // one more run of the job through the service's dispatch (the timer's next run is a minute away)
+        void Run(MixJob job)
+        {
+            DateTime last = job.LastSyncTime;
+            service.RunJob(job);
+            Assert.NotEqual(last, job.LastSyncTime);
+        }
+
+        static string[] Names(ExchangeService service, Folder folder)
+        {
+            return Items(service, folder).OfType<Contact>().Select(c => c.GivenName).OrderBy(n => n).ToArray();
+        }
+
+        static Contact Rename(Contact contact, string givenName)
+        {
+            contact.GivenName = givenName;
+            contact.Update(ConflictResolutionMode.AlwaysOverwrite);
+            return contact;
+        }
+
+        static string Errors()
+        {
+            string file = Path.Combine(Data, "errors.log");
+            return File.Exists(file) ? File.ReadAllText(file) : "";
+        }
+
+        static Item[] Items(ExchangeService service, Folder folder)
+        {
+            return service.FindItems(folder.Id, new ItemView(100)).Items
+                .Select(i => Item.Bind(service, i.Id, new PropertySet(BasePropertySet.FirstClassProperties, LinkName))).ToArray();
+        }
+
+        [Fact]
+        public void MixJobCopiesItemsOnceWithTheirPropertiesAndKeepsThemInStep()
+        {
+            Start();
+            Folder f1 = NewFolder(alice, "Mixed"), f2 = NewFolder(bob, "Mixed");
+            Contact contact = NewContact(alice, f1.Id, "Ann");
+            DateTime start = DateTime.Today.AddDays(1).AddHours(9);
+            var appointment = new Appointment(alice) { Subject = "Review", Location = "Room 1", Start = start, End = start.AddHours(1) };
+            appointment.SetExtendedProperty(LinkName, "Ann Smith");
+            appointment.Save(f1.Id, SendInvitationsMode.SendToNone);
+            var mail = new EmailMessage(alice) { Subject = "Hello", Body = new MessageBody("Hi Bob") };
+            mail.Save(f1.Id);
+            WriteJob("Mix1", f1, f2, MixJob.SyncDirection.LeftToRight);
+
+            MixJob job = Load("Mix1")[0];
+            Run(job);
+
+            Item[] copies = Items(bob, f2);
+            Assert.Equal(3, copies.Length);
+            Assert.Equal("Ann", copies.OfType<Contact>().Single().GivenName);
+            Appointment copy = copies.OfType<Appointment>().Single();
+            Assert.Equal(new object[] { "Review", "Room 1", start, "Ann Smith" }, new object[] { copy.Subject, copy.Location, copy.Start, copy.ExtendedProperties.Single(p => p.PropertyDefinition.Id == 0x8586).Value });
+            Assert.Equal("Hello", copies.OfType<EmailMessage>().Single().Subject);
+
+            contact.GivenName = "Anna";
+            contact.Update(ConflictResolutionMode.AlwaysOverwrite);
+            mail.Delete(DeleteMode.HardDelete);
+            Run(job);
+
+            copies = Items(bob, f2);
+            Assert.Equal(2, copies.Length);
+            Assert.Equal("Anna", copies.OfType<Contact>().Single().GivenName);
+            Assert.Empty(copies.OfType<EmailMessage>());
+        }
+        [Fact]
+        public void DirectionSaysWhichWayChangesGoAndFolder1WinsAConflict()
+        {
+            Start();
+            Folder back1 = NewFolder(alice, "Back"), back2 = NewFolder(bob, "Back"), both1 = NewFolder(alice, "Both"), both2 = NewFolder(bob, "Both");
+            NewContact(alice, back1.Id, "Left");
+            NewContact(bob, back2.Id, "Right");
+            Contact one = NewContact(alice, both1.Id, "One"), two = NewContact(bob, both2.Id, "Two");
+            WriteJob("Back", back1, back2, MixJob.SyncDirection.RightToLeft);
+            WriteJob("Both", both1, both2, MixJob.SyncDirection.TwoWays);
+            MixJob[] jobs = Load("Back", "Both");
+            Run(jobs[0]);
+            Run(jobs[1]);
+
+            Assert.Equal(new[] { "Left", "Right" }, Names(alice, back1));
+            Assert.Equal(new[] { "Right" }, Names(bob, back2));
+            Assert.Equal(new[] { "One", "Two" }, Names(alice, both1));
+            Assert.Equal(new[] { "One", "Two" }, Names(bob, both2));
+
+            Rename(one, "One+");
+            Rename(two, "Two+");
+            Run(jobs[1]);
+            Assert.Equal(new[] { "One+", "Two+" }, Names(alice, both1));
+            Assert.Equal(new[] { "One+", "Two+" }, Names(bob, both2));
+
+            // the same contact changed on both sides: folder 1 goes first, its change stands on both sides
+            Rename(one, "Alice's");
+            Rename(Items(bob, both2).OfType<Contact>().Single(c => c.GivenName == "One+"), "Bob's");
+            Run(jobs[1]);
+            Assert.Equal(new[] { "Alice's", "Two+" }, Names(alice, both1));
+            Assert.Equal(new[] { "Alice's", "Two+" }, Names(bob, both2));
+        }
+
+        [Fact]
+        public void SubfoldersAreCreatedSynchronisedByTheirSubJobsAndRenamed()
+        {
+            Start();
+            Folder tree1 = NewFolder(alice, "Tree"), tree2 = NewFolder(bob, "Tree");
+            Folder sub = NewFolder(alice, "Sub", tree1.Id);
+            NewContact(alice, sub.Id, "Deep");
+            WriteJob("Tree", tree1, tree2, MixJob.SyncDirection.LeftToRight, subfolders: true);
+            MixJob job = Load("Tree")[0];
+
+            MixJob subjob = null;
+            Assert.True(WaitFor(() => (subjob = service.subfolderJobs.FirstOrDefault()) != null));
+            Run(subjob);
+            Folder copy = bob.FindFolders(tree2.Id, new FolderView(10)).Folders.Single();
+            Assert.Equal("Sub", copy.DisplayName);
+            Assert.Equal(new[] { "Deep" }, Names(bob, copy));
+            Assert.Equal(new[] { "alice/Tree/Sub", "bob/Tree/Sub" }, new[] { subjob.FolderPath1, subjob.FolderPath2 });
+            Assert.Contains("alice/Tree/Sub", File.ReadAllText(Path.Combine(Data, "SlideChanges_Tree.svg")));
+
+            sub.DisplayName = "Renamed";
+            sub.Update();
+            Run(job);
+            Assert.Equal("Renamed", bob.FindFolders(tree2.Id, new FolderView(10)).Folders.Single().DisplayName);
+        }
+
+        [Fact]
+        public void ADeletedCopyComesBackAMissingFolderIsAnErrorAPausedJobWaits()
+        {
+            Start();
+            Folder src = NewFolder(alice, "Src"), dst = NewFolder(bob, "Dst"), gone = NewFolder(alice, "Gone"), wait1 = NewFolder(alice, "Wait"), wait2 = NewFolder(bob, "Wait");
+            Contact kept = NewContact(alice, src.Id, "Kept");
+            NewContact(alice, gone.Id, "Lost");
+            NewContact(alice, wait1.Id, "Waiting");
+            WriteJob("Copy", src, dst, MixJob.SyncDirection.LeftToRight);
+            WriteJob("Gone", gone, dst, MixJob.SyncDirection.LeftToRight);
+            WriteJob("Wait", wait1, wait2, MixJob.SyncDirection.LeftToRight, paused: true);
+            gone.Delete(DeleteMode.HardDelete);
+            MixJob[] jobs = Load("Copy", "Gone", "Wait");
+
+            Items(bob, dst).Single().Delete(DeleteMode.HardDelete);
+            Rename(kept, "Kept again");
+            Run(jobs[0]);
+            Assert.Equal(new[] { "Kept again" }, Names(bob, dst));
+
+            Assert.Contains("Gone: Sync alice/Gone / bob/Gone failed", Errors());
+
+            service.RunJob(jobs[2]);
+            Assert.Empty(Items(bob, wait2));
+        }
+    }
+}
