@@ -206,6 +206,8 @@ namespace ExMixedFolders
             LastSyncTime = DateTime.Now;
             InSync = !InErrorState && !sBaSZKwyjC && !lQOSfZFE8F;
             CountMessages();
+            if (IsSubfolder)
+                SaveConfig(false); // a sub-job keeps its sync state in the service's database
             ExMixedFoldersService.ServiceExMixedFolders.ReportMixJob(this);
         }
 
