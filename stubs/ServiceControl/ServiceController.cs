@@ -33,6 +33,8 @@ namespace System.ServiceProcess
                 throw new InvalidOperationException(string.Format("Cannot start service {0} on computer '.'.", ServiceName),
                     new FileNotFoundException("The service's exe was not found.", exe));
             Directory.CreateDirectory(Path.GetDirectoryName(LockFile));
+            if (ProcessId() == 0)
+                File.Delete(LockFile); // left by a host that ended: mono-service starts over no lock file
             var host = new ProcessStartInfo("mono-service", string.Format("-l:{0} {1} {2}", LockFile, exe, ServiceName));
             host.UseShellExecute = false;
             host.EnvironmentVariables["MONO_IOMAP"] = "all";

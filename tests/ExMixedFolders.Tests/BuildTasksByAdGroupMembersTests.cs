@@ -49,7 +49,7 @@ namespace ExMixedFolders.Tests
             Process service = Process.Start("sleep", "60");
             File.WriteAllText(Path.Combine(dir, Tenant + ".lock"), service.Id.ToString());
 
-            long logged = ServiceMaintenanceTests.LogLength();
+            DateTime started = DateTime.Now;
             string output = Run(Tenant, Domain, "Sales", Path.Combine(dir, "template"));
 
             Assert.Equal(new[] { Path.Combine(Data, "Sales-bob@example.com.job.settings.tpl") }, Directory.GetFiles(Data, "*.tpl"));
@@ -58,7 +58,7 @@ namespace ExMixedFolders.Tests
             Assert.False(File.Exists(Path.Combine(Data, "Sales-dave@example.com.job.settings.conf")));
             Assert.True(service.WaitForExit(5000));
             Assert.Contains("Service " + Tenant + " wird gestartet", output);
-            Assert.NotNull(ServiceMaintenanceTests.HostRefusal(logged));
+            Assert.NotNull(ServiceMaintenanceTests.HostRefusal(started));
             Assert.Equal(ServiceControllerStatus.Stopped, ServiceMaintenanceTests.StatusAfterStart("BuildTasksByAdGroupMembers", Tenant));
         }
 

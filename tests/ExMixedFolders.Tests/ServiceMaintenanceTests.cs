@@ -14,24 +14,20 @@ namespace ExMixedFolders.Tests
         internal static readonly string ServiceExe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ExMixedFolders.exe");
         static readonly string ErrorLog = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ExMixedFolders", "errors.log");
 
-        internal static long LogLength()
-        {
-            return File.Exists(ErrorLog) ? new FileInfo(ErrorLog).Length : 0;
-        }
-
-        // the refusal logged since `from` by the service host: its domain is named after the exe's path, which the
+        // the refusal logged since `since` by the service host: its domain is named after the exe's path, which the
         // line carries (Logger's formula); in-process refusals of other tests carry the test domain's name
-        internal static string HostRefusal(long from)
+        internal static string HostRefusal(DateTime since)
         {
             string tag = "[" + ServiceExe.Replace("ExMixedFolders", "").Replace(".exe", "");
+            string from = since.ToString("yyyy-MM-dd HH:mm:ss.fff");
             for (int i = 0; i < 300; i++, Thread.Sleep(100))
-                using (var reader = new StreamReader(new FileStream(ErrorLog, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                {
-                    reader.BaseStream.Seek(from, SeekOrigin.Begin);
-                    string line;
-                    while ((line = reader.ReadLine()) != null)
-                        if (line.Contains(tag) && line.Contains("Licence: Licence refused")) return line;
-                }
+                if (File.Exists(ErrorLog))
+                    using (var reader = new StreamReader(new FileStream(ErrorLog, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete)))
+                    {
+                        string line;
+                        while ((line = reader.ReadLine()) != null)
+                            if (string.CompareOrdinal(line, from) >= 0 && line.Contains(tag) && line.Contains("Licence: Licence refused")) return line;
+                    }
             return null;
         }
 
@@ -51,12 +47,12 @@ namespace ExMixedFolders.Tests
             Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("EXMIXEDFOLDERS_LOCK_DIR", dir);
             Environment.SetEnvironmentVariable("EXMIXEDFOLDERS_SERVICE_EXE", ServiceExe);
-            long logged = LogLength();
+            DateTime started = DateTime.Now;
 
             Assembly.Load("ServiceMaintenance").GetType("ServiceMaintenance.Program")
                 .GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { new string[0] });
 
-            Assert.NotNull(HostRefusal(logged));
+            Assert.NotNull(HostRefusal(started));
             Assert.Equal(ServiceControllerStatus.Stopped, StatusAfterStart("ServiceMaintenance", "ExMixedFolders"));
         }
     }
