@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -12,10 +13,11 @@ namespace ExMixedFolders.Tests
     // the job and accounts written the way the window writes them and two mailboxes in the Exchange stand-in's store.
     public class MixJobTests : IDisposable
     {
-        const string Tenant = "Tests004Mix";
+        // a tenant and a store of this test process alone (another run of the tests may share the machine)
+        static readonly string Tenant = "Tests004Mix" + Process.GetCurrentProcess().Id;
         static readonly string Data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ExMixedFolders", Tenant);
         static readonly ExtendedPropertyDefinition LinkName = new ExtendedPropertyDefinition(DefaultExtendedPropertySet.Common, 0x8586, MapiPropertyType.String);
-        readonly string store = Path.Combine(Path.GetTempPath(), "ExMixedFolders.Tests004Mix.store");
+        readonly string store = Path.Combine(Path.GetTempPath(), "ExMixedFolders." + Tenant + ".store");
         readonly TestService service = new TestService();
         readonly ExchangeService alice, bob;
         bool started;
@@ -40,9 +42,13 @@ namespace ExMixedFolders.Tests
 
         public void Dispose()
         {
-            if (!started) return;
-            service.Stop();
-            Thread.Sleep(1500); // the monitoring loop (1 s ticks) ends before the next test's service starts
+            if (started)
+            {
+                service.Stop();
+                Thread.Sleep(1500); // the monitoring loop (1 s ticks) ends before the next test's service starts
+            }
+            foreach (string dir in new[] { Data, store })
+                Directory.Delete(dir, true);
         }
 
         ExchangeService Mailbox(string mail)
