@@ -15,7 +15,8 @@ namespace ExMixedFolders.Tests
     // against the Exchange stand-in's store in a temp folder. Runs with MONO_IOMAP=all.
     public class GalCategoryCsvTests : IDisposable
     {
-        const string Tenant = "Tests009";
+        // a tenant and store of this test process alone (other runs of the tests share the machine)
+        static readonly string Tenant = "Tests009-" + System.Diagnostics.Process.GetCurrentProcess().Id;
         const string Domain = "example.com";
         readonly string store = Path.Combine(Path.GetTempPath(), "ExMixedFolders.Tests009." + Guid.NewGuid().ToString("N"));
         readonly string data = ExMixedFoldersService.GetDataPath(Tenant);
@@ -37,8 +38,13 @@ namespace ExMixedFolders.Tests
 
         public void Dispose()
         {
-            if (started) service.Stop();
+            if (started)
+            {
+                service.Stop();
+                System.Threading.Thread.Sleep(1500);   // the monitoring loop (1 s ticks) ends before the next test's service starts
+            }
             Directory.Delete(store, true);
+            Directory.Delete(data, true);
         }
 
         // a mailbox of the store and a service connection file for it
