@@ -44,6 +44,7 @@ namespace ExMixedFolders
         private int monitorTicks;
         private int timerBusy;
         private Timer timer;
+        private Monitoring.SyncPerformanceCounters counters;
         private CancellationTokenSource ServiceCancellation = new CancellationTokenSource();
 
         public ExMixedFoldersService()
@@ -123,6 +124,7 @@ namespace ExMixedFolders
             ChangeTimer(timer, 1000, Math.Max(1, GetMaxPollingInterval(Properties.Settings.Default)) * 1000);
             Task.Run(() => MonitorJobsAsync());
             Task.Run(() => ErrorMailTask());
+            Task.Run(() => CreateCounters());
             Logger.LogInfo(ServiceName, string.Format("Service started: {0} connection(s), {1} job(s) from {2}", exchangeServices.Count, mixJobs.Count, datapath));
         }
 
@@ -280,6 +282,7 @@ namespace ExMixedFolders
                         break;
                     StartAllAllowedJobs(job);
                 }
+                UpdateCounters(jobs.Concat(subjobs).ToList());
             }
             catch (Exception ex)
             {
@@ -289,6 +292,40 @@ namespace ExMixedFolders
             {
                 Interlocked.Exchange(ref timerBusy, 0);
             }
+        }
+
+        /// <summary>The service's performance counters (Monitoring/SyncPerformanceCounters.cs, one instance a service).</summary>
+        private void CreateCounters()
+        {
+            try
+            {
+                counters = new Monitoring.SyncPerformanceCounters(ServiceName);
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(ServiceName, "Performance counters not available: " + ex.Message, Logger.loglevel.debug);
+            }
+        }
+
+        /// <summary>Each tick sets the counters from the jobs: pairs, waiting and running ones, items and changes.</summary>
+        private void UpdateCounters(List<MixJob> jobs)
+        {
+            Monitoring.SyncPerformanceCounters c = counters;
+            if (c == null)
+                return;
+            int running;
+            lock (CjEXMMkYHX)
+            {
+                running = LRdXi9NCV7.Count;
+            }
+            c.Activity = running;
+            c.FolderPairs = jobs.Count;
+            c.FolderPairsWaitingToSync = Math.Max(0, jobs.Count(j => !IsPaused(j)) - running);
+            c.MaxDegreeOfParallelism = MaxDegreeOfParallelism;
+            c.Items1 = jobs.Sum(j => (long)j.ItemCount1);
+            c.Items2 = jobs.Sum(j => (long)j.ItemCount2);
+            c.Serverchanges1 = jobs.Sum(j => (long)j.Serverchanges1);
+            c.Serverchanges2 = jobs.Sum(j => (long)j.Serverchanges2);
         }
 
         private void StartAllAllowedJobs(MixJob job)
