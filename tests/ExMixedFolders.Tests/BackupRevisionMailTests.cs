@@ -230,7 +230,7 @@ namespace ExMixedFolders.Tests
             try
             {
                 StartService();
-                Until(() => Log.Contains("Revision: "));
+                Until(() => Log.Contains(" entries in ")); // the revision's closing line
             }
             finally
             {
