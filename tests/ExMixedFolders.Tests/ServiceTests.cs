@@ -137,6 +137,25 @@ namespace ExMixedFolders.Tests
         }
 
         [Fact]
+        public void StartRotatesALargeServiceLogAndCleansOldLogFiles()
+        {
+            File.WriteAllText(Path.Combine(Data, "service.log"), new string('x', 10 * 1024 * 1024 + 1));
+            string old = Path.Combine(Data, "job.old.txt"), recent = Path.Combine(Data, "job.txt");
+            File.WriteAllText(old, "old");
+            File.WriteAllText(recent, "recent");
+            File.SetLastWriteTime(old, DateTime.Now.AddDays(-31));
+            // the size is checked once in ten minutes of a process: as in a process that starts now
+            typeof(ExMixedFolders.Logging.Logger).GetField("lastcleanlog", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, int.MinValue);
+            Start();
+
+            Assert.True(WaitFor(() => Log(Data, "service.log").Contains("Service started")));
+            Assert.Equal(10 * 1024 * 1024 + 1, new FileInfo(Path.Combine(Data, "service.old.log")).Length);
+            Assert.True(new FileInfo(Path.Combine(Data, "service.log")).Length < 1024 * 1024);
+            Assert.False(File.Exists(old));
+            Assert.True(File.Exists(recent));
+        }
+
+        [Fact]
         public void MainRefusesWithoutALicence()
         {
             ExMixedFoldersService.ServiceExMixedFolders = null;
