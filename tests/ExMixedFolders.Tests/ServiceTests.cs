@@ -106,6 +106,22 @@ namespace ExMixedFolders.Tests
         }
 
         [Fact]
+        public void AJobToLoadIsImportedAsAJobFileWithItsFoldersAndLoaded()
+        {
+            var job = new MixJob { Servicename1 = "Alice", Servicename2 = "Bob", Mailbox1 = "alice@example.com", Mailbox2 = "bob@example.com", FolderPath1 = "Shared", FolderPath2 = "Shared" };
+            using (var writer = new StreamWriter(Path.Combine(Data, "Imported.jobtoload")))
+                new XmlSerializer(typeof(MixJob)).Serialize(writer, job);
+            Start();
+
+            Assert.True(WaitFor(() => Log(Data, "service.log").Contains("Imported: Job loaded from Imported.job.settings.conf")), Log(Data, "service.log"));
+            Assert.False(File.Exists(Path.Combine(Data, "Imported.jobtoload")));
+            MixJob imported;
+            using (var reader = new StreamReader(Path.Combine(Data, "Imported.job.settings.conf")))
+                imported = (MixJob)new XmlSerializer(typeof(MixJob)).Deserialize(reader);
+            Assert.False(string.IsNullOrEmpty(imported.FolderUniqueId1) || string.IsNullOrEmpty(imported.FolderUniqueId2));
+        }
+
+        [Fact]
         public void UnreadableJobFileAndAccountThatCantConnectAreLoggedAndSkipped()
         {
             File.WriteAllText(Path.Combine(Data, "Broken.job.settings.conf"), "<MixJob><Direction>two</Direction>");

@@ -56,7 +56,7 @@ namespace ExMixedFolders
                         if ((!string.IsNullOrEmpty(job.FolderUniqueId1) || !isMix) &&
                             !string.IsNullOrEmpty(job.FolderUniqueId2))
                         {
-                            using (TextWriter textWriter = TextWriter.Synchronized(new StreamWriter(file.Replace(".jobtoload", ".mix"))))
+                            using (TextWriter textWriter = TextWriter.Synchronized(new StreamWriter(file.Replace(".jobtoload", ".job.settings.conf"))))
                             {
                                 job.IsDirty = false;
                                 job.ClearSyncData();
