@@ -265,5 +265,27 @@ namespace ExMixedFolders.Tests
             service.RunJob(jobs[2]);
             Assert.Empty(Items(bob, wait2));
         }
+
+        [Fact]
+        public void ItemsFoundByTheirSearchKeyAreLinkedOnceAndTheSourceIsLeftAlone()
+        {
+            Start();
+            Folder f1 = NewFolder(alice, "Twins"), f2 = NewFolder(bob, "Twins");
+            byte[] key = Guid.NewGuid().ToByteArray();
+            foreach (var side in new[] { Tuple.Create(alice, f1), Tuple.Create(bob, f2) })
+            {
+                var twin = new Contact(side.Item1) { GivenName = "Twin", Surname = "Smith", FileAs = "Smith, Twin" };
+                twin.SetExtendedProperty(new ExtendedPropertyDefinition(0x300B, MapiPropertyType.Binary), key);
+                twin.Save(side.Item2.Id);
+            }
+            WriteJob("Twins", f1, f2, MixJob.SyncDirection.LeftToRight);
+            MixJob job = Load("Twins")[0];
+
+            ItemId id = Rename((Contact)Items(alice, f1).Single(), "Twin+").Id;
+            Run(job);
+            Assert.Equal(new[] { "Twin+" }, Names(bob, f2));
+            // the job (one way) does not write to the source again after it linked it
+            Assert.Equal(id.ChangeKey, Item.Bind(alice, id, PropertySet.IdOnly).Id.ChangeKey);
+        }
     }
 }

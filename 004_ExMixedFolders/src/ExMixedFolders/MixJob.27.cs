@@ -188,6 +188,7 @@ namespace ExMixedFolders
           {
             linkId = Guid.NewGuid().ToString("D");
             folderItemLink1 = BytesFriedmanHash(linkId);
+            linkId = Convert.ToBase64String(folderItemLink1);
             savedItem.SetExtendedProperty(ExMixedFoldersLinkId, folderItemLink1);
             UpdateItem(savedItem);
             linked = true;
