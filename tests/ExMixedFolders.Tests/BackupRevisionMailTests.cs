@@ -125,6 +125,7 @@ namespace ExMixedFolders.Tests
             backup.JobType = MixJob.SyncType.BACKUP;
             backup.AfterBackupCMD = "/bin/cp";
             backup.AfterBackupArgs = "%FILE% " + Work + "/copied.sqlite";
+            backup.Backup_directory = Work; // as the window's folder dialog gives it, without a closing separator
             Write("backup1.job.settings.conf", backup);
             StartService();
             Until(() => File.Exists(Work + "/copied.sqlite"));
@@ -149,6 +150,7 @@ namespace ExMixedFolders.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, ((FileAttachment)restored.Attachments.Single()).Content);
             Assert.Equal("Carl", Contact.Bind(bob, items.Single(i => i.Subject == "Carl Contact").Id).GivenName);
             Assert.Equal("Mail", Items(bob, Child(bob, team.Id, "Sub").Id).Single().Subject);
+            Assert.Contains("Item:Meeting to Folder:Team ", Log);
             Until(() => File.ReadAllText(Path.Combine(Data, "recover1.job.settings.conf")).Contains("<Paused>true</Paused>"));
             Assert.Contains("<Paused>true</Paused>", File.ReadAllText(Path.Combine(Data, "recover1.job.settings.conf")));
         }
@@ -207,13 +209,14 @@ namespace ExMixedFolders.Tests
             ExchangeService alice = Mailbox("alice@example.com"), bob = Mailbox("bob@example.com");
             Folder left = NewFolder(alice, new FolderId(WellKnownFolderName.MsgFolderRoot), "Left");
             Folder right = NewFolder(bob, new FolderId(WellKnownFolderName.MsgFolderRoot), "Right");
-            ItemId older = null;
-            foreach (string subject in new[] { "Dup", "Dup", "Solo" })
+            var kept = new System.Collections.Generic.List<string>();
+            // two "Dup" contacts of one address (the newer goes) and two of other addresses (not duplicates: they stay)
+            foreach (string mail in new[] { "dup", "dup", "solo", "c", "d" })
             {
-                Contact contact = new Contact(alice) { Subject = subject, GivenName = subject };
-                contact.EmailAddresses[EmailAddressKey.EmailAddress1] = new EmailAddress(subject + "@example.com");
+                Contact contact = new Contact(alice) { Subject = mail == "solo" ? "Solo" : "Dup", GivenName = mail };
+                contact.EmailAddresses[EmailAddressKey.EmailAddress1] = new EmailAddress(mail + "@example.com");
                 contact.Save(left.Id);
-                older = older ?? contact.Id;
+                if (kept.Count == 0 || mail.Length == 1) kept.Add(contact.Id.UniqueId);
                 Thread.Sleep(1100);
             }
             new Contact(bob) { Subject = "Other", GivenName = "Other" }.Save(right.Id);
@@ -241,9 +244,9 @@ namespace ExMixedFolders.Tests
             using (var db = new System.Data.SQLite.SQLiteConnection("Data Source=" + Work + "/" + Tenant + "/rev.db"))
             {
                 db.Open();
-                Assert.Equal(4L, new System.Data.SQLite.SQLiteCommand("select count(distinct ItemId1) from clockworkV2 where ItemId1 <> ''", db).ExecuteScalar());
+                Assert.Equal(6L, new System.Data.SQLite.SQLiteCommand("select count(distinct ItemId1) from clockworkV2 where ItemId1 <> ''", db).ExecuteScalar());
             }
-            Assert.Equal(new[] { older.UniqueId }, Items(alice, left.Id).Where(i => i.Subject == "Dup").Select(i => i.Id.UniqueId));
+            Assert.Equal(kept.OrderBy(x => x), Items(alice, left.Id).Where(i => i.Subject == "Dup").Select(i => i.Id.UniqueId).OrderBy(x => x));
             Assert.Single(Items(alice, left.Id), i => i.Subject == "Solo");
         }
 

@@ -45,7 +45,7 @@ namespace ExMixedFolders
                     if (null != content)
                     {
                         Helper.EWSProxy.UploadItem(destinationFolder.Service, currentFolder.Id, EWS_Proxy.CreateActionType.CreateNew, "", content);
-                        Logging.Logger.Log("Restore of", string.Format("Item:{0} to Folder:{1}  has been succeded!", currentFolder.DisplayName, recoverData.Subject), Logging.Logger.loglevel.info);
+                        Logging.Logger.Log("Restore of", string.Format("Item:{0} to Folder:{1}  has been succeded!", recoverData.Subject, currentFolder.DisplayName), Logging.Logger.loglevel.info);
                     }
                     else
                     {

@@ -109,8 +109,9 @@ namespace ExMixedFolders
                 FolderBackup mixfolderBackup =
                     new FolderBackup(mixfolder);
 
+                // the window's folder dialog writes the directory without a closing separator; Backup appends the file name
                 mixfolderBackup.Backup(logname, SMixJobID,
-                    Backup_directory, AfterBackupCMD, AfterBackupArgs, SyncSubfolders);
+                    Backup_directory.TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar, AfterBackupCMD, AfterBackupArgs, SyncSubfolders);
             }
 
             WriteLog((string) Strings.Get(33380), Logger.loglevel.info);

@@ -224,7 +224,7 @@ namespace ExMixedFolders.FolderStructure
             {
                 try
                 {
-                    Contact l_s = ExMixedFoldersService.ContactItemBind(contact.Service, new ItemId(sortedEntriesOfCache[0]),
+                    Contact l_s = ExMixedFoldersService.ContactItemBind(contact.Service, new ItemId(sortedEntriesOfCache[count]),
                         new PropertySet(BasePropertySet.IdOnly, ContactSchema.EmailAddress2,
                         ContactSchema.EmailAddress1, ItemSchema.LastModifiedTime), "");
                     EmailAddress r1 = null, r2 = null;
@@ -236,13 +236,13 @@ namespace ExMixedFolders.FolderStructure
                         || (r2 == null) != (l2 == null);
                     if (diff)
                     {
-                        sortedEntriesOfCache.RemoveAt(0);
+                        sortedEntriesOfCache.RemoveAt(count);
                         count--;
                     }
                 }
                 catch (Exception)
                 {
-                    sortedEntriesOfCache.RemoveAt(0);
+                    sortedEntriesOfCache.RemoveAt(count);
                     count--;
                 }
             }
@@ -294,18 +294,18 @@ namespace ExMixedFolders.FolderStructure
             {
                 try
                 {
-                    Appointment firstItemInCache = ExMixedFoldersService.AppointmntItemBind(source.Service, new ItemId(sortedEntriesOfCache[0]),
+                    Appointment firstItemInCache = ExMixedFoldersService.AppointmntItemBind(source.Service, new ItemId(sortedEntriesOfCache[count]),
                          new PropertySet(BasePropertySet.IdOnly, AppointmentSchema.Start, AppointmentSchema.End, ItemSchema.LastModifiedTime), "");
                     bool newAppointment = (firstItemInCache.Start != source.Start || firstItemInCache.End != source.End);
                     if (newAppointment)
                     {
-                        sortedEntriesOfCache.RemoveAt(0);
+                        sortedEntriesOfCache.RemoveAt(count);
                         count--;
                     }
                 }
                 catch
                 {
-                    sortedEntriesOfCache.RemoveAt(0);
+                    sortedEntriesOfCache.RemoveAt(count);
                     count--;
                 }
             }
