@@ -866,7 +866,7 @@ namespace ExMixedFoldersConfig
                 bool removeFile = false;
                 foreach (IMixJobView item in MainWindow.mainView.Syncjobs)
                 {
-                    if (serviceid + ".job.settings.conf" == item.SMixJobID)
+                    if (serviceid == item.SMixJobID + ".job.settings.conf")
                     {
                         removeFile = true;
                         break;
