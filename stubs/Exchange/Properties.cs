@@ -457,8 +457,8 @@ namespace Microsoft.Exchange.WebServices.Data
             internal set { item = value; }
         }
         internal void Flush() { if (item != null) Record = item.ToRecord(true); }
-        public void Load(params PropertyDefinitionBase[] additionalProperties) { Load(); item = null; }
-        public void Load(IEnumerable<PropertyDefinitionBase> additionalProperties) { Load(); item = null; }
+        public void Load(params PropertyDefinitionBase[] additionalProperties) { base.Load(); item = null; }
+        public void Load(IEnumerable<PropertyDefinitionBase> additionalProperties) { base.Load(); item = null; }
     }
 
     public sealed class ItemAttachment<TItem> : ItemAttachment where TItem : Item
