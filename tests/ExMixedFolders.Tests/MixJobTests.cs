@@ -78,14 +78,14 @@ namespace ExMixedFolders.Tests
             return contact;
         }
 
-        static MixJob WriteJob(string id, Folder folder1, Folder folder2, MixJob.SyncDirection direction, bool subfolders = false, bool paused = false)
+        static MixJob WriteJob(string id, Folder folder1, Folder folder2, MixJob.SyncDirection direction, bool subfolders = false, bool paused = false, bool public2 = false)
         {
             var job = new MixJob
             {
                 SMixJobID = id, JobType = MixJob.SyncType.MIX, Servicename1 = "alice@example.com", Servicename2 = "bob@example.com",
                 Mailbox1 = "alice@example.com", Mailbox2 = "bob@example.com", FolderPath1 = "alice/" + id,
                 FolderPath2 = "bob/" + id, FolderUniqueId1 = folder1.Id.UniqueId, FolderUniqueId2 = folder2.Id.UniqueId,
-                Folder1_valid = true, Folder2_valid = true, Direction = (int)direction, SyncSubfolders = subfolders, Paused = paused
+                Folder1_valid = true, Folder2_valid = true, Direction = (int)direction, SyncSubfolders = subfolders, Paused = paused, Is2PublicFolder = public2
             };
             using (var writer = new StreamWriter(Path.Combine(Data, id + ".job.settings.conf")))
                 new XmlSerializer(typeof(MixJob)).Serialize(writer, job);
@@ -286,6 +286,25 @@ namespace ExMixedFolders.Tests
             Assert.Equal(new[] { "Twin+" }, Names(bob, f2));
             // the job (one way) does not write to the source again after it linked it
             Assert.Equal(id.ChangeKey, Item.Bind(alice, id, PropertySet.IdOnly).Id.ChangeKey);
+        }
+
+        [Fact]
+        public void AContactIsCopiedWithItsNamesIntoAPublicFolder()
+        {
+            Start();
+            Folder f1 = NewFolder(alice, "ToPublic"), f2 = NewFolder(bob, "ToPublic", new FolderId(WellKnownFolderName.PublicFoldersRoot));
+            NewContact(alice, f1.Id, "Ann");
+            var mail = new EmailMessage(alice) { Subject = "Card" };
+            ItemAttachment<Contact> card = mail.Attachments.AddItemAttachment<Contact>();
+            card.Name = "Bob";
+            card.Item.GivenName = "Bob";
+            mail.Save(f1.Id);
+            WriteJob("ToPublic", f1, f2, MixJob.SyncDirection.LeftToRight, public2: true);
+            Load("ToPublic");
+            Assert.Equal(new[] { "Ann" }, Names(bob, f2));
+            var copy = (ItemAttachment)Items(bob, f2).OfType<EmailMessage>().Single().Attachments.Single();
+            copy.Load();
+            Assert.Equal("Bob", ((Contact)copy.Item).GivenName);
         }
     }
 }

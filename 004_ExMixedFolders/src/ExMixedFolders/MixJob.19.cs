@@ -245,7 +245,7 @@ namespace ExMixedFolders
 								contactPropertySet.Remove(ItemSchema.TextBody);
 							}
 							LoadItemAttachment(srcAttTyped, contactPropertySet);
-							Merge_Contact((Contact)srcAttTyped.Item, tempAttachmentContact.Item, fixPidTagFlags);
+							Merge_Contact((Contact)srcAttTyped.Item, tempAttachmentContact.Item, false);
 							CopyExtendedProperties(srcAttTyped.Item, tempAttachmentContact.Item, fixPidTagFlags);
 							tempAttachmentContact.ContentId = srcAttTyped.ContentId;
 							tempAttachmentContact.ContentLocation = srcAttTyped.ContentLocation;

@@ -648,7 +648,7 @@ namespace ExMixedFolders
                                 mixedContact = new Contact(service2);
                                 Log("EntourageCopyContactProps", Logger.loglevel.debug);
                                 CopyExtendedProperties(thisContact, mixedContact, mixedIsPublic);
-                                Merge_Contact(thisContact, mixedContact, mixedIsPublic);
+                                Merge_Contact(thisContact, mixedContact, false);
                                 SetLinkIDBytes(mixedFolderId, mixedContact, 0);
                                 oldAppByForwarding = true;
                             }
@@ -658,7 +658,7 @@ namespace ExMixedFolders
 
                                 mixedContact = ExMixedFoldersService.ContactItemBind(service2, new ItemId(LinkId), pss.lPropertyNames1, "");
                                 CopyExtendedProperties(thisContact, mixedContact, mixedIsPublic);
-                                Merge_Contact(thisContact, mixedContact, mixedIsPublic);
+                                Merge_Contact(thisContact, mixedContact, false);
                                 try
                                 {
                                     UpdateItem(mixedContact);
