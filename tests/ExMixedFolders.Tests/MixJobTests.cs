@@ -84,8 +84,8 @@ namespace ExMixedFolders.Tests
             {
                 SMixJobID = id, JobType = MixJob.SyncType.MIX, Servicename1 = "alice@example.com", Servicename2 = "bob@example.com",
                 Mailbox1 = "alice@example.com", Mailbox2 = "bob@example.com", FolderPath1 = "alice/" + id,
-                FolderPath2 = "bob/" + id, FolderUniqueId1 = folder1.Id.UniqueId, FolderUniqueId2 = folder2.Id.UniqueId,
-                Folder1_valid = true, Folder2_valid = true, Direction = (int)direction, SyncSubfolders = subfolders, Paused = paused, Is2PublicFolder = public2
+                FolderPath2 = (public2 ? "Public/" : "bob/") + id, FolderUniqueId1 = folder1.Id.UniqueId, FolderUniqueId2 = folder2.Id.UniqueId,
+                Folder1_valid = true, Folder2_valid = true, Direction = (int)direction, SyncSubfolders = subfolders, Paused = paused
             };
             using (var writer = new StreamWriter(Path.Combine(Data, id + ".job.settings.conf")))
                 new XmlSerializer(typeof(MixJob)).Serialize(writer, job);

@@ -193,7 +193,15 @@ namespace ExMixedFolders
             SetImpersonation(service2, ImpersonationUser2);
             A4ISWVvBi5 = ToFolderId(FolderUniqueId1, Mailbox1);
             kAcSE64vPC = ToFolderId(FolderUniqueId2, Mailbox2);
+            stAtVOgirs |= IsPublicFolderPath(FolderPath1, FolderUniqueId1);
+            NMrtvLguxL |= IsPublicFolderPath(FolderPath2, FolderUniqueId2);
             return true;
+        }
+
+        // a public folder: the window's folder browser writes its path under "Public" (IPM_SUBTREE), the root as its number
+        private static bool IsPublicFolderPath(string path, string id)
+        {
+            return id == ((int)WellKnownFolderName.PublicFoldersRoot).ToString() || path == "Public" || (path != null && path.StartsWith("Public/"));
         }
 
         private static void SetImpersonation(ExchangeServiceAcc account, string user)
