@@ -17,7 +17,7 @@ namespace ExMixedFoldersConfig
             Run(progresstitle, () =>
             {
                 Folder folder = Folder.Bind(service, new FolderId(folderid));
-                new FolderBackup(folder).Backup(((App)Application.Current).Mandant, folder.DisplayName, Dir(path), null, null, true);
+                new FolderBackup(folder).Backup(((App)Application.Current).Mandant, folder.DisplayName, path, null, null, true);
             });
         }
 

@@ -33,6 +33,8 @@ namespace ExMixedFolders
         public bool Backup(string mandant, string name, string backupPath, string postCommand, string postArguments, bool subfolders)
         {
             bool result = false;
+            // the file names are appended to the directory, which the window's folder dialog writes without a closing separator
+            backupPath = backupPath.TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
             try
             {
                 backupDb = new BackupDB(mandant, name, backupPath, true);

@@ -109,9 +109,8 @@ namespace ExMixedFolders
                 FolderBackup mixfolderBackup =
                     new FolderBackup(mixfolder);
 
-                // the window's folder dialog writes the directory without a closing separator; Backup appends the file name
                 mixfolderBackup.Backup(logname, SMixJobID,
-                    Backup_directory.TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar, AfterBackupCMD, AfterBackupArgs, SyncSubfolders);
+                    Backup_directory, AfterBackupCMD, AfterBackupArgs, SyncSubfolders);
             }
 
             WriteLog((string) Strings.Get(33380), Logger.loglevel.info);
