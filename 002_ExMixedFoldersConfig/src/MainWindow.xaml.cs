@@ -767,6 +767,28 @@ namespace ExMixedFoldersConfig
         }
 
         /// <summary>
+        /// Extras, Stop service: stops the tenant's service as Save stops it
+        /// </summary>
+        private void mnuStopService_Click(object sender, RoutedEventArgs e)
+        {
+            string nameofservice = "ExMixedFolders";
+            if (((App)Application.Current).Mandant != null && ((App)Application.Current).Mandant != "ExMixedFolders")
+                nameofservice = ((App)Application.Current).Mandant;
+            var servicecontroller = new System.ServiceProcess.ServiceController(nameofservice);
+            try
+            {
+                servicecontroller.Stop();
+                servicecontroller.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Stopped, TimeSpan.FromMilliseconds(20000));
+                mnuStopService.IsEnabled = false;
+            }
+            catch (System.Exception ex)
+            {
+                ErrorMessage em = new ErrorMessage("Kein Zugriff auf den Service, (keine Administrationsrechte) \r\n" + ex.Message);
+                em.ShowDialog();
+            }
+        }
+
+        /// <summary>
         /// Save the current configuration and if user wants to keep this configuration open
         /// </summary>
         /// <param name="sender">has to be optional</param>

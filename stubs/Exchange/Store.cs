@@ -677,7 +677,7 @@ namespace Microsoft.Exchange.WebServices.StandIn
             void Put(string name, object v) { props[name] = v; if (!defs.ContainsKey(name)) defs[name] = ServiceObjectSchema.Find(name); }
             object Value(string name)
             {
-                if (name == "ParentFolderId") return rec.ParentId == null ? null : new FolderId(rec.ParentId);
+                if (name == "ParentFolderId") return new FolderId(rec.ParentId ?? rec.Id);   // a root folder is its own parent, as in Exchange
                 if (name == "TextBody") return rec.Props.TryGetValue("Body", out var b) && b is MessageBody mb ? new MessageBody(BodyType.Text, mb.BodyType == BodyType.HTML ? System.Text.RegularExpressions.Regex.Replace(mb.Text ?? "", "<[^>]*>", "") : mb.Text) : null;
                 return rec.Props.TryGetValue(name, out var v) ? Store.Local(StoreCodec.Copy(v)) : null;
             }

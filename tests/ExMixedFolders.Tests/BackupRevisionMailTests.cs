@@ -95,10 +95,10 @@ namespace ExMixedFolders.Tests
 
         static Item[] Items(ExchangeService s, FolderId folder) => s.FindItems(folder, new ItemView(100)).Items.ToArray();
 
+        // as the window's add handler writes a backup or recover job: its one connection is Servicename1
         static MixJob Job(string id, string mailbox, Folder folder) => new MixJob
         {
-            SMixJobID = id, Servicename1 = mailbox, Servicename2 = mailbox, Mailbox1 = mailbox, Mailbox2 = mailbox,
-            FolderUniqueId1 = folder.Id.UniqueId, FolderUniqueId2 = folder.Id.UniqueId, SyncSubfolders = true, BackupInterval = 1,
+            SMixJobID = id, Servicename1 = mailbox, Mailbox1 = mailbox, FolderUniqueId1 = folder.Id.UniqueId, SyncSubfolders = true, BackupInterval = 1,
             BackupStartDate = DateTime.Now.AddDays(-1), Backup_directory = Work + "/"
         };
 
@@ -153,6 +153,18 @@ namespace ExMixedFolders.Tests
             Assert.Contains("Item:Meeting to Folder:Team ", Log);
             Until(() => File.ReadAllText(Path.Combine(Data, "recover1.job.settings.conf")).Contains("<Paused>true</Paused>"));
             Assert.Contains("<Paused>true</Paused>", File.ReadAllText(Path.Combine(Data, "recover1.job.settings.conf")));
+
+            // into the mailbox root, as the window offers it (MsgFolderRoot's number): the path goes on below the root
+            StopService();
+            File.Delete(Path.Combine(Data, "recover1.job.settings.conf"));
+            recover.SMixJobID = "recover2";
+            recover.FolderUniqueId1 = ((int)WellKnownFolderName.MsgFolderRoot).ToString();
+            Write("recover2.job.settings.conf", recover);
+            StartService();
+            Until(() => File.ReadAllText(Path.Combine(Data, "recover2.job.settings.conf")).Contains("<Paused>true</Paused>"));
+            Folder intoRoot = Child(bob, new FolderId(WellKnownFolderName.MsgFolderRoot), "Team");
+            Assert.Equal(new[] { "Carl Contact", "Meeting" }, Items(bob, intoRoot.Id).Select(i => i.Subject).OrderBy(x => x));
+            Assert.Equal("Mail", Items(bob, Child(bob, intoRoot.Id, "Sub").Id).Single().Subject);
         }
 
         [Fact]
@@ -270,6 +282,11 @@ namespace ExMixedFolders.Tests
             Assert.Equal("service.log", mail.Attachments.Single().Name);
             Assert.False(File.Exists(Path.Combine(Data, "errors.log")));
             Assert.True(File.Exists(Path.Combine(Data, "errors.temp")));
+
+            // the next mail holds only the errors since, and errors.log is cleared again
+            File.WriteAllText(Path.Combine(Data, "errors.log"), "third error\n");
+            Assert.Single(MailErrors(), m => m.Body.Text == "third error\n");
+            Assert.False(File.Exists(Path.Combine(Data, "errors.log")));
         }
 
         [Fact]

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using ExMixedFoldersConfig;
 using ExMixedFoldersConfig.Excel;
+using Microsoft.Exchange.WebServices.Data;
 using Xunit;
 
 namespace ExMixedFolders.Tests
@@ -45,6 +47,29 @@ namespace ExMixedFolders.Tests
             Assert.True(backup.IsBackup);
             Assert.Equal("/backups/", backup.Backup_directory);
             Assert.Equal(3, backup.BackupInterval);
+        }
+
+        [Fact]
+        public void TheFolderBrowsersPathOfAFolderTwoLevelsDownNamesEveryParent()
+        {
+            string store = Path.Combine(Path.GetTempPath(), "ExMixedFolders.Tests002.store" + System.Diagnostics.Process.GetCurrentProcess().Id);
+            Directory.CreateDirectory(Path.Combine(store, "alice@example.com"));
+            System.Environment.SetEnvironmentVariable("EXCHANGE_STANDIN_DIR", store);
+            try
+            {
+                var service = new ExchangeService(ExchangeVersion.Exchange2013) { Url = new System.Uri("http://localhost/EWS/Exchange.asmx"), Credentials = new WebCredentials("alice@example.com", "secret") };
+                var team = new Folder(service) { DisplayName = "Team" };
+                team.Save(WellKnownFolderName.MsgFolderRoot);
+                var sub = new Folder(service) { DisplayName = "Sub" };
+                sub.Save(team.Id);
+
+                var chosen = new ExchangeFolder(service, sub.Id, "", new string[0], "alice@example.com");
+                Assert.Equal("Root/Top of Information Store/Team/Sub/", chosen.FolderPath);
+            }
+            finally
+            {
+                Directory.Delete(store, true);
+            }
         }
 
         [Fact]

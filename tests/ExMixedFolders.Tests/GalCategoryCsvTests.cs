@@ -115,12 +115,14 @@ namespace ExMixedFolders.Tests
             group.Members.Add(new GroupMember("dennis@" + Domain));
             group.Members.Add(new GroupMember("debora@" + Domain));
             group.Save(WellKnownFolderName.Contacts);
-            Job("gal1", j => { j.IsGAL = true; j.JobType = MixJob.SyncType.GAL; j.Servicename1 = j.Servicename2 = "gal"; j.FolderUniqueId2 = ((int)WellKnownFolderName.Contacts).ToString(); j.CopyEmailAddress = true; });
+            // as the window's add handler writes a GAL job: its one connection is Servicename2; default address options
+            Job("gal1", j => { j.IsGAL = true; j.Direction = (int)MixJob.SyncDirection.TwoWays; j.Servicename2 = "gal"; j.FolderUniqueId2 = ((int)WellKnownFolderName.Contacts).ToString(); });
 
             MixJob job = Start("gal1");
 
             List<Item> items = Items(target, WellKnownFolderName.Contacts);
             Assert.Equal(new[] { "Debora Lang", "Dennis Berg" }, items.OfType<Contact>().Select(c => c.DisplayName).OrderBy(n => n));
+            Assert.Equal(new[] { "debora@" + Domain, "dennis@" + Domain }, items.OfType<Contact>().Select(c => c.EmailAddresses[EmailAddressKey.EmailAddress1].Address).OrderBy(a => a));
             ContactGroup made = ContactGroup.Bind(target, items.OfType<ContactGroup>().Single().Id, new PropertySet(ContactGroupSchema.DisplayName, ContactGroupSchema.Members));
             Assert.Equal("Dev Team", made.DisplayName);
             Assert.Equal(new[] { "debora@" + Domain, "dennis@" + Domain }, made.Members.Select(m => m.AddressInformation.Address).OrderBy(a => a));
@@ -211,9 +213,9 @@ namespace ExMixedFolders.Tests
             kept.Save(WellKnownFolderName.Calendar);
             Job("missing", j => { j.JobType = MixJob.SyncType.CSV; j.Servicename1 = j.Servicename2 = "csv"; j.DefaultItemType = "IPF.Appointment"; j.ImportFile = Path.Combine(store, "none.csv"); j.CSVDeleteItems = true; j.FolderUniqueId2 = calendar; });
             Job("malformed", j => { j.JobType = MixJob.SyncType.CSV; j.Servicename1 = j.Servicename2 = "csv"; j.DefaultItemType = "IPF.Appointment"; j.ImportFile = malformed; j.CSVDeleteItems = true; j.FolderUniqueId2 = calendar; });
-            Job("emptygal", j => { j.IsGAL = true; j.JobType = MixJob.SyncType.GAL; j.Servicename1 = j.Servicename2 = "gal"; j.FolderUniqueId2 = ((int)WellKnownFolderName.Contacts).ToString(); });
+            Job("emptygal", j => { j.IsGAL = true; j.Servicename2 = "gal"; j.FolderUniqueId2 = ((int)WellKnownFolderName.Contacts).ToString(); });
 
-            service.RunJob(Start("missing"));   // the loop starts two jobs at a time
+            Start("missing");
 
             string log = ServiceLog();
             Assert.Contains("INFO", log.Split('\n').Single(l => l.Contains("missing: Exception in Import CSV")));

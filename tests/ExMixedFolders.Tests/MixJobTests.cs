@@ -289,6 +289,53 @@ namespace ExMixedFolders.Tests
         }
 
         [Fact]
+        public void EveryDueJobOfATickRunsThoughThereAreMoreJobsThanParallelSlots()
+        {
+            // the shipped settings run two jobs at a time; the timer's first tick hands on all three
+            Folder[] folders = new[] { "First", "Second", "Third" }.Select(name => NewFolder(alice, name)).ToArray();
+            Folder[] copies = new[] { "First", "Second", "Third" }.Select(name => NewFolder(bob, name)).ToArray();
+            for (int i = 0; i < 3; i++)
+            {
+                NewContact(alice, folders[i].Id, folders[i].DisplayName);
+                WriteJob(folders[i].DisplayName, folders[i], copies[i], MixJob.SyncDirection.LeftToRight);
+            }
+            Start();
+            for (int i = 0; i < 3; i++)
+                Assert.True(WaitFor(() => Names(bob, copies[i]).Length == 1), folders[i].DisplayName + " never ran");
+        }
+
+        [Fact]
+        public void ARestartedServiceGoesOnFromTheSyncStateTheJobKeptInItsFile()
+        {
+            Start();
+            Folder f1 = NewFolder(alice, "Kept"), f2 = NewFolder(bob, "Kept");
+            NewContact(alice, f1.Id, "Ann");
+            WriteJob("Kept", f1, f2, MixJob.SyncDirection.LeftToRight);
+            MixJob kept = Load("Kept")[0];
+            service.ReloadJobs();   // the service's own write of the job file is no change to reload
+            Assert.Same(kept, service.mixJobs.Single(j => j.SMixJobID == "Kept"));
+            Rename(Items(bob, f2).OfType<Contact>().Single(), "Edited in folder 2");
+            service.Stop();
+            Thread.Sleep(1500);
+
+            var again = new TestService();
+            DateTime restarted = DateTime.Now;
+            again.Start();
+            try
+            {
+                MixJob job = again.mixJobs.Single(j => j.SMixJobID == "Kept");
+                Assert.True(WaitFor(() => job.LastSyncTime > restarted));
+                System.Console.WriteLine("FILE: " + File.ReadAllText(Path.Combine(Data, "Kept.job.settings.conf")));
+                foreach (var f in Directory.GetFiles(Data, "*.log")) System.Console.WriteLine("LOG " + f + ": " + File.ReadAllText(f));
+                Assert.Equal(new[] { "Edited in folder 2" }, Names(bob, f2));
+            }
+            finally
+            {
+                again.Stop();
+            }
+        }
+
+        [Fact]
         public void AContactIsCopiedWithItsNamesIntoAPublicFolder()
         {
             Start();

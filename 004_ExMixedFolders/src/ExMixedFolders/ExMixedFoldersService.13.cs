@@ -38,9 +38,14 @@ namespace ExMixedFolders
             ExchangeServiceAcc sourceAccount = FKeXGcvVEw(GetServicename1(work));
             ExchangeServiceAcc targetAccount = FKeXGcvVEw(GetServicename2(work));
 
-            if (GetJobType(work) == MixJob.SyncType.CSV)
+            if (GetJobType(work) == MixJob.SyncType.CSV || work.IsGAL)
             {
                 sourceAccount = FKeXGcvVEw(GetServicename2(work));
+            }
+
+            if (IsBackupJob(work) || IsRecoverJob(work))
+            {
+                targetAccount = sourceAccount;
             }
 
             if (sourceAccount == null)

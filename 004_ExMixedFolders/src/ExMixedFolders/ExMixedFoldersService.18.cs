@@ -85,6 +85,7 @@ namespace ExMixedFolders
                             {
                                 lock(ExMixedFolders.Logging.Logger.logfilelock)
                                 {
+                                    if (File.Exists(tmp_logfile)) File.Delete(tmp_logfile);
                                     File.Move(logfile, tmp_logfile);
                                 }
                             }

@@ -36,8 +36,8 @@ namespace ExMixedFolders
         internal readonly object mixJobsLock = new object();
         internal readonly List<MixJob> subfolderJobs = new List<MixJob>();
         internal readonly object subfolderJobsLock = new object();
-        private readonly Dictionary<string, DateTime> jobFileTimes = new Dictionary<string, DateTime>();
         private readonly List<MixJob> LRdXi9NCV7 = new List<MixJob>();   // the jobs running now
+        private readonly List<MixJob> waitingJobs = new List<MixJob>();   // due jobs that found the parallel slots busy
         private readonly object CjEXMMkYHX = new object();
         private DateTime QR8DN0juSL = DateTime.Now;                      // last change of the parallelism
         private int EsqDHuj78f = -1;                                      // the thread pool's own minimum
@@ -189,7 +189,6 @@ namespace ExMixedFolders
         {
             string datapath = GetDataPath(ServiceName);
             List<MixJob> loaded = new List<MixJob>();
-            HashSet<string> seen = new HashSet<string>();
             List<MixJob> current;
             lock (mixJobsLock)
             {
@@ -197,11 +196,9 @@ namespace ExMixedFolders
             }
             foreach (string file in (string[])GetFiles(datapath, "*.job.settings.conf"))
             {
-                seen.Add(file);
                 DateTime written = File.GetLastWriteTimeUtc(file);
                 MixJob known = current.FirstOrDefault(j => j.filename == file);
-                DateTime knownTime;
-                if (known != null && jobFileTimes.TryGetValue(file, out knownTime) && knownTime == written)
+                if (known != null && known.filetime == written)
                 {
                     loaded.Add(known);
                     continue;
@@ -219,18 +216,15 @@ namespace ExMixedFolders
                     if (string.IsNullOrEmpty(job.SMixJobID))
                         job.SMixJobID = Path.GetFileName(file).Replace(".job.settings.conf", "");
                     job.filename = file;
-                    jobFileTimes[file] = written;
+                    job.filetime = written;
                     loaded.Add(job);
                     Logger.LogInfo(job.SMixJobID, "Job loaded from " + Path.GetFileName(file));
                 }
                 catch (Exception ex)
                 {
-                    jobFileTimes.Remove(file);
                     Logger.LogError("Err1168", string.Format("Bad file format in {0}. Data or file is corrupted :{1}", file, ex.Message));
                 }
             }
-            foreach (string gone in jobFileTimes.Keys.Where(f => !seen.Contains(f)).ToList())
-                jobFileTimes.Remove(gone);
             lock (mixJobsLock)
             {
                 // jobs without a file (the sub-jobs the service made for subfolders) stay
@@ -273,6 +267,10 @@ namespace ExMixedFolders
                 lock (subfolderJobsLock)
                 {
                     subjobs = new List<MixJob>(subfolderJobs);
+                }
+                lock (CjEXMMkYHX)
+                {
+                    waitingJobs.RemoveAll(j => !jobs.Contains(j) && !subjobs.Contains(j));   // reloaded or removed meanwhile
                 }
                 if (CheckDatabaseAsync(jobs).Result)
                     ProcessJobs(subjobs, jobs, ServiceName, false);
@@ -356,13 +354,21 @@ namespace ExMixedFolders
             return "mix";
         }
 
-        /// <summary>Runs the job on the thread pool unless it runs already or the parallel jobs are all busy.</summary>
+        /// <summary>Runs the job on the thread pool unless it runs already; while the parallel jobs are all busy it waits
+        /// for the next free one.</summary>
         internal void StartJob(string kind, MixJob job)
         {
             lock (CjEXMMkYHX)
             {
-                if (LRdXi9NCV7.Contains(job) || LRdXi9NCV7.Count >= Math.Max(1, MaxDegreeOfParallelism))
+                if (LRdXi9NCV7.Contains(job))
                     return;
+                if (LRdXi9NCV7.Count >= Math.Max(1, MaxDegreeOfParallelism))
+                {
+                    if (!waitingJobs.Contains(job))
+                        waitingJobs.Add(job);
+                    return;
+                }
+                waitingJobs.Remove(job);
                 LRdXi9NCV7.Add(job);
             }
             Logger.Log(job.SMixJobID, string.Format("Starting {0} job", kind), Logger.loglevel.debug);
@@ -381,6 +387,8 @@ namespace ExMixedFolders
                     lock (CjEXMMkYHX)
                     {
                         LRdXi9NCV7.Remove(job);
+                        if (waitingJobs.Count > 0 && service_is_running)
+                            StartJob(GetJobKind(waitingJobs[0]), waitingJobs[0]);   // the longest waiting job takes the slot
                     }
                 }
             }, TaskCreationOptions.LongRunning);

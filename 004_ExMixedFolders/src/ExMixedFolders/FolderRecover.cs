@@ -103,6 +103,7 @@ namespace ExMixedFolders
                 if (root.DisplayName == foldername)
                 {
                     foundCount++;
+                    continue;
                 }
 
                 var findPolicy = Helper.RetryFactory.MakeEWSRetryPolicyL3("RecoverFolderStructure");

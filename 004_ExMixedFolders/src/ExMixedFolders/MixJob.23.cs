@@ -106,7 +106,6 @@ namespace ExMixedFolders
                                             {
                                                 if (FixStateCountryOther(targetContact)) bModified = true;
                                             }
-                                            else
                                             if (((EmailAddressDictionary)value).Contains((EmailAddressKey)j))
                                             {
                                                 try    // try this Address

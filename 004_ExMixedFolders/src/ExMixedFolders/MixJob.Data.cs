@@ -113,8 +113,8 @@ namespace ExMixedFolders
         public string Syncdata2 { get { return pkSSYXxLau; } set { pkSSYXxLau = value; } }
         public string Subfoldersyncdata1 { get; set; }
         public string Subfoldersyncdata2 { get; set; }
-        public string S_myOwnChangeKey1 { get { return w3SSSHx8wY; } set { w3SSSHx8wY = value; } }
-        public string S_myOwnChangeKey2 { get { return wTUSNOthTF; } set { wTUSNOthTF = value; } }
+        public string S_myOwnChangeKey1 { get { return w3SSSHx8wY; } set { w3SSSHx8wY = value; WRWStj5oRP = ChangeKeyTable.Read(value); } }
+        public string S_myOwnChangeKey2 { get { return wTUSNOthTF; } set { wTUSNOthTF = value; dH1SRIDtUB = ChangeKeyTable.Read(value); } }
         public DateTime LastSyncTime { get; set; }
 
         // ---- runtime: accounts and connections ----
@@ -173,6 +173,7 @@ namespace ExMixedFolders
         internal bool NeedMoveFoldersToOffline;
         internal string FolderInfoId;
         internal string filename;          // the job file it was loaded from
+        internal DateTime filetime;        // that file's write time when the service last read or wrote it
         internal Dictionary<string, WellKnownFolderName> PAPSngk4VX = new Dictionary<string, WellKnownFolderName>();
 
         /// <summary>

@@ -63,6 +63,22 @@ namespace ExMixedFolders
             table[itemId.UniqueId] = deleted ? DeletedMark : itemId.ChangeKey;
         }
 
+        /// <summary>The table from its text in the job (SerializeChangeKeys: "id=changekey;..."; an id may end in base64's
+        /// '=' padding, a change key does not begin with one).</summary>
+        internal static Hashtable Read(string text)
+        {
+            Hashtable table = new Hashtable();
+            foreach (string entry in (text ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int i = entry.IndexOf('=');
+                while (i >= 0 && i + 1 < entry.Length && entry[i + 1] == '=')
+                    i++;
+                if (i > 0)
+                    table[entry.Substring(0, i)] = entry.Substring(i + 1);
+            }
+            return table;
+        }
+
         /// <summary>True (and forgotten) when the change is one the job made itself.</summary>
         internal static bool IsOwnChange(this Hashtable table, ItemChange change)
         {
@@ -206,8 +222,8 @@ namespace ExMixedFolders
             LastSyncTime = DateTime.Now;
             InSync = !InErrorState && !sBaSZKwyjC && !lQOSfZFE8F;
             CountMessages();
-            if (IsSubfolder)
-                SaveConfig(false); // a sub-job keeps its sync state in the service's database
+            SerializeChangeKeys();
+            SaveConfig(false); // the job keeps its sync state: a main job in its file, a sub-job in the service's database
             ExMixedFoldersService.ServiceExMixedFolders.ReportMixJob(this);
         }
 
@@ -619,6 +635,7 @@ namespace ExMixedFolders
                 {
                     using (StreamWriter writer = new StreamWriter(filename))
                         serializer.Serialize(writer, this);
+                    filetime = File.GetLastWriteTimeUtc(filename);   // the service's own write is no change to reload
                 }
                 return;
             }
