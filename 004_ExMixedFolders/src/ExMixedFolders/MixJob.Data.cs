@@ -249,9 +249,7 @@ namespace ExMixedFolders
         {
             Syncdata1 = Syncdata2 = null;
             Subfoldersyncdata1 = Subfoldersyncdata2 = null;
-            S_myOwnChangeKey1 = S_myOwnChangeKey2 = null;
-            WRWStj5oRP = new Hashtable();
-            dH1SRIDtUB = new Hashtable();
+            S_myOwnChangeKey1 = S_myOwnChangeKey2 = null;   // their setters empty the change key tables
         }
 
         // ---- events raised to the service ----
