@@ -165,6 +165,18 @@ namespace ExMixedFolders.Tests
             Folder intoRoot = Child(bob, new FolderId(WellKnownFolderName.MsgFolderRoot), "Team");
             Assert.Equal(new[] { "Carl Contact", "Meeting" }, Items(bob, intoRoot.Id).Select(i => i.Subject).OrderBy(x => x));
             Assert.Equal("Mail", Items(bob, Child(bob, intoRoot.Id, "Sub").Id).Single().Subject);
+
+            // into a folder named like the backup's subfolder: that subfolder keeps its own level
+            StopService();
+            File.Delete(Path.Combine(Data, "recover2.job.settings.conf"));
+            recover.SMixJobID = "recover3";
+            recover.FolderUniqueId1 = NewFolder(bob, restore.Id, "Sub").Id.UniqueId;
+            Write("recover3.job.settings.conf", recover);
+            StartService();
+            Until(() => File.ReadAllText(Path.Combine(Data, "recover3.job.settings.conf")).Contains("<Paused>true</Paused>"));
+            Folder intoSub = Child(bob, Child(bob, Child(bob, restore.Id, "Sub").Id, "Top of Information Store").Id, "Team");
+            Assert.Equal(new[] { "Carl Contact", "Meeting" }, Items(bob, intoSub.Id).Select(i => i.Subject).OrderBy(x => x));
+            Assert.Equal("Mail", Items(bob, Child(bob, intoSub.Id, "Sub").Id).Single().Subject);
         }
 
         [Fact]
@@ -185,11 +197,18 @@ namespace ExMixedFolders.Tests
             Write("later.job.settings.conf", notYet);
             MixJob batch = Job("broken", "alice@example.com", broken);
             batch.IsBackup = true;
+            // a command without arguments, as the window writes it when its arguments box is left empty (no AfterBackupArgs)
+            File.WriteAllText(Work + "/noargs.sh", "#!/bin/sh\ntouch " + Work + "/noargs.ran\n");
+            Process.Start("chmod", "+x " + Work + "/noargs.sh").WaitForExit();
+            batch.AfterBackupCMD = Work + "/noargs.sh";
+            batch.AfterBackupArgs = null;
             Write("broken.job.settings.conf", batch);
             StartService();
             Until(() => Log.Contains("Backup finished"));
             Thread.Sleep(1000);
 
+            Until(() => File.Exists(Work + "/noargs.ran"));
+            Assert.True(File.Exists(Work + "/noargs.ran"), Log);
             Assert.False(File.Exists(Work + "/later.sqlite"));
             Assert.Contains(" item export failed: ", Log);
             using (var db = new System.Data.SQLite.SQLiteConnection("Data Source=" + Work + "/broken.sqlite"))

@@ -100,7 +100,7 @@ namespace ExMixedFolders
             {
                 string foldername = folderNames[index];
 
-                if (root.DisplayName == foldername)
+                if (index == 0 && root.DisplayName == foldername)
                 {
                     foundCount++;
                     continue;

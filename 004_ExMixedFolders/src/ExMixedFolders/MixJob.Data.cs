@@ -99,7 +99,7 @@ namespace ExMixedFolders
         public int BackupInterval { get; set; } = 1;
         public DateTime BackupStartDate { get; set; } = DateTime.Today;
         public string AfterBackupCMD { get; set; }
-        public string AfterBackupArgs { get; set; }
+        public string AfterBackupArgs { get; set; } = "";
 
         // ---- job file: GAL, category and CSV ----
         public int GalSyncInterval { get; set; }
