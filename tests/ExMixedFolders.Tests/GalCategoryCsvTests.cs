@@ -109,6 +109,8 @@ namespace ExMixedFolders.Tests
             {
                 var c = new Contact(list) { DisplayName = name, GivenName = name.Split(' ')[0], Surname = name.Split(' ')[1] };
                 c.EmailAddresses[EmailAddressKey.EmailAddress1] = new EmailAddress(name.Split(' ')[0].ToLower() + "@" + Domain);
+                c.CompanyName = "Old Co";
+                c.PhysicalAddresses[PhysicalAddressKey.Business] = new PhysicalAddressEntry { Street = "Main St 1", City = "Berlin", State = "", CountryOrRegion = "" };
                 c.Save(WellKnownFolderName.Contacts);
             }
             var group = new ContactGroup(list) { DisplayName = "Dev Team", FileAs = "devteam@" + Domain };
@@ -131,11 +133,15 @@ namespace ExMixedFolders.Tests
             group.Members.Clear();
             group.Members.Add(new GroupMember("dennis@" + Domain));
             group.Update(ConflictResolutionMode.AlwaysOverwrite);
+            // and her company changes; her address, with an empty state, is the same
+            Contact debora = list.FindItems(WellKnownFolderName.Contacts, new ItemView(10)).Items.OfType<Contact>().Single(c => c.DisplayName == "Debora Lang");
+            debora.CompanyName = "New Co";
+            debora.Update(ConflictResolutionMode.AlwaysOverwrite);
             service.RunJob(job);   // the timer's next run is a minute away
 
             items = Items(target, WellKnownFolderName.Contacts);
             Assert.Equal(new[] { "dennis@" + Domain }, ContactGroup.Bind(target, items.OfType<ContactGroup>().Single().Id, new PropertySet(ContactGroupSchema.Members)).Members.Select(m => m.AddressInformation.Address));
-            Assert.Equal(2, items.OfType<Contact>().Count());
+            Assert.Equal(new[] { "New Co", "Old Co" }, items.OfType<Contact>().Select(c => c.CompanyName).OrderBy(c => c));
         }
 
         [Fact]

@@ -125,6 +125,14 @@ namespace ExMixedFolders.Tests
             Assert.NotEqual(last, job.LastSyncTime);
         }
 
+        // the job loop's tick, as the timer calls it (the timer's next one is a minute away); waits for the runs it started
+        void Tick()
+        {
+            typeof(ExMixedFoldersService).GetMethod("TimerTick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(service, new object[] { null });
+            var running = (System.Collections.Generic.List<MixJob>)typeof(ExMixedFoldersService).GetField("LRdXi9NCV7", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(service);
+            Assert.True(WaitFor(() => { lock (running) return running.Count == 0; }));
+        }
+
         static string[] Names(ExchangeService service, Folder folder)
         {
             return Items(service, folder).OfType<Contact>().Select(c => c.GivenName).OrderBy(n => n).ToArray();
@@ -217,7 +225,7 @@ namespace ExMixedFolders.Tests
         }
 
         [Fact]
-        public void SubfoldersAreCreatedSynchronisedByTheirSubJobsAndRenamed()
+        public void SubfoldersAreCreatedSynchronisedByTheirSubJobsRenamedAndDropped()
         {
             Start();
             Folder tree1 = NewFolder(alice, "Tree"), tree2 = NewFolder(bob, "Tree");
@@ -239,6 +247,17 @@ namespace ExMixedFolders.Tests
             sub.Update();
             Run(job);
             Assert.Equal("Renamed", bob.FindFolders(tree2.Id, new FolderView(10)).Folders.Single().DisplayName);
+
+            // one slot: the tick starts Tree, its sub-job waits; Tree's run finds the subfolder deleted and drops the
+            // sub-job, which then never runs nor comes back into the service's database
+            DateTime ran = subjob.LastSyncTime;
+            sub.Delete(DeleteMode.HardDelete);
+            ExMixedFoldersService.MaxDegreeOfParallelism = 1;
+            Tick();
+            Assert.True(WaitFor(() => service.subfolderJobs.Count == 0));
+            Thread.Sleep(3000);
+            Assert.Equal(ran, subjob.LastSyncTime);
+            Assert.Empty(new C.SQLExecutor(Tenant).GetList("Tree"));
         }
 
         [Fact]
@@ -325,8 +344,6 @@ namespace ExMixedFolders.Tests
             {
                 MixJob job = again.mixJobs.Single(j => j.SMixJobID == "Kept");
                 Assert.True(WaitFor(() => job.LastSyncTime > restarted));
-                System.Console.WriteLine("FILE: " + File.ReadAllText(Path.Combine(Data, "Kept.job.settings.conf")));
-                foreach (var f in Directory.GetFiles(Data, "*.log")) System.Console.WriteLine("LOG " + f + ": " + File.ReadAllText(f));
                 Assert.Equal(new[] { "Edited in folder 2" }, Names(bob, f2));
             }
             finally
@@ -352,6 +369,83 @@ namespace ExMixedFolders.Tests
             var copy = (ItemAttachment)Items(bob, f2).OfType<EmailMessage>().Single().Attachments.Single();
             copy.Load();
             Assert.Equal("Bob", ((Contact)copy.Item).GivenName);
+        }
+
+        [Fact]
+        public void ARunThatFindsFolder2GoneSyncsNothingAndTheItemsArriveOnceTheJobNamesANewFolder()
+        {
+            Start();
+            Folder f1 = NewFolder(alice, "Moved"), gone = NewFolder(bob, "Gone");
+            NewContact(alice, f1.Id, "Early");
+            WriteJob("Moved", f1, gone, MixJob.SyncDirection.LeftToRight, subfolders: true);
+            gone.Delete(DeleteMode.HardDelete);
+            Thread.Sleep(1500);
+            service.ReloadJobs();
+            service.RunJob(service.mixJobs.Single(j => j.SMixJobID == "Moved"));
+
+            // the window's folder browser points folder 2 at a new folder in the job file it loaded
+            Folder f2 = NewFolder(bob, "Moved");
+            string file = Path.Combine(Data, "Moved.job.settings.conf");
+            MixJob edited;
+            using (var reader = new StreamReader(file))
+                edited = (MixJob)new XmlSerializer(typeof(MixJob)).Deserialize(reader);
+            edited.FolderUniqueId2 = f2.Id.UniqueId;
+            edited.LastFolderName2 = "";
+            using (var writer = new StreamWriter(file))
+                new XmlSerializer(typeof(MixJob)).Serialize(writer, edited);
+            NewContact(alice, f1.Id, "Late");
+            Load("Moved");
+            Assert.Equal(new[] { "Early", "Late" }, Names(bob, f2));
+        }
+
+        [Fact]
+        public void AFolderDeletedOnOneSideOfATwoWayJobIsDeletedOnTheOtherWhereTheJobAllowsIt()
+        {
+            Folder gone1 = NewFolder(alice, "Gone"), copy2 = NewFolder(bob, "Gone"), kept1 = NewFolder(alice, "Kept"), kept2 = NewFolder(bob, "Kept");
+            WriteJob("Gone", gone1, copy2, MixJob.SyncDirection.TwoWays);
+            MixJob kept = WriteJob("Kept", kept1, kept2, MixJob.SyncDirection.TwoWays);
+            kept.DontAllowDelete2 = true;
+            using (var writer = new StreamWriter(Path.Combine(Data, "Kept.job.settings.conf")))
+                new XmlSerializer(typeof(MixJob)).Serialize(writer, kept);
+            gone1.Delete(DeleteMode.HardDelete);
+            kept1.Delete(DeleteMode.HardDelete);
+            Start();   // the first tick, a second after the start
+
+            Assert.True(WaitFor(() => service.mixJobs.Single(j => j.SMixJobID == "Gone").IsErrordisabled));
+            Tick();
+            Folder deleted = Folder.Bind(bob, copy2.Id);
+            Assert.Equal(Folder.Bind(bob, WellKnownFolderName.RecoverableItemsDeletions).Id, deleted.ParentFolderId);
+            Assert.Contains("Folder of the job deleted", Errors());
+            Assert.Equal("Kept", Folder.Bind(bob, kept2.Id).DisplayName);
+            Assert.Equal(Folder.Bind(bob, WellKnownFolderName.MsgFolderRoot).Id, Folder.Bind(bob, kept2.Id).ParentFolderId);
+        }
+
+        [Fact]
+        public void TwoJobsThatShareAFolderKeepEachItemOnceInEveryFolder()
+        {
+            Start();
+            Folder one = NewFolder(alice, "One"), two = NewFolder(alice, "Two"), hub = NewFolder(bob, "Hub");
+            NewContact(alice, one.Id, "Ann");
+            NewContact(alice, two.Id, "Ben");
+            NewContact(bob, hub.Id, "Cid");
+            WriteJob("One", one, hub, MixJob.SyncDirection.TwoWays);
+            WriteJob("Two", two, hub, MixJob.SyncDirection.TwoWays);
+            Thread.Sleep(1500);
+            service.ReloadJobs();
+            for (int i = 0; i < 4; i++)
+                Tick();
+            foreach (Folder folder in new[] { one, two })
+                Assert.Equal(new[] { "Ann", "Ben", "Cid" }, Names(alice, folder));
+            Assert.Equal(new[] { "Ann", "Ben", "Cid" }, Names(bob, hub));
+
+            // an edit in one job's folder and a delete in the other's reach all three folders
+            Rename(Items(alice, one).OfType<Contact>().Single(c => c.GivenName == "Ann"), "Ann+");
+            Items(alice, two).OfType<Contact>().Single(c => c.GivenName == "Ben").Delete(DeleteMode.HardDelete);
+            for (int i = 0; i < 3; i++)
+                Tick();
+            foreach (Folder folder in new[] { one, two })
+                Assert.Equal(new[] { "Ann+", "Cid" }, Names(alice, folder));
+            Assert.Equal(new[] { "Ann+", "Cid" }, Names(bob, hub));
         }
     }
 }

@@ -129,6 +129,8 @@ namespace ExMixedFolders
                         }
 
                         MixJob j = mixJobs[i];
+                        if (GetJobKind(j) != "mix" || IsErrorDisabled(j) || !yaLXC6ln2m(j))
+                            continue;   // only a connected MIX job has two folders to look at; a disabled one was handled already
 
                         if (CheckFolderDeleting(j))
                         {

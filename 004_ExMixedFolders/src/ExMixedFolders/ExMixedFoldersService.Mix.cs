@@ -114,6 +114,12 @@ namespace ExMixedFolders
         /// <summary>After a run of a MIX job: its status (with its sub-jobs' in SlideChanges_<id>.svg) goes to the window.</summary>
         internal void ReportMixJob(MixJob job)
         {
+            sendLogInformationToConfigurator(job, LoadedJobs());
+        }
+
+        /// <summary>The jobs and sub-jobs the service holds now.</summary>
+        private List<MixJob> LoadedJobs()
+        {
             List<MixJob> jobs;
             lock (mixJobsLock)
             {
@@ -123,7 +129,7 @@ namespace ExMixedFolders
             {
                 jobs.AddRange(subfolderJobs);
             }
-            sendLogInformationToConfigurator(job, jobs);
+            return jobs;
         }
 
         /// <summary>A subfolder without a copy on the other side: created (1), unless it had a sub-job (its copy was deleted: 2).</summary>

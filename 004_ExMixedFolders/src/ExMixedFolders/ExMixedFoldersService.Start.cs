@@ -268,10 +268,8 @@ namespace ExMixedFolders
                 {
                     subjobs = new List<MixJob>(subfolderJobs);
                 }
-                lock (CjEXMMkYHX)
-                {
-                    waitingJobs.RemoveAll(j => !jobs.Contains(j) && !subjobs.Contains(j));   // reloaded or removed meanwhile
-                }
+                if (CheckMixedFolders())
+                    return;   // a job's folder was deleted and its copy with it: the lists above are out of date, the next tick reads them anew
                 if (CheckDatabaseAsync(jobs).Result)
                     ProcessJobs(subjobs, jobs, ServiceName, false);
                 foreach (MixJob job in jobs.Concat(subjobs))
@@ -384,9 +382,11 @@ namespace ExMixedFolders
                 }
                 finally
                 {
+                    List<MixJob> loaded = LoadedJobs();
                     lock (CjEXMMkYHX)
                     {
                         LRdXi9NCV7.Remove(job);
+                        waitingJobs.RemoveAll(j => !loaded.Contains(j));   // removed or replaced by a reload meanwhile
                         if (waitingJobs.Count > 0 && service_is_running)
                             StartJob(GetJobKind(waitingJobs[0]), waitingJobs[0]);   // the longest waiting job takes the slot
                     }

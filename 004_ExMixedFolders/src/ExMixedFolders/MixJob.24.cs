@@ -14,23 +14,23 @@ namespace ExMixedFolders
 			PhysicalAddressEntry incoming = source[key];
 			if (current.Street != incoming.Street)
 			{
-				changed = ValuesDiffer(current.Street, incoming.Street);
+				changed |= ValuesDiffer(current.Street, incoming.Street);
 			}
 			else if (current.City != incoming.City)
 			{
-				changed = ValuesDiffer(current.City, incoming.City);
+				changed |= ValuesDiffer(current.City, incoming.City);
 			}
 			else if (current.State != incoming.State)
 			{
-				changed = ValuesDiffer(current.State, incoming.State);
+				changed |= ValuesDiffer(current.State, incoming.State);
 			}
 			else if (current.CountryOrRegion != incoming.CountryOrRegion)
 			{
-				changed = ValuesDiffer(current.CountryOrRegion, incoming.CountryOrRegion);
+				changed |= ValuesDiffer(current.CountryOrRegion, incoming.CountryOrRegion);
 			}
 			else if (current.PostalCode != incoming.PostalCode)
 			{
-				changed = ValuesDiffer(current.PostalCode, incoming.PostalCode);
+				changed |= ValuesDiffer(current.PostalCode, incoming.PostalCode);
 			}
 			if (changed)
 			{

@@ -1109,6 +1109,12 @@ namespace ExMixedFolders
                                 else
                                     linkedItm = ExMixedFoldersService.ItemBind(service2, (ItemId)MixJob.docExMixedFunctions.UnWrapItemID(mixed_id.UniqueId),
                                         new PropertySet(ExMixedFoldersLinkId), "");
+                                if (GetSyncIdSafe(srcItm) != null)
+                                {
+                                    // a source linked already (in another job's pair too) keeps its link id: its new copy takes it
+                                    linkedItm.SetExtendedProperty(ExMixedFoldersLinkId, GetSyncIdSafe(srcItm));
+                                    UpdateItem(linkedItm);
+                                }
                                 if (RestoreLink(srcItm, linkedItm, thisFolderId, mixedFolderId))
                                 {
                                     UpdateChangeKeys1(thisFolderId.UniqueId, srcItm.Id);

@@ -217,6 +217,8 @@ namespace ExMixedFolders
                 ExMixedFoldersService.ServiceExMixedFolders.AttachMixJob(this);
             SynchronizeSubfolders1();
             SynchronizeSubfolders2();
+            if (IsErrordisabled)
+                return;   // MixSubfolders found a folder of the job gone and aborted the run
             SynchronizeItems(true);
             SynchronizeItems(false);
             LastSyncTime = DateTime.Now;
@@ -335,7 +337,8 @@ namespace ExMixedFolders
                 if (ex.ErrorCode != ServiceError.ErrorItemNotFound)
                     throw;
             }
-            ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkRemoveAll(itemChange.ItemId.UniqueId, thisFolderId.UniqueId);
+            // this job's pair only: the copy may be linked in another job's pair too (a folder two jobs share)
+            ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkSetRemove(itemChange.ItemId.UniqueId, mixedFolderId.UniqueId);
             ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkSetRemove(linkedId, thisFolderId.UniqueId);
         }
 
@@ -350,25 +353,28 @@ namespace ExMixedFolders
             if (linkBytes == null || linkBytes.Length == 0)
                 return false;
             string linkedId = RetrieveItemId(thisFolderId, mixedFolderId, item);
-            if (linkedId != "")
+            if (linkedId == "")
+                return false;   // linked in another job's pair only (a folder two jobs share): this job copies it, links kept
+            try
             {
-                try
-                {
-                    if (ExMixedFoldersService.ItemBind(service2, new ItemId(linkedId), new PropertySet(BasePropertySet.IdOnly), "") != null)
-                        return false;
-                }
-                catch (Exception ex)
-                {
-                    if (!IsItemNotFound(ex))
-                        throw;
-                }
+                if (ExMixedFoldersService.ItemBind(service2, new ItemId(linkedId), new PropertySet(BasePropertySet.IdOnly), "") != null)
+                    return false;
+            }
+            catch (Exception ex)
+            {
+                if (!IsItemNotFound(ex))
+                    throw;
             }
             Folder mixedFolder = ExMixedFoldersService.FolderBind(service2, mixedFolderId, new PropertySet(BasePropertySet.IdOnly), "");
             FindItemsResults<Item> found = mixedFolder.FindItems(new SearchFilter.IsEqualTo(ExMixedFoldersLinkId, Convert.ToBase64String(linkBytes)), new ItemView(1));
             if (found.Items.Count > 0)
                 return false;
             if (dropLink)
-                ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkRemoveAll(item.Id.UniqueId, thisFolderId.UniqueId);
+            {
+                // only this job's pair: the item's link into mixedFolderId and its lost copy's link back
+                ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkSetRemove(item.Id.UniqueId, mixedFolderId.UniqueId);
+                ExMixedFoldersService.ServiceExMixedFolders.items_links.LinkSetRemove(linkedId, thisFolderId.UniqueId);
+            }
             return true;
         }
 
