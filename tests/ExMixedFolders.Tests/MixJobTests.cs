@@ -130,7 +130,7 @@ namespace ExMixedFolders.Tests
         {
             typeof(ExMixedFoldersService).GetMethod("TimerTick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(service, new object[] { null });
             var running = (System.Collections.Generic.List<MixJob>)typeof(ExMixedFoldersService).GetField("LRdXi9NCV7", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(service);
-            Assert.True(WaitFor(() => { lock (running) return running.Count == 0; }));
+            Assert.True(WaitFor(() => running.Count == 0));
         }
 
         static string[] Names(ExchangeService service, Folder folder)

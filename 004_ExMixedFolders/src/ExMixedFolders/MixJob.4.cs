@@ -1109,10 +1109,11 @@ namespace ExMixedFolders
                                 else
                                     linkedItm = ExMixedFoldersService.ItemBind(service2, (ItemId)MixJob.docExMixedFunctions.UnWrapItemID(mixed_id.UniqueId),
                                         new PropertySet(ExMixedFoldersLinkId), "");
-                                if (GetSyncIdSafe(srcItm) != null)
+                                byte[] sourceLink = GetSyncIdSafe(srcItm);
+                                if (sourceLink != null)
                                 {
                                     // a source linked already (in another job's pair too) keeps its link id: its new copy takes it
-                                    linkedItm.SetExtendedProperty(ExMixedFoldersLinkId, GetSyncIdSafe(srcItm));
+                                    linkedItm.SetExtendedProperty(ExMixedFoldersLinkId, sourceLink);
                                     UpdateItem(linkedItm);
                                 }
                                 if (RestoreLink(srcItm, linkedItm, thisFolderId, mixedFolderId))
