@@ -399,25 +399,53 @@ namespace ExMixedFolders.Tests
         }
 
         [Fact]
-        public void AFolderDeletedOnOneSideOfATwoWayJobIsDeletedOnTheOtherWhereTheJobAllowsIt()
+        public void AFolderDeletedOnOneSideOfASyncedTwoWayJobIsDeletedOnTheOtherOnceWhereTheJobAllowsIt()
         {
             Folder gone1 = NewFolder(alice, "Gone"), copy2 = NewFolder(bob, "Gone"), kept1 = NewFolder(alice, "Kept"), kept2 = NewFolder(bob, "Kept");
-            WriteJob("Gone", gone1, copy2, MixJob.SyncDirection.TwoWays);
+            Folder new1 = NewFolder(alice, "New"), new2 = NewFolder(bob, "New");
+            NewContact(alice, NewFolder(alice, "Sub", gone1.Id).Id, "Deep");
+            WriteJob("Gone", gone1, copy2, MixJob.SyncDirection.TwoWays, subfolders: true);
             MixJob kept = WriteJob("Kept", kept1, kept2, MixJob.SyncDirection.TwoWays);
             kept.DontAllowDelete2 = true;
             using (var writer = new StreamWriter(Path.Combine(Data, "Kept.job.settings.conf")))
                 new XmlSerializer(typeof(MixJob)).Serialize(writer, kept);
+            // a new job whose folder 2 is gone before its first run: its run aborts, its folder 1 stays
+            WriteJob("New", new1, new2, MixJob.SyncDirection.TwoWays, subfolders: true);
+            new2.Delete(DeleteMode.HardDelete);
+            Start();   // the first tick, a second after the start, syncs Gone and Kept
+            MixJob gone = service.mixJobs.Single(j => j.SMixJobID == "Gone");
+            Assert.True(WaitFor(() => service.mixJobs.Single(j => j.SMixJobID == "New").IsErrordisabled && gone.LastSyncTime > DateTime.MinValue));
+            Tick();   // the sub-job of Sub syncs
+            MixJob subjob = service.subfolderJobs.Single();
+            DateTime ran = subjob.LastSyncTime;
+            Assert.Equal(Folder.Bind(alice, WellKnownFolderName.MsgFolderRoot).Id, Folder.Bind(alice, new1.Id).ParentFolderId);
+
             gone1.Delete(DeleteMode.HardDelete);
             kept1.Delete(DeleteMode.HardDelete);
-            Start();   // the first tick, a second after the start
-
-            Assert.True(WaitFor(() => service.mixJobs.Single(j => j.SMixJobID == "Gone").IsErrordisabled));
             Tick();
-            Folder deleted = Folder.Bind(bob, copy2.Id);
-            Assert.Equal(Folder.Bind(bob, WellKnownFolderName.RecoverableItemsDeletions).Id, deleted.ParentFolderId);
+            Assert.True(gone.IsErrordisabled);
+            Assert.Empty(service.subfolderJobs);
+            Tick();
+            Assert.Equal(ran, subjob.LastSyncTime);
+            Assert.Empty(new C.SQLExecutor(Tenant).GetList("Gone"));
             Assert.Contains("Folder of the job deleted", Errors());
-            Assert.Equal("Kept", Folder.Bind(bob, kept2.Id).DisplayName);
             Assert.Equal(Folder.Bind(bob, WellKnownFolderName.MsgFolderRoot).Id, Folder.Bind(bob, kept2.Id).ParentFolderId);
+
+            // the window's Save restarts the service: the deleted copy stays where it is
+            service.Stop();
+            Thread.Sleep(1500);
+            var again = new TestService();
+            again.Start();
+            try
+            {
+                Assert.True(WaitFor(() => again.mixJobs.Single(j => j.SMixJobID == "Gone").IsErrordisabled));
+                Assert.Equal(Folder.Bind(bob, WellKnownFolderName.RecoverableItemsDeletions).Id, Folder.Bind(bob, copy2.Id).ParentFolderId);
+                Assert.DoesNotContain("Error checking folder delete", Errors());
+            }
+            finally
+            {
+                again.Stop();
+            }
         }
 
         [Fact]

@@ -129,11 +129,12 @@ namespace ExMixedFolders
                         }
 
                         MixJob j = mixJobs[i];
-                        if (GetJobKind(j) != "mix" || IsErrorDisabled(j) || !yaLXC6ln2m(j))
-                            continue;   // only a connected MIX job has two folders to look at; a disabled one was handled already
+                        if (GetJobKind(j) != "mix" || IsErrorDisabled(j) || !yaLXC6ln2m(j) || string.IsNullOrEmpty(j.Syncdata1 + j.Syncdata2))
+                            continue;   // only a connected MIX job that has synced its pair mirrors a deletion; a disabled one was handled already
 
                         if (CheckFolderDeleting(j))
                         {
+                            j.SaveConfig(true);   // the sync state was the gone pair's: a restarted service leaves the copy where it is
                             checkMixedFolders = true;
                             break;
                         }

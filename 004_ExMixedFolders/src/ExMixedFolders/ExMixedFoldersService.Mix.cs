@@ -147,7 +147,7 @@ namespace ExMixedFolders
             List<MixJob> gone;
             lock (subfolderJobsLock)
             {
-                gone = subfolderJobs.Where(x => x == job || x.FolderUniqueId1 == c.idFolder1 || x.FolderUniqueId2 == c.idFolder2).ToList();
+                gone = subfolderJobs.Where(x => x == job || x.MainJobID == job.SMixJobID || x.FolderUniqueId1 == c.idFolder1 || x.FolderUniqueId2 == c.idFolder2).ToList();
             }
             foreach (MixJob subfolderjob in gone.Where(x => x.IsSubfolder))
             {
