@@ -78,12 +78,12 @@ namespace ExMixedFolders.Tests
             return contact;
         }
 
-        static MixJob WriteJob(string id, Folder folder1, Folder folder2, MixJob.SyncDirection direction, bool subfolders = false, bool paused = false, bool public2 = false)
+        static MixJob WriteJob(string id, Folder folder1, Folder folder2, MixJob.SyncDirection direction, bool subfolders = false, bool paused = false, bool public2 = false, string mailbox1 = "alice@example.com")
         {
             var job = new MixJob
             {
-                SMixJobID = id, JobType = MixJob.SyncType.MIX, Servicename1 = "alice@example.com", Servicename2 = "bob@example.com",
-                Mailbox1 = "alice@example.com", Mailbox2 = "bob@example.com", FolderPath1 = "alice/" + id,
+                SMixJobID = id, JobType = MixJob.SyncType.MIX, Servicename1 = mailbox1, Servicename2 = "bob@example.com",
+                Mailbox1 = mailbox1, Mailbox2 = "bob@example.com", FolderPath1 = mailbox1.Split('@')[0] + "/" + id,
                 FolderPath2 = (public2 ? "Public/" : "bob/") + id, FolderUniqueId1 = folder1.Id.UniqueId, FolderUniqueId2 = folder2.Id.UniqueId,
                 Folder1_valid = true, Folder2_valid = true, Direction = (int)direction, SyncSubfolders = subfolders, Paused = paused
             };
@@ -451,29 +451,58 @@ namespace ExMixedFolders.Tests
         [Fact]
         public void TwoJobsThatShareAFolderKeepEachItemOnceInEveryFolder()
         {
+            ExchangeService carol = Mailbox("carol@example.com");
             Start();
-            Folder one = NewFolder(alice, "One"), two = NewFolder(alice, "Two"), hub = NewFolder(bob, "Hub");
+            Folder one = NewFolder(alice, "One"), two = NewFolder(carol, "Two"), hub = NewFolder(bob, "Hub");
+            var sides = new[] { Tuple.Create(alice, one), Tuple.Create(carol, two), Tuple.Create(bob, hub) };
             NewContact(alice, one.Id, "Ann");
-            NewContact(alice, two.Id, "Ben");
+            NewContact(carol, two.Id, "Ben");
             NewContact(bob, hub.Id, "Cid");
             WriteJob("One", one, hub, MixJob.SyncDirection.TwoWays);
-            WriteJob("Two", two, hub, MixJob.SyncDirection.TwoWays);
+            WriteJob("Two", two, hub, MixJob.SyncDirection.TwoWays, mailbox1: "carol@example.com");
             Thread.Sleep(1500);
             service.ReloadJobs();
             for (int i = 0; i < 4; i++)
                 Tick();
-            foreach (Folder folder in new[] { one, two })
-                Assert.Equal(new[] { "Ann", "Ben", "Cid" }, Names(alice, folder));
-            Assert.Equal(new[] { "Ann", "Ben", "Cid" }, Names(bob, hub));
+            foreach (var side in sides)
+                Assert.Equal(new[] { "Ann", "Ben", "Cid" }, Names(side.Item1, side.Item2));
 
             // an edit in one job's folder and a delete in the other's reach all three folders
             Rename(Items(alice, one).OfType<Contact>().Single(c => c.GivenName == "Ann"), "Ann+");
-            Items(alice, two).OfType<Contact>().Single(c => c.GivenName == "Ben").Delete(DeleteMode.HardDelete);
+            Items(carol, two).OfType<Contact>().Single(c => c.GivenName == "Ben").Delete(DeleteMode.HardDelete);
             for (int i = 0; i < 3; i++)
                 Tick();
-            foreach (Folder folder in new[] { one, two })
-                Assert.Equal(new[] { "Ann+", "Cid" }, Names(alice, folder));
-            Assert.Equal(new[] { "Ann+", "Cid" }, Names(bob, hub));
+            foreach (var side in sides)
+                Assert.Equal(new[] { "Ann+", "Cid" }, Names(side.Item1, side.Item2));
+
+            // new items of the shared folder, copied by both jobs side by side (two slots) while another process of the
+            // store holds bob's mailbox for 3 s (both read a new item before either links it): each source and its
+            // two copies carry one link id, and each job's pair links them by it
+            string[] added = { "Dan", "Eve", "Fay", "Gus" };
+            foreach (string name in added)
+                NewContact(bob, hub.Id, name);
+            var busy = Process.Start(new ProcessStartInfo("python3", "-c \"import fcntl, sys, time; f = open(sys.argv[1], 'a'); fcntl.lockf(f, fcntl.LOCK_EX, 1, 0); print(1, flush=True); time.sleep(3)\" " + Path.Combine(store, "bob@example.com", ".lock"))
+                { UseShellExecute = false, RedirectStandardOutput = true });
+            busy.StandardOutput.ReadLine();
+            for (int i = 0; i < 3; i++)
+                Tick();
+            foreach (var side in sides)
+                Assert.Equal(new[] { "Ann+", "Cid" }.Concat(added), Names(side.Item1, side.Item2));
+            var linkId = new ExtendedPropertyDefinition(new Guid("6ED8DA90-450B-101B-98DA-00AA003F1305"), "ExMixedFoldersLinkId", MapiPropertyType.Binary);
+            Func<Tuple<ExchangeService, Folder>, string, Item> bind = (side, name) => Item.Bind(side.Item1,
+                Items(side.Item1, side.Item2).OfType<Contact>().Single(c => c.GivenName == name).Id, new PropertySet(linkId));
+            foreach (string name in added)
+            {
+                Item source = bind(sides[2], name);
+                string link = Convert.ToBase64String((byte[])source.ExtendedProperties.Single().Value);
+                foreach (var side in sides.Take(2))
+                {
+                    Item copy = bind(side, name);
+                    Assert.Equal(link, Convert.ToBase64String((byte[])copy.ExtendedProperties.Single().Value));
+                    Assert.Equal(copy.Id.UniqueId, service.items_links.GetLinkedItemId(link, hub.Id.UniqueId, side.Item2.Id.UniqueId));
+                    Assert.Equal(source.Id.UniqueId, service.items_links.GetLinkedItemId(link, side.Item2.Id.UniqueId, hub.Id.UniqueId));
+                }
+            }
         }
     }
 }

@@ -1064,6 +1064,7 @@ namespace ExMixedFolders
                         string str = (string)"reused";
                         if (isListMixed == true)
                             str = (string)"created";
+                        lock (SourceLinkLock)   // two jobs that share the source: the second reads the link id the first gave it
                         if (oldAppByForwarding)
                         {
                             str = str + "^";

@@ -162,6 +162,7 @@ namespace ExMixedFolders
         internal readonly object forwardCountLock = new object();
         internal readonly object backwardCountLock = new object();
         internal readonly object exportedSizeLock = new object();
+        internal static readonly object SourceLinkLock = new object();   // the jobs link a source to its copy one at a time (n_IItemChange)
         internal int GciSr3vqtH;
         internal int IW8S3iaXIb;
         internal int Xv6SCcQAdL;
