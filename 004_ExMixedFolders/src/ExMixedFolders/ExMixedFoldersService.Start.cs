@@ -258,6 +258,7 @@ namespace ExMixedFolders
                 return;
             try
             {
+                CheckMixedFolders();   // first: a deleted job folder drops its sub-jobs before the lists below are read
                 List<MixJob> jobs;
                 List<MixJob> subjobs;
                 lock (mixJobsLock)
@@ -268,8 +269,6 @@ namespace ExMixedFolders
                 {
                     subjobs = new List<MixJob>(subfolderJobs);
                 }
-                if (CheckMixedFolders())
-                    return;   // a job's folder was deleted and its copy with it: the lists above are out of date, the next tick reads them anew
                 if (CheckDatabaseAsync(jobs).Result)
                     ProcessJobs(subjobs, jobs, ServiceName, false);
                 foreach (MixJob job in jobs.Concat(subjobs))
