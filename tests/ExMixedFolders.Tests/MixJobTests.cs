@@ -126,10 +126,11 @@ namespace ExMixedFolders.Tests
         }
 
         // the job loop's tick, as the timer calls it (the timer's next one is a minute away); waits for the runs it started
-        void Tick()
+        void Tick(ExMixedFoldersService on = null)
         {
-            typeof(ExMixedFoldersService).GetMethod("TimerTick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(service, new object[] { null });
-            var running = (System.Collections.Generic.List<MixJob>)typeof(ExMixedFoldersService).GetField("LRdXi9NCV7", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(service);
+            on = on ?? service;
+            typeof(ExMixedFoldersService).GetMethod("TimerTick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(on, new object[] { null });
+            var running = (System.Collections.Generic.List<MixJob>)typeof(ExMixedFoldersService).GetField("LRdXi9NCV7", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(on);
             Assert.True(WaitFor(() => running.Count == 0));
         }
 
@@ -272,16 +273,17 @@ namespace ExMixedFolders.Tests
             WriteJob("Gone", gone, dst, MixJob.SyncDirection.LeftToRight);
             WriteJob("Wait", wait1, wait2, MixJob.SyncDirection.LeftToRight, paused: true);
             gone.Delete(DeleteMode.HardDelete);
-            MixJob[] jobs = Load("Copy", "Gone", "Wait");
+            MixJob[] jobs = Load("Copy", "Wait");
 
             Items(bob, dst).Single().Delete(DeleteMode.HardDelete);
             Rename(kept, "Kept again");
             Run(jobs[0]);
             Assert.Equal(new[] { "Kept again" }, Names(bob, dst));
 
-            Assert.Contains("Gone: Sync alice/Gone / bob/Gone failed", Errors());
+            service.RunJob(service.mixJobs.Single(j => j.SMixJobID == "Gone"));
+            Assert.Contains("Gone: Folder of the job not found (alice/Gone / bob/Gone)", Errors());
 
-            service.RunJob(jobs[2]);
+            service.RunJob(jobs[1]);
             Assert.Empty(Items(bob, wait2));
         }
 
@@ -402,44 +404,57 @@ namespace ExMixedFolders.Tests
         public void AFolderDeletedOnOneSideOfASyncedTwoWayJobIsDeletedOnTheOtherOnceWhereTheJobAllowsIt()
         {
             Folder gone1 = NewFolder(alice, "Gone"), copy2 = NewFolder(bob, "Gone"), kept1 = NewFolder(alice, "Kept"), kept2 = NewFolder(bob, "Kept");
-            Folder new1 = NewFolder(alice, "New"), new2 = NewFolder(bob, "New");
+            Folder new1 = NewFolder(alice, "New"), new2 = NewFolder(bob, "New"), back1 = NewFolder(alice, "Back"), back2 = NewFolder(bob, "Back");
             NewContact(alice, NewFolder(alice, "Sub", gone1.Id).Id, "Deep");
+            NewContact(alice, NewFolder(alice, "Sub", kept1.Id).Id, "Keep");
+            NewContact(alice, back1.Id, "Bea");
+            WriteJob("Back", back1, back2, MixJob.SyncDirection.TwoWays);
             WriteJob("Gone", gone1, copy2, MixJob.SyncDirection.TwoWays, subfolders: true);
-            MixJob kept = WriteJob("Kept", kept1, kept2, MixJob.SyncDirection.TwoWays);
+            MixJob kept = WriteJob("Kept", kept1, kept2, MixJob.SyncDirection.TwoWays, subfolders: true);
             kept.DontAllowDelete2 = true;
             using (var writer = new StreamWriter(Path.Combine(Data, "Kept.job.settings.conf")))
                 new XmlSerializer(typeof(MixJob)).Serialize(writer, kept);
-            // a new job whose folder 2 is gone before its first run: its run aborts, its folder 1 stays
-            WriteJob("New", new1, new2, MixJob.SyncDirection.TwoWays, subfolders: true);
+            // a new job (no subfolders) whose folder 2 is gone before its first run: its run aborts, its folder 1 stays
+            WriteJob("New", new1, new2, MixJob.SyncDirection.TwoWays);
+            NewContact(alice, new1.Id, "Card");
             new2.Delete(DeleteMode.HardDelete);
             Start();   // the first tick, a second after the start, syncs Gone and Kept
             MixJob gone = service.mixJobs.Single(j => j.SMixJobID == "Gone");
             Assert.True(WaitFor(() => service.mixJobs.Single(j => j.SMixJobID == "New").IsErrordisabled && gone.LastSyncTime > DateTime.MinValue));
-            Tick();   // the sub-job of Sub syncs
-            MixJob subjob = service.subfolderJobs.Single();
+            Tick();   // the sub-jobs of Sub sync
+            MixJob subjob = service.subfolderJobs.Single(j => j.MainJobID == "Gone");
             DateTime ran = subjob.LastSyncTime;
             Assert.Equal(Folder.Bind(alice, WellKnownFolderName.MsgFolderRoot).Id, Folder.Bind(alice, new1.Id).ParentFolderId);
 
             gone1.Delete(DeleteMode.HardDelete);
-            kept1.Delete(DeleteMode.HardDelete);
+            back2.Delete(DeleteMode.HardDelete);
             Tick();
             Assert.True(gone.IsErrordisabled);
-            Assert.Empty(service.subfolderJobs);
+            Assert.Equal(Folder.Bind(alice, WellKnownFolderName.RecoverableItemsDeletions).Id, Folder.Bind(alice, back1.Id).ParentFolderId);
+            Assert.DoesNotContain(service.subfolderJobs, j => j.MainJobID == "Gone");
             Tick();
             Assert.Equal(ran, subjob.LastSyncTime);
             Assert.Empty(new C.SQLExecutor(Tenant).GetList("Gone"));
             Assert.Contains("Folder of the job deleted", Errors());
-            Assert.Equal(Folder.Bind(bob, WellKnownFolderName.MsgFolderRoot).Id, Folder.Bind(bob, kept2.Id).ParentFolderId);
 
-            // the window's Save restarts the service: the deleted copy stays where it is
+            // the window's Save restarts the service: the deleted copies stay where they are, also after a further tick;
+            // Kept, whose folder 1 went while the service was stopped, keeps its folder 2 and drops its sub-job
             service.Stop();
             Thread.Sleep(1500);
+            kept1.Delete(DeleteMode.HardDelete);
             var again = new TestService();
             again.Start();
             try
             {
                 Assert.True(WaitFor(() => again.mixJobs.Single(j => j.SMixJobID == "Gone").IsErrordisabled));
+                Tick(again);
+                Tick(again);
                 Assert.Equal(Folder.Bind(bob, WellKnownFolderName.RecoverableItemsDeletions).Id, Folder.Bind(bob, copy2.Id).ParentFolderId);
+                Assert.Equal(Folder.Bind(alice, WellKnownFolderName.RecoverableItemsDeletions).Id, Folder.Bind(alice, back1.Id).ParentFolderId);
+                Assert.Equal(Folder.Bind(alice, WellKnownFolderName.MsgFolderRoot).Id, Folder.Bind(alice, new1.Id).ParentFolderId);
+                Assert.Equal(new[] { "Card" }, Names(alice, new1));
+                Assert.Equal(Folder.Bind(bob, WellKnownFolderName.MsgFolderRoot).Id, Folder.Bind(bob, kept2.Id).ParentFolderId);
+                Assert.Empty(new C.SQLExecutor(Tenant).GetList("Kept"));
                 Assert.DoesNotContain("Error checking folder delete", Errors());
             }
             finally

@@ -211,10 +211,10 @@ namespace ExMixedFolders
                 doCSV();
             if (JobType != SyncType.MIX || IsGAL || IsCategorySync || Paused)
                 return;
+            if (SyncSubfolders)
+                ExMixedFoldersService.ServiceExMixedFolders.AttachMixJob(this);   // first: a run that finds a folder gone drops the sub-jobs
             if (!ResolveFolderIds())
                 return;
-            if (SyncSubfolders)
-                ExMixedFoldersService.ServiceExMixedFolders.AttachMixJob(this);
             SynchronizeSubfolders1();
             SynchronizeSubfolders2();
             if (IsErrordisabled)
@@ -229,20 +229,33 @@ namespace ExMixedFolders
             ExMixedFoldersService.ServiceExMixedFolders.ReportMixJob(this);
         }
 
-        /// <summary>The two folders by their unique ids (a job may name a well-known folder); false when one does not exist.</summary>
+        /// <summary>
+        /// The two folders by their unique ids (a job may name a well-known folder), bound each run; false when one
+        /// does not exist, and when it is gone the run aborts as MixSubfolders' does (the service drops the job).
+        /// </summary>
         private bool ResolveFolderIds()
         {
+            bool bound1 = false;
             try
             {
-                if (A4ISWVvBi5 != null && A4ISWVvBi5.UniqueId == null)
+                if (A4ISWVvBi5 != null)
                     A4ISWVvBi5 = ExMixedFoldersService.FolderBind(IADSbVqyFp.Service, A4ISWVvBi5, new PropertySet(BasePropertySet.IdOnly), "").Id;
-                if (kAcSE64vPC != null && kAcSE64vPC.UniqueId == null)
+                bound1 = true;
+                if (kAcSE64vPC != null)
                     kAcSE64vPC = ExMixedFoldersService.FolderBind(C6YS4uWecS.Service, kAcSE64vPC, new PropertySet(BasePropertySet.IdOnly), "").Id;
             }
             catch (Exception ex)
             {
                 InErrorState = true;
                 Log(string.Format("Folder of the job not found ({0} / {1}): {2}", FolderPath1, FolderPath2, ex.Message), Logger.loglevel.error);
+                if ((ex as ServiceResponseException)?.ErrorCode == ServiceError.ErrorItemNotFound)
+                {
+                    if (bound1)
+                        DeleteSubfolderExMixJobID();
+                    else
+                        DeleteSourceExMixJobID();
+                    IsErrordisabled = true;
+                }
                 return false;
             }
             if (A4ISWVvBi5 == null || kAcSE64vPC == null)
