@@ -418,7 +418,7 @@ namespace ExMixedFolders.Tests
             WriteJob("New", new1, new2, MixJob.SyncDirection.TwoWays);
             NewContact(alice, new1.Id, "Card");
             new2.Delete(DeleteMode.HardDelete);
-            Start();   // the first tick, a second after the start, syncs Gone and Kept
+            Start();   // the first tick, a second after the start, syncs Gone, Kept and Back
             MixJob gone = service.mixJobs.Single(j => j.SMixJobID == "Gone");
             Assert.True(WaitFor(() => service.mixJobs.Single(j => j.SMixJobID == "New").IsErrordisabled && gone.LastSyncTime > DateTime.MinValue));
             Tick();   // the sub-jobs of Sub sync
