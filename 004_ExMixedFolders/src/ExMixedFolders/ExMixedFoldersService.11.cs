@@ -136,7 +136,6 @@ namespace ExMixedFolders
                         {
                             j.SaveConfig(true);   // the sync state was the gone pair's: a restarted service leaves the copy where it is
                             checkMixedFolders = true;
-                            break;
                         }
                     }
                 }

@@ -258,7 +258,7 @@ namespace ExMixedFolders
                 return;
             try
             {
-                while (CheckMixedFolders()) { }   // first, each deleted job folder (one a call): it drops its sub-jobs before the lists below are read, and its job before a run aborts on it
+                CheckMixedFolders();   // first, every deleted job folder: it drops its sub-jobs before the lists below are read, and its job before a run aborts on it
                 List<MixJob> jobs;
                 List<MixJob> subjobs;
                 lock (mixJobsLock)
