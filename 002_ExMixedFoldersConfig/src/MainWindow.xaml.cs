@@ -873,8 +873,9 @@ namespace ExMixedFoldersConfig
                         serviceserializer.Serialize(tw, svc);
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    System.Windows.MessageBox.Show(service.Serviceid + ": " + ex.Message);
                 }
                 CreateImpersonationCommands4Service(service);
 
@@ -952,8 +953,9 @@ namespace ExMixedFoldersConfig
                         mixjobserializer.Serialize(tw, job);
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    System.Windows.MessageBox.Show(jobview.SMixJobID + ": " + ex.Message);
                 }
             }
             MainWindow.mainView.ServiceAccounts.Clear();
@@ -1133,10 +1135,12 @@ namespace ExMixedFoldersConfig
         {
             ExchangeServiceAccView service = (ExchangeServiceAccView)listBoxServices.SelectedItem;
             CreateImpersonationCommands4Service(service);
-            System.Diagnostics.Process.Start(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
+            string impfile = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                                  @"\ExMixedFolders\" +
                                  service.Serviceid +
-                                 "_impersonation.txt");
+                                 "_impersonation.txt";
+            if (File.Exists(impfile))
+                System.Diagnostics.Process.Start(impfile);
         }
 
         /// <summary>
@@ -1621,6 +1625,11 @@ namespace ExMixedFoldersConfig
                 if (res == MessageBoxResult.Yes)
                 {
                     this.buttonSave_Click(sender, null);
+                    if (MainWindow.mainView.IsDirty)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
                 }
                 else if (res == MessageBoxResult.Cancel)
                 {
@@ -1792,8 +1801,10 @@ namespace ExMixedFoldersConfig
             IMixJobView job = (IMixJobView)listBoxJobs.SelectedItem;
             if (job != null)
             {
-                var source = this.GetServiceFromName(job.Servicename1).GetServiceAcc();
-                ExchangeServiceAcc target = this.GetServiceFromName(job.Servicename2).GetServiceAcc();
+                ExchangeServiceAccView sourceView = this.GetServiceFromName(job.Servicename1);
+                ExchangeServiceAccView targetView = this.GetServiceFromName(job.Servicename2);
+                var source = sourceView == null ? null : sourceView.GetServiceAcc();
+                ExchangeServiceAcc target = targetView == null ? null : targetView.GetServiceAcc();
 
                 if (source != null && target != null)
                 {
