@@ -1090,11 +1090,19 @@ namespace ExMixedFoldersConfig.ViewModel
         }
         private void BrowseFolderReady(IAsyncResult ar)
         {
+            try
+            {
+                ((Action<BackupJobView>)((System.Runtime.Remoting.Messaging.AsyncResult)ar).AsyncDelegate).EndInvoke(ar);
+            }
+            catch (Exception ex)
+            {
+                StatusText = ErrorText = ex.Message;
+            }
             OnPropertyChanged("Folder1_valid");
             OnPropertyChanged("Folder2_valid");
 
             ProgressVisible = "Collapsed";
-            DispatcherObject.Invoke((System.Windows.Threading.DispatcherOperationCallback)delegate { ProgressIsIntermediate = false; Folderselectallowed = true; return null; }, new object[] { "" });
+            DispatcherObject.Invoke((System.Windows.Threading.DispatcherOperationCallback)delegate { Mouse.OverrideCursor = null; ProgressIsIntermediate = false; Folderselectallowed = true; return null; }, new object[] { "" });
         }
 
         public MixJob GetMixJob()

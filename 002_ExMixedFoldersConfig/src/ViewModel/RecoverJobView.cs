@@ -1079,6 +1079,14 @@ namespace ExMixedFoldersConfig.ViewModel
 
         void BrowseFolderReady(IAsyncResult ar)
         {
+            try
+            {
+                ((Action<RecoverJobView>)((System.Runtime.Remoting.Messaging.AsyncResult)ar).AsyncDelegate).EndInvoke(ar);
+            }
+            catch (Exception ex)
+            {
+                StatusText = ErrorText = ex.Message;
+            }
             OnPropertyChanged("Folder1_valid");
             OnPropertyChanged("Folder2_valid");
             this.ProgressVisible = "Collapsed";
