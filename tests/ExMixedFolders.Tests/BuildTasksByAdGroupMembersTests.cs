@@ -67,6 +67,14 @@ namespace ExMixedFolders.Tests
         {
             Assert.StartsWith("args: tenant domain group template", Run(Tenant, Domain, "Sales"));
             Assert.Contains("/nonexistent/template doesn't exist", Run(Tenant, Domain, "Sales", "/nonexistent/template"));
+
+            // a group the directory doesn't know is reported, and its jobs are kept
+            string template = Path.GetTempFileName();
+            Directory.CreateDirectory(Data);
+            File.WriteAllText(Path.Combine(Data, "Nobody-erin@example.com.job.settings.conf"), "erin's job");
+            Assert.Contains("Group Nobody not found", Run(Tenant, Domain, "Nobody", template));
+            Assert.True(File.Exists(Path.Combine(Data, "Nobody-erin@example.com.job.settings.conf")));
+            File.Delete(template);
         }
     }
 }
