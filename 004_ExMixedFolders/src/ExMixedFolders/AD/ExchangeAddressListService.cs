@@ -62,7 +62,8 @@ namespace ExMixedFolders.AD
             using (DirectorySearcher searcher = new DirectorySearcher(root, filter, properties, SearchScope.Subtree))
             {
                 searcher.PageSize = 500;
-                return searcher.FindAll().Cast<SearchResult>().ToList();
+                using (SearchResultCollection results = searcher.FindAll())
+                    return results.Cast<SearchResult>().ToList();
             }
         }
 
@@ -88,7 +89,7 @@ namespace ExMixedFolders.AD
 
         public IEnumerable<SearchResult> GetMembers()
         {
-            return service.Search("(showInAddressBook=" + DistinguishedName + ")", "distinguishedName");
+            return service.Search("(showInAddressBook=" + AdQueries.EscapeLdapFilterValue(DistinguishedName) + ")", "distinguishedName");
         }
     }
 }
