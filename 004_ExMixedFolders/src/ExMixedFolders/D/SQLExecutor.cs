@@ -58,7 +58,7 @@ namespace ExMixedFolders.D
                 }
                 catch (SQLiteException ex)
                 {
-                    if (ex.ErrorCode == 14 || !File.Exists(dbfile))
+                    if (!File.Exists(dbfile))
                     {
                         SQLiteConnection.CreateFile(dbfile);
                         using (var dbConnection = new SQLiteConnection(path))
@@ -164,7 +164,7 @@ namespace ExMixedFolders.D
                         using (SQLiteConnection conn = new SQLiteConnection(path))
                         {
                             conn.Open();
-                            sql = string.Format(LoadString(406152), new object[] { pathname, at.ToString(), displayname, orgpath });
+                            sql = string.Format(LoadString(406152), new object[] { pathname, at.ToString(), displayname == null ? null : Sanitize(displayname), orgpath == null ? null : Sanitize(orgpath) });
                             SQLiteParameter parameter = new SQLiteParameter(LoadString(406144), DbType.Binary);
                             parameter.Value = data;
                             SQLiteCommand Excmd = new SQLiteCommand(sql, conn);
