@@ -276,6 +276,8 @@ namespace ExMixedFolders.Tests
             {
                 db.Open();
                 Assert.Equal(6L, new System.Data.SQLite.SQLiteCommand("select count(distinct ItemId1) from clockworkV2 where ItemId1 <> ''", db).ExecuteScalar());
+                // each item's ItemId2 row holds its counts and class in the columns of side 2
+                Assert.Equal(6L, new System.Data.SQLite.SQLiteCommand("select count(distinct ItemId2) from clockworkV2 where ItemId2 <> '' and ItemCount2 > 0 and ItemClass2 = 'IPM.Contact'", db).ExecuteScalar());
             }
             Assert.Equal(kept.OrderBy(x => x), Items(alice, left.Id).Where(i => i.Subject == "Dup").Select(i => i.Id.UniqueId).OrderBy(x => x));
             Assert.Single(Items(alice, left.Id), i => i.Subject == "Solo");

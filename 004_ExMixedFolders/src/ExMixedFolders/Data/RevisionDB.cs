@@ -206,7 +206,7 @@ limit 1;", ItemID, ExMixedFoldersID, FolderID, Subject, Table);
                         if (count == 0)
                         {
                             sql = string.Format(@"insert into {4} (ItemId1, zPClockworkID, FolderId1, Subject1, Subject2, ItemId2, ItemCount1, ExchangeItemCount1, ItemCount2, ExchangeItemCount2, FolderName, LastModication1, LastModifier1, ItemClass1) select @ItemID, @ExMixedFoldersID, @FolderID, '{3}', '' , '', {5}, {6},0,0,'{7}', {8} , @LastModifierName, @ItemClass;
-insert into {4} (ItemId2, zPClockworkID, FolderId2, Subject2, Subject1, ItemId1, ItemCount1,ExchangeItemCount1, ItemCount2, ExchangeItemCount2, FolderName, LastModication2, LastModifier1, ItemClass1) select @ItemID, @ExMixedFoldersID, @FolderID, '{3}', '' , '', {5},{6},0,0,'{7}', {8} , @LastModifierName, @ItemClass
+insert into {4} (ItemId2, zPClockworkID, FolderId2, Subject2, Subject1, ItemId1, ItemCount2,ExchangeItemCount2, ItemCount1, ExchangeItemCount1, FolderName, LastModication2, LastModifier2, ItemClass2) select @ItemID, @ExMixedFoldersID, @FolderID, '{3}', '' , '', {5},{6},0,0,'{7}', {8} , @LastModifierName, @ItemClass
 where not EXISTS(SELECT 1 FROM {4} WHERE ItemId2=@ItemID);
 ", ItemID, ExMixedFoldersID, FolderID, Subject, Table, ItemCount, ExchangeItemCount, foldername, this.convertDateTime(LastModifiedTime), LastModifiedName, itemClass);
                             SQLiteCommand insertCommand = new SQLiteCommand(sql, m_dbConnection);
@@ -230,7 +230,7 @@ where not EXISTS(SELECT 1 FROM {4} WHERE ItemId2=@ItemID);
         }
         private string convertDateTime(DateTime d)
         {
-            string sqlFormattedDate = "datetime('{0}-{1}-{2} {3}:{4}:{5}.{6}')";
+            string sqlFormattedDate = "datetime('{0:D4}-{1:D2}-{2:D2} {3:D2}:{4:D2}:{5:D2}.{6:D3}')";
             return string.Format(sqlFormattedDate, d.Year, d.Month, d.Day, d.Hour, d.Minute, d.Second, d.Millisecond);
         }
         public List<FolderStatistics> ExportFolderStatistic()
@@ -241,7 +241,7 @@ where not EXISTS(SELECT 1 FROM {4} WHERE ItemId2=@ItemID);
                 int i = 0;
                 do
                 {
-                    string sql = string.Format(@"select ItemCount{0},ItemClass{0},FolderName from clockworkV2 where ItemCount{0}>0 group by ItemCount{0} order by ItemCount{0} desc", (i == 0 ? "1" : "2"));
+                    string sql = string.Format(@"select ItemCount{0},ItemClass{0},FolderName from clockworkV2 where ItemCount{0}>0 group by ItemCount{0}, FolderName order by ItemCount{0} desc", (i == 0 ? "1" : "2"));
                     using (SQLiteConnection m_dbConnection = new SQLiteConnection(_connectionstring))
                     {
                         m_dbConnection.Open();
