@@ -69,6 +69,7 @@ namespace ExMixedFolders.Data
             _connectionstring = (string)(String.Format("Data Source={0};", dbpath));
             try
             {
+                if (!dropTable && File.Exists(dbpath)) return;
                 SQLiteConnection.CreateFile(dbpath);
                 using (SQLiteConnection con = new SQLiteConnection(_connectionstring))
                 {
