@@ -269,10 +269,14 @@ namespace ExMixedFolders
                 mainjobname = mixJob.SMixJobID;
             }
 
-            IEnumerable<MixJob> copiedMixJobs = subfolderJobs.Where(x =>
+            IEnumerable<MixJob> copiedMixJobs;
+            lock (subfolderJobsLock)
+            {
+                copiedMixJobs = subfolderJobs.Where(x =>
                                       x.FolderUniqueId1 == folder1 &&
                                       x.FolderUniqueId2 == folder2 &&
-                                      x.MainJobID == mainjobname);
+                                      x.MainJobID == mainjobname).ToList();
+            }
             return copiedMixJobs;
         }
     }
