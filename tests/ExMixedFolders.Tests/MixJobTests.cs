@@ -262,6 +262,28 @@ namespace ExMixedFolders.Tests
         }
 
         [Fact]
+        public void ACopyOfATwoWaySubfolderRenamedTwiceIsMirroredBothTimes()
+        {
+            Start();
+            Folder tree1 = NewFolder(alice, "Both"), tree2 = NewFolder(bob, "Both");
+            Folder sub = NewFolder(alice, "Sub", tree1.Id);
+            WriteJob("Both", tree1, tree2, MixJob.SyncDirection.TwoWays, subfolders: true);
+            MixJob job = Load("Both")[0];
+            MixJob subjob = null;
+            Assert.True(WaitFor(() => (subjob = service.subfolderJobs.FirstOrDefault()) != null));
+            Run(subjob);
+            foreach (string name in new[] { "B", "C" })
+            {
+                Folder copy = bob.FindFolders(tree2.Id, new FolderView(10)).Folders.Single();
+                copy.DisplayName = name;
+                copy.Update();
+                Run(job);
+                Assert.Equal(name, alice.FindFolders(tree1.Id, new FolderView(10)).Folders.Single().DisplayName);
+                Assert.Equal(name, bob.FindFolders(tree2.Id, new FolderView(10)).Folders.Single().DisplayName);
+            }
+        }
+
+        [Fact]
         public void ADeletedCopyComesBackAMissingFolderIsAnErrorAPausedJobWaits()
         {
             Start();

@@ -195,6 +195,7 @@ namespace ExMixedFolders
                     subfolderjob.FolderUniqueId2 = idFolder2;
                     subfolderjob.MainJobID = string.IsNullOrEmpty(mixjob.MainJobID) ? mixjob.SMixJobID : mixjob.MainJobID;
                     subfolderjob.IsSubfolder = true;
+                    subfolderjob.LastFolderName1 = subfolderjob.LastFolderName2 = foldername;
 
                     if (subfolderjob.FolderPath1.EndsWith(GetResourceString(13214)))
                         subfolderjob.FolderPath1 = subfolderjob.FolderPath1 + foldername;

@@ -28,7 +28,7 @@ namespace ExMixedFolders
                     if (sourceFolder.DisplayName != j.LastFolderName1 && (j.Direction != 1))
                     {
                         // source folder was renamed: rename the target folder
-                        j.LastFolderName1 = targetFolder.DisplayName = sourceFolder.DisplayName;
+                        j.LastFolderName1 = j.LastFolderName2 = targetFolder.DisplayName = sourceFolder.DisplayName;
 
                         checkCreateFolders = true;
 
@@ -40,7 +40,7 @@ namespace ExMixedFolders
                     else if (targetFolder.DisplayName != j.LastFolderName2 && (j.Direction != 0))
                     {
                         // target folder was renamed: rename the source folder
-                        j.LastFolderName2 = sourceFolder.DisplayName = targetFolder.DisplayName;
+                        j.LastFolderName1 = j.LastFolderName2 = sourceFolder.DisplayName = targetFolder.DisplayName;
 
                         checkCreateFolders = true;
 
