@@ -52,7 +52,7 @@ namespace ExMixedFolders.Tests
                 Write(mailbox + ".service.settings.conf", new ExchangeServiceAcc
                 {
                     Serviceid = mailbox, Serviceurl = url, Username = mailbox, MailAddress = mailbox, Requested_server_version = (int)ExchangeVersion.Exchange2013,
-                    Password = ExchangeServiceAcc.EncryptMessage("secret", "service1@exchangeserver1"), ErrorMailAddress = mailbox == "alice@example.com" ? "admin@example.com" : null
+                    Password = ExchangeServiceAcc.EncryptMessage("secret", "service1@exchangeserver1"), ErrorMailAddress = mailbox == "alice@example.com" ? "admin@example.com" : mailbox == "bob@example.com" ? mailbox : null
                 });
             }
         }
@@ -303,6 +303,9 @@ namespace ExMixedFolders.Tests
             Assert.Equal("service.log", mail.Attachments.Single().Name);
             Assert.False(File.Exists(Path.Combine(Data, "errors.log")));
             Assert.True(File.Exists(Path.Combine(Data, "errors.temp")));
+            // every account with an error mail address gets it
+            ExchangeService bob = Mailbox("bob@example.com");
+            Assert.Single(Items(bob, new FolderId(WellKnownFolderName.Inbox)), i => EmailMessage.Bind(bob, i.Id).Body.Text.StartsWith("first error"));
 
             // the next mail holds only the errors since, and errors.log is cleared again
             File.WriteAllText(Path.Combine(Data, "errors.log"), "third error\n");

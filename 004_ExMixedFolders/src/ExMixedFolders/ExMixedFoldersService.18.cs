@@ -81,18 +81,21 @@ namespace ExMixedFolders
                             {
                                 LogError(ExMixedFolders.Properties.Resources.ErrorMailSentError, ex.Message);
                             }
-                            try
+                        }
+                    }
+                    if (File.Exists(logfile) && exchangeServices.Any(x => x.HasErrorMail))
+                    {
+                        try
+                        {
+                            lock(ExMixedFolders.Logging.Logger.logfilelock)
                             {
-                                lock(ExMixedFolders.Logging.Logger.logfilelock)
-                                {
-                                    if (File.Exists(tmp_logfile)) File.Delete(tmp_logfile);
-                                    File.Move(logfile, tmp_logfile);
-                                }
+                                if (File.Exists(tmp_logfile)) File.Delete(tmp_logfile);
+                                File.Move(logfile, tmp_logfile);
                             }
-                            catch (Exception ex)
-                            {
-                                LogInfo(ExMixedFolders.Properties.Resources.ErrorMailSentError, ex.Message);
-                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            LogInfo(ExMixedFolders.Properties.Resources.ErrorMailSentError, ex.Message);
                         }
                     }
                 }
