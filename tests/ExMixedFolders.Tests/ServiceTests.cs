@@ -108,7 +108,7 @@ namespace ExMixedFolders.Tests
         [Fact]
         public void AJobToLoadIsImportedAsAJobFileWithItsFoldersAndLoaded()
         {
-            var job = new MixJob { Servicename1 = "Alice", Servicename2 = "Bob", Mailbox1 = "alice@example.com", Mailbox2 = "bob@example.com", FolderPath1 = "Shared", FolderPath2 = "Shared" };
+            var job = new MixJob { Servicename1 = "Alice", Servicename2 = "Bob", Mailbox1 = "alice@example.com", Mailbox2 = "bob@example.com", FolderPath1 = "Mailbox\\Shared\\Sub", FolderPath2 = "Shared" };
             using (var writer = new StreamWriter(Path.Combine(Data, "Imported.jobtoload")))
                 new XmlSerializer(typeof(MixJob)).Serialize(writer, job);
             Start();
@@ -119,6 +119,11 @@ namespace ExMixedFolders.Tests
             using (var reader = new StreamReader(Path.Combine(Data, "Imported.job.settings.conf")))
                 imported = (MixJob)new XmlSerializer(typeof(MixJob)).Deserialize(reader);
             Assert.False(string.IsNullOrEmpty(imported.FolderUniqueId1) || string.IsNullOrEmpty(imported.FolderUniqueId2));
+            // a path of several folders names a folder in each
+            var alice = new ExchangeService(ExchangeVersion.Exchange2013) { Url = new Uri("http://localhost/EWS/Exchange.asmx"), Credentials = new WebCredentials("alice@example.com", "secret") };
+            Folder sub = Folder.Bind(alice, new FolderId(imported.FolderUniqueId1));
+            Assert.Equal("Sub", sub.DisplayName);
+            Assert.Equal("Shared", Folder.Bind(alice, sub.ParentFolderId).DisplayName);
         }
 
         [Fact]

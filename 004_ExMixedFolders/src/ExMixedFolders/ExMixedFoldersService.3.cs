@@ -67,8 +67,8 @@ namespace ExMixedFolders
             else if (connection != null && connection.Service != null)
             {
                 Logger.Log("FolderId", "Resolving folder: " + path);
-                Folder folder = GetFolderFromPath((ExchangeService)connection.Service, path, mailbox, GetWellKnownFolderFromPath(path), true, folderClass);
-                folderId = folder.Id.UniqueId;
+                Folder folder = GetFolderFromPath((ExchangeService)connection.Service, path, mailbox, GetWellKnownFolderFromPath(path), createIfNotThere, folderClass);
+                folderId = folder != null ? folder.Id.UniqueId : null;
             }
             else
             {
@@ -128,15 +128,16 @@ namespace ExMixedFolders
             #region createpath
             returnedFolder = startPointFolder;
             FolderView fview = new FolderView(1000);
-            string[] directories = path.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] directories = path.Split(new char[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
 
             for (int folderi = 0; folderi < directories.Length; folderi++)
             {
                 string queryfoldername = directories[folderi];
 
-                if (startPointFolder.DisplayName == queryfoldername)
+                if (folderi == 0 && startPointFolder.DisplayName == queryfoldername)
                 {
                     i++;
+                    continue;
                 }
 
                 var retryPolicy = ExMixedFolders.Helper.RetryFactory.MakeEWSRetryPolicyL1("GetFolderFromPath");
@@ -187,6 +188,10 @@ namespace ExMixedFolders
             else if (folderpath.StartsWith("Public\\"))
             {
                 wkfn = WellKnownFolderName.PublicFoldersRoot;
+            }
+            else if (folderpath.StartsWith("Archive\\"))
+            {
+                wkfn = WellKnownFolderName.ArchiveInbox;
             }
 
             return wkfn;
