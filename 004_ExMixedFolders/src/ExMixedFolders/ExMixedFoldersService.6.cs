@@ -48,9 +48,9 @@ namespace ExMixedFolders
 						else if (licenceSetup.PrimaryMailboxDisplayName == Constants.RootFolderID)
 						{
 							if (licenceSetup.PrimaryMailboxEmailAddress.IsBlank())
-								fid = new FolderId(WellKnownFolderName.ArchiveRecoverableItemsRoot);
+								fid = new FolderId(WellKnownFolderName.Root);
 							else
-								fid = new FolderId(WellKnownFolderName.ArchiveRecoverableItemsRoot,
+								fid = new FolderId(WellKnownFolderName.Root,
 									new Mailbox(licenceSetup.PrimaryMailboxEmailAddress));
 						}
 						
