@@ -229,11 +229,15 @@ namespace ExMixedFolders
         {
             foreach (MixJob subjob in jobs.Where(j => IsSubfolderOf(job, j)).OrderBy(j => j.FolderPath1).ToList())
             {
+                int before1 = itemcount1;
+                int before2 = itemcount2;
                 itemcount1 = itemcount1 + subjob.ItemCount1;
                 itemcount2 = itemcount2 + subjob.ItemCount2;
                 changes1 = changes1 + subjob.Changes1;
                 changes2 = changes2 + subjob.Changes2;
                 ParallelSendLogInformationToConfigurator(jobs, subjob, ref itemcount1, ref itemcount2, ref changes1, ref changes2, ref logs);
+                subjob.ItemCountIncludingSubfolders1 = itemcount1 - before1;
+                subjob.ItemCountIncludingSubfolders2 = itemcount2 - before2;
 
                 bool insync = subjob.Changes1 == 0 && subjob.Changes2 == 0 && subjob.InSync;
                 if (subjob.Direction == 2 || subjob.Direction == 3)
