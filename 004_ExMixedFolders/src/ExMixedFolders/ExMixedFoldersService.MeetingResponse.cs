@@ -38,6 +38,7 @@ namespace ExMixedFolders
                 }
                 catch (Exception e)
                 {
+                    throw;
                 }
                 finally
                 {
