@@ -505,7 +505,9 @@ namespace ExMixedFolders
                 foreach (ExchangeServiceAcc account in exchangeServices)
                 {
                     string url = (string)GetServiceUrl(account) ?? "";
-                    if (string.Equals((string)GetTrustEachCert(account), "true", StringComparison.OrdinalIgnoreCase) && (host == null || url.Contains(host)))
+                    Uri serviceUri;
+                    if (string.Equals((string)GetTrustEachCert(account), "true", StringComparison.OrdinalIgnoreCase) && host != null
+                        && Uri.TryCreate(url, UriKind.Absolute, out serviceUri) && string.Equals(serviceUri.Host, host, StringComparison.OrdinalIgnoreCase))
                         return true;
                 }
             }
