@@ -176,6 +176,10 @@ namespace ExMixedFolders
                     m.GroupingInformation = response.Settings.First().Value.ToString();
                     mailboxes_.register(m);
                 }
+                else
+                {
+                    return false;
+                }
             }
             catch
             {

@@ -292,6 +292,10 @@ namespace App.Subscriptions
                     SetGroupingInformation(mailboxInfo, setting.Value.ToString());
                     RegisterMailbox(mailboxService, mailboxInfo);
                 }
+                else
+                {
+                    return false;
+                }
 
                 return true;
             }
