@@ -83,6 +83,7 @@ namespace ExMixedFolders
             if (folderpath == null)
             {
                 Logging.Logger.Log("RecoverFolderStructure", "Folder path is missing!", Logging.Logger.loglevel.error);
+                return null;
             }
 
             if (folderpath.StartsWith(WellKnownFolderName.MsgFolderRoot.ToString()))
