@@ -26,7 +26,7 @@ namespace ExMixedFolders.FolderStructure
     
             try
             {
-                boundFolder = ExMixedFoldersService.FolderBind(service, _folder.Id, ps, "");
+                boundFolder = ExMixedFoldersService.FolderBind(service, _folder.Id, PropertySet.IdOnly, "");
             }
             catch (Exception ex)
             {
