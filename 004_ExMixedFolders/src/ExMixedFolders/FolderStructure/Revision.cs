@@ -17,7 +17,7 @@ namespace ExMixedFolders.FolderStructure
                 Directory.CreateDirectory(folderPath);
 
                 string dBName = FolderPaths.GetDBName(folderName1, revisionID);
-                string dataBasePath = string.Concat(folderName1, folderPath, dBName);
+                string dataBasePath = string.Concat(folderPath, dBName);
                 var rev = new FTItemCache(dataBasePath, folderName1, folderName2);
                 rev.AddTablesIfNotExist(syncsubfolders);
 
