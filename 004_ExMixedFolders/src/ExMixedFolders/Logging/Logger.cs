@@ -341,7 +341,7 @@ namespace ExMixedFolders.Logging
             }
             if (!Directory.Exists(Settings.Default.LoggingPath))
             {
-                Log("GetLogFilePath()", Settings.Default.LoggingPath + "exmixedfolders.exe parameterplatzhalter: ", loglevel.error);
+                Log("", "GetLogFilePath(): " + Settings.Default.LoggingPath + "exmixedfolders.exe parameterplatzhalter: ", loglevel.error);
                 return path;
             }
             path = Settings.Default.LoggingPath;
@@ -354,7 +354,12 @@ namespace ExMixedFolders.Logging
 
             if (!Directory.Exists(path))
             {
-                Directory.CreateDirectory(path);
+                try
+                {
+                    Directory.CreateDirectory(path);
+                }
+                catch { // value not accessible or forbidden path
+                }
             }
             return path;
         }
