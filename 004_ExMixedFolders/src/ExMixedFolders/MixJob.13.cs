@@ -80,7 +80,7 @@ namespace ExMixedFolders
                             XmlNode configfile2RootNode = configfile2XMLData.SelectSingleNode("//ns:ExMixedFolders", manager);
                             foreach (XmlNode moddedNewMapping in moddedNewMappings)
                             {
-                                XmlElement el = configfile2XMLData.CreateElement("folderMapping");
+                                XmlElement el = configfile2XMLData.CreateElement("folderMapping", configfile2RootNode.NamespaceURI);
                                 foreach (XmlAttribute attr in moddedNewMapping.Attributes)
                                 {
                                     XmlAttribute attr2 = null;
