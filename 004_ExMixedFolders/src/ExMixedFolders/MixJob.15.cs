@@ -87,6 +87,7 @@ namespace ExMixedFolders
 
                 if (results.TotalCount > 0)
                 {
+                    int deleted = 0;
                     foreach (var item in results)
                     {
                         object CSV_LINK_ID_CP;
@@ -99,10 +100,11 @@ namespace ExMixedFolders
                                 DeleteItem(item, DeleteMode.SoftDelete, WylSltCPP7);
                             else
                                 DeleteItem(item, DeleteMode.MoveToDeletedItems, WylSltCPP7);
+                            deleted++;
                         }
                     }
                     if (results.MoreAvailable)
-                        CheckDeleted(keepIDs, offset);
+                        CheckDeleted(keepIDs, offset - deleted);
                 }
             }
             catch {
