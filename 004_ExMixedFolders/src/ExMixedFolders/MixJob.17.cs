@@ -17,7 +17,7 @@ namespace ExMixedFolders
             {
                 if (contactItem.GetLoadedPropertyDefinitions().Contains(ContactSchema.Birthday))
                 {
-                    string strbdsubject = "Happy Birthday";
+                    string strbdsubject = "Happy Birthday {0}";
                     Folder standardkalender = ExMixedFoldersService.FolderBind(objSourceMailbox, WellKnownFolderName.Calendar, PropertySet.IdOnly, "");
                     ItemView view = new ItemView(100, 0);
                     view.Traversal = ItemTraversal.Shallow;
@@ -99,7 +99,7 @@ namespace ExMixedFolders
             {
                 if (contactItem.GetLoadedPropertyDefinitions().Contains(ContactSchema.WeddingAnniversary))
                 {
-                    string weddingbdsubject = "Happy Wedding Anniversary";
+                    string weddingbdsubject = "Happy Wedding Anniversary {0}";
                     Folder standardkalender2 = ExMixedFoldersService.FolderBind(objSourceMailbox, WellKnownFolderName.Calendar, PropertySet.IdOnly, "");
                     ItemView view2 = new ItemView(100, 0);
                     view2.Traversal = ItemTraversal.Shallow;
