@@ -18,7 +18,7 @@ namespace ExMixedFolders
 				int dstIndex = 0;
 				foreach (Attachment srcAtt in srcItem.Attachments)
 				{
-					if (!(dstMessage.Attachments[dstIndex] is FileAttachment))
+					if (!(srcAtt is FileAttachment) || !(dstMessage.Attachments[dstIndex] is FileAttachment))
 					{
 						attachmentsDiffer = true;
 						dstIndex++;
