@@ -208,7 +208,7 @@ namespace ExMixedFolders
                                 {
                                     for (int j = 0; j <= 18; j++)   // property  has no entries in Array :(
                                     {
-                                        if (((PhoneNumberDictionary)value).Contains((PhoneNumberKey)j))
+                                        if (((PhoneNumberDictionary)value).Contains((PhoneNumberKey)j) || ((PhoneNumberDictionary)targetContact.PhoneNumbers).Contains((PhoneNumberKey)j))
                                         {
                                             try    // try this Address
                                             {
@@ -266,7 +266,7 @@ namespace ExMixedFolders
                                 {
                                     for (int j = 0; j <= 2; j++)
                                     {
-                                        if (((PhysicalAddressDictionary)value).Contains((PhysicalAddressKey)j))
+                                        if (((PhysicalAddressDictionary)value).Contains((PhysicalAddressKey)j) || ((PhysicalAddressDictionary)targetContact.PhysicalAddresses).Contains((PhysicalAddressKey)j))
                                         {
                                             try    // try this Address
                                             {
@@ -380,7 +380,7 @@ namespace ExMixedFolders
                                             if (sourceContact.DisplayName.Contains(" "))
                                             {
                                                 targetContact.GivenName = sourceContact.DisplayName.Split(' ')[0];
-                                                targetContact.Surname = sourceContact.DisplayName.Split(' ')[1];
+                                                targetContact.Surname = sourceContact.DisplayName.Split(new char[] { ' ' }, 2)[1];
                                             }
                                             else if (sourceContact.DisplayName.Length > 0) targetContact.Surname = sourceContact.DisplayName;
                                         }
@@ -413,9 +413,9 @@ namespace ExMixedFolders
                                                     Microsoft.Exchange.WebServices.Data.StringList stringList = (Microsoft.Exchange.WebServices.Data.StringList)mutate;
                                                     Microsoft.Exchange.WebServices.Data.StringList valueList = (Microsoft.Exchange.WebServices.Data.StringList)value;
 
-                                                    for (int k = 0; k < valueList.Count(); k++)
+                                                    for (int k = 0; k < Math.Max(valueList.Count(), stringList.Count); k++)
                                                     {
-                                                        if ((k >= stringList.Count) || (valueList[k] != stringList[k]))
+                                                        if ((k >= stringList.Count) || (k >= valueList.Count()) || (valueList[k] != stringList[k]))
                                                         {
                                                             Log("StringList Modified: " + prop.Name, Logger.loglevel.debug);
                                                             prop.SetValue(targetContact, value, null);
