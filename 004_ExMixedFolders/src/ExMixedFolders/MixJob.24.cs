@@ -16,19 +16,19 @@ namespace ExMixedFolders
 			{
 				changed |= ValuesDiffer(current.Street, incoming.Street);
 			}
-			else if (current.City != incoming.City)
+			if (current.City != incoming.City)
 			{
 				changed |= ValuesDiffer(current.City, incoming.City);
 			}
-			else if (current.State != incoming.State)
+			if (current.State != incoming.State)
 			{
 				changed |= ValuesDiffer(current.State, incoming.State);
 			}
-			else if (current.CountryOrRegion != incoming.CountryOrRegion)
+			if (current.CountryOrRegion != incoming.CountryOrRegion)
 			{
 				changed |= ValuesDiffer(current.CountryOrRegion, incoming.CountryOrRegion);
 			}
-			else if (current.PostalCode != incoming.PostalCode)
+			if (current.PostalCode != incoming.PostalCode)
 			{
 				changed |= ValuesDiffer(current.PostalCode, incoming.PostalCode);
 			}
