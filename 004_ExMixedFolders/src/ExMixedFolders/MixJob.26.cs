@@ -231,10 +231,10 @@ namespace ExMixedFolders
                  */
                 if (counter == 0)
                 {
-                    if (item.GetType().GetProperty("Categories").GetValue(item, null).ToString().Length > 2) item.GetType().GetProperty("Categories").SetValue(item, item.GetType().GetProperty("Categories").GetValue(item, null).ToString().Substring(0, item.GetType().GetProperty("Categories").GetValue(item, null).ToString().Length - 2), null); else item.GetType().GetProperty("Categories").SetValue(item, "", null);
+                    if (item.GetType().GetProperty("Categories").GetValue(item, null).ToString().Length > 2) item.GetType().GetProperty("Categories").SetValue(item, new StringList(item.GetType().GetProperty("Categories").GetValue(item, null).ToString().Substring(0, item.GetType().GetProperty("Categories").GetValue(item, null).ToString().Length - 2).Split(',')), null); else item.GetType().GetProperty("Categories").SetValue(item, new StringList(), null);
                 }
                 else
-                    item.GetType().GetProperty("Categories").SetValue(item, item.GetType().GetProperty("Categories").GetValue(item, null).ToString().Split(new Char[] { '\x00' })[0]);
+                    item.GetType().GetProperty("Categories").SetValue(item, new StringList(item.GetType().GetProperty("Categories").GetValue(item, null).ToString().Split(new Char[] { '\x00' })[0].Split(',')));
                 if (counter < 3) { MoveItem( fid, item, counter = counter + 1 ); }
                 else { string invItemId = item.Id.ToString(); QEVDORNYin($"ServiceXmlSerializationException caught for item '{invItemId}'. Max retries of 3 to fix the item reached -> give up", Logger.loglevel.info); throw; }
                 
