@@ -97,7 +97,7 @@ namespace ExMixedFolders
           catch (Exception ex)
           {
             Logger.LogMessage($"MoveItem {ex} cannt remove attachment {item.Subject}?", Logger.loglevel.error);
-            return;
+            throw;
           }
         }
         catch (Exception e)
