@@ -45,7 +45,7 @@ namespace ExMixedFolders
 
                         if (destitem == null)
                         {
-                            log(string.Concat("链接的slave item没有找到 删除他 然后重新复制到从库:", ItemChange.Item.Subject), Logger.loglevel.debug);
+                            log(string.Concat("链接的slave item没有找到 删除他 然后重新复制到从库:", ItemChange.Item?.Subject), Logger.loglevel.debug);
                         }
                     }
 
