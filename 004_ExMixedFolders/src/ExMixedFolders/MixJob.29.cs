@@ -90,7 +90,7 @@ public partial class MixJob
                                     object subject2, subject1;
                                     origOrCopy2Bound.TryGetProperty(a2, out subject2);
                                     origOrCopy.TryGetProperty(a2, out subject1);
-                                    if (String.Equals(subject1.ToString(), subject2.ToString()))
+                                    if (String.Equals(Convert.ToString(subject1), Convert.ToString(subject2)))
                                     {
                                         ret = origOrCopy2.Id.ToString();
                                         Log("Mix get SO_UniqueId", Logger.loglevel.info);
