@@ -1027,6 +1027,7 @@ namespace ExMixedFolders
                                     catch (Exception e)
                                     {
                                         Log($@"LOGLOGG5403 {e.Message} {itemsCount} {newItems}", Logger.loglevel.error);
+                                        throw;
                                     }
                                     mixed_id = mixedMessage.Id;
                                     CopyExtendedProperties(thisMessage, mixedMessage, mixedIsPublic);
