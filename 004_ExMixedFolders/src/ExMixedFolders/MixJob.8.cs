@@ -279,14 +279,14 @@ namespace ExMixedFolders
 						retVal = itemRegExp.IsMatch(e.Subject);
 				} catch(Exception exData)
 				{
-					Logger.Log(WylSltCPP7, $"Failure Matching Envelope Entry [{e.Subject}] {exData.ToString()}", Logger.loglevel.error);
+					Logger.Log(WylSltCPP7, $"Failure Matching Envelope Entry [{GetSubject(e)}] {exData.ToString()}", Logger.loglevel.error);
 					hadError = true;
 				}
 			}
 
 			if (!doSubjectFilter || hadError)
 			{
-				Logger.Log(WylSltCPP7, $"[{e.Subject}] Subject Filter Skipped.", Logger.loglevel.info);
+				Logger.Log(WylSltCPP7, $"[{GetSubject(e)}] Subject Filter Skipped.", Logger.loglevel.info);
 				retVal = true;
 			}
 
