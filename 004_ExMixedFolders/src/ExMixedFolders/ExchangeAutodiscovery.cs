@@ -143,7 +143,7 @@ namespace ExMixedFolders
                 response = autodiscover.GetUserSettings(address, settings);
                 if (response.ErrorCode == AutodiscoverErrorCode.RedirectAddress)
                 {
-                    url = new Uri(response.RedirectTarget);
+                    address = response.RedirectTarget;
                 }
                 else if (response.ErrorCode == AutodiscoverErrorCode.RedirectUrl)
                 {

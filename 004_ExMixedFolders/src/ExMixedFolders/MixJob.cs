@@ -75,7 +75,10 @@ namespace ExMixedFolders
 
                     if (getuService.ErrorCode == AutodiscoverErrorCode.RedirectAddress || getuService.ErrorCode == AutodiscoverErrorCode.RedirectUrl)
                     {
-                        autoDiscUrl = new Uri(getuService.RedirectTarget);
+                        if (getuService.ErrorCode == AutodiscoverErrorCode.RedirectAddress)
+                            useremail = getuService.RedirectTarget;
+                        else
+                            autoDiscUrl = new Uri(getuService.RedirectTarget);
                         tryCount++;
                         continue;
                     }

@@ -257,7 +257,7 @@ namespace App.Subscriptions
                 response = (GetUserSettingsResponse)GetUserSettings2(service, emailAddress, settings);
                 if (GetErrorCode(response) == AutodiscoverErrorCode.RedirectAddress)
                 {
-                    url = new Uri((string)GetRedirectTarget(response));
+                    emailAddress = GetRedirectTarget(response);
                 }
                 else if (GetErrorCode(response) == AutodiscoverErrorCode.RedirectUrl)
                 {
