@@ -22,6 +22,7 @@ namespace Microsoft.Exchange.WebServices.Data
     public enum ItemTraversal { Shallow, SoftDeleted, Associated }
     public enum LegacyFreeBusyStatus { Free, Tentative, Busy, OOF, WorkingElsewhere, NoData }
     public enum LogicalOperator { And, Or }
+    public enum MeetingResponseType { Unknown, Organizer, Tentative, Accept, Decline, NoResponseReceived }
     public enum MailboxType { Unknown, OneOff, Mailbox, PublicFolder, PublicGroup, ContactGroup, Contact, GroupMailbox }
     public enum MapiPropertyType
     {

@@ -108,7 +108,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public static readonly PropertyDefinition MeetingRequestWasSent = Def("MeetingRequestWasSent", typeof(bool));
         public static readonly PropertyDefinition MeetingWorkspaceUrl = Def("MeetingWorkspaceUrl", typeof(string));
         public static readonly PropertyDefinition ModifiedOccurrences = Def("ModifiedOccurrences", typeof(object));
-        public static readonly PropertyDefinition MyResponseType = Def("MyResponseType", typeof(int));
+        public static readonly PropertyDefinition MyResponseType = Def("MyResponseType", typeof(MeetingResponseType));
         public static readonly PropertyDefinition NetShowUrl = Def("NetShowUrl", typeof(string));
         public static readonly PropertyDefinition OnlineMeetingSettings = Def("OnlineMeetingSettings", typeof(object));
         public static readonly PropertyDefinition OptionalAttendees = Def("OptionalAttendees", typeof(object));

@@ -16,10 +16,10 @@ namespace ExMixedFolders
             internal static bool TMixIsRecievedAndMixing(Item item)
             {
                 bool isDraft;
-                int responseType;
+                MeetingResponseType responseType;
                 if (item is EmailMessage)
                     return item.TryGetProperty(ItemSchema.IsDraft, out isDraft) && !isDraft && !GetIsFromMe(item);
-                return IsMeeting(item) && item.TryGetProperty(AppointmentSchema.MyResponseType, out responseType) && responseType != 1;
+                return IsMeeting(item) && item.TryGetProperty(AppointmentSchema.MyResponseType, out responseType) && responseType != MeetingResponseType.Organizer;
             }
 
             /// <summary>Describes the item for the log: subject, class and last modification time.</summary>
@@ -64,11 +64,11 @@ namespace ExMixedFolders
             internal static bool GetIsFromMe(Item item)
             {
                 bool isFromMe;
-                int responseType;
+                MeetingResponseType responseType;
                 if (item is EmailMessage)
                     return item.TryGetProperty(EmailMessageSchema.IsFromMe, out isFromMe) && isFromMe;
                 return item is Appointment && item.TryGetProperty(AppointmentSchema.MyResponseType, out responseType)
-                    && responseType == 1; // MeetingResponseType.Organizer
+                    && responseType == MeetingResponseType.Organizer;
             }
 
             internal static bool GetIsReminderSet(Item item)
