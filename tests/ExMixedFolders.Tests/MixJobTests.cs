@@ -184,12 +184,15 @@ namespace ExMixedFolders.Tests
 
             contact.GivenName = "Anna";
             contact.Update(ConflictResolutionMode.AlwaysOverwrite);
+            appointment.SetExtendedProperty(LinkName, "Anna Smith");
+            appointment.Update(ConflictResolutionMode.AlwaysOverwrite, SendInvitationsOrCancellationsMode.SendToNone);
             mail.Delete(DeleteMode.HardDelete);
             Run(job);
 
             copies = Items(bob, f2);
             Assert.Equal(2, copies.Length);
             Assert.Equal("Anna", copies.OfType<Contact>().Single().GivenName);
+            Assert.Equal("Anna Smith", copies.OfType<Appointment>().Single().ExtendedProperties.Single(p => p.PropertyDefinition.Id == 0x8586).Value);
             Assert.Empty(copies.OfType<EmailMessage>());
         }
         [Fact]

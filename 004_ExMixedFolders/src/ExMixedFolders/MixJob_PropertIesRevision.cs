@@ -64,7 +64,7 @@ public partial class MixJob
                                 String sourceText = property.Value.ToString();
                                 String targetText = existing.ToString();
                                 if (targetText == "") targetText = " ";
-                                if (targetType != sourceType && sourceText != targetText)
+                                if (targetType != sourceType || sourceText != targetText)
                                 {
                                     if (property.PropertyDefinition.MapiType == MapiPropertyType.String)
                                     {
