@@ -173,6 +173,8 @@ namespace ExMixedFolders.Tracing
 
       string separator=gPOB0kjvl7YURPivub.A2Opx9ZAqoy8chnmJ8.vjR6Pk3o18(54000);
       string key=message.Substring(0, message.IndexOf(separator,0)+1);
+      lock(traceEntries)
+      {
       if(traceEntries.ContainsKey(key))
       {
         int counter=0;
@@ -197,6 +199,7 @@ namespace ExMixedFolders.Tracing
       }
 
       traceEntries.Add(key, value);
+      }
       try
       {
         System.IO.FileInfo traceFile=new System.IO.FileInfo(GetTraceFilePath());
