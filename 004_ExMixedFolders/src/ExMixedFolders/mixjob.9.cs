@@ -23,7 +23,7 @@ namespace ExMixedFolders
                 string[] strArray1 = Category.Split(new char[1] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string s3 in strArray1)
                 {
-                    if (!s3.Contains('~') && b.Subject.ToLower().StartsWith(s3.ToLower()))
+                    if (!s3.Contains('~') && b.Subject != null && b.Subject.ToLower().StartsWith(s3.ToLower()))
                     {
                         Log("MixJob: skipping Item " + b.Subject, Logger.loglevel.info);
                         flag1 = true;
@@ -36,7 +36,7 @@ namespace ExMixedFolders
                 {
                     foreach (string s3 in strArray1)
                     {
-                        if (s3.Contains('~') && b.Subject.ToLower().StartsWith(s3.ToLower().Trim(new char[1] { '~' })))
+                        if (s3.Contains('~') && b.Subject != null && b.Subject.ToLower().StartsWith(s3.ToLower().Trim(new char[1] { '~' })))
                         {
                             Log("MixJob: skipping Item " + b.Subject, Logger.loglevel.info);
                             flag1 = false;
