@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.Practices.EnterpriseLibrary.WindowsAzure.TransientFaultHandling.ServiceBus.ServiceBusTransientErrorDetectionStrategy
-// (Enterprise Library Windows Azure Integration Pack). 004 (MixJob.14.cs) uses it to retry EWS calls: time-outs, socket
+// (Enterprise Library Windows Azure Integration Pack). 004 (MixJob.ItemProperties.cs) uses it to retry EWS calls: time-outs, socket
 // and connection failures and "server busy" answers count as transient, looked for in the exception and its inner ones.
 using System;
 using System.Net;

@@ -12,7 +12,7 @@ using Microsoft.Practices.TransientFaultHandling;
 
 namespace ExMixedFolders
 {
-    // What the MIX job (MixJob.4/.27/.28.cs) and the *Bind family of ExMixedFoldersService.12.cs call on the service
+    // What the MIX job (MixJob.ItemChange/.MoveItem/.ChangeProcess.cs) and the *Bind family of ExMixedFoldersService.Binds.cs call on the service
     // and nothing defines: the item links table, the binds of contacts and appointments, the retry they share.
     public partial class ExMixedFoldersService : ServiceBase
     {
@@ -50,11 +50,11 @@ namespace ExMixedFolders
             }
         }
 
-        // The sub-jobs of subfolders (ExMixedFoldersService.10.cs creates and persists them): what the jobs raise.
+        // The sub-jobs of subfolders (ExMixedFoldersService.SubfolderJobs.cs creates and persists them): what the jobs raise.
         /// <summary>
         /// Joins a job to the service: its subfolders become sub-jobs; its persisted sub-jobs are loaded, and a subfolder
         /// deleted or renamed on one side is deleted or renamed on the other (CheckFolderDeleting, CheckCreateFolders,
-        /// ExMixedFoldersService.11.cs).
+        /// ExMixedFoldersService.FolderChecks.cs).
         /// </summary>
         internal void AttachMixJob(MixJob job)
         {

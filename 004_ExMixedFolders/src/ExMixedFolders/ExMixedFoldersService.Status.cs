@@ -3,7 +3,7 @@ using Microsoft.Exchange.WebServices.Data;
 
 namespace ExMixedFolders
 {
-    // The pieces ExMixedFoldersService.9.cs and .21.cs call and nothing defines: the state handed to the thread that
+    // The pieces ExMixedFoldersService.ConfiguratorEvents.cs and .SubfolderUpdate.cs call and nothing defines: the state handed to the thread that
     // sends a job's progress to the configuration window, the search of removeItemsBySearchKey, and the helpers of the
     // meeting request and subfolder handlers.
     public partial class ExMixedFoldersService

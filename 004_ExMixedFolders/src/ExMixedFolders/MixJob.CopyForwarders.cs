@@ -1,6 +1,6 @@
-// The obfuscated calls of the copy helpers MixAppointment / MixMeetingMessage (MixJob.18.cs) and CopyTaskChanges
-// (MixJob.21.cs) whose definitions are missing: each forwards to the EWS member its call site reads or writes.
-// (MixJob.31/.32.cs hold readable twins of several of them but stay out of the build.)
+// The obfuscated calls of the copy helpers MixAppointment / MixMeetingMessage (MixJob.MixItemKinds.cs) and CopyTaskChanges
+// (MixJob.Tasks.cs) whose definitions are missing: each forwards to the EWS member its call site reads or writes.
+// (MixJob.ItemForwarders/.RecipientForwarders.cs hold readable twins of several of them but stay out of the build.)
 using System;
 using System.Globalization;
 using Microsoft.Exchange.WebServices.Data;

@@ -17,7 +17,7 @@ using Microsoft.Practices.TransientFaultHandling;
 namespace ExMixedFolders
 {
     /// <summary>
-    /// The property sets n_IItemChange (MixJob.4.cs) binds the items of each kind with, taken from ItemPropertySets.
+    /// The property sets n_IItemChange (MixJob.ItemChange.cs) binds the items of each kind with, taken from ItemPropertySets.
     /// A new instance for each sync, because the sync removes properties the server version does not know.
     /// </summary>
     internal class PropertySets
@@ -51,7 +51,7 @@ namespace ExMixedFolders
     }
 
     /// <summary>
-    /// The change keys a job wrote itself (MixJob.29.cs SaveChangeKeyByFolderId): item id -> change key, or the
+    /// The change keys a job wrote itself (MixJob.ChangeKeys.cs SaveChangeKeyByFolderId): item id -> change key, or the
     /// deleted mark for an item the job deleted. The sync skips these changes, so a copy does not travel back.
     /// </summary>
     internal static class ChangeKeyTable
@@ -95,7 +95,7 @@ namespace ExMixedFolders
         }
     }
 
-    /// <summary>What an attached item is loaded with before it is copied (MixJob.19.cs): all its first-class properties and its MIME content.</summary>
+    /// <summary>What an attached item is loaded with before it is copied (MixJob.Attachments.cs): all its first-class properties and its MIME content.</summary>
     internal static class TaggedPropertySetPropertySets
     {
         private static PropertySet WithItemMime()
@@ -126,7 +126,7 @@ namespace ExMixedFolders
 
     internal static class ExchangeServiceCopy
     {
-        /// <summary>A service of its own for one change (MixJob.4.cs), with the same server, credentials, user and headers.</summary>
+        /// <summary>A service of its own for one change (MixJob.ItemChange.cs), with the same server, credentials, user and headers.</summary>
         internal static ExchangeService CloneEx(this ExchangeService service)
         {
             ExchangeService copy = new ExchangeService(service.RequestedServerVersion);
@@ -143,7 +143,7 @@ namespace ExMixedFolders
 
     internal static class ExceptionText
     {
-        /// <summary>The exception with its stack trace, for the log (MixJob.5.cs).</summary>
+        /// <summary>The exception with its stack trace, for the log (MixJob.LinkBothItems.cs).</summary>
         internal static string StackTraceString(this Exception ex)
         {
             return ex.ToString();
@@ -162,7 +162,7 @@ namespace ExMixedFolders
             get { return linkProperties.ExMixedFoldersLinkId; }
         }
 
-        /// <summary>Marks the appointments a contact's birthday (1) or wedding anniversary (0) made (MixJob.17.cs).</summary>
+        /// <summary>Marks the appointments a contact's birthday (1) or wedding anniversary (0) made (MixJob.Birthdays.cs).</summary>
         internal ExtendedPropertyDefinition IsContactLink4Birthday
         {
             get { return linkProperties.IsContactLink4Birthday; }
@@ -566,7 +566,7 @@ namespace ExMixedFolders
             get { return string.IsNullOrEmpty(Category) ? null : new CategoryPatterns(Category); }
         }
 
-        /// <summary>The folders the job mixes on side 1 / side 2 (MixJob.19.cs copies inline attachments as such when both have one).</summary>
+        /// <summary>The folders the job mixes on side 1 / side 2 (MixJob.Attachments.cs copies inline attachments as such when both have one).</summary>
         private List<FolderId> primaryFolders
         {
             get { return new List<FolderId> { A4ISWVvBi5 }.Where(f => f != null).ToList(); }
@@ -584,7 +584,7 @@ namespace ExMixedFolders
             "IPF.Contact.GalContacts", "IPF.Note.OutlookHomepage"
         };
 
-        /// <summary>Well-known folders of the store's own housekeeping, never synchronised as subfolders (CanSyncSubfolder, MixJob.12.cs).</summary>
+        /// <summary>Well-known folders of the store's own housekeeping, never synchronised as subfolders (CanSyncSubfolder, MixJob.MixFolder.cs).</summary>
         private static readonly List<WellKnownFolderName> F4OS1fshIl = new List<WellKnownFolderName>
         {
             WellKnownFolderName.SyncIssues, WellKnownFolderName.Conflicts, WellKnownFolderName.LocalFailures, WellKnownFolderName.ServerFailures,
@@ -592,7 +592,7 @@ namespace ExMixedFolders
             WellKnownFolderName.RecoverableItemsPurges, WellKnownFolderName.RecipientCache, WellKnownFolderName.QuickContacts
         };
 
-        // MixSubfolders (MixJob.11.cs): the subfolders it looks at, the folders it creates, the jobs it gives up.
+        // MixSubfolders (MixJob.MixSubfolders.cs): the subfolders it looks at, the folders it creates, the jobs it gives up.
         /// <summary>Every subfolder (CanSyncSubfolder then leaves out the hidden and excluded ones).</summary>
         private SearchFilter GVPSoSAEBb
         {
@@ -702,7 +702,7 @@ namespace ExMixedFolders
             return found.Count > 0 ? found[0].Mailbox.Address : user;
         }
 
-        /// <summary>The names of a contact (Merge_Contact, MixJob.22.cs); a dry run only logs what differs.</summary>
+        /// <summary>The names of a contact (Merge_Contact, MixJob.MergeContact.cs); a dry run only logs what differs.</summary>
         private void Merge_Contact_Names(Contact source, Contact target, bool dryRun)
         {
             Action<string, Func<Contact, string>, Action<string>> merge = (name, get, set) =>
@@ -742,7 +742,7 @@ namespace ExMixedFolders
             get { return LastModificationLimit.HasValue ? DateTime.Now.AddDays(-LastModificationLimit.Value) : (DateTime?)null; }
         }
 
-        // What MoveToSync (MixJob.27.cs) calls.
+        // What MoveToSync (MixJob.MoveItem.cs) calls.
         /// <summary>The kind of item an item class names (IPM.Contact -> Contact ...).</summary>
         private static object ItemTypeGetClassName(string itemClass)
         {
@@ -774,10 +774,10 @@ namespace ExMixedFolders
             return ExMixedFoldersService.ItemBind(serviceTo, copyId, new PropertySet(BasePropertySet.FirstClassProperties, ExMixedFoldersLinkId), "");
         }
 
-        /// <summary>Search the other folder for a copy by PR_SEARCH_KEY when no link finds it (ChangeProcess, MixJob.28.cs).</summary>
+        /// <summary>Search the other folder for a copy by PR_SEARCH_KEY when no link finds it (ChangeProcess, MixJob.ChangeProcess.cs).</summary>
         internal bool NeedPR_SEARCH_KEY = true;
 
-        // The calls of MixJob.10.cs whose definitions are missing.
+        // The calls of MixJob.SynchronizeItems.cs whose definitions are missing.
         internal static bool IsConnected(ExchangeServiceAcc account) => account.Service_is_connected;
 
         internal static bool Connect(ExchangeServiceAcc account, string password) => account.Init(password);
@@ -823,7 +823,7 @@ namespace ExMixedFolders
         internal static int GetManagedThreadId(object thread) => ((Thread)thread).ManagedThreadId;
     }
 
-    /// <summary>The patterns of a job's category filter: "a;b;~c" (MixJob.9.cs reads the same text).</summary>
+    /// <summary>The patterns of a job's category filter: "a;b;~c" (MixJob.ItemChecks.cs reads the same text).</summary>
     internal class CategoryPatterns
     {
         private readonly string[] patterns;

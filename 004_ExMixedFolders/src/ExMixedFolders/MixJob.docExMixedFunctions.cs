@@ -9,7 +9,7 @@ namespace ExMixedFolders
 {
     public partial class MixJob
     {
-        /// <summary>Static item helpers of the sync (MixJob.4.cs).</summary>
+        /// <summary>Static item helpers of the sync (MixJob.ItemChange.cs).</summary>
         internal static class docExMixedFunctions
         {
             /// <summary>An item that came in from outside: a delivered message not sent by the mailbox, or a meeting it was invited to.</summary>

@@ -2,7 +2,7 @@ using System;
 
 namespace ExMixedFolders
 {
-    // What a job tells the service about one of its subfolders (MixJob.11.cs raises it, ExMixedFoldersService.9/10/21.cs handle it).
+    // What a job tells the service about one of its subfolders (MixJob.MixSubfolders.cs raises it, ExMixedFoldersService.ConfiguratorEvents/SubfolderJobs/SubfolderUpdate.cs handle it).
     public class SubfolderEventArgs : EventArgs
     {
         public string idFolder1;

@@ -23,19 +23,19 @@ namespace gPOB0kjvl7YURPivub
             // ExMixedFoldersService.cs
             [1164] = "Parallelism", [1190] = "Increased parallelism to {0}, min threads {1}",
             [1284] = "Decreased parallelism to {0}, min threads {1}",
-            // ExMixedFoldersService.10.cs
+            // ExMixedFoldersService.SubfolderJobs.cs
             [1124] = "Add subfolder job", [7818] = "{0}\\{1}.db", [12810] = "Subfolder already synchronised by job ",
             [12962] = "Error removing mix job: ", [13024] = "Subfolder ids changed", [13082] = "Folder id updated",
             [13120] = "Subfolder job saved", [13162] = "Subfolder job invalid: ", [13220] = "Subfolder job created",
             [13272] = "Subfolder err: ",
-            // ExMixedFoldersService.11.cs
+            // ExMixedFoldersService.FolderChecks.cs
             [13308] = "Renamed target {0} to {1}", [13362] = "Renamed source {0} to {1}",
             [13416] = "Error checking folder rename: ", [13480] = "Error checking folder delete: ",
             [13544] = "CheckMixedFolders", [13592] = "Bind", [13604] = "Inner error:", [13632] = "Request error: ",
             [13668] = "Invalid value", [13698] = "is null", [13716] = "malformed.",
             [13740] = "The specified value is not valid", [13808] = "ArgumentException, retrying: ",
             [13874] = "FolderBind ",
-            // ExMixedFoldersService.13.cs, .16.cs
+            // ExMixedFoldersService.Processing.cs, .ObfuscatedForwarders.cs
             [14100] = "Job ready to run", [14142] = "Preconditions failed; job stops",
             [14208] = "No service account for mailbox 2 {0}", [14292] = "No service account for mailbox 1 {0}",
             [420008] = "Subfolder job loaded",
@@ -44,18 +44,18 @@ namespace gPOB0kjvl7YURPivub
             [403044] = "{0} {1}: {2}", [403078] = "FolderBackup", [403132] = " batch export failed: ",
             [9722] = " item export failed: ", [403180] = "BackupSubfolders", [403224] = "Backup",
             [403240] = " (backup failed)",
-            // MixJob.10.cs
+            // MixJob.SynchronizeItems.cs
             [12072] = "->", [12080] = "<-", [31058] = "Folder hierarchy failed: ", [31114] = "Services not connected",
             [31162] = "{0} -> {1} (thread {2})", [31216] = "Sync 1 {0} Category:{1} Subfolder:{2} {3}",
             [31312] = "{0} <- {1} (thread {2})", [31366] = "Sync 2 {0} Category:{1} Subfolder:{2} {3}",
             [31460] = "Items/minute: ", [31498] = "Not connected", [31528] = "(401)",
             [31542] = "Access denied (401): ", [31588] = "Request failed ", [31634] = "Sync {0} / {1} failed: {2}",
-            // MixJob.12.cs
+            // MixJob.MixFolder.cs
             [32946] = "Not a recover job", [32994] = "Recover started", [33030] = "No mailbox available",
             [33090] = "Mailbox connection failed, recover cancelled", [33182] = "Recover ended",
             [33214] = "Not a backup job", [33258] = "Backup started", [33292] = "Mailbox connection failed, backup skipped",
             [33380] = "Backup finished",
-            // MixJob.18.cs, MixJob.24.cs
+            // MixJob.MixItemKinds.cs, MixJob.ContactUpdates.cs
             [38306] = "-----Original Appointment-----", [38082] = "en", [38090] = "Private", [38108] = "Privat",
             [38124] = "Private appointment: subject and body cleaned", [38222] = "Clean error: ",
             [38252] = "Organizer added to title", [39742] = "Physical address updated: ",

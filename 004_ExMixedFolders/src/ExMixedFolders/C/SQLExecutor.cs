@@ -276,7 +276,7 @@ namespace ExMixedFolders.C
             return resultsData;
         }
 
-        /// <summary>Removes every slot of a path (a persisted sub-job, ExMixedFoldersService.10.cs).</summary>
+        /// <summary>Removes every slot of a path (a persisted sub-job, ExMixedFoldersService.SubfolderJobs.cs).</summary>
         internal void DeleteMixJob(string pathname)
         {
             pathname = Sanitize(pathname);

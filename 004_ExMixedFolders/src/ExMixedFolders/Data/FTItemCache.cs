@@ -6,7 +6,7 @@ namespace ExMixedFolders.Data
 {
     /// <summary>
     /// The item cache (Settings.UseFTItemCache): the exported content of an item, kept by its id and change key,
-    /// so an item that has not changed since it was last exported is not exported again (MixJob.8.cs).
+    /// so an item that has not changed since it was last exported is not exported again (MixJob.Envelope.cs).
     /// </summary>
     public class FTItemCache
     {

@@ -7,7 +7,7 @@ namespace ExMixedFolders.Data
     /// <summary>
     /// The items_links table: for each item the link id it shares with its copies (the ExMixedFoldersLinkId
     /// property, base64), the folder it stands in and the folder it is linked to. Its name is the table's name
-    /// (MixJob.28.cs formats it into its SQL).
+    /// (MixJob.ChangeProcess.cs formats it into its SQL).
     /// </summary>
     internal class ItemsLinks
     {

@@ -3,7 +3,7 @@ using System.Text;
 
 namespace ExMixedFolders.Helper
 {
-    /// <summary>The content type of an inline attachment without a name, from its first bytes, and its file extension (MixJob.19.cs).</summary>
+    /// <summary>The content type of an inline attachment without a name, from its first bytes, and its file extension (MixJob.Attachments.cs).</summary>
     public static class ImageHelper
     {
         public static string GetImageMimeType(byte[] content)

@@ -3,7 +3,7 @@ using Microsoft.Exchange.WebServices.Data;
 
 namespace ExMixedFolders.Helper
 {
-    /// <summary>What an EWS response code means, for the log (MixJob.7.cs HandleMixException).</summary>
+    /// <summary>What an EWS response code means, for the log (MixJob.Errors.cs HandleMixException).</summary>
     public struct ResponseCodeInfo
     {
         public ServiceError Code;
@@ -28,7 +28,7 @@ namespace ExMixedFolders.Helper
         }
     }
 
-    /// <summary>The base64 text of binary property values, as search filters compare them (MixJob.29.cs).</summary>
+    /// <summary>The base64 text of binary property values, as search filters compare them (MixJob.ChangeKeys.cs).</summary>
     public static class Base64
     {
         public static string SkUrlDecode(byte[] value)

@@ -4,7 +4,7 @@ using System.Data.SQLite;
 namespace ExMixedFolders.Helper
 {
     /// <summary>
-    /// The service's SQLite file of the item links (table items_links, MixJob.28.cs): one connection string,
+    /// The service's SQLite file of the item links (table items_links, MixJob.ChangeProcess.cs): one connection string,
     /// commands with parameters, one writer at a time.
     /// </summary>
     internal class SQLiteHelper

@@ -1,6 +1,6 @@
 namespace ExMixedFolders.Properties
 {
-    // The retries of a request the server refuses as busy (MixJob.14.cs FindByIDProperty2).
+    // The retries of a request the server refuses as busy (MixJob.ItemProperties.cs FindByIDProperty2).
     public sealed partial class Settings
     {
         [global::System.Configuration.ApplicationScopedSetting()]

@@ -91,7 +91,7 @@ namespace ExMixedFolders.Properties
             get { return ((bool)(this["CanShowNamesInLog"])); }
         }
 
-        // MIX job (MixJob.4.cs): read flags are not synchronised / not in public folders; 2 and more: subjects in the sync log
+        // MIX job (MixJob.ItemChange.cs): read flags are not synchronised / not in public folders; 2 and more: subjects in the sync log
         [global::System.Configuration.ApplicationScopedSetting()]
         [global::System.Configuration.DefaultSettingValue("False")]
         public bool DontSyncReadFlags
