@@ -18,11 +18,9 @@ namespace ExMixedFolders
             {
                 if (!string.IsNullOrEmpty(Settings.Default.DBDataPath))
                 {
-                    bool _bFlag = true;
-                    return _bFlag;
+                    return true;
                 }
-                bool _flag = false;
-                return _flag;
+                return false;
             }
             catch
             {

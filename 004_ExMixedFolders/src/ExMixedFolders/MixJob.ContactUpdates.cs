@@ -123,8 +123,7 @@ namespace ExMixedFolders
 			contact.RemoveExtendedProperty(ExProperties.PidLidEmail1Address);
 			contact.RemoveExtendedProperty(ExProperties.PidLidEmail1OriginalDisplayName);
 			contact.RemoveExtendedProperty(ExProperties.PidLidEmail1OriginalEntryId);
-			bool containsVar = email1Address != null;
-			return containsVar;
+			return email1Address != null;
 		}
 
 		private bool RemoveEmail2Entry(Contact contact)
@@ -136,8 +135,7 @@ namespace ExMixedFolders
 			contact.RemoveExtendedProperty(ExProperties.PidLidEmail2Address);
 			contact.RemoveExtendedProperty(ExProperties.PidLidEmail2OriginalDisplayName);
 			contact.RemoveExtendedProperty(ExProperties.PidLidEmail2OriginalEntryId);
-			bool containsVar = email2Address != null;
-			return containsVar;
+			return email2Address != null;
 		}
 
 		private bool RemoveEmail3Entry(Contact contact)
@@ -149,8 +147,7 @@ namespace ExMixedFolders
 			contact.RemoveExtendedProperty(ExProperties.PidLidEmail3Address);
 			contact.RemoveExtendedProperty(ExProperties.PidLidEmail3OriginalDisplayName);
 			contact.RemoveExtendedProperty(ExProperties.PidLidEmail3OriginalEntryId);
-			bool containsVar = email3Address != null;
-			return containsVar;
+			return email3Address != null;
 		}
 
 		private void CopyInternetHeaders(Item source, Item destination)
