@@ -97,13 +97,13 @@ namespace ExMixedFolders
                 if (job.FolderUniqueId1 == c.sourcefolder && job.FolderUniqueId2 == c.targetfolder) {
                     foreach (var n in GetMixJobsByFolder(c.sourcefolder, true).Except(new List<MixJob>(){job})) {
                         count++;
-                        num += removeItemsBySearchKey(c.searchkey, (string)n.FolderUniqueId2, n.C6YS4uWecS?.Service, n);
+                        num += removeItemsBySearchKey(c.searchkey, (string)n.FolderUniqueId2, n.ServiceAccount2?.Service, n);
                     }
                     num2 = (int)items_links.RemoveSubfolderLink(c.oldMixedFoldersID, c.targetfolder);
                 } else {
                     foreach (var n in GetMixJobsByFolder(c.sourcefolder, false).Except(new List<MixJob>(){job})) {
                         count++;
-                        num += removeItemsBySearchKey(c.searchkey, (string)n.FolderUniqueId2, n.C6YS4uWecS?.Service, n);
+                        num += removeItemsBySearchKey(c.searchkey, (string)n.FolderUniqueId2, n.ServiceAccount2?.Service, n);
                     }
                     text = "Removal in this direction is not allowed";
                     num2 = (int)items_links.RemoveSubfolderLink(c.oldMixedFoldersID, c.sourcefolder);
@@ -166,7 +166,7 @@ namespace ExMixedFolders
                 if (source.Count<MixJob>() > 0) {
                     ExMixedFolders.Logging.Logger.msg(job.SMixJobID, "Registering meetingrequest '" + source.First<MixJob>().SMixJobID, ExMixedFolders.Logging.Logger.loglevel.info);
                     retval = 2;
-                    if (source.Count<MixJob>() == 1 && this.yaLXC6ln2m (source.First<MixJob>())) {
+                    if (source.Count<MixJob>() == 1 && this.AreJobAccountsConnected (source.First<MixJob>())) {
                         retval = 0;
                     }
                 }
@@ -203,7 +203,7 @@ namespace ExMixedFolders
                 }
             }
             if (match != null) {
-                e64Xa9WG2h(match);
+                AttachMixJob(match);
             }
         }
     }

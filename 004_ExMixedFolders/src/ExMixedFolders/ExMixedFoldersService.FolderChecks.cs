@@ -19,9 +19,9 @@ namespace ExMixedFolders
 			bool checkCreateFolders = false;
 			try
 			{
-                Folder sourceFolder = FolderBind(j.IADSbVqyFp.Service, new FolderId(j.FolderUniqueId1), new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
+                Folder sourceFolder = FolderBind(j.ServiceAccount1.Service, new FolderId(j.FolderUniqueId1), new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
 
-                Folder targetFolder = FolderBind(j.C6YS4uWecS.Service, new FolderId(j.FolderUniqueId2), new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
+                Folder targetFolder = FolderBind(j.ServiceAccount2.Service, new FolderId(j.FolderUniqueId2), new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
 
                 if (sourceFolder.DisplayName != targetFolder.DisplayName)
                 {
@@ -32,7 +32,7 @@ namespace ExMixedFolders
 
                         checkCreateFolders = true;
 
-                        Logger.log(j.SMixJobID, string.Format(m8eZvvPakfevwR0hZwP(13308), targetFolder.DisplayName, sourceFolder.DisplayName), Logger.loglevel.info);
+                        Logger.log(j.SMixJobID, string.Format(GetResourceString(13308), targetFolder.DisplayName, sourceFolder.DisplayName), Logger.loglevel.info);
 
                         targetFolder.DisplayName = sourceFolder.DisplayName;
                         targetFolder.Update();
@@ -44,7 +44,7 @@ namespace ExMixedFolders
 
                         checkCreateFolders = true;
 
-                        Logger.log(j.SMixJobID, string.Format(m8eZvvPakfevwR0hZwP(13362), sourceFolder.DisplayName, targetFolder.DisplayName), Logger.loglevel.info);
+                        Logger.log(j.SMixJobID, string.Format(GetResourceString(13362), sourceFolder.DisplayName, targetFolder.DisplayName), Logger.loglevel.info);
 
                         sourceFolder.DisplayName = targetFolder.DisplayName;
                         sourceFolder.Update();
@@ -53,7 +53,7 @@ namespace ExMixedFolders
             }
 			catch (Exception ex)
 			{
-				Logger.log("", m8eZvvPakfevwR0hZwP(13416) + ex.Message, Logger.loglevel.error);
+				Logger.log("", GetResourceString(13416) + ex.Message, Logger.loglevel.error);
             }
 			return checkCreateFolders;
 		}
@@ -68,13 +68,13 @@ namespace ExMixedFolders
                 {
                     try
                     {
-                        Folder srcFolder = FolderBind(j.IADSbVqyFp.Service, new FolderId(j.FolderUniqueId1), PropertySet.IdOnly, "");
+                        Folder srcFolder = FolderBind(j.ServiceAccount1.Service, new FolderId(j.FolderUniqueId1), PropertySet.IdOnly, "");
                     }
                     catch (ServiceResponseException se)
                     {
                         if (Convert.ToInt32(se.ErrorCode) == 249)
                         {
-                            Folder delfo = FolderBind(j.C6YS4uWecS.Service, new FolderId(j.FolderUniqueId2), PropertySet.IdOnly, "");
+                            Folder delfo = FolderBind(j.ServiceAccount2.Service, new FolderId(j.FolderUniqueId2), PropertySet.IdOnly, "");
 
                             MixJob.DeleteFolder(delfo, DeleteMode.SoftDelete);
                             SubfolderEventArgs eve = new SubfolderEventArgs(j.FolderUniqueId1, j.FolderUniqueId2, "", j.FolderUniqueId1);
@@ -89,13 +89,13 @@ namespace ExMixedFolders
                 {
                     try
                     {
-                        Folder sourceFolder = FolderBind(j.C6YS4uWecS.Service, new FolderId(j.FolderUniqueId2), PropertySet.IdOnly, "");
+                        Folder sourceFolder = FolderBind(j.ServiceAccount2.Service, new FolderId(j.FolderUniqueId2), PropertySet.IdOnly, "");
                     }
                     catch (ServiceResponseException se)
                     {
                         if (Convert.ToInt32(se.ErrorCode) == 249)
                         {
-                            Folder srcFolder = FolderBind(j.IADSbVqyFp.Service, new FolderId(j.FolderUniqueId1), PropertySet.IdOnly, "");
+                            Folder srcFolder = FolderBind(j.ServiceAccount1.Service, new FolderId(j.FolderUniqueId1), PropertySet.IdOnly, "");
 
                             MixJob.DeleteFolder(srcFolder, DeleteMode.SoftDelete);
                             SubfolderEventArgs eve = new SubfolderEventArgs(j.FolderUniqueId1, j.FolderUniqueId2, "", "");
@@ -108,7 +108,7 @@ namespace ExMixedFolders
             }
             catch (Exception ex)
 			{
-                Logger.log("", m8eZvvPakfevwR0hZwP(13480) + ex.Message, Logger.loglevel.error);
+                Logger.log("", GetResourceString(13480) + ex.Message, Logger.loglevel.error);
             }
 			return checkFolderDeleting;
 		}
@@ -129,7 +129,7 @@ namespace ExMixedFolders
                         }
 
                         MixJob j = mixJobs[i];
-                        if (GetJobKind(j) != "mix" || IsErrorDisabled(j) || !yaLXC6ln2m(j) || string.IsNullOrEmpty(j.Syncdata1 + j.Syncdata2))
+                        if (GetJobKind(j) != "mix" || IsErrorDisabled(j) || !AreJobAccountsConnected(j) || string.IsNullOrEmpty(j.Syncdata1 + j.Syncdata2))
                             continue;   // only a connected MIX job that has synced its pair mirrors a deletion; a disabled one was handled already
 
                         if (CheckFolderDeleting(j))
@@ -142,7 +142,7 @@ namespace ExMixedFolders
 			}
 			catch (Exception e)
 			{
-                Logger.log(m8eZvvPakfevwR0hZwP(13544), e.Message, Logger.loglevel.error);
+                Logger.log(GetResourceString(13544), e.Message, Logger.loglevel.error);
             }
 			return checkMixedFolders;
 		}
@@ -158,7 +158,7 @@ namespace ExMixedFolders
 
                     foreach (Exception exc in ag.InnerExceptions)
                     {
-                        Logger.log(m8eZvvPakfevwR0hZwP(13592), string.Format(m8eZvvPakfevwR0hZwP(13604)), Logger.loglevel.debug);
+                        Logger.log(GetResourceString(13592), string.Format(GetResourceString(13604)), Logger.loglevel.debug);
 
                         ErrorHandler(exc, count);
                     }
@@ -173,7 +173,7 @@ namespace ExMixedFolders
                         }
                     }
 
-                    Logger.log(m8eZvvPakfevwR0hZwP(13592), m8eZvvPakfevwR0hZwP(13632) + sre.Message, Logger.loglevel.debug);
+                    Logger.log(GetResourceString(13592), GetResourceString(13632) + sre.Message, Logger.loglevel.debug);
 
                     if (count >= 5)
                     {
@@ -182,15 +182,15 @@ namespace ExMixedFolders
                     break;
 
                 case System.ArgumentException aex:
-                    if (aex.Message.Contains(m8eZvvPakfevwR0hZwP(13668))
-                        || aex.Message.Contains(m8eZvvPakfevwR0hZwP(13698))
-                        || aex.Message.Contains(m8eZvvPakfevwR0hZwP(13716))
-                        || aex.Message.Contains(m8eZvvPakfevwR0hZwP(13740)))
+                    if (aex.Message.Contains(GetResourceString(13668))
+                        || aex.Message.Contains(GetResourceString(13698))
+                        || aex.Message.Contains(GetResourceString(13716))
+                        || aex.Message.Contains(GetResourceString(13740)))
                     {
                         throw (Exception)e;
                     }
 
-                    Logger.log(m8eZvvPakfevwR0hZwP(13592), m8eZvvPakfevwR0hZwP(13808) + aex.Message, Logger.loglevel.debug);
+                    Logger.log(GetResourceString(13592), GetResourceString(13808) + aex.Message, Logger.loglevel.debug);
 
                     if (count >= 5)
                     {
@@ -214,7 +214,7 @@ namespace ExMixedFolders
             }
 
             // define retry strategy
-            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = RetryFactory.MakeEWSRetryPolicyL3(m8eZvvPakfevwR0hZwP(13874) + info);
+            Microsoft.Practices.TransientFaultHandling.RetryPolicy policy = RetryFactory.MakeEWSRetryPolicyL3(GetResourceString(13874) + info);
             policy.Retrying += RetryFactory.policy_Retrying;
 
             result = policy.ExecuteAction(() => { return Folder.Bind(s, id, pset); });

@@ -23,9 +23,9 @@ namespace ExMixedFolders
 
                         using (TextReader textReader = new StreamReader(file))
                         {
-                            lock (ExMixedFoldersService.vIZDtv1PVk)
+                            lock (ExMixedFoldersService.jobFileLock)
                             {
-                                job = (MixJob)ExMixedFoldersService.HCdDSmEsq5.Deserialize(textReader);
+                                job = (MixJob)ExMixedFoldersService.jobSerializer.Deserialize(textReader);
                             }
                             ExMixedFolders.Logging.Logger.Log("", "Job loaded", ExMixedFolders.Logging.Logger.loglevel.info);
                         }
@@ -61,7 +61,7 @@ namespace ExMixedFolders
                                 job.IsDirty = false;
                                 job.ClearSyncData();
 
-                                ExMixedFoldersService.HCdDSmEsq5.Serialize(textWriter, job);
+                                ExMixedFoldersService.jobSerializer.Serialize(textWriter, job);
                             }
                             File.Delete(file);
                         }

@@ -84,14 +84,14 @@ namespace ExMixedFolders
                 MixJob subfolderjob;
                 using (MemoryStream stream = new MemoryStream(data))
                 {
-                    lock (vIZDtv1PVk)
+                    lock (jobFileLock)
                     {
-                        subfolderjob = (MixJob)HCdDSmEsq5.Deserialize(stream);
+                        subfolderjob = (MixJob)jobSerializer.Deserialize(stream);
                     }
                 }
                 subfolderjob.Paused = job.Paused;
-                if (job.IADSbVqyFp != null && job.C6YS4uWecS != null)
-                    subfolderjob.Init(job.IADSbVqyFp, job.C6YS4uWecS, false);
+                if (job.ServiceAccount1 != null && job.ServiceAccount2 != null)
+                    subfolderjob.Init(job.ServiceAccount1, job.ServiceAccount2, false);
                 lock (subfolderJobsLock)
                 {
                     subfolderJobs.Add(subfolderjob);
@@ -102,7 +102,7 @@ namespace ExMixedFolders
             List<MixJob> subjobs;
             lock (subfolderJobsLock)
             {
-                subjobs = subfolderJobs.Where(x => x.MainJobID == job.SMixJobID && x.IADSbVqyFp != null && x.C6YS4uWecS != null).ToList();
+                subjobs = subfolderJobs.Where(x => x.MainJobID == job.SMixJobID && x.ServiceAccount1 != null && x.ServiceAccount2 != null).ToList();
             }
             foreach (MixJob subfolderjob in subjobs)
             {

@@ -82,8 +82,8 @@ internal static bool NSW6sLGF6ULtpmEp3tO(object b) => ((MixJob)b).IsSubfolder;
                     q jobScope = new q();
                     jobScope.subfolderjob = new MixJob();
                     IEnumerable<ExchangeServiceAcc> selectedcredentials;
-                    lock (ExMixedFoldersService.vIZDtv1PVk) {
-                        jobScope.subfolderjob = (MixJob)v6tITlPLPpyrCCQ2cLjN(ExMixedFoldersService.HCdDSmEsq5, ms);
+                    lock (ExMixedFoldersService.jobFileLock) {
+                        jobScope.subfolderjob = (MixJob)v6tITlPLPpyrCCQ2cLjN(ExMixedFoldersService.jobSerializer, ms);
                     }
                     Dj0VFrPLsweO2oh45iIY(jobScope.subfolderjob, false);
                     LgKaJDPLGwwufOg9x1mZ(lpOIcIPL9eYcs9RtL6IG(jobScope.subfolderjob), X35EIMPL67yQowSd8OBR(420008), Logger.loglevel.info);

@@ -25,7 +25,7 @@ namespace ExMixedFolders
     {
         internal static void ProcessJob(MixJob job)
         {
-            job.u9blkacHBk();
+            job.Run();
         }
 
         internal static void SetSyncOnlyFutureChanges(MixJob job, bool value)

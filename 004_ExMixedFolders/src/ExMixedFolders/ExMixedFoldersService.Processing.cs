@@ -23,7 +23,7 @@ namespace ExMixedFolders
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void StartProcessing()
         {
-            FJ1X4QbKNr();
+            StartProcessingCore();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -35,12 +35,12 @@ namespace ExMixedFolders
             }
 
             var work = (MixJob)b;
-            ExchangeServiceAcc sourceAccount = FKeXGcvVEw(GetServicename1(work));
-            ExchangeServiceAcc targetAccount = FKeXGcvVEw(GetServicename2(work));
+            ExchangeServiceAcc sourceAccount = GetServiceAccountById(GetServicename1(work));
+            ExchangeServiceAcc targetAccount = GetServiceAccountById(GetServicename2(work));
 
             if (GetJobType(work) == MixJob.SyncType.CSV || work.IsGAL)
             {
-                sourceAccount = FKeXGcvVEw(GetServicename2(work));
+                sourceAccount = GetServiceAccountById(GetServicename2(work));
             }
 
             if (IsBackupJob(work) || IsRecoverJob(work))
@@ -67,7 +67,7 @@ namespace ExMixedFolders
             }
             else
             {
-                lock (CjEXMMkYHX)
+                lock (runningJobsLock)
                 {
                     LRdXi9NCV7.Remove(work);
                 }

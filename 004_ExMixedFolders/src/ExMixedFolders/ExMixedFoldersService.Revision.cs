@@ -17,14 +17,14 @@ namespace ExMixedFolders
             ExchangeServiceAcc account1 = (ExchangeServiceAcc)GetServiceAccount1(job);
             ExchangeServiceAcc account2 = (ExchangeServiceAcc)GetServiceAccount2(job);
             if (account1 == null || account2 == null || !IsServiceConnected(account1) || !IsServiceConnected(account2)
-                || job.A4ISWVvBi5 == null || job.kAcSE64vPC == null)
+                || job.FolderId1 == null || job.FolderId2 == null)
                 return;
             try
             {
                 PropertySet properties = new PropertySet(BasePropertySet.IdOnly, ((KnownExtendedProperties)GetKnownExtendedProperties()).PidTagAttributeHidden,
                     FolderSchema.DisplayName, FolderSchema.ChildFolderCount, FolderSchema.ParentFolderId, FolderSchema.TotalCount, FolderSchema.FolderClass);
-                Folder folder1 = FolderBind((ExchangeService)InvokeServiceHelper(account1.Service), job.A4ISWVvBi5, properties, "");
-                Folder folder2 = FolderBind((ExchangeService)InvokeServiceHelper(account2.Service), job.kAcSE64vPC, properties, "");
+                Folder folder1 = FolderBind((ExchangeService)InvokeServiceHelper(account1.Service), job.FolderId1, properties, "");
+                Folder folder2 = FolderBind((ExchangeService)InvokeServiceHelper(account2.Service), job.FolderId2, properties, "");
                 Revision revision = new Revision(folder1, folder2, GetRemoveDuplicates(job));
                 if (CreateJobRevision(revision, mandant, job.SMixJobID, job.SyncSubfolders))
                     Logger.LogInfo(job.SMixJobID, string.Format("Revision: {0} entries in {1}{2}.db",

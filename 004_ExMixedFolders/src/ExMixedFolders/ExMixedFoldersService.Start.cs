@@ -21,9 +21,9 @@ namespace ExMixedFolders
     {
         public static volatile bool service_is_running;
         public static ExMixedFoldersService ServiceExMixedFolders;
-        internal static readonly XmlSerializer HCdDSmEsq5 = new XmlSerializer(typeof(MixJob));
+        internal static readonly XmlSerializer jobSerializer = new XmlSerializer(typeof(MixJob));
         internal static readonly XmlSerializer serviceserializer = new XmlSerializer(typeof(ExchangeServiceAcc));
-        internal static readonly object vIZDtv1PVk = new object();
+        internal static readonly object jobFileLock = new object();
         internal static int MaxDegreeOfParallelism = 2;
         internal static bool IncreaseAllowed;
         internal static bool Busyexception;
@@ -38,9 +38,9 @@ namespace ExMixedFolders
         internal readonly object subfolderJobsLock = new object();
         private readonly List<MixJob> LRdXi9NCV7 = new List<MixJob>();   // the jobs running now
         private readonly List<MixJob> waitingJobs = new List<MixJob>();   // due jobs that found the parallel slots busy
-        private readonly object CjEXMMkYHX = new object();
-        private DateTime QR8DN0juSL = DateTime.Now;                      // last change of the parallelism
-        private int EsqDHuj78f = -1;                                      // the thread pool's own minimum
+        private readonly object runningJobsLock = new object();
+        private DateTime lastParallelismChange = DateTime.Now;                      // last change of the parallelism
+        private int initialMinWorkerThreads = -1;                                      // the thread pool's own minimum
         private int monitorTicks;
         private int timerBusy;
         private Timer timer;
@@ -69,7 +69,7 @@ namespace ExMixedFolders
             int waited = 0;
             while (waited < 30000)
             {
-                lock (CjEXMMkYHX)
+                lock (runningJobsLock)
                 {
                     if (LRdXi9NCV7.Count == 0)
                         break;
@@ -86,7 +86,7 @@ namespace ExMixedFolders
         }
 
         /// <summary>What OnStart runs: settings of the process, the accounts and jobs, the loops.</summary>
-        private void FJ1X4QbKNr()
+        private void StartProcessingCore()
         {
             ServiceExMixedFolders = this;
             service_is_running = true;
@@ -208,9 +208,9 @@ namespace ExMixedFolders
                     MixJob job;
                     using (TextReader reader = new StreamReader(file))
                     {
-                        lock (vIZDtv1PVk)
+                        lock (jobFileLock)
                         {
-                            job = (MixJob)HCdDSmEsq5.Deserialize(reader);
+                            job = (MixJob)jobSerializer.Deserialize(reader);
                         }
                     }
                     if (string.IsNullOrEmpty(job.SMixJobID))
@@ -309,7 +309,7 @@ namespace ExMixedFolders
             if (c == null)
                 return;
             int running;
-            lock (CjEXMMkYHX)
+            lock (runningJobsLock)
             {
                 running = LRdXi9NCV7.Count;
             }
@@ -355,7 +355,7 @@ namespace ExMixedFolders
         /// for the next free one.</summary>
         internal void StartJob(string kind, MixJob job)
         {
-            lock (CjEXMMkYHX)
+            lock (runningJobsLock)
             {
                 if (LRdXi9NCV7.Contains(job))
                     return;
@@ -382,7 +382,7 @@ namespace ExMixedFolders
                 finally
                 {
                     List<MixJob> loaded = LoadedJobs();
-                    lock (CjEXMMkYHX)
+                    lock (runningJobsLock)
                     {
                         LRdXi9NCV7.Remove(job);
                         waitingJobs.RemoveAll(j => !loaded.Contains(j));   // removed or replaced by a reload meanwhile
@@ -473,7 +473,7 @@ namespace ExMixedFolders
             return folder != null && folder.Id.UniqueId == folderId.UniqueId;
         }
 
-        private ExchangeServiceAcc FKeXGcvVEw(string serviceid)
+        private ExchangeServiceAcc GetServiceAccountById(string serviceid)
         {
             lock (exchangeServices)
             {

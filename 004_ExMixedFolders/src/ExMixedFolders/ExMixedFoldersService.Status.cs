@@ -38,17 +38,12 @@ namespace ExMixedFolders
         }
 
         // the job is joined to its two connections, and both are connected (OnRegisterMeetingRequest)
-        private bool yaLXC6ln2m(MixJob job)
+        private bool AreJobAccountsConnected(MixJob job)
         {
             return job.ServiceAccount1 != null && job.ServiceAccount1.Service_is_connected
                 && job.ServiceAccount2 != null && job.ServiceAccount2.Service_is_connected;
         }
 
-        // the subfolders of the job are recovered: its sub-jobs are loaded again and their folders checked (recoverSubfolders)
-        private void e64Xa9WG2h(MixJob job)
-        {
-            AttachMixJob(job);
-        }
 
         // keeps the job of that id where it lives (a sub-job in the service's database, see MixJob.SaveConfig)
         private void writeToDatabase(string id)

@@ -126,9 +126,9 @@ namespace ExMixedFolders
                     {
                         using (MemoryStream stream = new MemoryStream(data))
                         {
-                            lock (vIZDtv1PVk)
+                            lock (jobFileLock)
                             {
-                                subfolderjob = (MixJob)HCdDSmEsq5.Deserialize(stream);
+                                subfolderjob = (MixJob)jobSerializer.Deserialize(stream);
                             }
 
                             if ((subfolderjob.FolderUniqueId1 != idFolder1) ||
@@ -216,7 +216,7 @@ namespace ExMixedFolders
                 if ((SubFolderChildFolderExistsIgnore == false) &&
                     (subfolderjob != null))
                 {
-                    var emxchangeServiceAccounts = new[] { mixjob.IADSbVqyFp, mixjob.C6YS4uWecS }.Where(x => x != null);
+                    var emxchangeServiceAccounts = new[] { mixjob.ServiceAccount1, mixjob.ServiceAccount2 }.Where(x => x != null);
                     if (emxchangeServiceAccounts.Count() > 0)
                     {
                         lock (subfolderJobsLock)

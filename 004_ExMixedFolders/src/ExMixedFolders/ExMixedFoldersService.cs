@@ -9,11 +9,11 @@ namespace ExMixedFolders
         {
             if (Busyexception)
             {
-                QR8DN0juSL = GetNow();
+                lastParallelismChange = GetNow();
                 return;
             }
 
-            if (!IsEarlier(QR8DN0juSL.AddMinutes(30), GetNow()) || !IncreaseAllowed)
+            if (!IsEarlier(lastParallelismChange.AddMinutes(30), GetNow()) || !IncreaseAllowed)
             {
                 return;
             }
@@ -24,15 +24,15 @@ namespace ExMixedFolders
                 ThreadPool.GetAvailableThreads(out int availableWorkerThreads, out int completionPortThreads);
                 ThreadPool.GetMinThreads(out int minWorkerThreads, out completionPortThreads);
 
-                if (EsqDHuj78f == -1)
-                    EsqDHuj78f = minWorkerThreads;
+                if (initialMinWorkerThreads == -1)
+                    initialMinWorkerThreads = minWorkerThreads;
 
                 if (MaxDegreeOfParallelism < availableWorkerThreads)
                 {
                     if (minWorkerThreads < MaxDegreeOfParallelism)
                         minWorkerThreads = MaxDegreeOfParallelism;
 
-                    if (minWorkerThreads > EsqDHuj78f)
+                    if (minWorkerThreads > initialMinWorkerThreads)
                         SetMinThreads(minWorkerThreads, completionPortThreads);
                 }
 
@@ -43,7 +43,7 @@ namespace ExMixedFolders
                 MaxDegreeOfParallelism = GetMaxDegreeOfParallelismAutoMax(GetSettings());
             }
 
-            QR8DN0juSL = GetNow();
+            lastParallelismChange = GetNow();
             IncreaseAllowed = false;
         }
 

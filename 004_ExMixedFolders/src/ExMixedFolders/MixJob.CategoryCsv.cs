@@ -19,9 +19,9 @@ namespace ExMixedFolders
         //Exchange data is fetched by polling
         internal void pollDataFromExchange()
         {
-            Xv6SCcQAdL++;
-            if (Xv6SCcQAdL < CategorySyncInterval * 60) return;
-            Xv6SCcQAdL = 0;
+            pollTicks++;
+            if (pollTicks < CategorySyncInterval * 60) return;
+            pollTicks = 0;
             try {
                 if (!IsCategorySync)
                 {
@@ -31,15 +31,15 @@ namespace ExMixedFolders
                 else
                 {
                     Log("Check syncronisation exchange services for mixjob......", Logger.loglevel.debug);
-                    if (!isExchangeServiceValid(IADSbVqyFp)) IADSbVqyFp.Init(null);
-                    if (!isExchangeServiceValid(C6YS4uWecS)) C6YS4uWecS.Init(null);
-                    if (isExchangeServiceValid(C6YS4uWecS) && isExchangeServiceValid(IADSbVqyFp))
+                    if (!isExchangeServiceValid(ServiceAccount1)) ServiceAccount1.Init(null);
+                    if (!isExchangeServiceValid(ServiceAccount2)) ServiceAccount2.Init(null);
+                    if (isExchangeServiceValid(ServiceAccount2) && isExchangeServiceValid(ServiceAccount1))
                     {
-                        UserConfiguration configurationsource = (UserConfiguration)getCName(Esource(IADSbVqyFp), SMixJobID, WellKnownFolderName.Calendar, UserConfigurationProperties.XmlData);
+                        UserConfiguration configurationsource = (UserConfiguration)getCName(Esource(ServiceAccount1), SMixJobID, WellKnownFolderName.Calendar, UserConfigurationProperties.XmlData);
                         string connectionIDfromfirtstsettings = (string)mixjobConnections(ExMixedFoldersService.ServiceExMixedFolders)[SMixJobID, "connectionID"];
                         if (!String.IsNullOrEmpty(connectionIDfromfirtstsettings)) setConnectionID(connectionIDfromfirtstsettings, getUserConfigurationData(configurationsource));
                         StreamReader sr = new StreamReader(new MemoryStream(getUserConfigurationData(configurationsource)), Encoding.UTF8, true);
-                        UserConfiguration configurationtarget = (UserConfiguration)getCName(Etarget(C6YS4uWecS), SMixJobID, WellKnownFolderName.Calendar, UserConfigurationProperties.XmlData);
+                        UserConfiguration configurationtarget = (UserConfiguration)getCName(Etarget(ServiceAccount2), SMixJobID, WellKnownFolderName.Calendar, UserConfigurationProperties.XmlData);
                         if (Direction == (int)SyncDirection.TwoWays) setUserConfigurationData(configurationtarget, getUserConfigurationData(configurationsource));
                         else
                         {
@@ -101,7 +101,7 @@ namespace ExMixedFolders
             {
                 Log("- MixJob for categorysync failed - " + RecursiveExceptionMessage(ex), Logger.loglevel.error);
             }
-            ExMixedFoldersService.sendProgressInformationToConfigurator(GetOwner(), WylSltCPP7, 0, this);
+            ExMixedFoldersService.sendProgressInformationToConfigurator(GetOwner(), SMixJobID, 0, this);
         }
 
         private static string GetAdressFromSMTPString(string AdressSMTP)
@@ -145,8 +145,8 @@ namespace ExMixedFolders
                 //cancel when file is not changed since last sync
                 if (File.GetLastWriteTimeUtc(ImportFile) == LastSyncTime)
                     return;
-                if (!isExchangeServiceValid(C6YS4uWecS)) C6YS4uWecS.Init(null);
-                if (isExchangeServiceValid(C6YS4uWecS))
+                if (!isExchangeServiceValid(ServiceAccount2)) ServiceAccount2.Init(null);
+                if (isExchangeServiceValid(ServiceAccount2))
                 {
                     List<string> header = new List<string>();
                     List<string> lines = new List<string>();
@@ -160,7 +160,7 @@ namespace ExMixedFolders
                         var options = new ParallelOptions() { MaxDegreeOfParallelism = ExMixedFoldersService.MaxDegreeOfParallelism };
                         Parallel.ForEach(dictionaries, options, row =>
                         {
-                            string linkid = processCSVLine((List<string>)row, header, Etarget(C6YS4uWecS));
+                            string linkid = processCSVLine((List<string>)row, header, Etarget(ServiceAccount2));
                             if (linkid != null) ids.Add(linkid);
                         });
                     }
@@ -179,7 +179,7 @@ namespace ExMixedFolders
                         Parallel.ForEach(lines, options, line =>
                             {
                                 var seperatedLine = line.Split(new[] { seperator }, StringSplitOptions.None).ToList();
-                                string linkid = processCSVLine(seperatedLine, header, Etarget(C6YS4uWecS));
+                                string linkid = processCSVLine(seperatedLine, header, Etarget(ServiceAccount2));
                                 if (linkid != null) ids.Add(linkid);
                             });
                     }
@@ -217,7 +217,7 @@ namespace ExMixedFolders
                     if (tmpitemforremindercheck != null)
                     {
                         Log(string.Format("deleting {0} with subject {1}", settings, GetSubject(tmpitemforremindercheck)), Logger.loglevel.info);
-                        DeleteItem(tmpitemforremindercheck, Microsoft.Exchange.WebServices.Data.DeleteMode.SoftDelete, WylSltCPP7);
+                        DeleteItem(tmpitemforremindercheck, Microsoft.Exchange.WebServices.Data.DeleteMode.SoftDelete, SMixJobID);
 
                     }
                     else
@@ -240,7 +240,7 @@ namespace ExMixedFolders
                     SetPropertyToItem(contentline, headerfromfirstline, targetitem);
                     if (targetitem.IsNew)
                     {
-                        CreateTargetItem(kAcSE64vPC, targetitem, MessageDisposition.SaveOnly);
+                        CreateTargetItem(FolderId2, targetitem, MessageDisposition.SaveOnly);
                         Log(string.Format("New item in PublicFolders, subject: {0}", settings), Logger.loglevel.info);
                     }
                     else
@@ -264,7 +264,7 @@ namespace ExMixedFolders
                     SetPropertyToItem(contentline, headerfromfirstline, targetitem);
                     if (targetitem.IsNew)
                     {
-                        CreateTargetItem(kAcSE64vPC, targetitem, MessageDisposition.SaveOnly);
+                        CreateTargetItem(FolderId2, targetitem, MessageDisposition.SaveOnly);
                         Log(string.Format("New item in PublicFolders, subject: {0}", settings), Logger.loglevel.info);
                     }
                     else
@@ -287,7 +287,7 @@ namespace ExMixedFolders
                     SetPropertyToItem(contentline, headerfromfirstline, targetitem);
                     if (targetitem.IsNew)
                     {
-                        CreateTargetItem(kAcSE64vPC, targetitem, MessageDisposition.SaveOnly);
+                        CreateTargetItem(FolderId2, targetitem, MessageDisposition.SaveOnly);
                         Log(string.Format("New item in PublicFolders, subject: {0}", settings), Logger.loglevel.info);
                     }
                     else
@@ -310,7 +310,7 @@ namespace ExMixedFolders
                     SetPropertyToItem(contentline, headerfromfirstline, targetitem);
                     if (targetitem.IsNew)
                     {
-                        CreateTargetItem(kAcSE64vPC, targetitem, MessageDisposition.SaveOnly);
+                        CreateTargetItem(FolderId2, targetitem, MessageDisposition.SaveOnly);
                         Log(string.Format("New item in PublicFolders, subject: {0}", settings), Logger.loglevel.info);
                     }
                     else

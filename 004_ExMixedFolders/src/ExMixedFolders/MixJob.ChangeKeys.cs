@@ -155,19 +155,19 @@ public partial class MixJob
   public void SaveChangeKeyByFolderId(String folderid, ItemId itemId, bool I_Deleted)
   {
 
-      if (String.Equals(folderid, A4ISWVvBi5 != null ? A4ISWVvBi5.UniqueId : FolderUniqueId1))
+      if (String.Equals(folderid, FolderId1 != null ? FolderId1.UniqueId : FolderUniqueId1))
       {
-          lock ((Hashtable)WRWStj5oRP)
+          lock ((Hashtable)ownChangeKeys1)
           {
-              WRWStj5oRP.UpdateItem(itemId, I_Deleted);
+              ownChangeKeys1.UpdateItem(itemId, I_Deleted);
           };
           IsDirty = true;
       }
       else
       {
-          lock ((Hashtable)dH1SRIDtUB)
+          lock ((Hashtable)ownChangeKeys2)
           {
-              dH1SRIDtUB.UpdateItem(itemId, I_Deleted);
+              ownChangeKeys2.UpdateItem(itemId, I_Deleted);
           };
           IsDirty = true;
       }
@@ -204,27 +204,27 @@ public partial class MixJob
         StringBuilder sb = new StringBuilder();
         Log("Serializing change keys", Logger.loglevel.debug);
 
-        foreach (DictionaryEntry de in ((Hashtable)WRWStj5oRP))
+        foreach (DictionaryEntry de in ((Hashtable)ownChangeKeys1))
         {
             sb.AppendFormat("{0}={1};", de.Key, de.Value);
         }
         if (sb.Length > 1)
             sb.Remove(sb.Length - 1, 1);
-        w3SSSHx8wY = sb.ToString();
+        ownChangeKeysText1 = sb.ToString();
 
         sb.Clear();
-        foreach (DictionaryEntry de in ((Hashtable)dH1SRIDtUB))
+        foreach (DictionaryEntry de in ((Hashtable)ownChangeKeys2))
         {
             sb.AppendFormat("{0}={1};", de.Key, de.Value);
         }
         if (sb.Length > 1)
             sb.Remove(sb.Length - 1, 1);
-        wTUSNOthTF = sb.ToString();
+        ownChangeKeysText2 = sb.ToString();
     }
     
     internal void MarkBothPending()
     {
-        sBaSZKwyjC = lQOSfZFE8F = true;
+        moreChanges1 = moreChanges2 = true;
     }
 
     internal void ResetAfterRetryExceeded()
@@ -232,8 +232,8 @@ public partial class MixJob
           Log("Exceeded retry count " + ErrorRetry, Logger.loglevel.error);
           Syncdata1 = Syncdata2 = "";
           Subfoldersyncdata1 = Subfoldersyncdata2 = ""; 
-           WRWStj5oRP = new Hashtable(); 
-           dH1SRIDtUB = new Hashtable(); 
+           ownChangeKeys1 = new Hashtable(); 
+           ownChangeKeys2 = new Hashtable(); 
            S_myOwnChangeKey1 = S_myOwnChangeKey2 = "";
           InSync = false;
           InErrorState = false;

@@ -41,7 +41,7 @@ namespace ExMixedFolders
 				target.State = update.State;
 				target.CountryOrRegion = update.CountryOrRegion;
 				target.PostalCode = update.PostalCode;
-				QEVDORNYin(YP7SysUNJB1dhmKwBoO(39742) + key.ToString(), Logger.loglevel.debug);
+				Log(GetString(39742) + key.ToString(), Logger.loglevel.debug);
 			}
 			return changed;
 		}
@@ -51,8 +51,8 @@ namespace ExMixedFolders
 			bool differ;
 			if (!string.IsNullOrEmpty(first) && !string.IsNullOrEmpty(second))
 			{
-				first = first.Replace(YP7SysUNJB1dhmKwBoO(39686), "").Replace(YP7SysUNJB1dhmKwBoO(39692), "");
-				second = second.Replace(YP7SysUNJB1dhmKwBoO(39686), "").Replace(YP7SysUNJB1dhmKwBoO(39692), "");
+				first = first.Replace(GetString(39686), "").Replace(GetString(39692), "");
+				second = second.Replace(GetString(39686), "").Replace(GetString(39692), "");
 				differ = first != second;
 			}
 			else
@@ -166,7 +166,7 @@ namespace ExMixedFolders
 				}
 				catch (Exception ex)
 				{
-					QEVDORNYin("Problem setting: " + ex.Message + def.ToString(), Logger.loglevel.error);
+					Log("Problem setting: " + ex.Message + def.ToString(), Logger.loglevel.error);
 				}
 			}
 		}

@@ -32,7 +32,7 @@ namespace ExMixedFolders
         {
             try
             {
-                var folder = ExMixedFolders.ExMixedFoldersService.FolderBind(C6YS4uWecS.Service, new Microsoft.Exchange.WebServices.Data.FolderId(FolderUniqueId2), Microsoft.Exchange.WebServices.Data.PropertySet.IdOnly, "");
+                var folder = ExMixedFolders.ExMixedFoldersService.FolderBind(ServiceAccount2.Service, new Microsoft.Exchange.WebServices.Data.FolderId(FolderUniqueId2), Microsoft.Exchange.WebServices.Data.PropertySet.IdOnly, "");
 
                 var view = new ItemView(100, offset);
                 offset = offset + 100;
@@ -97,9 +97,9 @@ namespace ExMixedFolders
                             Log(String.Format("ID {0} Subject {1} Not In Source Source Was Deleted Deleting In Destination", CSV_LINK_ID_CP.ToString(), GetSubject(item)), ExMixedFolders.Logging.Logger.loglevel.info);
 
                             if (Is2PublicFolder)
-                                DeleteItem(item, DeleteMode.SoftDelete, WylSltCPP7);
+                                DeleteItem(item, DeleteMode.SoftDelete, SMixJobID);
                             else
-                                DeleteItem(item, DeleteMode.MoveToDeletedItems, WylSltCPP7);
+                                DeleteItem(item, DeleteMode.MoveToDeletedItems, SMixJobID);
                             deleted++;
                         }
                     }

@@ -45,8 +45,8 @@ namespace ExMixedFolders
         public string LastFolderName2 { get; set; }
         public bool Folder1_valid { get; set; }
         public bool Folder2_valid { get; set; }
-        public bool Is1PublicFolder { get { return stAtVOgirs; } set { stAtVOgirs = value; } }
-        public bool Is2PublicFolder { get { return NMrtvLguxL; } set { NMrtvLguxL = value; } }
+        public bool Is1PublicFolder { get; set; }
+        public bool Is2PublicFolder { get; set; }
         public string DefaultItemType { get; set; } = "IPF.Note";
 
         // ---- job file: options ----
@@ -109,35 +109,31 @@ namespace ExMixedFolders
         public bool CSVDeleteItems { get; set; }
 
         // ---- job file: sync state, written back by the service ----
-        public string Syncdata1 { get { return EyVSH3Mo5i; } set { EyVSH3Mo5i = value; } }
-        public string Syncdata2 { get { return pkSSYXxLau; } set { pkSSYXxLau = value; } }
+        public string Syncdata1 { get { return syncState1; } set { syncState1 = value; } }
+        public string Syncdata2 { get { return syncState2; } set { syncState2 = value; } }
         public string Subfoldersyncdata1 { get; set; }
         public string Subfoldersyncdata2 { get; set; }
-        public string S_myOwnChangeKey1 { get { return w3SSSHx8wY; } set { w3SSSHx8wY = value; WRWStj5oRP = ChangeKeyTable.Read(value); } }
-        public string S_myOwnChangeKey2 { get { return wTUSNOthTF; } set { wTUSNOthTF = value; dH1SRIDtUB = ChangeKeyTable.Read(value); } }
+        public string S_myOwnChangeKey1 { get { return ownChangeKeysText1; } set { ownChangeKeysText1 = value; ownChangeKeys1 = ChangeKeyTable.Read(value); } }
+        public string S_myOwnChangeKey2 { get { return ownChangeKeysText2; } set { ownChangeKeysText2 = value; ownChangeKeys2 = ChangeKeyTable.Read(value); } }
         public DateTime LastSyncTime { get; set; }
 
         // ---- runtime: accounts and connections ----
-        internal ExchangeServiceAcc IADSbVqyFp;
-        internal ExchangeServiceAcc C6YS4uWecS;
-        internal ExchangeServiceAcc ServiceAccount1 { get { return IADSbVqyFp; } }
-        internal ExchangeServiceAcc ServiceAccount2 { get { return C6YS4uWecS; } }
-        internal FolderId A4ISWVvBi5;      // folder 1
-        internal FolderId kAcSE64vPC;      // folder 2
-        internal bool stAtVOgirs;          // folder 1 is public
-        internal bool NMrtvLguxL;          // folder 2 is public
-        internal string EyVSH3Mo5i;        // sync state of folder 1
-        internal string pkSSYXxLau;        // sync state of folder 2
-        internal Hashtable WRWStj5oRP = new Hashtable();   // change keys written into folder 1
-        internal Hashtable dH1SRIDtUB = new Hashtable();   // change keys written into folder 2
-        internal bool sBaSZKwyjC;          // more changes pending in folder 1
-        internal bool lQOSfZFE8F;          // more changes pending in folder 2
-        internal string w3SSSHx8wY;        // own change keys written into folder 1
-        internal string wTUSNOthTF;        // own change keys written into folder 2
-        internal string fF2lV1MvOk;
-        internal string RenlvAa7sI;
-        internal string WGel83tOSv;
-        internal string J3elAMoOmS;
+        internal ExchangeServiceAcc ServiceAccount1 { get; set; }
+        internal ExchangeServiceAcc ServiceAccount2 { get; set; }
+        internal FolderId FolderId1;      // folder 1
+        internal FolderId FolderId2;      // folder 2
+        internal string syncState1;        // sync state of folder 1
+        internal string syncState2;        // sync state of folder 2
+        internal Hashtable ownChangeKeys1 = new Hashtable();   // change keys written into folder 1
+        internal Hashtable ownChangeKeys2 = new Hashtable();   // change keys written into folder 2
+        internal bool moreChanges1;          // more changes pending in folder 1
+        internal bool moreChanges2;          // more changes pending in folder 2
+        internal string ownChangeKeysText1;        // own change keys written into folder 1
+        internal string ownChangeKeysText2;        // own change keys written into folder 2
+        internal string impersonatedAnchorMailbox;
+        internal string anchorMailbox;
+        internal string impersonatedRoutingMailbox;
+        internal string routingMailbox;
 
         // ---- runtime: state and counters ----
         internal bool InErrorState;
@@ -163,19 +159,19 @@ namespace ExMixedFolders
         internal readonly object backwardCountLock = new object();
         internal readonly object exportedSizeLock = new object();
         internal static readonly object SourceLinkLock = new object();   // the jobs link a source to its copy one at a time (n_IItemChange)
-        internal int GciSr3vqtH;
-        internal int IW8S3iaXIb;
-        internal int Xv6SCcQAdL;
-        internal bool iM9SdI5uyO;
-        internal bool p7gShfrevp;
-        internal bool POvSXVOrqK;
+        internal int syncedChanges1;
+        internal int syncedChanges2;
+        internal int pollTicks;
+        internal bool subjobsLoaded1;
+        internal bool subjobsLoaded2;
+        internal bool waitForSubjobs;
         internal bool fkXSacwBmu;
-        internal bool Gc2tfAfAYG;
+        internal bool disableOnSyncFolderNotFound;
         internal bool NeedMoveFoldersToOffline;
         internal string FolderInfoId;
         internal string filename;          // the job file it was loaded from
         internal DateTime filetime;        // that file's write time when the service last read or wrote it
-        internal Dictionary<string, WellKnownFolderName> PAPSngk4VX = new Dictionary<string, WellKnownFolderName>();
+        internal Dictionary<string, WellKnownFolderName> wellKnownFolderMap = new Dictionary<string, WellKnownFolderName>();
 
         /// <summary>
         /// Joins the job to its two connections: connects them if needed, sets the impersonation of each side and
@@ -183,8 +179,8 @@ namespace ExMixedFolders
         /// </summary>
         public bool Init(ExchangeServiceAcc service1, ExchangeServiceAcc service2, bool testserver = false)
         {
-            IADSbVqyFp = service1;
-            C6YS4uWecS = service2;
+            ServiceAccount1 = service1;
+            ServiceAccount2 = service2;
             if (service1 == null || service2 == null)
                 return false;
             if ((!service1.Service_is_connected || testserver) && !service1.Init(null, true))
@@ -193,10 +189,10 @@ namespace ExMixedFolders
                 return false;
             SetImpersonation(service1, ImpersonationUser1);
             SetImpersonation(service2, ImpersonationUser2);
-            A4ISWVvBi5 = ToFolderId(FolderUniqueId1, Mailbox1);
-            kAcSE64vPC = ToFolderId(FolderUniqueId2, Mailbox2);
-            stAtVOgirs |= IsPublicFolderPath(FolderPath1, FolderUniqueId1);
-            NMrtvLguxL |= IsPublicFolderPath(FolderPath2, FolderUniqueId2);
+            FolderId1 = ToFolderId(FolderUniqueId1, Mailbox1);
+            FolderId2 = ToFolderId(FolderUniqueId2, Mailbox2);
+            Is1PublicFolder |= IsPublicFolderPath(FolderPath1, FolderUniqueId1);
+            Is2PublicFolder |= IsPublicFolderPath(FolderPath2, FolderUniqueId2);
             return true;
         }
 
@@ -254,11 +250,11 @@ namespace ExMixedFolders
         }
 
         // ---- events raised to the service ----
-        internal SubFolderEventHandler pFqSKTdZMa;
-        internal SubFolderDeletedEventHandler uSRSGlQQOc;
+        internal SubFolderEventHandler syncSubfolderHandlers;
+        internal SubFolderDeletedEventHandler deleteSubfolderHandlers;
         internal MeetingRequestHandlingHandler MeetingRequestHandling;
-        public event SubFolderEventHandler OnSyncSubfolder { add { pFqSKTdZMa += value; } remove { pFqSKTdZMa -= value; } }
-        public event SubFolderDeletedEventHandler OnDeleteSubfolder { add { uSRSGlQQOc += value; } remove { uSRSGlQQOc -= value; } }
+        public event SubFolderEventHandler OnSyncSubfolder { add { syncSubfolderHandlers += value; } remove { syncSubfolderHandlers -= value; } }
+        public event SubFolderDeletedEventHandler OnDeleteSubfolder { add { deleteSubfolderHandlers += value; } remove { deleteSubfolderHandlers -= value; } }
         public event MeetingRequestHandlingHandler OnMeetingRequestHandling { add { MeetingRequestHandling += value; } remove { MeetingRequestHandling -= value; } }
         public event BeforeSubfolderCreate OnBeforeSubfolderCreate;
         public event FolderUpdateEventHandler OnFolderUpdate;

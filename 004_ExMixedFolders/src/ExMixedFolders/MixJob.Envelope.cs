@@ -148,7 +148,7 @@ namespace ExMixedFolders
 			}
 			catch (Exception exData)
 			{
-				Logger.Log(WylSltCPP7, $"Error Reading Cache Entry: {exData.ToString()}", Logger.loglevel.error);
+				Logger.Log(SMixJobID, $"Error Reading Cache Entry: {exData.ToString()}", Logger.loglevel.error);
 			}
 
 			NewVersion = retVal == null;
@@ -159,7 +159,7 @@ namespace ExMixedFolders
 				EWSProxy.ExportItem(connExch, ifolder, out retVal);
             } else
             {
-				Logger.Log(WylSltCPP7, "Cache Hit", Logger.loglevel.debug3);
+				Logger.Log(SMixJobID, "Cache Hit", Logger.loglevel.debug3);
 			}
 
 			try
@@ -172,7 +172,7 @@ namespace ExMixedFolders
 			}
 			catch (Exception exData)
 			{
-				Logger.Log(WylSltCPP7, $"Error Caching Item: {exData.ToString()}", Logger.loglevel.error);
+				Logger.Log(SMixJobID, $"Error Caching Item: {exData.ToString()}", Logger.loglevel.error);
 			}
 
 			return retVal;
@@ -191,7 +191,7 @@ namespace ExMixedFolders
 				{
 					if(c.ChangeType == ChangeType.Create || c.ChangeType == ChangeType.Update)
 					{
-						Logger.Log(WylSltCPP7, $"Prefetching Items for subscription..({ItemChanges.Count})", Logger.loglevel.debug3);
+						Logger.Log(SMixJobID, $"Prefetching Items for subscription..({ItemChanges.Count})", Logger.loglevel.debug3);
 						break;
 					}
 				}
@@ -210,7 +210,7 @@ namespace ExMixedFolders
 				{
 
 					EWSProxy.ExportItems(connExch, MissingItems, out MissingItems);
-					Logger.Log(WylSltCPP7, $"Prefetched {MissingItems.Count} Items not in cache", Logger.loglevel.debug);
+					Logger.Log(SMixJobID, $"Prefetched {MissingItems.Count} Items not in cache", Logger.loglevel.debug);
 				}
 
 				foreach (KeyValuePair<ItemId, byte[]> p in MissingItems)
@@ -219,13 +219,13 @@ namespace ExMixedFolders
 					{
 						if (p.Key.ChangeKey == null)
 						{
-							Logger.Log(WylSltCPP7, $"Change Key is Null for {ItemChanges.Count}..", Logger.loglevel.debug3);
+							Logger.Log(SMixJobID, $"Change Key is Null for {ItemChanges.Count}..", Logger.loglevel.debug3);
 						}
 						FT_ItemCache.ImportItem(p.Key.UniqueId, p.Key.ChangeKey, p.Value);
 					}
 					catch (Exception exData)
 					{
-						Logger.Log(WylSltCPP7, $"Error Caching Item: {exData.Message}", Logger.loglevel.error);
+						Logger.Log(SMixJobID, $"Error Caching Item: {exData.Message}", Logger.loglevel.error);
 					}
 				}
 
@@ -233,7 +233,7 @@ namespace ExMixedFolders
 			}
 			catch (Exception exData)
 			{
-				Logger.Log(WylSltCPP7, $"Item Cache Bulk Prefetch Error: {exData.Message}", Logger.loglevel.info);
+				Logger.Log(SMixJobID, $"Item Cache Bulk Prefetch Error: {exData.Message}", Logger.loglevel.info);
 			}
 
 		}
@@ -279,14 +279,14 @@ namespace ExMixedFolders
 						retVal = itemRegExp.IsMatch(e.Subject);
 				} catch(Exception exData)
 				{
-					Logger.Log(WylSltCPP7, $"Failure Matching Envelope Entry [{GetSubject(e)}] {exData.ToString()}", Logger.loglevel.error);
+					Logger.Log(SMixJobID, $"Failure Matching Envelope Entry [{GetSubject(e)}] {exData.ToString()}", Logger.loglevel.error);
 					hadError = true;
 				}
 			}
 
 			if (!doSubjectFilter || hadError)
 			{
-				Logger.Log(WylSltCPP7, $"[{GetSubject(e)}] Subject Filter Skipped.", Logger.loglevel.info);
+				Logger.Log(SMixJobID, $"[{GetSubject(e)}] Subject Filter Skipped.", Logger.loglevel.info);
 				retVal = true;
 			}
 

@@ -15,13 +15,13 @@ namespace ExMixedFolders
     {
         internal void MakeGalSync()
         {
-            Xv6SCcQAdL += 1;
-            bool b1 = Xv6SCcQAdL / 24 < GalSyncInterval;
+            pollTicks += 1;
+            bool b1 = pollTicks / 24 < GalSyncInterval;
             if (b1)
             {
                 return;
             }
-            Xv6SCcQAdL = 0;
+            pollTicks = 0;
             try
             {
                 if (!IsGAL)
@@ -34,16 +34,16 @@ namespace ExMixedFolders
                 {
                     this.Log($"Mixing/GAL-Sync-Job started for: {this.FolderPath2}", Logger.loglevel.debug);
                 }
-                if (IADSbVqyFp == null) { ConnectService1(null); }
-                if (C6YS4uWecS == null) { ConnectService2(null); }
-                if (!(IADSbVqyFp == null) && !(C6YS4uWecS == null))
+                if (ServiceAccount1 == null) { ConnectService1(null); }
+                if (ServiceAccount2 == null) { ConnectService2(null); }
+                if (!(ServiceAccount1 == null) && !(ServiceAccount2 == null))
                 {
                     InSync = false;
                     int percent = 0;
                     int i = 0;
-                    FolderId calendarFolder = kAcSE64vPC;
+                    FolderId calendarFolder = FolderId2;
                     List<NameResolution> members = new List<NameResolution>();
-                    if (SelectedGALList == null || SelectedGALList == "" || SelectedGALList == hrtS295kYN.galsyncSpecialFilters_Allusers)
+                    if (SelectedGALList == null || SelectedGALList == "" || SelectedGALList == GalConstants.galsyncSpecialFilters_Allusers)
                     {
                         // Wir synchronisieren ALLE Benutzer des Exchange-Servers
                         GetUserRecipients(ref members, "De;", true);
@@ -90,8 +90,8 @@ namespace ExMixedFolders
                     {
                         // GAL-Synchronisations-Element aus Exchange-GAL
                         string searchbase = "";
-                        searchbase = IADSbVqyFp.ServerLDAP.RootNamingContext.ToString();
-                        ExchangeAddressListService eald = AdConnect(IADSbVqyFp, searchbase);
+                        searchbase = ServiceAccount1.ServerLDAP.RootNamingContext.ToString();
+                        ExchangeAddressListService eald = AdConnect(ServiceAccount1, searchbase);
                         if (eald == null)
                         {
                             this.Log("Exchange has GALs, but none could be found!", Logger.loglevel.error);
@@ -146,9 +146,9 @@ namespace ExMixedFolders
                     }
                     i = 0;
                     PrintMessagefunc(ref members, 0);
-                    PropertySet propset1 = new PropertySet(hrtS295kYN.Email1PropertyGroup);
-                    PropertySet propset2 = new PropertySet(hrtS295kYN.Email2PropertyGroup);
-                    if ((byte)((Microsoft.Exchange.WebServices.Data.ExchangeService)C6YS4uWecS).RequestedServerVersion < (Byte)ExchangeVersion.Exchange2013)
+                    PropertySet propset1 = new PropertySet(GalConstants.Email1PropertyGroup);
+                    PropertySet propset2 = new PropertySet(GalConstants.Email2PropertyGroup);
+                    if ((byte)((Microsoft.Exchange.WebServices.Data.ExchangeService)ServiceAccount2).RequestedServerVersion < (Byte)ExchangeVersion.Exchange2013)
                     {
                         // Exchange vor 2013 kann die PropertySets nicht aufnehmen. Nehmen wir also den TextBody
                         propset1.Add(ItemSchema.TextBody);
@@ -165,7 +165,7 @@ namespace ExMixedFolders
                                 break;
                             }
                             percent = (100 * i / members.Count());
-                            ExMixedFoldersService.sendProgressInformationToConfigurator(GetOwner(), WylSltCPP7, percent, this);
+                            ExMixedFoldersService.sendProgressInformationToConfigurator(GetOwner(), SMixJobID, percent, this);
                             i++;
 
                             Microsoft.Exchange.WebServices.Data.Contact contactObj = null;
@@ -190,7 +190,7 @@ namespace ExMixedFolders
                                 this.Log($"Target object doesn't exist. Creating new...", Logger.loglevel.debug);
                                 if (member.Mailbox.MailboxType == MailboxType.PublicGroup || member.Mailbox.MailboxType == MailboxType.ContactGroup)
                                 {
-                                    groupcontactObj = new Microsoft.Exchange.WebServices.Data.ContactGroup(C6YS4uWecS);
+                                    groupcontactObj = new Microsoft.Exchange.WebServices.Data.ContactGroup(ServiceAccount2);
                                     UpdateContactGroup(member, member.Contact, groupcontactObj);
                                     groupcontactObj.SetExtendedProperty(GalLinkID, member.Mailbox.Address);
                                     try
@@ -206,7 +206,7 @@ namespace ExMixedFolders
                                 }
                                 else
                                 {
-                                    contactObj = new Microsoft.Exchange.WebServices.Data.Contact(C6YS4uWecS);
+                                    contactObj = new Microsoft.Exchange.WebServices.Data.Contact(ServiceAccount2);
                                     FixContact(member, member.Contact, contactObj, null);
                                     contactObj.SetExtendedProperty(GalLinkID, member.Mailbox.Address);
                                     try
@@ -321,7 +321,7 @@ namespace ExMixedFolders
             {
                 this.Log($@"Es gab einen Fehler: {e.ToString()}", Logger.loglevel.error);
             }
-            ExMixedFoldersService.sendProgressInformationToConfigurator(GetOwner(), WylSltCPP7, 0, this);
+            ExMixedFoldersService.sendProgressInformationToConfigurator(GetOwner(), SMixJobID, 0, this);
         }
 
         private List<Filter> ConvertXmlFilterList(List<Filter> inFilters = null)

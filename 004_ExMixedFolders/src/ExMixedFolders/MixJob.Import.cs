@@ -31,7 +31,7 @@ namespace ExMixedFolders
         }
 
         /// <summary>The contact property groups and the special filter names of a GAL job.</summary>
-        internal static class hrtS295kYN
+        internal static class GalConstants
         {
             // SelectedGALList value that takes every user of the directory
             internal const string galsyncSpecialFilters_Allusers = "AllUsers";
@@ -64,14 +64,14 @@ namespace ExMixedFolders
         {
             ExchangeServiceAcc account = ConnectedAccount(Servicename1, password);
             if (account != null)
-                IADSbVqyFp = account;
+                ServiceAccount1 = account;
         }
 
         private void ConnectService2(string password)
         {
             ExchangeServiceAcc account = ConnectedAccount(Servicename2, password);
             if (account != null)
-                C6YS4uWecS = account;
+                ServiceAccount2 = account;
         }
 
         private static ExchangeServiceAcc ConnectedAccount(string serviceid, string password)
@@ -224,7 +224,7 @@ namespace ExMixedFolders
             ItemView view = new ItemView(2, 0);
             view.PropertySet = new PropertySet(BasePropertySet.FirstClassProperties, GalLinkID);
             SearchFilter filter = new SearchFilter.IsEqualTo(GalLinkID, address);
-            FindItemsResults<Item> results = ((ExchangeService)C6YS4uWecS).FindItems(kAcSE64vPC, filter, view);
+            FindItemsResults<Item> results = ((ExchangeService)ServiceAccount2).FindItems(FolderId2, filter, view);
             if (results.Items.Count > 1)
                 Log(string.Format("{0} objects in the target folder link to {1}; the first is updated", results.Items.Count, address), Logger.loglevel.info);
             return results.Items.FirstOrDefault();
@@ -239,7 +239,7 @@ namespace ExMixedFolders
                 NameResolutionCollection resolutions;
                 try
                 {
-                    resolutions = ((ExchangeService)IADSbVqyFp).ResolveName(name, ResolveNameSearchLocation.DirectoryOnly, true);
+                    resolutions = ((ExchangeService)ServiceAccount1).ResolveName(name, ResolveNameSearchLocation.DirectoryOnly, true);
                 }
                 catch (ServiceResponseException ex)
                 {

@@ -207,20 +207,20 @@ namespace ExMixedFolders
             }
         }
 
-        public bool Subjobsloaded1 { [MethodImpl(MethodImplOptions.NoInlining)] set { this.iM9SdI5uyO = value; } }
+        public bool Subjobsloaded1 { [MethodImpl(MethodImplOptions.NoInlining)] set { this.subjobsLoaded1 = value; } }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SubjobsAreloaded1()
         {
-            return this.iM9SdI5uyO || !SyncSubfolders;
+            return this.subjobsLoaded1 || !SyncSubfolders;
         }
 
-        public bool Subjobsloaded2 { [MethodImpl(MethodImplOptions.NoInlining)] set { this.p7gShfrevp = value; } }
+        public bool Subjobsloaded2 { [MethodImpl(MethodImplOptions.NoInlining)] set { this.subjobsLoaded2 = value; } }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SubjobsAreloaded2()
         {
-            return this.p7gShfrevp || !SyncSubfolders;
+            return this.subjobsLoaded2 || !SyncSubfolders;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -232,57 +232,57 @@ namespace ExMixedFolders
             bool flag2 = Direction == 2;
             if (flag2)
             {
-                if (this.iM9SdI5uyO && this.p7gShfrevp)
+                if (this.subjobsLoaded1 && this.subjobsLoaded2)
                     return true;
                 else
-                    return !this.POvSXVOrqK;
+                    return !this.waitForSubjobs;
             }
             bool flag3 = Direction == 0;
             if (flag3)
             {
-                if (this.iM9SdI5uyO)
+                if (this.subjobsLoaded1)
                     return true;
                 else
-                    return !this.POvSXVOrqK;
+                    return !this.waitForSubjobs;
             }
             bool flag4 = Direction == 1;
             if (flag4)
             {
-                if (this.p7gShfrevp)
+                if (this.subjobsLoaded2)
                     return true;
                 else
-                    return !this.POvSXVOrqK;
+                    return !this.waitForSubjobs;
             }
             bool flag5 = Direction == 3;
             if (flag5)
             {
-                if (this.iM9SdI5uyO)
+                if (this.subjobsLoaded1)
                     return true;
                 else
-                    return !this.POvSXVOrqK;
+                    return !this.waitForSubjobs;
             }
-            return !this.POvSXVOrqK;
+            return !this.waitForSubjobs;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SynchronizeSubfolders1()
         {
-            bool flag = (!this.iM9SdI5uyO || Is1PublicFolder || Is2PublicFolder) && SyncSubfolders;
+            bool flag = (!this.subjobsLoaded1 || Is1PublicFolder || Is2PublicFolder) && SyncSubfolders;
             if (!flag)
             {
-                this.iM9SdI5uyO = true;
+                this.subjobsLoaded1 = true;
                 return;
             }
-            if (!IADSbVqyFp.Service_is_connected)
-                IADSbVqyFp.Init(null);
-            if (!C6YS4uWecS.Service_is_connected)
-                C6YS4uWecS.Init(null);
-            if (!C6YS4uWecS.Service_is_connected || !IADSbVqyFp.Service_is_connected)
+            if (!ServiceAccount1.Service_is_connected)
+                ServiceAccount1.Init(null);
+            if (!ServiceAccount2.Service_is_connected)
+                ServiceAccount2.Init(null);
+            if (!ServiceAccount2.Service_is_connected || !ServiceAccount1.Service_is_connected)
                 return;
             try
             {
-                this.MixSubfolders((ExchangeService)IADSbVqyFp.Service, (ExchangeService)C6YS4uWecS.Service, this.A4ISWVvBi5, this.kAcSE64vPC, false, Direction == 0);
-                this.iM9SdI5uyO = true;
+                this.MixSubfolders((ExchangeService)ServiceAccount1.Service, (ExchangeService)ServiceAccount2.Service, this.FolderId1, this.FolderId2, false, Direction == 0);
+                this.subjobsLoaded1 = true;
             }
             catch (AggregateException ex)
             {
@@ -290,12 +290,12 @@ namespace ExMixedFolders
                 {
                     Log("Skipping Folders due to runtime issue {" + current.ToString(), Logger.loglevel.info);
                 }
-                this.iM9SdI5uyO = false;
+                this.subjobsLoaded1 = false;
             }
             catch (Exception ex)
             {
                 Log("Skipping Folders due to runtime issue {" + ex.ToString(), Logger.loglevel.info);
-                this.iM9SdI5uyO = false;
+                this.subjobsLoaded1 = false;
             }
         }
     }

@@ -225,7 +225,7 @@ namespace ExMixedFolders
             }
             catch (Microsoft.Exchange.WebServices.Data.ServiceXmlSerializationException ex)
             {
-                QEVDORNYin($"ServiceXmlSerializationException caught for item '{item.Id}'. Trying to recover the item. Exceptiondetails: {ex.ToString()}, counter:{counter}", Logger.loglevel.debug);
+                Log($"ServiceXmlSerializationException caught for item '{item.Id}'. Trying to recover the item. Exceptiondetails: {ex.ToString()}, counter:{counter}", Logger.loglevel.debug);
                 /**
                  * The exception message may contain the value of the invalid charachter
                  */
@@ -236,7 +236,7 @@ namespace ExMixedFolders
                 else
                     item.GetType().GetProperty("Categories").SetValue(item, new StringList(item.GetType().GetProperty("Categories").GetValue(item, null).ToString().Split(new Char[] { '\x00' })[0].Split(',')));
                 if (counter < 3) { MoveItem( fid, item, counter = counter + 1 ); }
-                else { string invItemId = item.Id.ToString(); QEVDORNYin($"ServiceXmlSerializationException caught for item '{invItemId}'. Max retries of 3 to fix the item reached -> give up", Logger.loglevel.info); throw; }
+                else { string invItemId = item.Id.ToString(); Log($"ServiceXmlSerializationException caught for item '{invItemId}'. Max retries of 3 to fix the item reached -> give up", Logger.loglevel.info); throw; }
                 
             }
             catch (Microsoft.Exchange.WebServices.Data.ServiceResponseException ex)
@@ -248,11 +248,11 @@ namespace ExMixedFolders
                     string invItemId = item.Id.ToString();
                     foreach (PropertyDefinitionBase propDef in ex.Response.ErrorProperties)
                     {
-                        QEVDORNYin($"Item '{invItemId}' contains invalid extended property (or corrupted data) '{propDef}', counter:{counter}", Logger.loglevel.debug);
+                        Log($"Item '{invItemId}' contains invalid extended property (or corrupted data) '{propDef}', counter:{counter}", Logger.loglevel.debug);
                         bool isLoaded = item.GetLoadedPropertyDefinitions().Contains(propDef);
                     }
                     if (counter < 3) { MoveItem(fid, item, counter = counter + 1); }
-                    else { QEVDORNYin($"Item '{invItemId}' contains invalid extended property (or corrupted data) '{ex.ToString()}', counter:{counter}", Logger.loglevel.info); throw; }
+                    else { Log($"Item '{invItemId}' contains invalid extended property (or corrupted data) '{ex.ToString()}', counter:{counter}", Logger.loglevel.info); throw; }
                 }
                 else if (ex.ErrorCode== Microsoft.Exchange.WebServices.Data.ServiceError.ErrorTimeZone)
                 {
@@ -263,12 +263,12 @@ namespace ExMixedFolders
                         destFolder = ExMixedFoldersService.FolderBind(((Item)item).Service, fid, new PropertySet(BasePropertySet.IdOnly, FolderSchema.DisplayName), "");
                     if (getWellKnownFolderName(destFolder) == WellKnownFolderName.DeletedItems)
                     { 
-                        QEVDORNYin(string.Format("Destination Folder '{0}' is a calendar, but item '{1}' cannot be moved there.", destFolder.DisplayName, item.Id.ToString()), Logger.loglevel.error);
+                        Log(string.Format("Destination Folder '{0}' is a calendar, but item '{1}' cannot be moved there.", destFolder.DisplayName, item.Id.ToString()), Logger.loglevel.error);
                         throw;
                     }
                     else
                     {
-                        QEVDORNYin(string.Format("Item '{1}' cannot be moved to folder '{0}'. Sorry.", destFolder.DisplayName, item.Id.ToString()), Logger.loglevel.error);
+                        Log(string.Format("Item '{1}' cannot be moved to folder '{0}'. Sorry.", destFolder.DisplayName, item.Id.ToString()), Logger.loglevel.error);
                         throw;
                     }
                 }
@@ -278,30 +278,30 @@ namespace ExMixedFolders
                     {
                         ((Microsoft.Exchange.WebServices.Data.Appointment)item).LegacyFreeBusyStatus = Microsoft.Exchange.WebServices.Data.LegacyFreeBusyStatus.NoData;
                         if (counter < 3) { MoveItem(fid, item, counter = counter + 1); }
-                        else { var invItemId = item.Id.ToString(); QEVDORNYin($"'{invItemId}' contains invalid recipient of blocked senders, counter:{counter}", Logger.loglevel.info); throw; }
+                        else { var invItemId = item.Id.ToString(); Log($"'{invItemId}' contains invalid recipient of blocked senders, counter:{counter}", Logger.loglevel.info); throw; }
                     } else
                     {
                         var invItemId = item.Id.ToString();
-                        QEVDORNYin($"'{invItemId}' contains invalid recipient(s)' {ex.ToString()}, counter:{counter}", Logger.loglevel.info); throw;
+                        Log($"'{invItemId}' contains invalid recipient(s)' {ex.ToString()}, counter:{counter}", Logger.loglevel.info); throw;
                     } 
                         
                 }
                 else
                 {
                     var invItemId = item.Id.ToString();
-                    QEVDORNYin($"'{invItemId}' caused this error (which we havent been prepared for) {ex.ToString()}, counter:{counter}", Logger.loglevel.info); throw;
+                    Log($"'{invItemId}' caused this error (which we havent been prepared for) {ex.ToString()}, counter:{counter}", Logger.loglevel.info); throw;
                 }
             }
             catch (System.ArgumentException ex)
             {
-                QEVDORNYin($"This item caused this error (which we havent been prepared for) {ex.ToString()}, counter:{counter}", Logger.loglevel.debug);
+                Log($"This item caused this error (which we havent been prepared for) {ex.ToString()}, counter:{counter}", Logger.loglevel.debug);
                 if (counter < 3) { MoveItem(fid, item, counter = counter + 1); }
-                else { var invItemId = item.Id.ToString(); QEVDORNYin($"'{invItemId}' caused this error (which we havent been prepared for) {ex.ToString()}, counter:{counter}", Logger.loglevel.info); throw; }
+                else { var invItemId = item.Id.ToString(); Log($"'{invItemId}' caused this error (which we havent been prepared for) {ex.ToString()}, counter:{counter}", Logger.loglevel.info); throw; }
             }
             catch (System.Exception ex)
             {
                 var invItemId = item.Id.ToString();
-                QEVDORNYin($"'{invItemId}' caused this error (which we havent been prepared for) {ex.ToString()}, counter:{counter}", Logger.loglevel.info); throw;
+                Log($"'{invItemId}' caused this error (which we havent been prepared for) {ex.ToString()}, counter:{counter}", Logger.loglevel.info); throw;
             }
         }
 

@@ -12,7 +12,7 @@ namespace ExMixedFolders
     {
         private Item FindByIDProperty2(string idstring)
         {
-            Folder folderf2 = ExMixedFoldersService.FolderBind(C6YS4uWecS.Service, new FolderId(FolderUniqueId2), PropertySet.IdOnly, "");
+            Folder folderf2 = ExMixedFoldersService.FolderBind(ServiceAccount2.Service, new FolderId(FolderUniqueId2), PropertySet.IdOnly, "");
             ItemView view = new ItemView(10, 0);
             view.PropertySet = new PropertySet(BasePropertySet.IdOnly, ItemSchema.Subject, CSVLinkID);
             view.Traversal = ItemTraversal.Shallow;
@@ -24,7 +24,7 @@ namespace ExMixedFolders
             retryPolicy.Retrying += ExMixedFolders.Helper.RetryFactory.policy_Retrying;
             FindItemsResults<Item> findResults1 = retryPolicy.ExecuteAction(() =>
             {
-                FindItemsResults<Item> findResults = C6YS4uWecS.Service.FindItems(folderf2.Id, searchFilter1, view);
+                FindItemsResults<Item> findResults = ServiceAccount2.Service.FindItems(folderf2.Id, searchFilter1, view);
 
                 return findResults;
             });
@@ -35,7 +35,7 @@ namespace ExMixedFolders
             bool twActiveItem1 = findResults1.Count() == 1;
             if (twActiveItem1)
             {
-                return Item.Bind(C6YS4uWecS.Service, findResults1.Items[0].Id, new PropertySet(BasePropertySet.FirstClassProperties, CSVLinkID));
+                return Item.Bind(ServiceAccount2.Service, findResults1.Items[0].Id, new PropertySet(BasePropertySet.FirstClassProperties, CSVLinkID));
             }
 
             bool twActiveConflict = findResults1.Count() > 1;

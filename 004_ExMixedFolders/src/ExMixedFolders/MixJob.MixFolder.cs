@@ -22,14 +22,14 @@ namespace ExMixedFolders
             BackupStartDate = new DateTime(ad.Year, ad.Month, ad.Day,
                 BackupStartDate.Hour, BackupStartDate.Minute, 0);
 
-            bool dd = !IADSbVqyFp.Service_is_connected;
+            bool dd = !ServiceAccount1.Service_is_connected;
             if (dd)
-                IADSbVqyFp.Init(null);
+                ServiceAccount1.Init(null);
 
-            bool df = IADSbVqyFp.Service_is_connected;
+            bool df = ServiceAccount1.Service_is_connected;
             if (!df) {
                 WriteLog((string) Strings.Get(33090), Logger.loglevel.error);
-            } else if (CountMailboxes(IADSbVqyFp) < 1) {
+            } else if (CountMailboxes(ServiceAccount1) < 1) {
                 WriteLog((string) Strings.Get(33030), Logger.loglevel.error);
             } else {
                 PropertySet hdc = new PropertySet(BasePropertySet.IdOnly,
@@ -45,7 +45,7 @@ namespace ExMixedFolders
 
                 Folder mixfolder =
                     ExMixedFoldersService.FolderBind(
-                        IADSbVqyFp.Service, A4ISWVvBi5, hdc, "");
+                        ServiceAccount1.Service, FolderId1, hdc, "");
 
                 FolderRecover mixfolderRecover =
                     new FolderRecover(mixfolder);
@@ -80,15 +80,15 @@ namespace ExMixedFolders
             BackupStartDate = new DateTime(dg.Year, dg.Month, dg.Day,
                 BackupStartDate.Hour, BackupStartDate.Minute, 0);
 
-            bool dd = !IADSbVqyFp.Service_is_connected;
+            bool dd = !ServiceAccount1.Service_is_connected;
             if (dd)
-                IADSbVqyFp.Init(null);
+                ServiceAccount1.Init(null);
 
-            bool df = IADSbVqyFp.Service_is_connected;
+            bool df = ServiceAccount1.Service_is_connected;
             if (!df) {
                 WriteLog((string) Strings.Get(33292),
                     Logger.loglevel.error);
-            } else if (CountMailboxes(IADSbVqyFp) < 1) {
+            } else if (CountMailboxes(ServiceAccount1) < 1) {
                 WriteLog((string) Strings.Get(33030), Logger.loglevel.error);
             } else {
                 PropertySet hdc = new PropertySet(BasePropertySet.IdOnly,
@@ -104,7 +104,7 @@ namespace ExMixedFolders
 
                 Folder mixfolder =
                     ExMixedFoldersService.FolderBind(
-                        IADSbVqyFp.Service, A4ISWVvBi5, hdc, "");
+                        ServiceAccount1.Service, FolderId1, hdc, "");
 
                 FolderBackup mixfolderBackup =
                     new FolderBackup(mixfolder);
@@ -225,7 +225,7 @@ namespace ExMixedFolders
 
                         if (syncThis)
                         {
-                            if (fname != null && F4OS1fshIl.Contains(fname.Value))
+                            if (fname != null && excludedWellKnownFolders.Contains(fname.Value))
                             {
                                 Logger.Log(logname, "Excluding " + fname.ToString() + " MAPI Folder", Logger.loglevel.debug3);
                                 syncThis = false;

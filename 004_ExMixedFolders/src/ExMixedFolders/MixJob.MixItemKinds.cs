@@ -25,63 +25,63 @@ namespace ExMixedFolders {
 		private void MixMeetingMessage(MeetingMessage source, EmailMessage target, bool option) {
 			CopyExtendedProperties(source, target, option);
 			try {
-				taF4IRqpa9jjPas1kgg(target, oB3YCMqTLmpTIZ1eNp0(source));
+				SetItemBody(target, GetItemBody(source));
 			} catch {
 			}
 			try {
-				bool canSetSender = MemcNO0lxuhl4DUUpeK(target);
+				bool canSetSender = GetIsNew(target);
 				if (canSetSender) {
 					object addressType, senderAddress, senderName;
-					bool hasSender = D5luPs0NHRlgYdTgJY8(source) != null;
+					bool hasSender = GetFrom(source) != null;
 					if (hasSender) {
-						AewMw702TN5kxgh0hst(target, new EmailAddress((string)W3TiqY3II8ucc7FVEYD(D5luPs0NHRlgYdTgJY8(source)), (string)F22SNO0vAYkclboj9SM(D5luPs0NHRlgYdTgJY8(source)), (string)OtOEVl0TP0aVG5LcAuy(D5luPs0NHRlgYdTgJY8(source))));
-					} else if (source.TryGetProperty(((KnownExtendedProperties)R73D3ORLecdm9HnuMGb()).PidTagSenderAddressType, out addressType)
-						&& source.TryGetProperty(((KnownExtendedProperties)R73D3ORLecdm9HnuMGb()).PidTagSenderName, out senderName)
-						&& source.TryGetProperty(((KnownExtendedProperties)R73D3ORLecdm9HnuMGb()).PidTagSenderEmailAddress, out senderAddress)) {
-						AewMw702TN5kxgh0hst(target, new EmailAddress(senderName.ToString(), senderAddress.ToString(), addressType.ToString()));
-					} else if (source.TryGetProperty(((KnownExtendedProperties)R73D3ORLecdm9HnuMGb()).PidTagSenderEmailAddress, out senderAddress)) {
-						AewMw702TN5kxgh0hst(target, new EmailAddress(senderAddress.ToString()));
-					} else if (source.TryGetProperty(((KnownExtendedProperties)R73D3ORLecdm9HnuMGb()).PidTagSenderSmtpAddress, out senderAddress)) {
-						source.TryGetProperty(((KnownExtendedProperties)R73D3ORLecdm9HnuMGb()).PidTagSenderName, out senderName);
-						AewMw702TN5kxgh0hst(target, new EmailAddress(senderAddress.ToString()));
+						SetFrom(target, new EmailAddress((string)GetAddressName(GetFrom(source)), (string)GetAddress(GetFrom(source)), (string)GetRoutingType(GetFrom(source))));
+					} else if (source.TryGetProperty(KnownExtendedProperties.Instance.PidTagSenderAddressType, out addressType)
+						&& source.TryGetProperty(KnownExtendedProperties.Instance.PidTagSenderName, out senderName)
+						&& source.TryGetProperty(KnownExtendedProperties.Instance.PidTagSenderEmailAddress, out senderAddress)) {
+						SetFrom(target, new EmailAddress(senderName.ToString(), senderAddress.ToString(), addressType.ToString()));
+					} else if (source.TryGetProperty(KnownExtendedProperties.Instance.PidTagSenderEmailAddress, out senderAddress)) {
+						SetFrom(target, new EmailAddress(senderAddress.ToString()));
+					} else if (source.TryGetProperty(KnownExtendedProperties.Instance.PidTagSenderSmtpAddress, out senderAddress)) {
+						source.TryGetProperty(KnownExtendedProperties.Instance.PidTagSenderName, out senderName);
+						SetFrom(target, new EmailAddress(senderAddress.ToString()));
 					}
 				}
 			} catch {
 			}
 			try {
-				JEMduH0VExA3lbfYkow(gVMfAm0Eos4WavLweD4(target));
-				foreach (EmailAddress emailAddress in (ComplexPropertyCollection<EmailAddress>)gVMfAm0Eos4WavLweD4(source)) {
-					if (NA7YPDU5fddprHUv4eN(F22SNO0vAYkclboj9SM(emailAddress))) {
+				ClearRecipients(GetToRecipients(target));
+				foreach (EmailAddress emailAddress in (ComplexPropertyCollection<EmailAddress>)GetToRecipients(source)) {
+					if (IsNullOrEmptyText(GetAddress(emailAddress))) {
 						continue;
 					}
-					hvYYde0kdnwyDtgVkbG(emailAddress, null);
-					a8FJtR0yH3XWQulAL8g(gVMfAm0Eos4WavLweD4(target), emailAddress);
+					SetAddressId(emailAddress, null);
+					AddRecipient(GetToRecipients(target), emailAddress);
 				}
 			} catch {
 			}
 			try {
-				JEMduH0VExA3lbfYkow(pQ4hlV0igFFFrMrZcAZ(target));
+				ClearRecipients(GetCcRecipients(target));
 				EmailAddress ccRecipient = null;
-				foreach (EmailAddress emailAddress in (ComplexPropertyCollection<EmailAddress>)pQ4hlV0igFFFrMrZcAZ(source)) {
+				foreach (EmailAddress emailAddress in (ComplexPropertyCollection<EmailAddress>)GetCcRecipients(source)) {
 					ccRecipient = emailAddress;
-					if (NA7YPDU5fddprHUv4eN(F22SNO0vAYkclboj9SM(emailAddress))) {
+					if (IsNullOrEmptyText(GetAddress(emailAddress))) {
 						continue;
 					}
-					hvYYde0kdnwyDtgVkbG(ccRecipient, null);
-					a8FJtR0yH3XWQulAL8g(pQ4hlV0igFFFrMrZcAZ(target), ccRecipient);
+					SetAddressId(ccRecipient, null);
+					AddRecipient(GetCcRecipients(target), ccRecipient);
 				}
 			} catch {
 			}
 			try {
-				JEMduH0VExA3lbfYkow(cTrqbv0m4iJa1MGbfxE(target));
+				ClearRecipients(GetBccRecipients(target));
 				EmailAddress bccRecipient = null;
-				foreach (EmailAddress emailAddress in (ComplexPropertyCollection<EmailAddress>)cTrqbv0m4iJa1MGbfxE(source)) {
+				foreach (EmailAddress emailAddress in (ComplexPropertyCollection<EmailAddress>)GetBccRecipients(source)) {
 					bccRecipient = emailAddress;
-					if (NA7YPDU5fddprHUv4eN(F22SNO0vAYkclboj9SM(emailAddress))) {
+					if (IsNullOrEmptyText(GetAddress(emailAddress))) {
 						continue;
 					}
-					hvYYde0kdnwyDtgVkbG(bccRecipient, null);
-					a8FJtR0yH3XWQulAL8g(cTrqbv0m4iJa1MGbfxE(target), bccRecipient);
+					SetAddressId(bccRecipient, null);
+					AddRecipient(GetBccRecipients(target), bccRecipient);
 				}
 			} catch {
 			}
@@ -100,89 +100,89 @@ namespace ExMixedFolders {
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void MixAppointment(Appointment source, Appointment target, bool option) {
 			try {
-				if (JQHtwmLB2o && (RVYPmkqWN7eM1WdZ6xj(source) || OfOtFjaNKl)) {
+				if (CleanPrivate && (IsPrivate(source) || FilterPrivate)) {
 					string organizerSuffix = "";
 					if (AddOrganizer2CleanedPrivate) {
 						try {
-							organizerSuffix = (string) RiPseXRnNmHdb132ewL(YP7SysUNJB1dhmKwBoO(8728), W3TiqY3II8ucc7FVEYD(TkASMJqzBEgmxMJ2iDb(source)), YP7SysUNJB1dhmKwBoO(1012));
+							organizerSuffix = (string) ConcatValues(GetString(8728), GetAddressName(GetAppointmentOrganizer(source)), GetString(1012));
 						} catch {
 						}
 					}
-					if (xEErNFRet4ox929cv2u(kkuGJw0pnFqDs7X1PCg(lhpV6p0QwpDBJo8Hf4V()), YP7SysUNJB1dhmKwBoO(38082))) {
-						DNE7RRqa6eL4muFXyXZ(target, HQt7eSRMSN2OaWNFmfL(YP7SysUNJB1dhmKwBoO(38090), organizerSuffix));
+					if (TextNotEquals(GetTwoLetterIsoLanguageName(GetCurrentCulture()), GetString(38082))) {
+						SetItemSubject(target, Concat(GetString(38090), organizerSuffix));
 					} else {
-						DNE7RRqa6eL4muFXyXZ(target, HQt7eSRMSN2OaWNFmfL(YP7SysUNJB1dhmKwBoO(38108), organizerSuffix));
+						SetItemSubject(target, Concat(GetString(38108), organizerSuffix));
 					}
-					taF4IRqpa9jjPas1kgg(target, ArlrYDqjodqo2XAVbnp(""));
-					VO576JqLMgivpyKbxiK(target, ExProperties.propCleanedPrivate, true);
+					SetItemBody(target, ToMessageBody(""));
+					SetItemExtendedProperty(target, ExProperties.propCleanedPrivate, true);
 					try {
-						bool changed = (nBWdid0jCIKU3b0fkyt(target) != nBWdid0jCIKU3b0fkyt(source));
+						bool changed = (GetSensitivity(target) != GetSensitivity(source));
 						if (changed) {
-							UQgLOL0AXKQsXjKWIRC(target, nBWdid0jCIKU3b0fkyt(source));
+							SetSensitivity(target, GetSensitivity(source));
 						}
 					} catch {
-						UQgLOL0AXKQsXjKWIRC(target, nBWdid0jCIKU3b0fkyt(source));
+						SetSensitivity(target, GetSensitivity(source));
 					}
-					QEVDORNYin((string)EUQwqHRYKvYQcHkHiFA(YP7SysUNJB1dhmKwBoO(38124), new object[0]), loglevel.debug);
+					Log((string)FormatWithArgs(GetString(38124), new object[0]), loglevel.debug);
 					return;
-				} else if (JQHtwmLB2o && !OfOtFjaNKl) {
-					ppX5j9qlbfJ1pDBG1Xg(target, ExProperties.propCleanedPrivate);
+				} else if (CleanPrivate && !FilterPrivate) {
+					RemoveItemExtendedProperty(target, ExProperties.propCleanedPrivate);
 				}
 			} catch (Exception e) {
-				QEVDORNYin((string)HQt7eSRMSN2OaWNFmfL(YP7SysUNJB1dhmKwBoO(38222), RsGZaIRhBj87PpxkLfT(e)), loglevel.error);
+				Log((string)Concat(GetString(38222), GetMessage(e)), loglevel.error);
 			}
 			try {
-				if (AddOrganizer2Appointments && bRftB7Hrg2 != 2) {
+				if (AddOrganizer2Appointments && Direction != 2) {
 					string organizerSuffix = "";
 					if (AddOrganizer2CleanedPrivate) {
 						try {
-							organizerSuffix = (string) RiPseXRnNmHdb132ewL(YP7SysUNJB1dhmKwBoO(8728), W3TiqY3II8ucc7FVEYD(TkASMJqzBEgmxMJ2iDb(source)), YP7SysUNJB1dhmKwBoO(1012));
+							organizerSuffix = (string) ConcatValues(GetString(8728), GetAddressName(GetAppointmentOrganizer(source)), GetString(1012));
 						} catch {
 						}
 					}
-					DNE7RRqa6eL4muFXyXZ(target, HQt7eSRMSN2OaWNFmfL(I0D6sHq3K8EHnGhrC0I(source), organizerSuffix));
-					QEVDORNYin((string)EUQwqHRYKvYQcHkHiFA(YP7SysUNJB1dhmKwBoO(38252), new object[0]), loglevel.debug);
+					SetItemSubject(target, Concat(GetItemSubject(source), organizerSuffix));
+					Log((string)FormatWithArgs(GetString(38252), new object[0]), loglevel.debug);
 				} else {
-					DNE7RRqa6eL4muFXyXZ(target, I0D6sHq3K8EHnGhrC0I(source));
+					SetItemSubject(target, GetItemSubject(source));
 				}
 			} catch {
 				try {
-					DNE7RRqa6eL4muFXyXZ(target, I0D6sHq3K8EHnGhrC0I(source));
+					SetItemSubject(target, GetItemSubject(source));
 				} catch {
 				}
 			}
 			try {
-				taF4IRqpa9jjPas1kgg(target, oB3YCMqTLmpTIZ1eNp0(source));
+				SetItemBody(target, GetItemBody(source));
 			} catch {
 			}
 			try {
-				o8U3Qq0a9Qu2MaeB1wb(target, Jw7ZFiqeVTfRqUfSNPJ(source));
+				SetItemCategories(target, GetItemCategories(source));
 			} catch {
 			}
 			try {
-				if (nBWdid0jCIKU3b0fkyt(target) != nBWdid0jCIKU3b0fkyt(source)) {
-					UQgLOL0AXKQsXjKWIRC(target, nBWdid0jCIKU3b0fkyt(source));
+				if (GetSensitivity(target) != GetSensitivity(source)) {
+					SetSensitivity(target, GetSensitivity(source));
 				}
 			} catch {
 				try {
-					UQgLOL0AXKQsXjKWIRC(target, nBWdid0jCIKU3b0fkyt(source));
+					SetSensitivity(target, GetSensitivity(source));
 				} catch {
 				}
 			}
 			try {
-				cU2jBy0xc2El51xkQAh(target, WRwIysqbvsJWicruQKw(source));
+				SetStart(target, GetStart(source));
 			} catch {
 			}
 			try {
-				cSgo560etaVuok8j2p8(target, yv320i0FsSM82BlB4y2(source));
+				SetEnd(target, GetEnd(source));
 			} catch {
 			}
 			try {
-				I7JtSG0ZKnMtFx08cmB(target, SsS5Ck052LCDDBS33QL(source));
+				SetLocation(target, GetLocation(source));
 			} catch {
 			}
 			try {
-				Iv1ZRLqNheQ300BgpLV(target, go1AiTqAmm2nI7iP7kl(source));
+				SetLegacyFreeBusyStatus(target, GetLegacyFreeBusyStatus(source));
 			} catch {
 			}
 			CopyExtendedProperties(source, target, option);

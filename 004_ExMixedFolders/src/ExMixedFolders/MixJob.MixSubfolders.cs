@@ -80,7 +80,7 @@ namespace ExMixedFolders
                 {
                     Log(String.Format("Mixfolder: Folder2Folder (Sub): {0}", FolderPath1), Logger.loglevel.debug3);
 
-                    foreach (ExFolder sourceItem in sourceFolder.GetChildren(GVPSoSAEBb))
+                    foreach (ExFolder sourceItem in sourceFolder.GetChildren(AllSubfoldersFilter))
                     {
                         if (!ExMixedFoldersService.service_is_running)
                         {
@@ -94,7 +94,7 @@ namespace ExMixedFolders
                         Folder existing2Target = null;
                         SearchFilter isequal = new SearchFilter.SearchFilterCollection(LogicalOperator.And, new SearchFilter[]
                         {
-                        GVPSoSAEBb
+                        AllSubfoldersFilter
                         , new SearchFilter.IsEqualTo(FolderSchema.DisplayName, sourceItem.Folder().DisplayName)});
                         foreach (ExFolder targetItem in targetFolder.GetChildren(isequal))
                         {
@@ -125,9 +125,9 @@ namespace ExMixedFolders
                                     Folder sourceParent = ExMixedFoldersService.FolderBind(sourceService, sourceFolderId, new PropertySet(BasePropertySet.IdOnly), "");
                                     if (targetParent == null || sourceParent == null)
                                     {
-                                        if (uSRSGlQQOc != null)
+                                        if (deleteSubfolderHandlers != null)
                                         {
-                                            uSRSGlQQOc(this, new SubfolderEventArgs(
+                                            deleteSubfolderHandlers(this, new SubfolderEventArgs(
                                               sourceItem.Folderid.UniqueId
                                               , "Folder does not exist anymore"
                                               , "Folder does not exist anymore"
@@ -183,7 +183,7 @@ namespace ExMixedFolders
 
                             if (exists2Target && existing2Target != null)
                             {
-                                if (pFqSKTdZMa != null)
+                                if (syncSubfolderHandlers != null)
                                 {
                                     string srcPath = existing2Target.DisplayName;
                                     if (!Properties.Settings.Default.FullFolderNames)
@@ -194,7 +194,7 @@ namespace ExMixedFolders
 
                                     if (sourcesecondtime)
                                     {
-                                        pFqSKTdZMa(this, new SubfolderEventArgs(
+                                        syncSubfolderHandlers(this, new SubfolderEventArgs(
                                           existing2Target.Id.UniqueId
                                           , sourceItem.Folderid.UniqueId
                                           , srcPath
@@ -202,7 +202,7 @@ namespace ExMixedFolders
                                     }
                                     else
                                     {
-                                        pFqSKTdZMa(this, new SubfolderEventArgs(
+                                        syncSubfolderHandlers(this, new SubfolderEventArgs(
                                           sourceItem.Folderid.UniqueId
                                           , existing2Target.Id.UniqueId
                                           , srcPath
@@ -226,9 +226,9 @@ namespace ExMixedFolders
                 {
                     if (se.ErrorCode == ServiceError.ErrorItemNotFound)
                     {
-                        if (uSRSGlQQOc != null)
+                        if (deleteSubfolderHandlers != null)
                         {
-                            uSRSGlQQOc(this, new SubfolderEventArgs(
+                            deleteSubfolderHandlers(this, new SubfolderEventArgs(
                               sourceFolderId.UniqueId
                               , targetFolderId.UniqueId
                               , "Folder does not exist anymore"

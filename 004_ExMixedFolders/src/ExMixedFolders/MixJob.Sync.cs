@@ -201,7 +201,7 @@ namespace ExMixedFolders
         /// folder 1 into folder 2 and of folder 2 into folder 1, as Direction says (SynchronizeItems checks it).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void u9blkacHBk()
+        internal void Run()
         {
             if (IsGAL)
                 MakeGalSync();
@@ -222,7 +222,7 @@ namespace ExMixedFolders
             SynchronizeItems(true);
             SynchronizeItems(false);
             LastSyncTime = DateTime.Now;
-            InSync = !InErrorState && !sBaSZKwyjC && !lQOSfZFE8F;
+            InSync = !InErrorState && !moreChanges1 && !moreChanges2;
             CountMessages();
             SerializeChangeKeys();
             SaveConfig(false); // the job keeps its sync state: a main job in its file, a sub-job in the service's database
@@ -238,11 +238,11 @@ namespace ExMixedFolders
             bool bound1 = false;
             try
             {
-                if (A4ISWVvBi5 != null)
-                    A4ISWVvBi5 = ExMixedFoldersService.FolderBind(IADSbVqyFp.Service, A4ISWVvBi5, new PropertySet(BasePropertySet.IdOnly), "").Id;
+                if (FolderId1 != null)
+                    FolderId1 = ExMixedFoldersService.FolderBind(ServiceAccount1.Service, FolderId1, new PropertySet(BasePropertySet.IdOnly), "").Id;
                 bound1 = true;
-                if (kAcSE64vPC != null)
-                    kAcSE64vPC = ExMixedFoldersService.FolderBind(C6YS4uWecS.Service, kAcSE64vPC, new PropertySet(BasePropertySet.IdOnly), "").Id;
+                if (FolderId2 != null)
+                    FolderId2 = ExMixedFoldersService.FolderBind(ServiceAccount2.Service, FolderId2, new PropertySet(BasePropertySet.IdOnly), "").Id;
             }
             catch (Exception ex)
             {
@@ -258,7 +258,7 @@ namespace ExMixedFolders
                 }
                 return false;
             }
-            if (A4ISWVvBi5 == null || kAcSE64vPC == null)
+            if (FolderId1 == null || FolderId2 == null)
             {
                 InErrorState = true;
                 Log(string.Format("Job without folder ({0} / {1})", FolderPath1, FolderPath2), Logger.loglevel.error);
@@ -316,9 +316,9 @@ namespace ExMixedFolders
             } while (more && ExMixedFoldersService.service_is_running);
             pending = more;
             if (doSync1)
-                GciSr3vqtH = changes;
+                syncedChanges1 = changes;
             else
-                IW8S3iaXIb = changes;
+                syncedChanges2 = changes;
             Log(string.Format("{0}: {1} changes, {2} new items{3}", description, changes, newItems, settingsFolders ? " (settings folders)" : ""), Logger.loglevel.debug);
             return changes;
         }
@@ -507,41 +507,28 @@ namespace ExMixedFolders
             return string.IsNullOrEmpty(SMixJobID) || SMixJobID.Length <= 8 ? SMixJobID : SMixJobID.Substring(0, 8);
         }
 
-        /// <summary>The name the job logs under (its id).</summary>
-        internal string WylSltCPP7
-        {
-            get { return SMixJobID; }
-        }
-
         // The job's log: one method, called under the names the files use.
         internal void Log(string text, Logger.loglevel level)
         {
-            Logger.Log(WylSltCPP7, text, level);
+            Logger.Log(SMixJobID, text, level);
         }
 
         internal void WriteLog(string text, Logger.loglevel level) => Log(text, level);
 
         internal void log(string text, Logger.loglevel level) => Log(text, level);
 
-        internal void QEVDORNYin(string text, Logger.loglevel level) => Log(text, level);
-
         // What CopyExtendedProperties (MixJob_PropertIesRevision.cs) needs: the job's own link properties, which are
         // not copied, and the texts of PidLidResponseStatus (id 33304) as EWS names them.
-        /// <summary>The property set of the job's own properties (ExProperties.myguid).</summary>
-        internal static Guid DiStnlZlC0
-        {
-            get { return ExProperties.myguid; }
-        }
 
         /// <summary>On an item of folder 1 / 2: the id of its copy in the other folder (ChangeProcess reads it).</summary>
         internal ExtendedPropertyDefinition Myprop1
         {
-            get { return new ExtendedPropertyDefinition(DiStnlZlC0, "ExMixedFoldersCopy1", MapiPropertyType.String); }
+            get { return new ExtendedPropertyDefinition(ExProperties.myguid, "ExMixedFoldersCopy1", MapiPropertyType.String); }
         }
 
         internal ExtendedPropertyDefinition Myprop2
         {
-            get { return new ExtendedPropertyDefinition(DiStnlZlC0, "ExMixedFoldersCopy2", MapiPropertyType.String); }
+            get { return new ExtendedPropertyDefinition(ExProperties.myguid, "ExMixedFoldersCopy2", MapiPropertyType.String); }
         }
 
         private const string PR_SENSITIVITY_NORMAL = "Unknown";
@@ -561,7 +548,7 @@ namespace ExMixedFolders
         }
 
         /// <summary>The categories the job's category filter (Category, ';'-separated, '~' = excluded) names.</summary>
-        private CategoryPatterns pujlyQy8aG
+        private CategoryPatterns CategoryFilterPatterns
         {
             get { return string.IsNullOrEmpty(Category) ? null : new CategoryPatterns(Category); }
         }
@@ -569,12 +556,12 @@ namespace ExMixedFolders
         /// <summary>The folders the job mixes on side 1 / side 2 (MixJob.Attachments.cs copies inline attachments as such when both have one).</summary>
         private List<FolderId> primaryFolders
         {
-            get { return new List<FolderId> { A4ISWVvBi5 }.Where(f => f != null).ToList(); }
+            get { return new List<FolderId> { FolderId1 }.Where(f => f != null).ToList(); }
         }
 
         private List<FolderId> secondaryFolders
         {
-            get { return new List<FolderId> { kAcSE64vPC }.Where(f => f != null).ToList(); }
+            get { return new List<FolderId> { FolderId2 }.Where(f => f != null).ToList(); }
         }
 
         /// <summary>Folder classes of the store's own folders: not shown in the window (002), not synchronised as subfolders.</summary>
@@ -585,7 +572,7 @@ namespace ExMixedFolders
         };
 
         /// <summary>Well-known folders of the store's own housekeeping, never synchronised as subfolders (CanSyncSubfolder, MixJob.MixFolder.cs).</summary>
-        private static readonly List<WellKnownFolderName> F4OS1fshIl = new List<WellKnownFolderName>
+        private static readonly List<WellKnownFolderName> excludedWellKnownFolders = new List<WellKnownFolderName>
         {
             WellKnownFolderName.SyncIssues, WellKnownFolderName.Conflicts, WellKnownFolderName.LocalFailures, WellKnownFolderName.ServerFailures,
             WellKnownFolderName.RecoverableItemsRoot, WellKnownFolderName.RecoverableItemsDeletions, WellKnownFolderName.RecoverableItemsVersions,
@@ -594,7 +581,7 @@ namespace ExMixedFolders
 
         // MixSubfolders (MixJob.MixSubfolders.cs): the subfolders it looks at, the folders it creates, the jobs it gives up.
         /// <summary>Every subfolder (CanSyncSubfolder then leaves out the hidden and excluded ones).</summary>
-        private SearchFilter GVPSoSAEBb
+        private SearchFilter AllSubfoldersFilter
         {
             get { return new SearchFilter.Exists(FolderSchema.DisplayName); }
         }
@@ -602,13 +589,13 @@ namespace ExMixedFolders
         /// <summary>Folder 1 is gone: the service drops this (sub)job.</summary>
         private void DeleteSourceExMixJobID()
         {
-            uSRSGlQQOc?.Invoke(this, new SubfolderEventArgs(FolderUniqueId1, FolderUniqueId2, "Folder does not exist anymore", FolderUniqueId1));
+            deleteSubfolderHandlers?.Invoke(this, new SubfolderEventArgs(FolderUniqueId1, FolderUniqueId2, "Folder does not exist anymore", FolderUniqueId1));
         }
 
         /// <summary>Folder 2 is gone: the service drops this (sub)job.</summary>
         private void DeleteSubfolderExMixJobID()
         {
-            uSRSGlQQOc?.Invoke(this, new SubfolderEventArgs(FolderUniqueId1, FolderUniqueId2, "Folder does not exist anymore", FolderUniqueId2));
+            deleteSubfolderHandlers?.Invoke(this, new SubfolderEventArgs(FolderUniqueId1, FolderUniqueId2, "Folder does not exist anymore", FolderUniqueId2));
         }
 
         private void CreateContactsFolder(FolderId parentId, Folder source, ContactsFolder target) => CreateLikeFolder(parentId, source, target);
@@ -647,10 +634,10 @@ namespace ExMixedFolders
         {
             if (clearSyncData)
                 ClearSyncData();
-            XmlSerializer serializer = ExMixedFoldersService.HCdDSmEsq5;
+            XmlSerializer serializer = ExMixedFoldersService.jobSerializer;
             if (filename != null)
             {
-                lock (ExMixedFoldersService.vIZDtv1PVk)
+                lock (ExMixedFoldersService.jobFileLock)
                 {
                     using (StreamWriter writer = new StreamWriter(filename))
                         serializer.Serialize(writer, this);
@@ -660,7 +647,7 @@ namespace ExMixedFolders
             }
             using (MemoryStream stream = new MemoryStream())
             {
-                lock (ExMixedFoldersService.vIZDtv1PVk)
+                lock (ExMixedFoldersService.jobFileLock)
                 {
                     serializer.Serialize(stream, this);
                 }
@@ -671,8 +658,8 @@ namespace ExMixedFolders
         /// <summary>The number of items in folder 1 or 2 (ItemCount1/2 of the status).</summary>
         internal int CountMsgs(bool folder1)
         {
-            ExchangeServiceAcc account = folder1 ? IADSbVqyFp : C6YS4uWecS;
-            FolderId folderId = folder1 ? A4ISWVvBi5 : kAcSE64vPC;
+            ExchangeServiceAcc account = folder1 ? ServiceAccount1 : ServiceAccount2;
+            FolderId folderId = folder1 ? FolderId1 : FolderId2;
             if (account == null || folderId == null || !account.Service_is_connected)
                 return 0;
             Folder folder;

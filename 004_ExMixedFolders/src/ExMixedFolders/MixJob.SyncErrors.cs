@@ -8,7 +8,7 @@ namespace ExMixedFolders
     public partial class MixJob
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void VVEDTFrl7d(Exception exeption, string info, ExchangeService source_service, ExchangeService target_service, FolderId source_FolderId, FolderId target_FolderId, ref string descripton)
+        private void HandleSyncFolderException(Exception exeption, string info, ExchangeService source_service, ExchangeService target_service, FolderId source_FolderId, FolderId target_FolderId, ref string descripton)
         {
             bool is_lost_connection;
             bool recreate;
@@ -29,14 +29,14 @@ namespace ExMixedFolders
                 if (!aggregate)
                 {
                     InErrorState = true;
-                    QEVDORNYin($"http status X-ExHTTPLoad{exeption.ToString()}", Logger.loglevel.error);
+                    Log($"http status X-ExHTTPLoad{exeption.ToString()}", Logger.loglevel.error);
                     return;
                 }
                 agex = (AggregateException)exeption;
-                QEVDORNYin($"Aggregate messages {info}", Logger.loglevel.info);
+                Log($"Aggregate messages {info}", Logger.loglevel.info);
                 foreach (Exception item in agex.InnerExceptions)
                 {
-                    VVEDTFrl7d(item, info, source_service, target_service, source_FolderId, target_FolderId, ref descripton);
+                    HandleSyncFolderException(item, info, source_service, target_service, source_FolderId, target_FolderId, ref descripton);
                 }
                 return;
             }
@@ -51,9 +51,9 @@ namespace ExMixedFolders
             recreate = (int)serviceResponseException.ErrorCode == 373;
             if (recreate)
             {
-                if (Gc2tfAfAYG)
+                if (disableOnSyncFolderNotFound)
                 {
-                    QEVDORNYin("Error disabled", Logger.loglevel.info);
+                    Log("Error disabled", Logger.loglevel.info);
                     IsErrordisabled = true;
                 }
                 return;
@@ -61,11 +61,11 @@ namespace ExMixedFolders
 
             if (target_service.Url != null)
             {
-                QEVDORNYin($"exWebService.{source_service.Url} {target_service.Url} {serviceResponseException.Message}", Logger.loglevel.error);
+                Log($"exWebService.{source_service.Url} {target_service.Url} {serviceResponseException.Message}", Logger.loglevel.error);
             }
             else
             {
-                QEVDORNYin($"exWebService.{source_service.Url} {serviceResponseException.Message}", Logger.loglevel.error);
+                Log($"exWebService.{source_service.Url} {serviceResponseException.Message}", Logger.loglevel.error);
             }
 
             try
@@ -74,19 +74,19 @@ namespace ExMixedFolders
 
                 PropertySet propertySet;
                 propertySet = new PropertySet(new PropertyDefinitionBase[] { FolderSchema.Id, FolderSchema.FolderClass, FolderSchema.DisplayName, FolderSchema.TotalCount });
-                QEVDORNYin("Creating mapping for", Logger.loglevel.info);
+                Log("Creating mapping for", Logger.loglevel.info);
                 Microsoft.Exchange.WebServices.Data.Folder fo = ExMixedFoldersService.FolderBind(source_service, source_FolderId, propertySet, "");
                 Microsoft.Exchange.WebServices.Data.Folder fo1 = ExMixedFoldersService.FolderBind(target_service, target_FolderId, propertySet, "");
-                QEVDORNYin($"source folder: {fo.DisplayName} class: {fo.FolderClass} totalcount: {fo.TotalCount}", Logger.loglevel.info);
-                QEVDORNYin($"target folder: {fo1.DisplayName} class: {fo1.FolderClass} totalcount: {fo1.TotalCount}", Logger.loglevel.info);
+                Log($"source folder: {fo.DisplayName} class: {fo.FolderClass} totalcount: {fo.TotalCount}", Logger.loglevel.info);
+                Log($"target folder: {fo1.DisplayName} class: {fo1.FolderClass} totalcount: {fo1.TotalCount}", Logger.loglevel.info);
                 Microsoft.Exchange.WebServices.Data.ItemView itemView = new ItemView(100, 0);
                 itemView.Traversal = ItemTraversal.Shallow;
                 itemView.PropertySet = new PropertySet(BasePropertySet.IdOnly);
                 itemView.OffsetBasePoint = OffsetBasePoint.Beginning;
                 try
                 {
-                    QEVDORNYin($"count source: {fo.FindItems(itemView).TotalCount}", Logger.loglevel.info);
-                    QEVDORNYin($"count target: {fo1.FindItems(itemView).TotalCount}", Logger.loglevel.info);
+                    Log($"count source: {fo.FindItems(itemView).TotalCount}", Logger.loglevel.info);
+                    Log($"count target: {fo1.FindItems(itemView).TotalCount}", Logger.loglevel.info);
                 }
                 catch
                 {
@@ -94,7 +94,7 @@ namespace ExMixedFolders
             }
             catch (Exception e)
             {
-                QEVDORNYin($"Unexpected Error when reading folders {e.Message}", Logger.loglevel.error);
+                Log($"Unexpected Error when reading folders {e.Message}", Logger.loglevel.error);
             }
         }
     }

@@ -14,24 +14,24 @@ namespace ExMixedFolders
         public void SynchronizeSubfolders2()
         {
             bool isActiveDirectoryConnection = Direction == 3;
-            bool needsSync = (!p7gShfrevp || Is1PublicFolder || Is2PublicFolder) && SyncSubfolders && !isActiveDirectoryConnection;
+            bool needsSync = (!subjobsLoaded2 || Is1PublicFolder || Is2PublicFolder) && SyncSubfolders && !isActiveDirectoryConnection;
             if (!needsSync)
             {
-                p7gShfrevp = true;
+                subjobsLoaded2 = true;
                 return;
             }
 
-            if (!IsConnected(IADSbVqyFp))
-                Connect(IADSbVqyFp, null);
-            if (!IsConnected(C6YS4uWecS))
-                Connect(C6YS4uWecS, null);
-            if (!IsConnected(C6YS4uWecS) || !IsConnected(IADSbVqyFp))
+            if (!IsConnected(ServiceAccount1))
+                Connect(ServiceAccount1, null);
+            if (!IsConnected(ServiceAccount2))
+                Connect(ServiceAccount2, null);
+            if (!IsConnected(ServiceAccount2) || !IsConnected(ServiceAccount1))
                 return;
 
             try
             {
-                MixSubfolders((ExchangeService)PrepareService(GetService(C6YS4uWecS)), (ExchangeService)PrepareService(GetService(IADSbVqyFp)), kAcSE64vPC, A4ISWVvBi5, true, Direction == 1);
-                p7gShfrevp = true;
+                MixSubfolders((ExchangeService)PrepareService(GetService(ServiceAccount2)), (ExchangeService)PrepareService(GetService(ServiceAccount1)), FolderId2, FolderId1, true, Direction == 1);
+                subjobsLoaded2 = true;
             }
             catch (AggregateException ex)
             {
@@ -39,12 +39,12 @@ namespace ExMixedFolders
                 {
                     Log((string)Concat(GetString(31058), GetMessage(innerException)), Logger.loglevel.info);
                 }
-                p7gShfrevp = false;
+                subjobsLoaded2 = false;
             }
             catch (Exception ex)
             {
                 Log((string)Concat(GetString(31058), GetMessage(ex)), Logger.loglevel.info);
-                p7gShfrevp = false;
+                subjobsLoaded2 = false;
             }
         }
 
@@ -63,17 +63,17 @@ namespace ExMixedFolders
             {
                 string message = (string)(doSync1 ? GetString(12072) : GetString(12080));
                 Log(message, Logger.loglevel.debug3);
-                if (IADSbVqyFp == null || C6YS4uWecS == null)
+                if (ServiceAccount1 == null || ServiceAccount2 == null)
                 {
                     Log((string)GetString(31114), Logger.loglevel.error);
                 }
                 else
                 {
-                    if (!IsConnected(IADSbVqyFp))
-                        Connect(IADSbVqyFp, null);
-                    if (!IsConnected(C6YS4uWecS))
-                        Connect(C6YS4uWecS, null);
-                    if (IsConnected(C6YS4uWecS) && IsConnected(IADSbVqyFp))
+                    if (!IsConnected(ServiceAccount1))
+                        Connect(ServiceAccount1, null);
+                    if (!IsConnected(ServiceAccount2))
+                        Connect(ServiceAccount2, null);
+                    if (IsConnected(ServiceAccount2) && IsConnected(ServiceAccount1))
                     {
                         ExtendedPropertyDefinition myprop1 = Myprop1;
                         ExtendedPropertyDefinition myprop2 = Myprop2;
@@ -84,7 +84,7 @@ namespace ExMixedFolders
                             string description = (string)Format(GetString(31162), FolderPath1, FolderPath2, GetManagedThreadId(GetCurrentThread()).ToString());
                             Log((string)FormatWithArgs(GetString(31216), new object[] { description, Category, (object)IsSubfolder, getSubscriptionInfo1()
                             }), Logger.loglevel.debug);
-                            Changes1 = GetChangeCount(SyncFolderItems((ExchangeService)GetService(IADSbVqyFp), (ExchangeService)GetService(C6YS4uWecS), A4ISWVvBi5, kAcSE64vPC, stAtVOgirs, NMrtvLguxL, myprop2, ref WRWStj5oRP, ref dH1SRIDtUB, ref EyVSH3Mo5i, ref sBaSZKwyjC, description, flag, true));
+                            Changes1 = GetChangeCount(SyncFolderItems((ExchangeService)GetService(ServiceAccount1), (ExchangeService)GetService(ServiceAccount2), FolderId1, FolderId2, Is1PublicFolder, Is2PublicFolder, myprop2, ref ownChangeKeys1, ref ownChangeKeys2, ref syncState1, ref moreChanges1, description, flag, true));
                         }
                         ExMixedFoldersService.IncreaseAllowed = true;
                         if ((Direction == 1 || Direction == 2 || flag) && !doSync1)
@@ -92,15 +92,15 @@ namespace ExMixedFolders
                             string description2 = (string)Format(GetString(31312), FolderPath1, FolderPath2, GetManagedThreadId(GetCurrentThread()).ToString());
                             Log((string)FormatWithArgs(GetString(31366), new object[] { description2, Category, (object)IsSubfolder, getSubscriptionInfo1()
                             }), Logger.loglevel.debug);
-                            Changes2 = GetChangeCount(SyncFolderItems((ExchangeService)GetService(C6YS4uWecS), (ExchangeService)GetService(IADSbVqyFp), kAcSE64vPC, A4ISWVvBi5, NMrtvLguxL, stAtVOgirs, myprop1, ref dH1SRIDtUB, ref WRWStj5oRP, ref pkSSYXxLau, ref lQOSfZFE8F, description2, flag, false));
+                            Changes2 = GetChangeCount(SyncFolderItems((ExchangeService)GetService(ServiceAccount2), (ExchangeService)GetService(ServiceAccount1), FolderId2, FolderId1, Is2PublicFolder, Is1PublicFolder, myprop1, ref ownChangeKeys2, ref ownChangeKeys1, ref syncState2, ref moreChanges2, description2, flag, false));
                         }
                         ExMixedFoldersService.IncreaseAllowed = true;
                         tickCount = GetTickCount() - tickCount;
-                        if (GciSr3vqtH + IW8S3iaXIb > 0 && tickCount > 0)
+                        if (syncedChanges1 + syncedChanges2 > 0 && tickCount > 0)
                         {
-                            double num3 = (double)((GciSr3vqtH + IW8S3iaXIb) * 60) / ((double)tickCount / 1000.0);
+                            double num3 = (double)((syncedChanges1 + syncedChanges2) * 60) / ((double)tickCount / 1000.0);
                             Log((string)Concat(GetString(31460), num3), Logger.loglevel.debug3);
-                            ReportRate(GetOwner(), WylSltCPP7, Concat(GetString(31460), (object)((double)((GciSr3vqtH + IW8S3iaXIb) * 60) / ((double)tickCount / 1000.0))), false, this);
+                            ReportRate(GetOwner(), SMixJobID, Concat(GetString(31460), (object)((double)((syncedChanges1 + syncedChanges2) * 60) / ((double)tickCount / 1000.0))), false, this);
                         }
                     }
                     else
@@ -114,8 +114,8 @@ namespace ExMixedFolders
                 if (ContainsText(GetMessage(ex), GetString(31528)))
                 {
                     Log((string)Concat(GetString(31542), ((object)ex).ToString()), Logger.loglevel.error);
-                    Disconnect(IADSbVqyFp);
-                    Disconnect(C6YS4uWecS);
+                    Disconnect(ServiceAccount1);
+                    Disconnect(ServiceAccount2);
                     return 0;
                 }
                 Log((string)Concat(GetString(31588), ((object)ex).ToString()), Logger.loglevel.error);
@@ -124,7 +124,7 @@ namespace ExMixedFolders
             {
                 Log((string)Format(GetString(31634), FolderPath1, FolderPath2, ex2.ToString()), Logger.loglevel.error);
             }
-            return GciSr3vqtH + IW8S3iaXIb;
+            return syncedChanges1 + syncedChanges2;
         }
     }
 }

@@ -10,9 +10,9 @@ namespace ExMixedFolders
         {
             try
             {
-                if (xEErNFRet4ox929cv2u(yD2oaAqycxDQlESB4Ww(target), yD2oaAqycxDQlESB4Ww(source)))
+                if (TextNotEquals(GetItemClass(target), GetItemClass(source)))
                 {
-                    yMLwPNqieHMsjSnnllM(target, yD2oaAqycxDQlESB4Ww(source));
+                    SetItemClass(target, GetItemClass(source));
                 }
             }
             catch
@@ -20,9 +20,9 @@ namespace ExMixedFolders
             }
             try
             {
-                if (xEErNFRet4ox929cv2u(I0D6sHq3K8EHnGhrC0I(target), I0D6sHq3K8EHnGhrC0I(source)))
+                if (TextNotEquals(GetItemSubject(target), GetItemSubject(source)))
                 {
-                    DNE7RRqa6eL4muFXyXZ(target, I0D6sHq3K8EHnGhrC0I(source));
+                    SetItemSubject(target, GetItemSubject(source));
                 }
             }
             catch
@@ -30,9 +30,9 @@ namespace ExMixedFolders
             }
             try
             {
-                if (T2Bw3ad8QSeUwwyBTcq(target) != T2Bw3ad8QSeUwwyBTcq(source))
+                if (GetItemIsReminderSet(target) != GetItemIsReminderSet(source))
                 {
-                    v6NBwOdHxDKdY5HsPqU(target, T2Bw3ad8QSeUwwyBTcq(source));
+                    SetItemIsReminderSet(target, GetItemIsReminderSet(source));
                 }
             }
             catch
@@ -40,23 +40,23 @@ namespace ExMixedFolders
             }
             try
             {
-                taF4IRqpa9jjPas1kgg(target, oB3YCMqTLmpTIZ1eNp0(source));
+                SetItemBody(target, GetItemBody(source));
             }
             catch
             {
             }
             try
             {
-                o8U3Qq0a9Qu2MaeB1wb(target, Jw7ZFiqeVTfRqUfSNPJ(source));
+                SetItemCategories(target, GetItemCategories(source));
             }
             catch
             {
             }
             try
             {
-                if (xEErNFRet4ox929cv2u(VfDPS7dfaXevVrcvoNl(target), VfDPS7dfaXevVrcvoNl(source)))
+                if (TextNotEquals(GetBillingInformation(target), GetBillingInformation(source)))
                 {
-                    Spc5OAdtBbhLfMkUxuY(target, VfDPS7dfaXevVrcvoNl(source));
+                    SetBillingInformation(target, GetBillingInformation(source));
                 }
             }
             catch
@@ -64,9 +64,9 @@ namespace ExMixedFolders
             }
             try
             {
-                if (hoNbCO0ciadClcau0Y5(vMtEC8dMdq1R6Xvskwf(target), vMtEC8dMdq1R6Xvskwf(source)))
+                if (StringListsDiffer(GetCompanies(target), GetCompanies(source)))
                 {
-                    CD9SBEdhW7pkXsU1gTJ(target, vMtEC8dMdq1R6Xvskwf(source));
+                    SetCompanies(target, GetCompanies(source));
                 }
             }
             catch
@@ -74,9 +74,9 @@ namespace ExMixedFolders
             }
             try
             {
-                if (x4mqnddD2Rcdi42o5jY(target) != x4mqnddD2Rcdi42o5jY(source))
+                if (GetPercentComplete(target) != GetPercentComplete(source))
                 {
-                    opRrpxdbxV3w4P3JbuD(target, x4mqnddD2Rcdi42o5jY(source));
+                    SetPercentComplete(target, GetPercentComplete(source));
                 }
             }
             catch
@@ -84,9 +84,9 @@ namespace ExMixedFolders
             }
             try
             {
-                if (xEErNFRet4ox929cv2u(AyHBSmdcxbh1Vt4Tu0s(target), AyHBSmdcxbh1Vt4Tu0s(source)))
+                if (TextNotEquals(GetMileage(target), GetMileage(source)))
                 {
-                    KGPhbXdrjRpV7YW74P4(target, AyHBSmdcxbh1Vt4Tu0s(source));
+                    SetMileage(target, GetMileage(source));
                 }
             }
             catch
@@ -104,9 +104,9 @@ namespace ExMixedFolders
             }
             try
             {
-                if (xEErNFRet4ox929cv2u(Xm9rsmd7B623acReb9W(target), Xm9rsmd7B623acReb9W(source)))
+                if (TextNotEquals(GetItemInReplyTo(target), GetItemInReplyTo(source)))
                 {
-                    OfY98ddnIBE7jq1ejIw(target, Xm9rsmd7B623acReb9W(source));
+                    SetItemInReplyTo(target, GetItemInReplyTo(source));
                 }
             }
             catch
@@ -114,7 +114,7 @@ namespace ExMixedFolders
             }
             try
             {
-                TpaJRPdCaj2A1CbVufr(target, RNa48rdSU5QFY2BsSdK(source));
+                SetContacts(target, GetContacts(source));
             }
             catch
             {
@@ -131,7 +131,7 @@ namespace ExMixedFolders
             }
             try
             {
-                tSZdY9dOVfG8qSsvNn0(target, VIB2cldArmgtf7yDpdN(source));
+                SetRecurrence(target, GetRecurrence(source));
             }
             catch
             {
@@ -148,9 +148,9 @@ namespace ExMixedFolders
             }
             try
             {
-                if (xEErNFRet4ox929cv2u(FP7DYndofyySo3iR56N(target), FP7DYndofyySo3iR56N(source)))
+                if (TextNotEquals(GetItemCulture(target), GetItemCulture(source)))
                 {
-                    F5bgJVdlgle9daJHpsO(target, FP7DYndofyySo3iR56N(source));
+                    SetItemCulture(target, GetItemCulture(source));
                 }
             }
             catch
@@ -158,9 +158,9 @@ namespace ExMixedFolders
             }
             try
             {
-                if (f6a1HsdNfxQuG4F0voj(target) != f6a1HsdNfxQuG4F0voj(source))
+                if (GetTaskStatus(target) != GetTaskStatus(source))
                 {
-                    bBGyOBdv1tvLmBGuRGw(target, f6a1HsdNfxQuG4F0voj(source));
+                    SetTaskStatus(target, GetTaskStatus(source));
                 }
             }
             catch
@@ -168,7 +168,7 @@ namespace ExMixedFolders
             }
             try
             {
-                DeE9xrd2osacUPMRAf9(target, PydHIMdTHaH5yD80dQT(source));
+                SetSensitivity(target, GetSensitivity(source));
             }
             catch
             {
@@ -185,7 +185,7 @@ namespace ExMixedFolders
             }
             try
             {
-                z3AJy4dVrIsh11AoYir(target, fGRdImdEC4bRgSBBSgj(source));
+                SetReminderDueBy(target, GetReminderDueBy(source));
             }
             catch
             {

@@ -38,7 +38,7 @@ namespace ExMixedFolders
                     var xfolder = ExMixedFoldersService.FolderBind(folder.Service, fname, new PropertySet(BasePropertySet.IdOnly), "");
                     if (xfolder != null && xfolder.Id.UniqueId == folder.Id.UniqueId)
                     {
-                        PAPSngk4VX.Add(xfolder.Id.UniqueId, fname);
+                        wellKnownFolderMap.Add(xfolder.Id.UniqueId, fname);
                     }
                 }
                 catch { }
@@ -71,7 +71,7 @@ namespace ExMixedFolders
             
             if (errorOccured)
             {
-                var wkft = PAPSngk4VX.Where(a => a.Key == folder.Id.UniqueId);
+                var wkft = wellKnownFolderMap.Where(a => a.Key == folder.Id.UniqueId);
                 if (wkft.Count() == 0)
                 {
                     buildWellKnownFolderMap(folder);                    

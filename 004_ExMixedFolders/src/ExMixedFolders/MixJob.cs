@@ -12,7 +12,7 @@ namespace ExMixedFolders
         private void SetRoutingHeaders(ExchangeService es, bool use_impersonation)
         {
             if (es == null) return;
-            string userToRoot = use_impersonation ? fF2lV1MvOk : RenlvAa7sI;
+            string userToRoot = use_impersonation ? impersonatedAnchorMailbox : anchorMailbox;
             if (!String.IsNullOrEmpty(userToRoot))
             {
                 if (es.HttpHeaders.ContainsKey("X-AnchorMailbox"))
@@ -21,7 +21,7 @@ namespace ExMixedFolders
                     es.HttpHeaders.Add("X-AnchorMailbox", userToRoot);
             }
 
-            string mbx = use_impersonation ? WGel83tOSv : J3elAMoOmS;
+            string mbx = use_impersonation ? impersonatedRoutingMailbox : routingMailbox;
             if (String.IsNullOrEmpty(mbx)) return;
             if (es.HttpHeaders.ContainsKey("X-AlwaysUseSpecifiedUserHeader"))
                 es.HttpHeaders["X-AlwaysUseSpecifiedUserHeader"] = mbx;
@@ -90,17 +90,17 @@ namespace ExMixedFolders
                     getuService.Settings.TryGetValue(UserSettingName.AutoDiscoverSMTPAddress, out smtpAddress);
                     if (use_impersonation)
                     {
-                        fF2lV1MvOk = smtpAddress.ToString();
-                        if (fF2lV1MvOk.Contains('@'))
-                            discoverDomain = fF2lV1MvOk.Split(new char[] { '@' })[1];
-                        WGel83tOSv = ResolveRoutingMailbox(service, discoverDomain);
+                        impersonatedAnchorMailbox = smtpAddress.ToString();
+                        if (impersonatedAnchorMailbox.Contains('@'))
+                            discoverDomain = impersonatedAnchorMailbox.Split(new char[] { '@' })[1];
+                        impersonatedRoutingMailbox = ResolveRoutingMailbox(service, discoverDomain);
                     }
                     else
                     {
-                        RenlvAa7sI = smtpAddress.ToString();
-                        if (RenlvAa7sI.Contains('@'))
-                            discoverDomain = RenlvAa7sI.Split(new char[] { '@' })[1];
-                        J3elAMoOmS = ResolveRoutingMailbox(service, discoverDomain);
+                        anchorMailbox = smtpAddress.ToString();
+                        if (anchorMailbox.Contains('@'))
+                            discoverDomain = anchorMailbox.Split(new char[] { '@' })[1];
+                        routingMailbox = ResolveRoutingMailbox(service, discoverDomain);
                     }
                     return;
                 }

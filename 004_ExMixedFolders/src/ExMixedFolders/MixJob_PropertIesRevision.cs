@@ -31,7 +31,7 @@ public partial class MixJob
                         {
                             continue;
                         }
-                        else if (property.PropertyDefinition.PropertySetId.HasValue && property.PropertyDefinition.PropertySetId.Value.Equals(DiStnlZlC0))
+                        else if (property.PropertyDefinition.PropertySetId.HasValue && property.PropertyDefinition.PropertySetId.Value.Equals(ExProperties.myguid))
                         {
                             continue;
                         }
@@ -147,19 +147,19 @@ public partial class MixJob
                         }
                         else
                         {
-                            QEVDORNYin(String.Format(PROP_MAYBE, formatError.ToString(), property.PropertyDefinition.ToString(), property.PropertyDefinition.Id), Logger.loglevel.error);
+                            Log(String.Format(PROP_MAYBE, formatError.ToString(), property.PropertyDefinition.ToString(), property.PropertyDefinition.Id), Logger.loglevel.error);
                         }
 
                     }
                     catch
                     {
-                        QEVDORNYin(String.Format(PROP_THANG1, formatError.ToString(), property.PropertyDefinition.ToString(), property.PropertyDefinition.Id), Logger.loglevel.error);
+                        Log(String.Format(PROP_THANG1, formatError.ToString(), property.PropertyDefinition.ToString(), property.PropertyDefinition.Id), Logger.loglevel.error);
                     }
                 }
                 catch (Exception error)
                 {
 
-                    QEVDORNYin(String.Format(PROP_THANG2, error.ToString(), property.PropertyDefinition.ToString(), property.PropertyDefinition.Id), Logger.loglevel.error);
+                    Log(String.Format(PROP_THANG2, error.ToString(), property.PropertyDefinition.ToString(), property.PropertyDefinition.Id), Logger.loglevel.error);
                 }
 
 
@@ -168,7 +168,7 @@ public partial class MixJob
         }
         else
         {
-            QEVDORNYin(String.Format("Item properties gathered in previous query are empty for an unknown reason, skipping", (source != null).ToString(), (target != null).ToString()), Logger.loglevel.error);
+            Log(String.Format("Item properties gathered in previous query are empty for an unknown reason, skipping", (source != null).ToString(), (target != null).ToString()), Logger.loglevel.error);
         }
     }
 
@@ -275,17 +275,17 @@ public partial class MixJob
     bool HasMatchingCategory(Item item, Boolean isPrimary)
     {
         Boolean matched = false;
-        if (pujlyQy8aG != null)
+        if (CategoryFilterPatterns != null)
         {
             foreach (String category in item.Categories)
             {
                 if (isPrimary)
                 {
-                    matched = pujlyQy8aG.IfMatchPatternDoCategory(category);
+                    matched = CategoryFilterPatterns.IfMatchPatternDoCategory(category);
                 }
                 else
                 {
-                    matched = pujlyQy8aG.ifContainsDoCategory(category);
+                    matched = CategoryFilterPatterns.ifContainsDoCategory(category);
                 }
                 if (matched)
                 {

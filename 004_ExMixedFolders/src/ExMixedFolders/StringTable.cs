@@ -7,15 +7,11 @@ namespace ExMixedFolders
     public partial class ExMixedFoldersService
     {
         internal static string GetResourceString(int id) => StringTable.vjR6Pk3o18(id);
-
-        internal static string m8eZvvPakfevwR0hZwP(int id) => StringTable.vjR6Pk3o18(id);
     }
 
     public partial class MixJob
     {
         internal static string GetString(int id) => StringTable.vjR6Pk3o18(id);
-
-        internal static string YP7SysUNJB1dhmKwBoO(int id) => StringTable.vjR6Pk3o18(id);
 
         internal static class Strings
         {
