@@ -28,18 +28,10 @@ namespace Resources
     }
 }
 
-namespace H3EeKOlbvIpV1QxriG
-{
-    internal static class StringResources
-    {
-        internal static string GetString(int id) => StringTable.vjR6Pk3o18(id);
-    }
-}
-
 namespace App.Subscriptions
 {
     internal static class StringResources
     {
-        internal static string cQMiJhOc2V(int id) => StringTable.vjR6Pk3o18(id);
+        internal static string GetString(int id) => StringTable.vjR6Pk3o18(id);
     }
 }

@@ -435,7 +435,7 @@ namespace ExchangePropertySets
 
         internal static string GetStringById(int id)
         {
-            return H3EeKOlbvIpV1QxriG.StringResources.GetString(id);
+            return global::Resources.StringResources.GetString(id);
         }
 
         internal static bool StringEquals(string first, string second)

@@ -404,7 +404,7 @@ namespace App.Subscriptions
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetResourceString(int A_0)
         {
-            return StringResources.cQMiJhOc2V(A_0);
+            return StringResources.GetString(A_0);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
