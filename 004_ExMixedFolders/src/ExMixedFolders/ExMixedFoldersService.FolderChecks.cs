@@ -72,7 +72,7 @@ namespace ExMixedFolders
                     }
                     catch (ServiceResponseException se)
                     {
-                        if (Convert.ToInt32(se.ErrorCode) == 249)
+                        if (se.ErrorCode == ServiceError.ErrorItemNotFound)
                         {
                             Folder delfo = FolderBind(j.ServiceAccount2.Service, new FolderId(j.FolderUniqueId2), PropertySet.IdOnly, "");
 
@@ -93,7 +93,7 @@ namespace ExMixedFolders
                     }
                     catch (ServiceResponseException se)
                     {
-                        if (Convert.ToInt32(se.ErrorCode) == 249)
+                        if (se.ErrorCode == ServiceError.ErrorItemNotFound)
                         {
                             Folder srcFolder = FolderBind(j.ServiceAccount1.Service, new FolderId(j.FolderUniqueId1), PropertySet.IdOnly, "");
 

@@ -126,7 +126,7 @@ public partial class MixJob
     {
         if (ex is Microsoft.Exchange.WebServices.Data.ServiceResponseException)
         {
-            bool tochek = ((int)((Microsoft.Exchange.WebServices.Data.ServiceResponseException)ex).Response.ErrorCode == 128);
+            bool tochek = (((Microsoft.Exchange.WebServices.Data.ServiceResponseException)ex).Response.ErrorCode == ServiceError.ErrorInternalServerTransientError);
             if (!tochek)
                 return;
 

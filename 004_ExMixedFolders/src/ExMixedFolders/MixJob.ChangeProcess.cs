@@ -104,7 +104,7 @@ namespace ExMixedFolders
             }
             catch (ServiceResponseException e)
             {
-                if (((int)e.ErrorCode) == 249)
+                if (e.ErrorCode == ServiceError.ErrorItemNotFound)
                     log(string.Format("error skip{0}code:{1}", e.Message, e.ErrorCode.ToString()), Logger.loglevel.debug);
                 else
                     log(string.Format("error skip{0}code:{1}", e.Message, e.ErrorCode.ToString()), Logger.loglevel.error);
@@ -235,7 +235,7 @@ namespace ExMixedFolders
                     {
                         if (innerException is ServiceResponseException ex)
                         {
-                            if (((int)ex.ErrorCode) == 249)
+                            if (ex.ErrorCode == ServiceError.ErrorItemNotFound)
                             {
                                 log("change process slave id not found", Logger.loglevel.debug);
                                 SQLiteHelper.sqlitehelper.ExecuteNonQuery(string.Format("delete from {0} where srcid=@srcid and destfolderid=@destfolderid"
@@ -247,7 +247,7 @@ namespace ExMixedFolders
                 }
                 catch (Microsoft.Exchange.WebServices.Data.ServiceResponseException e)
                 {
-                    if (((int)e.ErrorCode) == 249)
+                    if (e.ErrorCode == ServiceError.ErrorItemNotFound)
                     {
                         log("change process slave id not found", Logger.loglevel.debug);
                         SQLiteHelper.sqlitehelper.ExecuteNonQuery(string.Format("delete from {0} where srcid=@srcid and destfolderid=@destfolderid"
@@ -290,7 +290,7 @@ namespace ExMixedFolders
                 }
                 catch (ServiceResponseException e)
                 {
-                    if (((int)e.ErrorCode) == 128)
+                    if (e.ErrorCode == ServiceError.ErrorInternalServerTransientError)
                     {
                         if (num >= 5) throw;
                     }

@@ -277,12 +277,12 @@ namespace ExMixedFolders
                         }
                         catch (ServiceResponseException Etest)
                         {
-                            if ((Int32)Etest.ErrorCode == 127)
+                            if (Etest.ErrorCode == ServiceError.ErrorInternalServerError)
                             {
                                 this.Log($@"Developer-Exception: {Etest.Message}", Logger.loglevel.error);
                                 return;
                             }
-                            else if ((Int32)Etest.ErrorCode == 247)
+                            else if (Etest.ErrorCode == ServiceError.ErrorIrresolvableConflict)
                             {
                                 this.Log($@"Developer-Exception: {Etest.Message}", Logger.loglevel.error);
                                 return;

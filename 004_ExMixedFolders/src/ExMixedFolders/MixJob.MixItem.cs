@@ -142,7 +142,7 @@ namespace ExMixedFolders
 											}
 											catch (ServiceResponseException e)
 											{
-												if ((int)e.ErrorCode == 247) //ErrorIrresolvableConflict
+												if (e.ErrorCode == ServiceError.ErrorIrresolvableConflict) //ErrorIrresolvableConflict
 												{
 													Log("_ERROR_MIXED_ITEM_" + ExMixedFoldersService.GetExceptionMessageChain(e), Logger.loglevel.error);
 													throw;
@@ -180,7 +180,7 @@ namespace ExMixedFolders
 							}
 							catch (ServiceResponseException e)
 							{
-								if ((int)e.ErrorCode == 247) //ErrorIrresolvableConflict
+								if (e.ErrorCode == ServiceError.ErrorIrresolvableConflict) //ErrorIrresolvableConflict
 								{
 									Log("_ERROR_MIXED_ITEM_" + ExMixedFoldersService.GetExceptionMessageChain(e), Logger.loglevel.info);
 									throw;

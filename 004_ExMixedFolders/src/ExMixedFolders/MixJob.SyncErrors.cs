@@ -41,14 +41,14 @@ namespace ExMixedFolders
                 return;
             }
 
-            is_lost_connection = (int)serviceResponseException.ErrorCode == 237;
+            is_lost_connection = serviceResponseException.ErrorCode == ServiceError.ErrorInvalidSyncStateData;
             if (is_lost_connection)
             {
                 descripton = "";
                 return;
             }
 
-            recreate = (int)serviceResponseException.ErrorCode == 373;
+            recreate = serviceResponseException.ErrorCode == ServiceError.ErrorSyncFolderNotFound;
             if (recreate)
             {
                 if (disableOnSyncFolderNotFound)
