@@ -9,7 +9,7 @@ namespace ExMixedFolders
 {
     public partial class ExMixedFoldersService : ServiceBase
     {
-        private static void initblock(object datapath, List<ExchangeServiceAcc> serviceAccounts)
+        private static void ImportJobsToLoad(object datapath, List<ExchangeServiceAcc> serviceAccounts)
         {
             foreach (string file in Directory.GetFiles((string)datapath, "*.jobtoload"))
             {

@@ -116,7 +116,7 @@ namespace ExMixedFolders
 
             string datapath = GetDataPath(ServiceName);
             LoadServiceAccounts(datapath);
-            initblock(datapath, exchangeServices);
+            ImportJobsToLoad(datapath, exchangeServices);
             ReloadJobs();
             StartAllJobs();
 
