@@ -193,18 +193,18 @@ namespace ExMixedFolders.Tests
         {
             ExchangeService csv = Mailbox("csv");
             string file = Path.Combine(store, "contacts.csv");
-            string header = "autodetectionsettings;autodetectionlogic;GIVENNAME;SURNAME;BUSINESSADRESSCITY";
-            File.WriteAllLines(file, new[] { header, "k1;add;Ann;Smith;Berlin", "k2;;Bob;Jones;Paris" });
+            string header = "autodetectionsettings;autodetectionlogic;GIVENNAME;SURNAME;BUSINESSADRESSCITY;HOMEADRESSZIPCODE";
+            File.WriteAllLines(file, new[] { header, "k1;add;Ann;Smith;Berlin;10115", "k2;;Bob;Jones;Paris;75001" });
             Job("contacts", j => { j.JobType = MixJob.SyncType.CSV; j.Servicename1 = j.Servicename2 = "csv"; j.DefaultItemType = "IPF.Contact"; j.ImportFile = file;
                 j.FolderUniqueId2 = Folder.Bind(csv, WellKnownFolderName.Contacts).Id.UniqueId; });
             MixJob job = Start("contacts");
 
-            File.WriteAllLines(file, new[] { header, "k1;add;Anna;Smith;Rome", "k2;;Bobby;Jones;Lyon" });
+            File.WriteAllLines(file, new[] { header, "k1;add;Anna;Smith;Rome;00118", "k2;;Bobby;Jones;Lyon;69001" });
             File.SetLastWriteTimeUtc(file, DateTime.UtcNow.AddMinutes(1));
             service.RunJob(job);
 
-            Assert.Equal(new[] { "Ann Berlin", "Bobby Lyon" }, Items(csv, WellKnownFolderName.Contacts)
-                .Select(i => Contact.Bind(csv, i.Id)).Select(c => c.GivenName + " " + c.PhysicalAddresses[PhysicalAddressKey.Home].City).OrderBy(c => c));
+            Assert.Equal(new[] { "Ann Berlin 10115", "Bobby Lyon 69001" }, Items(csv, WellKnownFolderName.Contacts)
+                .Select(i => Contact.Bind(csv, i.Id)).Select(c => c.GivenName + " " + c.PhysicalAddresses[PhysicalAddressKey.Business].City + " " + c.PhysicalAddresses[PhysicalAddressKey.Home].PostalCode).OrderBy(c => c));
         }
 
         [Fact]

@@ -174,7 +174,7 @@ namespace ExMixedFolders
 							displayPath = displayPath.Replace('\r', '?').Replace('\n', '?').Replace('\r', '?').Replace('\n', '?');
 							folderName = folderName.Replace('\r', '?').Replace('\n', '?').Replace('\r', '?').Replace('\n', '?');
 
-							if (!IsNameEncodingEnabled(ExportOptions))
+							if (IsNameEncodingEnabled(ExportOptions))
 							{
 								displayPath = data.DisplayPath;
 								folderName = data.FolderName;

@@ -71,6 +71,7 @@ namespace ExMixedFolders
                                 )
                             {
                                 Thread.Sleep(35700);
+                                throw; // the retry policy decides whether to try again
                             }
                             else
                             {

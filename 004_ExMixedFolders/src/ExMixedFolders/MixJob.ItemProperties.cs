@@ -88,7 +88,7 @@ namespace ExMixedFolders
                     else
                         ((Contact)item).EmailAddresses[EmailAddressKey.EmailAddress3] = new EmailAddress(values[i]);
                 }
-                else if (_fields[i] == "BUSINESSADRESSCITY" && item is Contact)
+                else if (_fields[i] == "HOMEADRESSCITY" && item is Contact)
                 {
                     if (((Contact)item).PhysicalAddresses.Contains(PhysicalAddressKey.Home) == false)
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Home] = new PhysicalAddressEntry();
@@ -97,7 +97,7 @@ namespace ExMixedFolders
                     else
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Home].City = values[i];
                 }
-                else if (_fields[i] == "HOMEADRESSCITY" && item is Contact)
+                else if (_fields[i] == "BUSINESSADRESSCITY" && item is Contact)
                 {
                     if (((Contact)item).PhysicalAddresses.Contains(PhysicalAddressKey.Business) == false)
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Business] = new PhysicalAddressEntry();
@@ -106,7 +106,7 @@ namespace ExMixedFolders
                     else
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Business].City = values[i];
                 }
-                else if (_fields[i] == "BUSINESSADRESSCOUNTRY" && item is Contact)
+                else if (_fields[i] == "HOMEADRESSCOUNTRY" && item is Contact)
                 {
                     if (((Contact)item).PhysicalAddresses.Contains(PhysicalAddressKey.Home) == false)
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Home] = new PhysicalAddressEntry();
@@ -115,7 +115,7 @@ namespace ExMixedFolders
                     else
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Home].CountryOrRegion = values[i];
                 }
-                else if (_fields[i] == "HOMEADRESSCOUNTRY" && item is Contact)
+                else if (_fields[i] == "BUSINESSADRESSCOUNTRY" && item is Contact)
                 {
                     if (((Contact)item).PhysicalAddresses.Contains(PhysicalAddressKey.Business) == false)
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Business] = new PhysicalAddressEntry();
@@ -124,7 +124,7 @@ namespace ExMixedFolders
                     else
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Business].CountryOrRegion = values[i];
                 }
-                else if (_fields[i] == "BUSINESSADRESSZIPCODE" && item is Contact)
+                else if (_fields[i] == "HOMEADRESSZIPCODE" && item is Contact)
                 {
                     if (((Contact)item).PhysicalAddresses.Contains(PhysicalAddressKey.Home) == false)
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Home] = new PhysicalAddressEntry();
@@ -133,7 +133,7 @@ namespace ExMixedFolders
                     else
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Home].PostalCode = values[i];
                 }
-                else if (_fields[i] == "HOMEADRESSZIPCODE" && item is Contact)
+                else if (_fields[i] == "BUSINESSADRESSZIPCODE" && item is Contact)
                 {
                     if (((Contact)item).PhysicalAddresses.Contains(PhysicalAddressKey.Business) == false)
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Business] = new PhysicalAddressEntry();
@@ -142,7 +142,7 @@ namespace ExMixedFolders
                     else
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Business].PostalCode = values[i];
                 }
-                else if (_fields[i] == "BUSINESSADRESSSTATE" && item is Contact)
+                else if (_fields[i] == "HOMEADRESSSTATE" && item is Contact)
                 {
                     if (((Contact)item).PhysicalAddresses.Contains(PhysicalAddressKey.Home) == false)
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Home] = new PhysicalAddressEntry();
@@ -151,7 +151,7 @@ namespace ExMixedFolders
                     else
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Home].State = values[i];
                 }
-                else if (_fields[i] == "HOMEADRESSSTATE" && item is Contact)
+                else if (_fields[i] == "BUSINESSADRESSSTATE" && item is Contact)
                 {
                     if (((Contact)item).PhysicalAddresses.Contains(PhysicalAddressKey.Business) == false)
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Business] = new PhysicalAddressEntry();
@@ -160,7 +160,7 @@ namespace ExMixedFolders
                     else
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Business].State = values[i];
                 }
-                else if (_fields[i] == "BUSINESSADDRESSSTATE" && item is Contact)
+                else if (_fields[i] == "HOMEADDRESSSTATE" && item is Contact)
                 {
                     if (((Contact)item).PhysicalAddresses.Contains(PhysicalAddressKey.Home) == false)
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Home] = new PhysicalAddressEntry();
@@ -169,7 +169,7 @@ namespace ExMixedFolders
                     else
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Home].State = values[i];
                 }
-                else if (_fields[i] == "HOMEADDRESSSTATE" && item is Contact)
+                else if (_fields[i] == "BUSINESSADDRESSSTATE" && item is Contact)
                 {
                     if (((Contact)item).PhysicalAddresses.Contains(PhysicalAddressKey.Business) == false)
                         ((Contact)item).PhysicalAddresses[PhysicalAddressKey.Business] = new PhysicalAddressEntry();
